@@ -1,0 +1,38 @@
+using System.Windows.Forms;
+
+namespace PC_Config_Software.CustomControls
+{
+    public sealed class DataGridViewDisableTextBoxColumn : DataGridViewTextBoxColumn
+    {
+        public DataGridViewDisableTextBoxColumn()
+        {
+            // The grid clones this template for new rows, so Enabled set later reaches only cells
+            // created afterward.
+            CellTemplate = new DataGridViewDisableTextBoxCell();
+        }
+
+        public EnableEnum Enabled
+        {
+            get => (((DataGridViewDisableTextBoxCell)CellTemplate).Enabled);
+            set
+            {
+                ((DataGridViewDisableTextBoxCell)CellTemplate).Enabled = value;
+                // Disable clears ReadOnly, and any other value sets it.
+                if (value == EnableEnum.Disable && ReadOnly)
+                {
+                    ReadOnly = false;
+                }
+                else if (value != EnableEnum.Disable && !ReadOnly)
+                {
+                    ReadOnly = true;
+                }
+            }
+        }
+
+        public override bool ReadOnly
+        {
+            set => base.ReadOnly = value;
+            get => base.ReadOnly;
+        }
+    }
+}

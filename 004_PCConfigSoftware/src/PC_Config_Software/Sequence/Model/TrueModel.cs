@@ -1,0 +1,20 @@
+namespace PC_Config_Software.Sequence.Model
+{
+    /// <summary>
+    /// Has no settings of its own, so a memberwise clone is a full copy.
+    /// </summary>
+    public class TrueModel : SubTaskModel
+    {
+        public TrueModel()
+            : base()
+        {
+            
+        }
+
+        public override SubTaskModel DeepCopy()
+        {
+            var retval = (TrueModel)this.MemberwiseClone();
+            return retval;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace PC_Config_Software.Sequence.View
+{
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// Interaction logic for WizardFalseView.xaml
+    /// </summary>
+    public partial class WizardFalseView : UserControl
+    {
+        /// <summary>
+        /// Code-behind only loads the markup; the view holds no logic of its own.
+        /// </summary>
+        public WizardFalseView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

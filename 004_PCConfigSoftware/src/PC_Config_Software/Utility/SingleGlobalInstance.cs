@@ -1,0 +1,80 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using System.Runtime.InteropServices;
+using System.Security.AccessControl;
+using System.Security.Principal;
+
+namespace PC_Config_Software.Utility
+{
+    /// <summary>
+    /// Holds a machine-wide named mutex for this object's lifetime. Use it in a using block so that
+    /// Dispose releases the mutex.
+    /// </summary>
+    public class SingleGlobalInstance : IDisposable
+    {
+        public const String ExceptionWaitingForMutex = "EXCEPTION WAITING FOR MUTEX";
+
+        public SingleGlobalInstance(Int32 timeOut)
+        {
+            InitMutex();
+            try
+            {
+                // A negative timeout waits forever.
+                if (timeOut < 0) hasHandle = mutex.WaitOne(Timeout.Infinite, false);
+                else hasHandle = mutex.WaitOne(timeOut, false);
+                // Timing out throws, so a constructed instance always holds the mutex.
+                if (hasHandle == false) throw new SingleGlobalInstanceException(ExceptionWaitingForMutex);
+            }
+            catch (AbandonedMutexException)
+            {
+                // The previous owner exited without releasing, but ownership still passes to this
+                // thread, so the mutex counts as held.
+                hasHandle = true;
+            }
+        }
+
+        public void Dispose()
+        {
+            if (mutex != null)
+            {
+                // Releases only if the mutex was acquired, because ReleaseMutex throws when the
+                // calling thread does not own it.
+                if (hasHandle) mutex.ReleaseMutex();
+                mutex.Dispose();
+            }
+        }
+
+        private void InitMutex()
+        {
+            // Requires a GuidAttribute on the executing assembly; GetValue(0) throws if it is
+            // absent.
+            String appGuid =
+                ((GuidAttribute)Assembly.GetExecutingAssembly().
+                    GetCustomAttributes(typeof(GuidAttribute), false).GetValue(0)).Value.ToString();
+
+            // The "Global\" prefix shares the mutex across sessions. The doubled braces give
+            // literal braces, as in Global\{guid}.
+            String mutexId = String.Format("Global\\{{{0}}}", appGuid);
+            mutex = new Mutex(false, mutexId);
+
+            // Lets processes running under any account open the same mutex.
+            var allowEveryoneRule =
+                new MutexAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
+                    MutexRights.FullControl, AccessControlType.Allow);
+            var securitySettings = new MutexSecurity();
+            securitySettings.AddAccessRule(allowEveryoneRule);
+            mutex.SetAccessControl(securitySettings);
+        }
+
+        public class SingleGlobalInstanceException : Exception
+        {
+            public SingleGlobalInstanceException() { }
+            public SingleGlobalInstanceException(string message) : base(message) { }
+            public SingleGlobalInstanceException(string message, Exception inner) : base(message, inner) { }
+
+        }
+        private bool hasHandle = false;
+        private Mutex mutex;
+    }
+}

@@ -15,9 +15,14 @@ namespace PC_Config_Software.Utility
     {
         public const String ExceptionWaitingForMutex = "EXCEPTION WAITING FOR MUTEX";
 
-        public SingleGlobalInstance(Int32 timeOut)
+        public SingleGlobalInstance(Int32 timeOut) : this(timeOut, null) { }
+
+        /// <summary>
+        /// Names the mutex after the given guid (EldaLia passes its own); null takes the executing assembly's.
+        /// </summary>
+        public SingleGlobalInstance(Int32 timeOut, String guid)
         {
-            InitMutex();
+            InitMutex(guid);
             try
             {
                 // A negative timeout waits forever.
@@ -45,11 +50,11 @@ namespace PC_Config_Software.Utility
             }
         }
 
-        private void InitMutex()
+        private void InitMutex(String appGuid)
         {
-            // Requires a GuidAttribute on the executing assembly; GetValue(0) throws if it is
-            // absent.
-            String appGuid =
+            // Without a guid, requires a GuidAttribute on the executing assembly; GetValue(0)
+            // throws if it is absent.
+            appGuid = appGuid ??
                 ((GuidAttribute)Assembly.GetExecutingAssembly().
                     GetCustomAttributes(typeof(GuidAttribute), false).GetValue(0)).Value.ToString();
 

@@ -165,9 +165,20 @@ namespace Core.Security
 		}
 
 		/// <summary>
-		/// The nonce, then the ciphertext with its tag.
+		/// Seals a message under a network key: the 12-byte nonce, then the ciphertext with its tag.
+		/// The additional data is authenticated but not sent.
 		/// </summary>
-		private static byte[] Seal(byte[] message)
+		public static byte[] Encrypt(this SecureHash key, byte[] message, byte[] additionalData) => Seal(message, key.Key, additionalData);
+
+		/// <summary>
+		/// Opens what Encrypt sealed; None when the key or the additional data differ.
+		/// </summary>
+		public static Option<byte[]> Decrypt(this SecureHash key, byte[] sealedBytes, byte[] additionalData) => Open(sealedBytes, key.Key, additionalData);
+
+		/// <summary>
+		/// The nonce, then the ciphertext with its tag. Without a key, the at-rest key.
+		/// </summary>
+		private static byte[] Seal(byte[] message, byte[] key = null, byte[] additionalData = null)
 		{
 			var nonce = new byte[Sodium.crypto_aead_chacha20poly1305_ietf_NPUBBYTES];
 			using (var random = RandomNumberGenerator.Create())
@@ -175,11 +186,11 @@ namespace Core.Security
 				random.GetBytes(nonce);
 			}
 			var cipher = new byte[message.Length + Sodium.crypto_aead_chacha20poly1305_ietf_ABYTES];
-			Sodium.crypto_aead_chacha20poly1305_ietf_encrypt(cipher, out var length, message, (ulong)message.Length, null, 0, null, nonce, AtRestKey());
+			Sodium.crypto_aead_chacha20poly1305_ietf_encrypt(cipher, out var length, message, (ulong)message.Length, additionalData, (ulong)(additionalData?.Length ?? 0), null, nonce, key ?? AtRestKey());
 			return nonce.Concat(cipher.Take((int)length)).ToArray();
 		}
 
-		private static Option<byte[]> Open(byte[] sealedBytes)
+		private static Option<byte[]> Open(byte[] sealedBytes, byte[] key = null, byte[] additionalData = null)
 		{
 			var nonceBytes = Sodium.crypto_aead_chacha20poly1305_ietf_NPUBBYTES;
 			if (sealedBytes.Length < nonceBytes + Sodium.crypto_aead_chacha20poly1305_ietf_ABYTES)
@@ -189,7 +200,7 @@ namespace Core.Security
 			var nonce = sealedBytes.Take(nonceBytes).ToArray();
 			var cipher = sealedBytes.Skip(nonceBytes).ToArray();
 			var message = new byte[cipher.Length - Sodium.crypto_aead_chacha20poly1305_ietf_ABYTES];
-			var result = Sodium.crypto_aead_chacha20poly1305_ietf_decrypt(message, out var length, null, cipher, (ulong)cipher.Length, null, 0, nonce, AtRestKey());
+			var result = Sodium.crypto_aead_chacha20poly1305_ietf_decrypt(message, out var length, null, cipher, (ulong)cipher.Length, additionalData, (ulong)(additionalData?.Length ?? 0), nonce, key ?? AtRestKey());
 			return result == 0 ? Some(message.Take((int)length).ToArray()) : None;
 		}
 

@@ -8,7 +8,6 @@ namespace FrescoService.Legacy
     using System.IO.Ports;
     using System.Linq;
     using System.Collections.Generic;
-    using System.Management;
     using System.Threading.Tasks;
 
     using NLog;

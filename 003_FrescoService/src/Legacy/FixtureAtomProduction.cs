@@ -74,15 +74,15 @@ namespace FrescoService.Legacy
 			System.Threading.Thread.Sleep(3000);
 			
 			// Exactly one responder is required so later tests cannot address the wrong unit.
-			if (connection.Manager.Count == 0)
+			if (connection.Session.Connections.Length == 0)
 				return false; // no controller responded
 			
-			if (connection.Manager.Count > 1)
+			if (connection.Session.Connections.Length > 1)
 				return false; // too many controllers responded
 			
-			if (connection.Manager.Count == 1)
+			if (connection.Session.Connections.Length == 1)
 			{
-				targetaddress = connection.Manager.Connections[0].ControllerAddress;
+				targetaddress = connection.Session.Connections[0].ControllerAddress;
 				connection.ControllerPropertyGet(targetaddress, PropertyType.PROPERTY_PHYSICAL_ADDRESS,ref targetphysical);
 			}
 			// Set variables in library for subsequent tests.

@@ -1,5 +1,3 @@
-using FrescoService.Kiso;
-
 namespace FrescoService.Legacy
 {
     /// <summary>

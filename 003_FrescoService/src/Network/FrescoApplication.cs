@@ -70,6 +70,8 @@ namespace FrescoService.Network
             LocalComputerId = localSerialAddress;
 
             Session = new IpSession(LocalComputerId, cache, projectId);
+            Session.Sent += (s, e) => MessageSent?.Invoke(this, e);
+            Session.Received += (s, e) => MessageReceived?.Invoke(this, e);
 
             // Known connections are registered before the handler is hooked and before the link
             // opens, so addressed sends to them work at once.

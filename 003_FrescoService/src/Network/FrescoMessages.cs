@@ -416,7 +416,10 @@ namespace FrescoService.Network
         FILE_ID_PROGRAMMING,
         FILE_ID_ALL_DATA,
         FILE_ID_DALRIRIO_LIB,
-        FILE_ID_DMX_LIB
+        FILE_ID_DMX_LIB,
+
+        // The name the PC software's Ethernet export uses for the project file.
+        ZENROTRO_PROGRAM = FILE_ID_PROGRAMMING,
     }
 
     /// <summary>
@@ -471,23 +474,6 @@ namespace FrescoService.Network
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 255)]
         public byte[] Data;
-    }
-
-    /// <summary>
-    /// Packed size is 4 + 1 + 1 + 4 + 1 + 2 + 4 + 1 = 18 bytes. Multi-byte fields are unaligned and
-    /// use the host byte order when marshaled.
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct ZenrotroControllerInfoData
-    {
-        public uint Serial;
-        public byte ControllerType;
-        public byte ControllerId;
-        public uint Location;
-        public byte ProtocolVersion;
-        public ushort MaxPacketSize;
-        public uint NetworkAddress;
-        public byte Flags;
     }
 
     /// <summary>

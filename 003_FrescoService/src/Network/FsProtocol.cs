@@ -182,7 +182,7 @@ namespace FrescoService.Network
           return true;
         if (responseId == (byte)CMDS.CMD_FILE_ERROR && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_GETDOCUMENT)
           return true;
-        if (responseId == (byte)CMDS.CMD_FILE_BLOCK && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_SAVEDOCUMENT)
+        if (responseId == (byte)CMDS.CMD_FILE_BLOCKACK && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_SAVEDOCUMENT)
           return true;
         if (responseId == (byte)CMDS.CMD_FILE_ERROR && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_SAVEDOCUMENT)
           return true;
@@ -191,6 +191,11 @@ namespace FrescoService.Network
         if (responseId == (byte)CMDS.CMD_FILE_ERROR && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_SAVEDIRECTORYLISTING)
           return true;
         if (responseId == (byte)CMDS.CMD_FILE_ERROR && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_MAKEDIRECTORY)
+          return true;
+        // FileSize and FileCheck wait for their reports, or a status report.
+        if ((responseId == (byte)CMDS.CMD_FILE_SIZE_REPORT || responseId == (byte)CMDS.CMD_FILE_ERROR) && command.Payload[0] == (byte)FileOperations.OPER_SIZE)
+          return true;
+        if ((responseId == (byte)CMDS.CMD_FILE_CHECK_REPORT || responseId == (byte)CMDS.CMD_FILE_ERROR) && command.Payload[0] == (byte)FileOperations.OPER_CHECK)
           return true;
         return false;
 

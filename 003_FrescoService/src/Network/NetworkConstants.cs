@@ -96,21 +96,39 @@ namespace FrescoService.Network
 		CMD_READ_PROPERTY_RESPONSE,
 		CMD_CHANNEL_ALL_OPEN,
 		CMD_CHANNEL_ALL_CLOSE,
+
+		// Test ids sent in CMD_TEST_SET/CMD_TEST_GET payloads, not commands. Their values are not
+		// known from the code: these were chosen here.
+		CMD_BLUETOOTH,
+		CMD_AUDIO,
+		CMD_PROXIMITY,
+
+		// Other names FsProtocol uses for the commands above.
+		CMD_FILE_BLOCK = CMD_FILE_BLOCKDATA,
+		CMD_FILE_ERROR = CMD_FILE_STATUS_REPORT,
+		CMD_FILE_LISTING = CMD_FILE_LIST_REPORT,
+		CMD_FILE_DIRECTORY_LISTING = CMD_FILE_DIRECTORY_LIST_REPORT,
+		CMD_CHANNEL_SET_ATTRIBUTE = CMD_CHANNEL_ATTRIBUTE_SET,
+
+		/// <summary>
+		/// The block acknowledge of the older numbering (0x32, see FsProtocol's FILE_REQUEST notes).
+		/// </summary>
+		CMD_FILE_BLOCKACKOLD = 0x32,
 	}
 
 	/// <summary>
-	/// Numbering starts at 1, so 0 is not a named member even though default(FILEOPERATIONS) is 0.
+	/// Numbering starts at 1, so 0 is not a named member even though default(FileOperations) is 0.
 	/// These values differ from ZenrotroFileOperation (WRITE is 1 here and 3 there), so the two enums
-	/// cannot be cast into each other.
+	/// cannot be cast into each other. They are the document mode of a legacy FILE_REQUEST.
 	/// </summary>
-	public enum FILEOPERATIONS
+	public enum FileOperations : byte
 	{
-		FILE_OPERATION_WRITE = 1,
-		FILE_OPERATION_READ,
-		FILE_OPERATION_DELETE,
-		FILE_OPERATION_CREATE,
-		FILE_OPERATION_SIZE,
-		FILE_OPERATION_CHECK,
+		OPER_WRITE = 1,
+		OPER_READ,
+		OPER_DELETE,
+		OPER_MDIR,
+		OPER_SIZE,
+		OPER_CHECK,
 	}
 
 	/// <summary>

@@ -2,7 +2,6 @@ namespace FrescoService.Network
 {
     using System;
     using System.Runtime.InteropServices;
-    using LoggerService;
     using NLog;
 
     /// <summary>

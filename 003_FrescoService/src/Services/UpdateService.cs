@@ -23,7 +23,7 @@ namespace FrescoService.Services
         {
             webservice =
                 new FixedBrasatecWebService(
-                    "http://update-server.example/BRASATECReg/WebService.asmx",
+                    Settings.Default.UpdateServiceUrl,
                     10000, null);
 
             toolversion = "0";

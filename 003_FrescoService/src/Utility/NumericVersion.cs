@@ -122,7 +122,7 @@ namespace FrescoService.Utility
         {
             var obj1 = obj as NumericVersion;
             
-            if (obj1 != null)
+            if ((object)obj1 != null)
                 return CompareTo(obj1);
             
             var s = obj as string;

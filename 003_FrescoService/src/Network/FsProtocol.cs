@@ -138,9 +138,9 @@ namespace FrescoService.Network
         //05 2001 00000001 2E 27270002C060 		<= sent command
         //05 3001 834C6C28 2F 00034D6F6473696D00 	<= received response
         //05 addr 00000001 2F 00034D6F6473696D00 	<= expected response
-        if (responseId == (byte)CMDS.CMD_FILE_BLOCK && command.Payload[2] == response.Payload[2] && command.Payload[3] == response.Payload[3])
+        if (responseId == (byte)CMDS.CMD_FILE_BLOCKDATA && command.Payload[2] == response.Payload[2] && command.Payload[3] == response.Payload[3])
           return true;
-        if (responseId == (byte)CMDS.CMD_FILE_ERROR)
+        if (responseId == (byte)CMDS.CMD_FILE_STATUS_REPORT)
           return true;
         return false;
 
@@ -150,7 +150,7 @@ namespace FrescoService.Network
         //05 addr 00000001 2F 00034D6F6473696D00 	<= expected response
         if (responseId == (byte)CMDS.CMD_FILE_BLOCKACK && command.Payload[2] == response.Payload[2] && command.Payload[3] == response.Payload[3])
           return true;
-        if (responseId == (byte)CMDS.CMD_FILE_ERROR)
+        if (responseId == (byte)CMDS.CMD_FILE_STATUS_REPORT)
           return true;
         return false;
 
@@ -158,7 +158,7 @@ namespace FrescoService.Network
         //05 2001 00000001 30 00000000 		<= sent command
         //05 3001 834C6C28 31 28260000 		<= received response
         //05 addr 00000001 31 28260000 		<= expected response
-        if (responseId == (byte)CMDS.CMD_FILE_LISTING)
+        if (responseId == (byte)CMDS.CMD_FILE_LIST_REPORT)
           return true;
         return false;
 
@@ -166,7 +166,7 @@ namespace FrescoService.Network
         //05 2001 00000001 30 00000000 		<= sent command
         //05 3001 834C6C28 31 28260000 		<= received response
         //05 addr 00000001 31 28260000 		<= expected response
-        if (responseId == (byte)CMDS.CMD_FILE_DIRECTORY_LISTING)
+        if (responseId == (byte)CMDS.CMD_FILE_DIRECTORY_LIST_REPORT)
           return true;
         return false;
 
@@ -176,26 +176,26 @@ namespace FrescoService.Network
         //05 addr 00000001 3200FFFF0003 		<= expected response or not. note DocID
         if (responseId == (byte)CMDS.CMD_FILE_BLOCKACKOLD && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_GETDOCUMENTOLD)
           return true;
-        if (responseId == (byte)CMDS.CMD_FILE_ERROR && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_GETDOCUMENTOLD)
+        if (responseId == (byte)CMDS.CMD_FILE_STATUS_REPORT && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_GETDOCUMENTOLD)
           return true;
         if (responseId == (byte)CMDS.CMD_FILE_BLOCKDATA && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_GETDOCUMENT)
           return true;
-        if (responseId == (byte)CMDS.CMD_FILE_ERROR && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_GETDOCUMENT)
+        if (responseId == (byte)CMDS.CMD_FILE_STATUS_REPORT && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_GETDOCUMENT)
           return true;
         if (responseId == (byte)CMDS.CMD_FILE_BLOCKACK && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_SAVEDOCUMENT)
           return true;
-        if (responseId == (byte)CMDS.CMD_FILE_ERROR && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_SAVEDOCUMENT)
+        if (responseId == (byte)CMDS.CMD_FILE_STATUS_REPORT && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_SAVEDOCUMENT)
           return true;
-        if (responseId == (byte)CMDS.CMD_FILE_ERROR && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_DELETEDOCUMENT)
+        if (responseId == (byte)CMDS.CMD_FILE_STATUS_REPORT && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_DELETEDOCUMENT)
           return true;
-        if (responseId == (byte)CMDS.CMD_FILE_ERROR && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_SAVEDIRECTORYLISTING)
+        if (responseId == (byte)CMDS.CMD_FILE_STATUS_REPORT && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_SAVEDIRECTORYLISTING)
           return true;
-        if (responseId == (byte)CMDS.CMD_FILE_ERROR && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_MAKEDIRECTORY)
+        if (responseId == (byte)CMDS.CMD_FILE_STATUS_REPORT && command.Payload[0] == (byte)CS.ATTRIB_DOCUMENTMODE.ATTRIB_DOCUMENTMODE_MAKEDIRECTORY)
           return true;
         // FileSize and FileCheck wait for their reports, or a status report.
-        if ((responseId == (byte)CMDS.CMD_FILE_SIZE_REPORT || responseId == (byte)CMDS.CMD_FILE_ERROR) && command.Payload[0] == (byte)FileOperations.OPER_SIZE)
+        if ((responseId == (byte)CMDS.CMD_FILE_SIZE_REPORT || responseId == (byte)CMDS.CMD_FILE_STATUS_REPORT) && command.Payload[0] == (byte)FileOperations.OPER_SIZE)
           return true;
-        if ((responseId == (byte)CMDS.CMD_FILE_CHECK_REPORT || responseId == (byte)CMDS.CMD_FILE_ERROR) && command.Payload[0] == (byte)FileOperations.OPER_CHECK)
+        if ((responseId == (byte)CMDS.CMD_FILE_CHECK_REPORT || responseId == (byte)CMDS.CMD_FILE_STATUS_REPORT) && command.Payload[0] == (byte)FileOperations.OPER_CHECK)
           return true;
         return false;
 
@@ -371,7 +371,7 @@ namespace FrescoService.Network
       var p = new PacketBuilder();
 
       // CMD / SUBJECT 
-      p.EncodeByte((byte)CMDS.CMD_FILE_BLOCK); // 0x2e
+      p.EncodeByte((byte)CMDS.CMD_FILE_BLOCKDATA); // 0x2e
       p.EncodeUInt(source);
 
       // Document id and block id occupy payload bytes 0..3; the acknowledgement matching compares
@@ -521,7 +521,7 @@ namespace FrescoService.Network
     {
       var p = new PacketBuilder();
 
-      p.EncodeByte((byte)CMDS.CMD_CHANNEL_SET_ATTRIBUTE);
+      p.EncodeByte((byte)CMDS.CMD_CHANNEL_ATTRIBUTE_SET);
       p.EncodeUInt(source);
       // The channel id is sent as two little-endian bytes although the parameter is one byte.
       p.EncodeShort(channelid);

@@ -103,13 +103,6 @@ namespace FrescoService.Network
 		CMD_AUDIO,
 		CMD_PROXIMITY,
 
-		// Other names FsProtocol uses for the commands above.
-		CMD_FILE_BLOCK = CMD_FILE_BLOCKDATA,
-		CMD_FILE_ERROR = CMD_FILE_STATUS_REPORT,
-		CMD_FILE_LISTING = CMD_FILE_LIST_REPORT,
-		CMD_FILE_DIRECTORY_LISTING = CMD_FILE_DIRECTORY_LIST_REPORT,
-		CMD_CHANNEL_SET_ATTRIBUTE = CMD_CHANNEL_ATTRIBUTE_SET,
-
 		/// <summary>
 		/// The block acknowledge of the older numbering (0x32, see FsProtocol's FILE_REQUEST notes).
 		/// </summary>

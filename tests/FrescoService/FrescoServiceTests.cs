@@ -119,6 +119,23 @@ namespace Tests.FrescoService
 			Assert.Equal(("FR12S200.31", "L1.5", "P3", 0x1234u), (application, loader, protocol, reply.Source));
 		}
 
+		[Theory]
+		[InlineData(FileOperations.OPER_WRITE, CMDS.CMD_FILE_BLOCKACK, true)]
+		[InlineData(FileOperations.OPER_READ, CMDS.CMD_FILE_BLOCKDATA, true)]
+		[InlineData(FileOperations.OPER_SIZE, CMDS.CMD_FILE_SIZE_REPORT, true)]
+		[InlineData(FileOperations.OPER_CHECK, CMDS.CMD_FILE_STATUS_REPORT, true)]
+		[InlineData(FileOperations.OPER_SIZE, CMDS.CMD_FILE_BLOCKDATA, false)]
+		public void LegacyFileRequestsMatchTheRepliesTheirCallersRead(FileOperations mode, CMDS reply, bool expected)
+		{
+			var request = new ZenrotroPacket(1, 0x1234, FsProtocol.FileRequest(1, "INFO.TXT", (byte)mode).Data(), (byte)FrescoFrameType.ZENROTRO_FRAME_LEGACY_ANY);
+			var answer = new PacketBuilder();
+			answer.EncodeByte((byte)reply);
+			answer.EncodeUInt(0x1234);
+			answer.EncodeUInt(0);
+
+			Assert.Equal(expected, FsProtocol.IsExpectedResponsePacket(request, new ZenrotroPacket(0, 1, answer.Data(), (byte)FrescoFrameType.ZENROTRO_FRAME_LEGACY_ANY)));
+		}
+
 		[Fact]
 		public void DiscoveryReplyDecodesToTheControllerInfo()
 		{

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using FrescoUI.Utility;
-using FrescoUI.Wpf_Controls;
 
 using PC_Config_Software.App;
 using PC_Config_Software.Favorites;

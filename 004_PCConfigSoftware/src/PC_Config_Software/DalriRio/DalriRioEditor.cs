@@ -14,7 +14,6 @@ using PC_Config_Software.HardwareTree;
 using Core;
 using NLog;
 using static PC_Config_Software.Utility.FrescoFileUtilities;
-using sbcFrescoUI;
 
 namespace PC_Config_Software.DalriRio
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows;
-using FrescoUI.Windows;
 using NLog;
 using PC_Config_Software.App;
 using PC_Config_Software.Transfer;

@@ -13,7 +13,6 @@ using PC_Config_Software.BinaryConverters.Device;
 using PC_Config_Software.BinaryConverters.Names;
 using PC_Config_Software.BinaryConverters.Network;
 using PC_Config_Software.BinaryConverters.Group;
-using FrescoUI.Control;
 using WPFMessageBox = System.Windows.MessageBox;
 using Core.Security;
 

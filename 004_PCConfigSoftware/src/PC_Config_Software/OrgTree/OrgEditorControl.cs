@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using EvrimexUI.Utility;
+using FrescoUI.Utility;
 using PC_Config_Software.App;
 using PC_Config_Software.BlankEditor;
 using PC_Config_Software.Shared.SelectRoom;

@@ -1,4 +1,4 @@
-using EvrimexUI.Utility;
+using FrescoUI.Utility;
 using GalaSoft.MvvmLight;
 using NLog;
 using PC_Config_Software.App;

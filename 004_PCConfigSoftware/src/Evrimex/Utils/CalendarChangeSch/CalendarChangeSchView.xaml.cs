@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using Evrimex.Utils.ViewModel;
 using Evrimex.Utils.WebServer;
-using EvrimexUI.UserPref;
 using System.Text.RegularExpressions;
 
 namespace Evrimex.Utils.CalendarChangeSch

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 using MoreLinq;
 using PC_Config_Software.App;
 using PC_Config_Software.BACNet.ViewModel;

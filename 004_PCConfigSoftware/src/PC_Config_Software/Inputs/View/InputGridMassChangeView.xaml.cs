@@ -11,7 +11,6 @@ using PC_Config_Software.Inputs.ViewModel;
 using PC_Config_Software.Shared.SelectRoom;
 using static PC_Config_Software.Data.ReadCompactBinary.ReadCompactBinaryUtility;
 using static PC_Config_Software.Utility.FrescoFileUtilities;
-using static FrescoUI.Shared.Dispatcher.DispatcherUtility;
 
 namespace PC_Config_Software.Inputs.View
 {

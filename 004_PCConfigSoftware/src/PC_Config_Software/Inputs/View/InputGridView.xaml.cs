@@ -13,7 +13,6 @@ using NLog;
 using PC_Config_Software.Shared.SelectRoom;
 using PC_Config_Software.Utility;
 using static PC_Config_Software.Utility.FrescoFileUtilities;
-using static FrescoUI.Shared.Dispatcher.DispatcherUtility;
 using static LanguageExt.Prelude;
 
 namespace PC_Config_Software.Inputs.View

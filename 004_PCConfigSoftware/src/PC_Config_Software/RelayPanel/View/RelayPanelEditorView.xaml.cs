@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using static System.Globalization.NumberStyles;
 using static System.StringComparison;
-using EvrimexUI.Utility;
+using FrescoUI.Utility;
 using PC_Config_Software.RelayPanel.ViewModel;
 using Xceed.Wpf.Toolkit;
 using static PC_Config_Software.Utility.DalriRioNodeExtensions;

@@ -7,7 +7,7 @@ using System.Windows.Media;
 using GalaSoft.MvvmLight.Messaging;
 using PC_Config_Software.Scene.ViewModel;
 using PC_Config_Software.App;
-using EvrimexUI.Utility;
+using FrescoUI.Utility;
 
 namespace PC_Config_Software.Scene.View
 {

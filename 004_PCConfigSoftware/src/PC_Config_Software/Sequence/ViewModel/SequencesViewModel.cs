@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using System.Xml;
+using FrescoUI.Utility;
 using PC_Config_Software.App;
 
 namespace PC_Config_Software.Sequence.ViewModel

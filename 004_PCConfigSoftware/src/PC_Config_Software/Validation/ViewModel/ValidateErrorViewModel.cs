@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 using Core;
-using EvrimexUI.Utility;
+using FrescoUI.Utility;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using NLog;

@@ -4,7 +4,7 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using LanguageExt;
 using PC_Config_Software.App;
-using EvrimexUI.Utility;
+using FrescoUI.Utility;
 
 namespace PC_Config_Software.Validation.ViewModel
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 
-namespace PC_Config_Software.Sequence.ViewModel
+namespace FrescoUI.Utility
 {
 	/// <summary>
 	/// ICommand that wraps delegates. Leaving canExecute null means the command can always run.

@@ -22,7 +22,6 @@ using static EldaLia.Properties.Settings;
 using static LanguageExt.Prelude;
 using static LanguageExt.TypeClass;
 using static EldaLia.Utility.Constants;
-using static FrescoUI.Utility.Notifier;
 using static FrescoUI.Themes.Themes;
 using static Core.Common;
 

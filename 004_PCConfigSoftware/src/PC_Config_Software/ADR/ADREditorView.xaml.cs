@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using FrescoUI.Utility;
 
 using PC_Config_Software.App;
-using PC_Config_Software.Favorites;
-using PC_Config_Software.Programming;
 using PC_Config_Software.Utility;
 
 namespace PC_Config_Software.ADR

@@ -10,10 +10,9 @@ using GalaSoft.MvvmLight;
 using LanguageExt;
 using PC_Config_Software.App;
 using PC_Config_Software.Frescos;
-using PC_Config_Software.GlobalAction;
 using PC_Config_Software.HardwareTree;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.FrescoFileUtilities;
+using static PC_Config_Software.Utility.FrescoFileUtilities;
 using PC_Config_Software.Validation;
 using PC_Config_Software.ViewModel;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml;
 using PC_Config_Software.App;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.FrescoFileUtilities;
+using static PC_Config_Software.Utility.FrescoFileUtilities;
 
 namespace PC_Config_Software.ADR
 {

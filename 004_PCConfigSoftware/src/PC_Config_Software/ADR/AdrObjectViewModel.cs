@@ -5,10 +5,8 @@ using System.Runtime.CompilerServices;
 using GalaSoft.MvvmLight;
 using LanguageExt;
 using PC_Config_Software.App;
-using PC_Config_Software.ComponentModel;
 using PC_Config_Software.Group.ViewModel;
-using PC_Config_Software.Utility.FrescoFileUtilities;
-using PC_Config_Software.Utility.UnitTypes;
+using static PC_Config_Software.Utility.FrescoFileUtilities;
 using PC_Config_Software.Validation;
 using PC_Config_Software.Zone;
 

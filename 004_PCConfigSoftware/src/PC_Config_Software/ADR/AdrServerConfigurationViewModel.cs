@@ -6,8 +6,7 @@ using System.Runtime.CompilerServices;
 using GalaSoft.MvvmLight;
 using LanguageExt;
 using PC_Config_Software.App;
-using PC_Config_Software.ComponentModel;
-using PC_Config_Software.Utility.FrescoFileUtilities;
+using static PC_Config_Software.Utility.FrescoFileUtilities;
 using PC_Config_Software.Validation;
 
 namespace PC_Config_Software.ADR

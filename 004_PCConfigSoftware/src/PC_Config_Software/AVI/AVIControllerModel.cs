@@ -10,7 +10,7 @@ using PC_Config_Software.Inputs.ViewModel;
 using PC_Config_Software.LibraryLoaders;
 using PC_Config_Software.Outputs.ViewModel;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.Constants;
+using static PC_Config_Software.Utility.Constants;
 
 
 namespace PC_Config_Software.AVI

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Ionic.Zip;
 using LanguageExt;
 using PC_Config_Software.ViewModel;
+using PC_Config_Software.Project.ViewModel;
 using PC_Config_Software.Utility;
 using PC_Config_Software.Properties;
 using static LanguageExt.Prelude;

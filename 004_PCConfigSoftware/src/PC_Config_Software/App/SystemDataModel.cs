@@ -314,10 +314,11 @@ namespace PC_Config_Software.App
             return Groups.Add(group, raiseEvent);
         }
 
-        public OutputViewModel AddOutputForDmx(ComponentViewModel dmx, GenericLibraryOutput entry)
+        /// <summary>Adds the output of a DMX fixture (the library fixture's output) as the fixture's next output.</summary>
+        public OutputViewModel AddOutputForDmx(HardwareModels.DMXModel dmx, DeviceDMXLibraryNode entry)
         {
             var index = (uint)Outputs.GetOutputs(dmx).Count() + 1;
-            var output = new OutputViewModel(dmx, index, entry);
+            var output = new OutputViewModel(dmx, index, entry.LibraryOutput);
             Outputs.Add(output);
             return output;
         }

@@ -55,7 +55,7 @@ namespace PC_Config_Software.BACNet
                 // A scene keeps its number in bits 32-39; for any other type the low 32 bits are
                 // returned, which include the area byte. Example: ObjectId 0x0302000005 reads as 3
                 // for a scene, else 0x02000005.
-                if (ObjectType == FrescoFileUtilities.FirmwareObjType.OBJ_TYPE_SCENE)
+                if (ObjectType == FirmwareObjType.OBJ_TYPE_SCENE)
                     return (uint)((model.ObjectId >> 32) & 0xFF);
                 else
                     return (uint)model.ObjectId;
@@ -63,9 +63,9 @@ namespace PC_Config_Software.BACNet
             set
             {
                 // The value's meaning depends on ObjectType, so the type has to be chosen first.
-                if (ObjectType == FrescoFileUtilities.FirmwareObjType.OBJ_TYPE_NONE)
+                if (ObjectType == FirmwareObjType.OBJ_TYPE_NONE)
                     throw new InvalidOperationException("ObjectIdAsUint cannot be set before ObjectType");
-                if (ObjectType == FrescoFileUtilities.FirmwareObjType.OBJ_TYPE_SCENE)
+                if (ObjectType == FirmwareObjType.OBJ_TYPE_SCENE)
                 {
                     if (ObjectIdAsUint != value)
                     {
@@ -132,7 +132,7 @@ namespace PC_Config_Software.BACNet
         }
 
         /// <summary>BACnet object control type</summary>
-        public FrescoFileUtilities.FirmwareObjType ObjectType
+        public FirmwareObjType ObjectType
         {
             get { return model.ObjectType; }
             set { if (model.ObjectType != value) { model.ObjectType = value; NotifyPropertyChanged("ControlType"); } }
@@ -229,7 +229,7 @@ namespace PC_Config_Software.BACNet
                 if (xmlNode.Attributes["ObjectId"] != null)
                     model.ObjectId = Convert.ToUInt64(xmlNode.Attributes["ObjectId"].Value);
                 if (xmlNode.Attributes["ControlType"] != null)
-                    model.ObjectType = (FrescoFileUtilities.FirmwareObjType)Enum.Parse(typeof(FrescoFileUtilities.FirmwareObjType), xmlNode.Attributes["ControlType"].Value);
+                    model.ObjectType = (FirmwareObjType)Enum.Parse(typeof(FirmwareObjType), xmlNode.Attributes["ControlType"].Value);
                 if (xmlNode.Attributes["MapType"] != null)
                     model.MapType = (FrescoFileUtilities.FirmwareMapType)Enum.Parse(typeof(FrescoFileUtilities.FirmwareMapType), xmlNode.Attributes["MapType"].Value);
                 if (xmlNode.Attributes["NetworkId"] != null)

@@ -1,5 +1,4 @@
 using PC_Config_Software.App;
-using PC_Config_Software.Database;
 using PC_Config_Software.Scene;
 using System;
 using System.Windows;

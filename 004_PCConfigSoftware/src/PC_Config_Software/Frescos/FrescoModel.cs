@@ -8,15 +8,12 @@ using System.Net;
 using PC_Config_Software.Frescos.ViewModel;
 using PC_Config_Software.User.Model;
 
-using PC_Config_Software.Core.Reliability;
 using System.Diagnostics;
 using System.Reflection;
 using PC_Config_Software.LibraryLoaders;
 using System.Linq;
 using PC_Config_Software.HardwareModels;
-using PC_Config_Software.Utility.Constants;
-using static PC_Config_Software.Referencing.Messages.ExtensionMethods.GetCommunicationMethods;
-using PC_Config_Software.Frescos.PollyPolicy;
+using static PC_Config_Software.Utility.Constants;
 using static PC_Config_Software.Utility.FrescoFileUtilities;
 using static PC_Config_Software.HardwareModels.ControllerModel;
 

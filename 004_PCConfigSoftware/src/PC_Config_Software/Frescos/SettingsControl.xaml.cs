@@ -18,7 +18,7 @@ using PC_Config_Software.Area;
 using PC_Config_Software.HardwareTree;
 using PC_Config_Software.Utility;
 using PC_Config_Software.Room;
-using PC_Config_Software.Utility.FrescoFileUtilities;
+using static PC_Config_Software.Utility.FrescoFileUtilities;
 using PC_Config_Software.Frescos.Settings;
 using PC_Config_Software.LibraryLoaders;
 using PC_Config_Software.ViewModel;

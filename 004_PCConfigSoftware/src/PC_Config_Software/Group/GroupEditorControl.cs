@@ -1,5 +1,3 @@
-using PC_Config_Software.FrescoData;
-using PC_Config_Software.Networks;
 using System;
 
 namespace PC_Config_Software.Group {

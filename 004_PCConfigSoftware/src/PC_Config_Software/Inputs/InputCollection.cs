@@ -1,7 +1,5 @@
-using PC_Config_Software.Inputs.Units;
 using PC_Config_Software.Inputs.ViewModel;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.UI;
 using PC_Config_Software.ViewModel;
 using System;
 using System.Collections.Generic;

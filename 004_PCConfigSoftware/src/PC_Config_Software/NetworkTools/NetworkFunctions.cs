@@ -1,5 +1,7 @@
 using PC_Config_Software.Inputs;
+using PC_Config_Software.Inputs.ViewModel;
 using PC_Config_Software.Outputs;
+using PC_Config_Software.Outputs.Model;
 using PC_Config_Software.ViewModel;
 using System.Windows.Forms;
 
@@ -23,7 +25,7 @@ namespace PC_Config_Software.NetworkTools
 		/// Calling again with the item already flashing toggles it off and returns null; otherwise
 		/// the item becomes the one flashing and is returned.
 		/// </summary>
-		static public object Flash(Form dialogOwner, InputModel input)
+		static public object Flash(Form dialogOwner, InputViewModel input)
 		{
 			ownerForm = dialogOwner;
 
@@ -79,7 +81,7 @@ namespace PC_Config_Software.NetworkTools
 			}
 		}
 
-		static public object Flash(UserControl userControl, InputModel input)
+		static public object Flash(UserControl userControl, InputViewModel input)
 		{
 			return Flash(userControl.FindForm(), input);				
 		}

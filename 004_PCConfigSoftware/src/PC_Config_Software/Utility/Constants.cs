@@ -1,6 +1,5 @@
 using Core.Security;
 using FrescoUI.Utility;
-using PC_Config_Software.ConfigOptions;
 using PC_Config_Software.Properties;
 using System;
 using System.ComponentModel;

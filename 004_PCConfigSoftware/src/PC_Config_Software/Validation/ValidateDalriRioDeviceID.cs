@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using PC_Config_Software.App;
 using PC_Config_Software.HardwareTree;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.Constants;
+using static PC_Config_Software.Utility.Constants;
 using PC_Config_Software.Validation.ViewModel;
 
 namespace PC_Config_Software.Validation

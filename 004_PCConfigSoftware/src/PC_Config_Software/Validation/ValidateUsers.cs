@@ -5,8 +5,8 @@ using PC_Config_Software.Frescos;
 using PC_Config_Software.HardwareTree;
 using PC_Config_Software.User.Model;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.Constants;
-using PC_Config_Software.Utility.FrescoFileUtilities;
+using static PC_Config_Software.Utility.Constants;
+using static PC_Config_Software.Utility.FrescoFileUtilities;
 using PC_Config_Software.Validation.ViewModel;
 
 namespace PC_Config_Software.Validation

@@ -12,6 +12,7 @@ using NLog;
 using PC_Config_Software.App;
 using PC_Config_Software.Room;
 using EvrimexService.FirmwareInfo;
+using FrescoService.FirmwareInfo;
 
 namespace PC_Config_Software.BinaryConverters.Channels
 {
@@ -47,7 +48,7 @@ namespace PC_Config_Software.BinaryConverters.Channels
                     foreach (string fileFullPath in files)
                     {
                         // Determine the version number
-                        int versionNumber = EvrimexFileUtilities.GetVersionNumber(fileFullPath);
+                        int versionNumber = FrescoFileUtilities.GetVersionNumber(fileFullPath);
 
                         // Process based on the file version
                         switch (versionNumber)
@@ -118,7 +119,7 @@ namespace PC_Config_Software.BinaryConverters.Channels
                     {
                         // Write the channel file version
                         totalChannelsProcessed += ChannelBinaryVer2.WriteBinary(path, systemData
-                            , EvrimexFileUtilities.UnknownDataSize<ChannelBinaryVer2.FirmwareSceneChannelAssignmentStruct>(infoTxt.ChannelsFileRecordSize));
+                            , FrescoFileUtilities.UnknownDataSize<ChannelBinaryVer2.FirmwareSceneChannelAssignmentStruct>(infoTxt.ChannelsFileRecordSize));
                         break;
                     }
 

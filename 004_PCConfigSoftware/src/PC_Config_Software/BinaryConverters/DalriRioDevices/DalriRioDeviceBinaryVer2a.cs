@@ -48,26 +48,26 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         internal struct FirmwareDalriRioPhotocellStruct
         {
-            public EvrimexFileUtilities.DalriRioSunlightDiscountValue SunlightDiscountFactor;
-            public EvrimexFileUtilities.DalriRioPhotocellTransitionTime PhotocellTransitionOn;
-            public EvrimexFileUtilities.DalriRioPhotocellTransitionTime PhotocellTransitionOff;
-            public EvrimexFileUtilities.DalriRioADCPhotocellOnOffEnabled ADCPhotocellOnOffEnabled;
-            public EvrimexFileUtilities.DalriRioEnabledState CloudDetection;
-            public EvrimexFileUtilities.DalriRioPhotocellMode PhotocellMode;
-            public EvrimexFileUtilities.DalriRioPhotocellDualZoneMode DualZonePhotocellMode;
-            public EvrimexFileUtilities.DalriRioDualZoneOffPoint DualZoneOffPoint;
+            public FrescoFileUtilities.DalriRioSunlightDiscountValue SunlightDiscountFactor;
+            public FrescoFileUtilities.DalriRioPhotocellTransitionTime PhotocellTransitionOn;
+            public FrescoFileUtilities.DalriRioPhotocellTransitionTime PhotocellTransitionOff;
+            public FrescoFileUtilities.DalriRioADCPhotocellOnOffEnabled ADCPhotocellOnOffEnabled;
+            public FrescoFileUtilities.DalriRioEnabledState CloudDetection;
+            public FrescoFileUtilities.DalriRioPhotocellMode PhotocellMode;
+            public FrescoFileUtilities.DalriRioPhotocellDualZoneMode DualZonePhotocellMode;
+            public FrescoFileUtilities.DalriRioDualZoneOffPoint DualZoneOffPoint;
         }
 
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         internal struct FirmwareDalriRioGFXStruct
         {
-            public EvrimexFileUtilities.FirmwareDalriRioScreenSaverMode ScreenSaverMode;
-            public EvrimexFileUtilities.FirmwareDalriRioGfxActiveScreenBrightness ActiveScreenBrightness;
-            public EvrimexFileUtilities.FirmwareDalriRioGfxScreenTimeout ScreenSaverTimeout;
-            public EvrimexFileUtilities.FirmwareDalriRioGfxScreenTimeout ScreenBacklightTimeout;
-            public EvrimexFileUtilities.FirmwareDalriRioGfxIdleScreenBrightness IdleScreenBrightness;
-            public EvrimexFileUtilities.FirmwareDalriRioGfxScreenTimeout SetupScreenTimeout;
-            public EvrimexFileUtilities.FirmwareDalriRioGfxPasswordProtectionType PasswordProtection;
+            public FrescoFileUtilities.FirmwareDalriRioScreenSaverMode ScreenSaverMode;
+            public FrescoFileUtilities.FirmwareDalriRioGfxActiveScreenBrightness ActiveScreenBrightness;
+            public FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout ScreenSaverTimeout;
+            public FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout ScreenBacklightTimeout;
+            public FrescoFileUtilities.FirmwareDalriRioGfxIdleScreenBrightness IdleScreenBrightness;
+            public FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout SetupScreenTimeout;
+            public FrescoFileUtilities.FirmwareDalriRioGfxPasswordProtectionType PasswordProtection;
             /// <summary>
             /// Filler pads the display layout and is never read or written by the mapping code.
             /// </summary>
@@ -153,7 +153,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
 
                         // The stored CRC is compared against GetCRC16 over the whole raw record,
                         // including any trailing extra bytes.
-                        UInt16 calculatedCRC = EvrimexFileUtilities.GetCRC16(rawData);
+                        UInt16 calculatedCRC = FrescoFileUtilities.GetCRC16(rawData);
                         if (firmwareDalriRioDevices.CRC16 != calculatedCRC)
                         {
                             // recordNumber is only incremented here, so it counts CRC failures
@@ -187,38 +187,38 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                         if (!dalririoModel.IsGFX())
                         {
                             hardwareDalriRioDevice.SunlightDiscountFactor = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.SunlightDiscountFactor
-                                .DefaultIfNotDefined(EvrimexFileUtilities.DalriRioSunlightDiscountValue.Off);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioSunlightDiscountValue.Off);
                             hardwareDalriRioDevice.PhotocellTransitionOn = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.PhotocellTransitionOn
-                                .DefaultIfNotDefined(EvrimexFileUtilities.DalriRioPhotocellTransitionTime.Slowest);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.Slowest);
                             hardwareDalriRioDevice.PhotocellTransitionOff = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.PhotocellTransitionOff
-                                .DefaultIfNotDefined(EvrimexFileUtilities.DalriRioPhotocellTransitionTime.Slowest);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.Slowest);
                             hardwareDalriRioDevice.AdcPhotocellOnOffEnabled = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.ADCPhotocellOnOffEnabled
-                                .DefaultIfNotDefined(EvrimexFileUtilities.DalriRioADCPhotocellOnOffEnabled.Enabled);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioADCPhotocellOnOffEnabled.Enabled);
                             hardwareDalriRioDevice.CloudDetection = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.CloudDetection
-                                .DefaultIfNotDefined(EvrimexFileUtilities.DalriRioEnabledState.Disabled);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioEnabledState.Disabled);
                             hardwareDalriRioDevice.PhotocellMode = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.PhotocellMode
-                                .DefaultIfNotDefined(EvrimexFileUtilities.DalriRioPhotocellMode.OnOff);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellMode.OnOff);
                             hardwareDalriRioDevice.DualZonePhotocellMode = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.DualZonePhotocellMode
-                                .DefaultIfNotDefined(EvrimexFileUtilities.DalriRioPhotocellDualZoneMode.NotInDualZone);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellDualZoneMode.NotInDualZone);
                             hardwareDalriRioDevice.DualZoneOffPoint = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.DualZoneOffPoint
-                                .DefaultIfNotDefined(EvrimexFileUtilities.DalriRioDualZoneOffPoint.NoDifference);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioDualZoneOffPoint.NoDifference);
                         }
                         else
                         {
                             hardwareDalriRioDevice.ScreenSaverMode = firmwareDalriRioDevices.FirmwareDalriRioGFX.ScreenSaverMode
-                                .DefaultIfNotDefined(EvrimexFileUtilities.FirmwareDalriRioScreenSaverMode.Clock);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioScreenSaverMode.Clock);
                             hardwareDalriRioDevice.ScreenBrightness = firmwareDalriRioDevices.FirmwareDalriRioGFX.ActiveScreenBrightness
-                                .DefaultIfNotDefined(EvrimexFileUtilities.FirmwareDalriRioGfxActiveScreenBrightness.Percent100);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxActiveScreenBrightness.Percent100);
                             hardwareDalriRioDevice.ScreenSaverTimeout = firmwareDalriRioDevices.FirmwareDalriRioGFX.ScreenSaverTimeout
-                                .DefaultIfNotDefined(EvrimexFileUtilities.FirmwareDalriRioGfxScreenTimeout.Seconds60);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.Seconds60);
                             hardwareDalriRioDevice.BacklightTimeout = firmwareDalriRioDevices.FirmwareDalriRioGFX.ScreenBacklightTimeout
-                                .DefaultIfNotDefined(EvrimexFileUtilities.FirmwareDalriRioGfxScreenTimeout.Seconds60);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.Seconds60);
                             hardwareDalriRioDevice.IdleScreenBrightness = firmwareDalriRioDevices.FirmwareDalriRioGFX.IdleScreenBrightness
-                                .DefaultIfNotDefined(EvrimexFileUtilities.FirmwareDalriRioGfxIdleScreenBrightness.Percent100);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxIdleScreenBrightness.Percent100);
                             hardwareDalriRioDevice.ScreenOffTimeout = firmwareDalriRioDevices.FirmwareDalriRioGFX.SetupScreenTimeout
-                                .DefaultIfNotDefined(EvrimexFileUtilities.FirmwareDalriRioGfxScreenTimeout.Seconds60);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.Seconds60);
                             hardwareDalriRioDevice.GfxPasswordProtection = firmwareDalriRioDevices.FirmwareDalriRioGFX.PasswordProtection
-                                .DefaultIfNotDefined(EvrimexFileUtilities.FirmwareDalriRioGfxPasswordProtectionType.NoPassword);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxPasswordProtectionType.NoPassword);
                         }
                         
 
@@ -373,7 +373,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
 
                                     // The CRC is calculated after the extra bytes are in place,
                                     // because it covers the whole buffer.
-                                    firmwareDalriRioDevices.CRC16 = EvrimexFileUtilities.GetCRC16(rawData);
+                                    firmwareDalriRioDevices.CRC16 = FrescoFileUtilities.GetCRC16(rawData);
 
                                     // Copy the struct to the array.
                                     Marshal.StructureToPtr(firmwareDalriRioDevices, pinnedRawData.AddrOfPinnedObject(), true);

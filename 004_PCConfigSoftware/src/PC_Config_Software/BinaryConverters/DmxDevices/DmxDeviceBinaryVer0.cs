@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using NLog;
 using PC_Config_Software.App;
 using PC_Config_Software.HardwareModels;
-using PC_Config_Software.HardwareModels.ControllerModel;
+using static PC_Config_Software.HardwareModels.ControllerModel;
 using PC_Config_Software.HardwareTree;
 using PC_Config_Software.LibraryLoaders;
 using PC_Config_Software.Outputs.ViewModel;

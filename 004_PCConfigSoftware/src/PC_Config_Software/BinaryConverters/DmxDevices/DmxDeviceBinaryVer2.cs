@@ -125,7 +125,7 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
                         if (fileData.CRC16 != 0)
                         {
                             // ignore last 2 bytes of data
-                            if (fileData.CRC16 != EvrimexFileUtilities.GetCRC16(bytes))
+                            if (fileData.CRC16 != FrescoFileUtilities.GetCRC16(bytes))
                             {
                                 // Error in the checksum
                                 ErrorHandler.ErrorMessage("Error in CRC calculation in DMX output file for record #" + recordNumber, ErrorTypes.CorruptedData, System.Reflection.MethodBase.GetCurrentMethod().Name, null, System.Diagnostics.TraceEventType.Error);
@@ -159,10 +159,10 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
                             }
 
                             // Load the data
-                            DMXModel output = new DMXModel(device, controllerNode.DataObject.NetworkId, controllerNode.DataObject.ControllerId, (int)EvrimexFileUtilities.DecodeDMXObjectId(fileData.DMXId))
+                            DMXModel output = new DMXModel(device, controllerNode.DataObject.NetworkId, controllerNode.DataObject.ControllerId, (int)FrescoFileUtilities.DecodeDMXObjectId(fileData.DMXId))
                             {
                                 StartAddress = (short)fileData.StartSlot,
-                                Universe = EvrimexFileUtilities.DecodeDMXUniverseId(fileData.DMXId)
+                                Universe = FrescoFileUtilities.DecodeDMXUniverseId(fileData.DMXId)
                             };
                             // Only the zone is set. This layout has no dual-zone or photocell
                             // fields, so those keep their defaults.
@@ -267,7 +267,7 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
                                         {
                                             // exportData is reused, so its old CRC16 value is
                                             // still in the buffer when the next CRC is worked out.
-                                            exportData.DMXId = EvrimexFileUtilities.EncodeDMXId((uint)output.DeviceId, output.Universe);
+                                            exportData.DMXId = FrescoFileUtilities.EncodeDMXId((uint)output.DeviceId, output.Universe);
                                             exportData.Zone = dmxOutputViewModel.ZoneId;
                                             // Throws if LibraryKey does not fit in a ushort, which
                                             // fails the whole export with -1.
@@ -292,7 +292,7 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
                                             // The CRC covers the whole record, with the CRC field
                                             // still holding its earlier value, and is then stored
                                             // in the first two bytes.
-                                            exportData.CRC16 = EvrimexFileUtilities.GetCRC16(bytes);
+                                            exportData.CRC16 = FrescoFileUtilities.GetCRC16(bytes);
 
                                             // Get the structure again with the CRC
                                             Marshal.StructureToPtr(exportData, bufferHandle.AddrOfPinnedObject(), true);

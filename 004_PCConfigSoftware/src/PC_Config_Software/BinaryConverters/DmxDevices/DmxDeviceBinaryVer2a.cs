@@ -132,7 +132,7 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
                         if (fileData.CRC16 != 0)
                         {
                             // ignore last 2 bytes of data
-                            if (fileData.CRC16 != EvrimexFileUtilities.GetCRC16(bytes))
+                            if (fileData.CRC16 != FrescoFileUtilities.GetCRC16(bytes))
                             {
                                 // Error in the checksum
                                 ErrorHandler.ErrorMessage("Error in CRC calculation in DMX output file for record #" + recordNumber, ErrorTypes.CorruptedData, System.Reflection.MethodBase.GetCurrentMethod().Name, null, System.Diagnostics.TraceEventType.Error);
@@ -168,10 +168,10 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
                             }
 
                             // Load the data
-                            DMXModel output = new DMXModel(device, controllerNode.DataObject.NetworkId, controllerNode.DataObject.ControllerId, (int)EvrimexFileUtilities.DecodeDMXObjectId(fileData.DMXId))
+                            DMXModel output = new DMXModel(device, controllerNode.DataObject.NetworkId, controllerNode.DataObject.ControllerId, (int)FrescoFileUtilities.DecodeDMXObjectId(fileData.DMXId))
                             {
                                 StartAddress = (short)fileData.StartSlot,
-                                Universe = EvrimexFileUtilities.DecodeDMXUniverseId(fileData.DMXId)
+                                Universe = FrescoFileUtilities.DecodeDMXUniverseId(fileData.DMXId)
                             };
                             // The zone and dual-zone settings go on the output view model returned
                             // here, not on the DMXModel itself.
@@ -290,7 +290,7 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
                                             // field is not cleared. The stale value from the
                                             // previous record is marshalled into the buffer before
                                             // the new CRC is worked out over it.
-                                            exportData.DMXId = EvrimexFileUtilities.EncodeDMXId((uint)output.DeviceId, output.Universe);
+                                            exportData.DMXId = FrescoFileUtilities.EncodeDMXId((uint)output.DeviceId, output.Universe);
                                             exportData.Zone = dmxOutputViewModel.ZoneId;
                                             exportData.DualZoneOffset = dmxOutputViewModel.DualZoneOffset;
                                             exportData.FollowPhotocellMode = dmxOutputViewModel.FollowPhotocellMode;
@@ -321,7 +321,7 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
                                             // The CRC is worked out over the whole record, with
                                             // the CRC field still holding its old value. It is
                                             // then written into the first two bytes.
-                                            exportData.CRC16 = EvrimexFileUtilities.GetCRC16(bytes);
+                                            exportData.CRC16 = FrescoFileUtilities.GetCRC16(bytes);
 
                                             // Get the structure again with the CRC
                                             Marshal.StructureToPtr(exportData, bufferHandle.AddrOfPinnedObject(), true);
@@ -382,8 +382,8 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
             /// The dual-zone and photocell fields each take one byte, and these two bytes are what
             /// separate this record from the version 2 one.
             /// </summary>
-            public EvrimexFileUtilities.DalriRioDualZoneOffset DualZoneOffset; // uint8
-            public EvrimexFileUtilities.DalriRioFollowPhotocellMode FollowPhotocellMode; // uint8
+            public FrescoFileUtilities.DalriRioDualZoneOffset DualZoneOffset; // uint8
+            public FrescoFileUtilities.DalriRioFollowPhotocellMode FollowPhotocellMode; // uint8
         }
         #endregion
     }

@@ -6,12 +6,11 @@ using System.Runtime.InteropServices;
 using PC_Config_Software.App;
 using PC_Config_Software.Area;
 using PC_Config_Software.Frescos;
-using PC_Config_Software.HardwareModels.ControllerModel;
+using static PC_Config_Software.HardwareModels.ControllerModel;
 using PC_Config_Software.HardwareTree;
 using PC_Config_Software.LibraryLoaders;
 using PC_Config_Software.Model;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.HardwareNodeManagers;
 
 namespace PC_Config_Software.BinaryConverters.Fresco {
     public static class FrescoBinaryVer0 {

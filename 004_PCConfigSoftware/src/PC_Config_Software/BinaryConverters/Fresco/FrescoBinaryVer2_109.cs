@@ -6,7 +6,7 @@ using PC_Config_Software.App;
 using PC_Config_Software.Area;
 using PC_Config_Software.Frescos;
 using PC_Config_Software.HardwareModels;
-using PC_Config_Software.HardwareModels.ControllerModel;
+using static PC_Config_Software.HardwareModels.ControllerModel;
 using PC_Config_Software.HardwareTree;
 using PC_Config_Software.LibraryLoaders;
 using PC_Config_Software.Model;

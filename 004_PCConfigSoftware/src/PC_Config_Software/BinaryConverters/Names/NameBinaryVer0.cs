@@ -12,7 +12,7 @@ using PC_Config_Software.Model;
 using PC_Config_Software.Outputs.ViewModel;
 using PC_Config_Software.Room;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.Constants;
+using static PC_Config_Software.Utility.Constants;
 using PC_Config_Software.Zone;
 
 namespace PC_Config_Software.BinaryConverters.Names

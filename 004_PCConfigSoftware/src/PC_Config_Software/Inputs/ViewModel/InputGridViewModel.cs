@@ -6,6 +6,7 @@ using PC_Config_Software.App;
 using PC_Config_Software.Room;
 using PC_Config_Software.Scripts.ViewModel;
 using PC_Config_Software.Utility;
+using PC_Config_Software.Inputs.ViewModel;
 
 namespace PC_Config_Software.Inputs.ViewModel
 {

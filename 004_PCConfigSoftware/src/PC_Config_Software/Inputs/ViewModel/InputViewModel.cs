@@ -1,4 +1,5 @@
 using System;
+using Core;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -41,7 +42,7 @@ namespace PC_Config_Software.Inputs.ViewModel
         private PC_Config_Software.Utility.FrescoFileUtilities.FirmwareInputType switchType;
         private uint roomId;
         private PC_Config_Software.Utility.FrescoFileUtilities.FirmwareControlType2 controlType;
-        private PC_Config_Software.Utility.FrescoFileUtilities.FirmwareButtonType2 buttonType;
+        private PC_Config_Software.Utility.FirmwareButtonType2 buttonType;
         private PC_Config_Software.Utility.FrescoFileUtilities.FirmwareControlAttributeType controlAttributeType;
         private Constants.OccupancyModes occupancyMode;
         private byte occSensitivity;
@@ -462,7 +463,7 @@ namespace PC_Config_Software.Inputs.ViewModel
             }
         }
 
-        public FrescoFileUtilities.FirmwareButtonType2 ButtonType
+        public FirmwareButtonType2 ButtonType
         {
             get { return buttonType; }
             set
@@ -1033,7 +1034,7 @@ namespace PC_Config_Software.Inputs.ViewModel
                 if (xmlNode.Attributes["ControlType"] != null)
             ControlType = (FrescoFileUtilities.FirmwareControlType2)Enum.Parse(typeof(FrescoFileUtilities.FirmwareControlType2), xmlNode.Attributes["ControlType"].Value);
             if (xmlNode.Attributes["ButtonType"] != null)
-                ButtonType = (FrescoFileUtilities.FirmwareButtonType2)Enum.Parse(typeof(FrescoFileUtilities.FirmwareButtonType2), xmlNode.Attributes["ButtonType"].Value);
+                ButtonType = (FirmwareButtonType2)Enum.Parse(typeof(FirmwareButtonType2), xmlNode.Attributes["ButtonType"].Value);
             if (xmlNode.Attributes["ControlAttributeType"] != null)
             {
                 try

@@ -4,7 +4,7 @@ using System.Windows.Input;
 using FrescoUI.Utility;
 using PC_Config_Software.App;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.Constants;
+using static PC_Config_Software.Utility.Constants;
 
 namespace PC_Config_Software.Outputs.ViewModel
 {

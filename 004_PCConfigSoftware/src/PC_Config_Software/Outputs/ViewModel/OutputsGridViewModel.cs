@@ -11,7 +11,7 @@ using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using PC_Config_Software.App;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.Constants;
+using static PC_Config_Software.Utility.Constants;
 using PC_Config_Software.Zone;
 using System;
 using System.ComponentModel;

@@ -7,7 +7,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using PC_Config_Software.App;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.Constants;
+using static PC_Config_Software.Utility.Constants;
 using PC_Config_Software.ViewModel;
 using System.ComponentModel;
 using System.Collections.Specialized;

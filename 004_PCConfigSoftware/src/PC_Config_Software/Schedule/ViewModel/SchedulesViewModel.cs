@@ -5,7 +5,7 @@ using PC_Config_Software.Inputs;
 using PC_Config_Software.Schedule;
 using PC_Config_Software.Schedule.Model;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.Constants;
+using static PC_Config_Software.Utility.Constants;
 using PC_Config_Software.ViewModel;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 using PC_Config_Software.Utility;
+using Core;
 using System.Net;
 using FrescoService.Services;
 

@@ -1,4 +1,4 @@
-using PC_Config_Software.Utility.FrescoFileUtilities;
+using static PC_Config_Software.Utility.FrescoFileUtilities;
 
 namespace PC_Config_Software.User.Model
 {

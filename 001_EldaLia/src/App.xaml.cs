@@ -8,6 +8,7 @@ using MahApps.Metro;
 using NLog;
 using NLog.Layouts;
 using NLog.Targets;
+using PC_Config_Software.Utility;
 using System;
 using System.ComponentModel;
 using System.Configuration;

@@ -78,7 +78,7 @@ namespace EldaLia
 
                 Left = Properties.Settings.Default.Left;
                 Top = Properties.Settings.Default.Top;
-                WindowState = Properties.Settings.Default.WindowState;
+                WindowState = (WindowState)Enum.Parse(typeof(WindowState), Properties.Settings.Default.WindowState);
                 Height = Properties.Settings.Default.Height;
                 Width = Properties.Settings.Default.Width;
             }
@@ -110,7 +110,7 @@ namespace EldaLia
 
             Properties.Settings.Default.Left = this.Left;
             Properties.Settings.Default.Top = this.Top;
-            Properties.Settings.Default.WindowState = this.WindowState;
+            Properties.Settings.Default.WindowState = this.WindowState.ToString();
             Properties.Settings.Default.Height = this.Height;
             Properties.Settings.Default.Width = this.Width;
             Properties.Settings.Default.Save();     // Save the changes to disk

@@ -18,12 +18,13 @@ namespace EldaLia.Properties
 
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
+        // Kept as text (MainWindow parses it), so the settings load where WPF does not, as in tests under Mono.
         [global::System.Configuration.DefaultSettingValueAttribute("Normal")]
-        public global::System.Windows.WindowState WindowState
+        public string WindowState
         {
             get
             {
-                return ((global::System.Windows.WindowState)(this["WindowState"]));
+                return ((string)(this["WindowState"]));
             }
             set
             {

@@ -43,7 +43,7 @@ namespace EldaLia.Utility
             if (worker?.CancellationPending == true) { return false;  }
             if (status)
             {
-                status = connection.ZenrotroExecute(device.SerialNumber, (byte)fileID);
+                status = connection.ZenrotroExecute(device.SerialNumber, (byte)fileID, 0);
                 // After a successful write this text is set whatever the execute result, so
                 // errorMessage is meaningful only when false is returned.
                 errorMessage = "File Execute Failed";
@@ -223,7 +223,7 @@ namespace EldaLia.Utility
                 if (Path.GetExtension(f1).ToLower() == ".s19")
                 {
                     fileToSend = ZipUtilities.ZipIt(f1);
-                    isSent = WriteAndExecute(connection, device, ZenrotroFileId.Firmware, fileToSend, ref errorMessage, worker, (pve) => worker.ReportProgress(pve.Progress, $"Updating main file ({Path.GetFileName(fileToSend)})"));
+                    isSent = WriteAndExecute(connection, device, ZenrotroFileId.FILE_ID_FIRMWARE, fileToSend, ref errorMessage, worker, (pve) => worker.ReportProgress(pve.Progress, $"Updating main file ({Path.GetFileName(fileToSend)})"));
                     // The temporary zip is deleted before the cancel check, so it is not left
                     // behind on cancel.
                     File.Delete(fileToSend);
@@ -251,15 +251,15 @@ namespace EldaLia.Utility
                 {
                     case "firmware":
                         fileToSend = ZipUtilities.BuildZip(d, "firmware.zip", "firmware");
-                        isSent = WriteAndExecute(connection, device, ZenrotroFileId.ZenrotroFirmware, fileToSend, ref errorMessage, worker, (pve) => worker.ReportProgress(pve.Progress, $"Updating ZENROTRO device firmware file ({Path.GetFileName(fileToSend)})"));
+                        isSent = WriteAndExecute(connection, device, ZenrotroFileId.FILE_ID_ZENROTRO_DATA, fileToSend, ref errorMessage, worker, (pve) => worker.ReportProgress(pve.Progress, $"Updating ZENROTRO device firmware file ({Path.GetFileName(fileToSend)})"));
                         break;
                     case "images":
                         fileToSend = ZipUtilities.BuildZip(d, "images.zip", "images");
-                        isSent = WriteAndExecute(connection, device, ZenrotroFileId.Images, fileToSend, ref errorMessage, worker, (pve) => worker.ReportProgress(pve.Progress, $"Updating image files ({Path.GetFileName(fileToSend)})"));
+                        isSent = WriteAndExecute(connection, device, ZenrotroFileId.FILE_ID_IMAGES_DATA, fileToSend, ref errorMessage, worker, (pve) => worker.ReportProgress(pve.Progress, $"Updating image files ({Path.GetFileName(fileToSend)})"));
                         break;
                     case "lib":
                         fileToSend = ZipUtilities.BuildZip(d, "lib.zip", "lib");
-                        isSent = WriteAndExecute(connection, device, ZenrotroFileId.LmpLibrary, fileToSend, ref errorMessage, worker, (pve) => worker.ReportProgress(pve.Progress, $"Updating DMX and dalriRio library ({Path.GetFileName(fileToSend)})"));
+                        isSent = WriteAndExecute(connection, device, ZenrotroFileId.FILE_ID_LIB_DATA, fileToSend, ref errorMessage, worker, (pve) => worker.ReportProgress(pve.Progress, $"Updating DMX and dalriRio library ({Path.GetFileName(fileToSend)})"));
                         break;
                     default:
                         // Unknown folders skip the delete and checks, leaving isSent as it was.

@@ -81,7 +81,7 @@ namespace EldaLia.Utility
         public const string DefaultUpdateChannel = "Stable";
 
 
-        public static string CacheFilePath => SecurityModule.CacheFilePath(Path.GetDirectoryName(Settings.Default.FirmwareDirectory));
+        public static string CacheFilePath => SecurityModule.CacheFilePath(Path.GetDirectoryName(Properties.Settings.Default.FirmwareDirectory));
 
         public static Version NewFwFileListVer => new Version(107, 12);
 
@@ -94,7 +94,7 @@ namespace EldaLia.Utility
         /// ---------------------------------------------------Prod1 Dir(Fresco FR10)
         /// ---------------------------------------------------Prod2 Dir(RB)
         /// </summary>
-        public static string ArchiveDirectoryPath => Path.Combine(Settings.Default.FirmwareDirectory, DirectoryHeader);
+        public static string ArchiveDirectoryPath => Path.Combine(Properties.Settings.Default.FirmwareDirectory, DirectoryHeader);
         /// <summary>
         /// Layout is &lt;FirmwareDirectory&gt;\(ZENROTRO UPDATE
         /// FILES)\&lt;channel&gt;\&lt;family&gt;\&lt;product&gt;.
@@ -132,11 +132,11 @@ namespace EldaLia.Utility
 
         public static IEnumerable<T> FilterByVersion<T>(IEnumerable<T> ts, ProductType productType, Func<T, Version> versionSelector)
         {
-            if (Settings.Default.FilesToDownload == AllAvailable)
+            if (Properties.Settings.Default.FilesToDownload == AllAvailable)
             {
                 return ts;
             }
-            if (Settings.Default.FilesToDownload == MajorVersions)
+            if (Properties.Settings.Default.FilesToDownload == MajorVersions)
             {
                 if (productType == ProductType.FrescoStudio)
                 {

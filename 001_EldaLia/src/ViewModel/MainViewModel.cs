@@ -125,6 +125,13 @@ namespace EldaLia.ViewModel
 		/// <value>The title of the application.</value>
 		public static string Title => "Fresco Update Tool";
 
+		// The messages MainWindow shows; the view models that send them define them.
+		public const string StudioUpdatedSuccessfully = LibraryUpdateViewModel.StudioUpdatedSuccessfully;
+		public const string StudioUpdateFailed = LibraryUpdateViewModel.StudioUpdateFailed;
+		public const string UsbUpdatedSuccessfully = LibraryUpdateViewModel.UsbUpdatedSuccessfully;
+		public const string UsbUpdateFailed = LibraryUpdateViewModel.UsbUpdateFailed;
+		public const string StudioDownloadError = UpdateStudioViewModel.StudioDownloadError;
+
         public static string Version => "Version " + Assembly.GetExecutingAssembly().GetName().Version.Major + "." +
                                         Assembly.GetExecutingAssembly().GetName().Version.Minor + "." +
                                         Assembly.GetExecutingAssembly().GetName().Version.Build;

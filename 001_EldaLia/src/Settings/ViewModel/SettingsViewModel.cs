@@ -201,7 +201,7 @@ namespace EldaLia.Settings.ViewModel
         /// Stable is always present, so an empty stored setting yields a set holding only Stable.
         /// </summary>
         public static HashSet<EqStringOrdinalIgnoreCase, string> LoadDefaultChannels() =>
-            new HashSet<EqStringOrdinalIgnoreCase, string>(Cons(
+            new HashSet<EqStringOrdinalIgnoreCase, string>(LanguageExt.Prelude.Cons(
                 "Stable", 
                 Default.ProductChannels.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries)));
         
@@ -249,7 +249,7 @@ namespace EldaLia.Settings.ViewModel
 
                 // Stable is always added first. Splitting on both commas and spaces means "a,b c"
                 // yields a, b and c. The set compares names ignoring case.
-                HashSet<EqStringOrdinalIgnoreCase, string> channels = new HashSet<EqStringOrdinalIgnoreCase, string>(Cons("Stable", this.ProductChannels.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries)));
+                HashSet<EqStringOrdinalIgnoreCase, string> channels = new HashSet<EqStringOrdinalIgnoreCase, string>(LanguageExt.Prelude.Cons("Stable", this.ProductChannels.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries)));
                 // A WebException here skips everything below. Channels and the saved setting keep
                 // their previous values.
                 List<string> invalidChannels = await TestChannels(channels);

@@ -257,14 +257,14 @@ namespace EldaLia.UpdateDevice.ViewModel
             Log.Debug("Searching ZENROTRO network");
             // The port must be set before discovery starts, because the protocol reads it from a
             // static field and not per call.
-            FsProtocol.FS_PORT = Settings.Default.EthernetPort;
+            FsProtocol.FS_PORT = Properties.Settings.Default.EthernetPort;
 
             IsWaiting = true;
             Task.Run(async () =>
             {
                 try
                 {
-                    var discoveredDevices = await FrescoApplication.WhoIsAllAsync(adapters, MainViewModel.Passphrases, Settings.Default.LastProjectId);
+                    var discoveredDevices = await FrescoApplication.WhoIsAllAsync(adapters, MainViewModel.Passphrases, Properties.Settings.Default.LastProjectId);
                     foreach (var x in discoveredDevices)
                     {
                         var (link, data) = x;
@@ -318,9 +318,9 @@ namespace EldaLia.UpdateDevice.ViewModel
                         }
 
                         //requery device info 
-                        await FrescoApplication.WhoIsAllAsync(LanguageExt.Prelude.Cons(device.IPLink), MainViewModel.Passphrases, Settings.Default.LastProjectId)
-                            .FilterT(x => x.Item2.ControllerAddress == device.SerialNumber)
-                            .IterT(x => AddOrUpdateDeviceViewModel(x.Item1, x.Item2));
+                        (await FrescoApplication.WhoIsAllAsync(LanguageExt.Prelude.Cons(device.IPLink), MainViewModel.Passphrases, Properties.Settings.Default.LastProjectId))
+                            .Filter(x => x.Item2.ControllerAddress == device.SerialNumber)
+                            .Iter(x => AddOrUpdateDeviceViewModel(x.Item1, x.Item2));
                         return unit;
                     },
                     () =>
@@ -370,7 +370,7 @@ namespace EldaLia.UpdateDevice.ViewModel
                 if (masterVm.USBDownloadVM?.Drive != null && masterVm.USBDownloadVM?.UpdateChannel != null && masterVm.USBDownloadVM?.ProductFamily != null && masterVm.USBDownloadVM?.Product != null)
                 {
 
-                    if (Settings.Default.AdvanceMode)
+                    if (Properties.Settings.Default.AdvanceMode)
                     {
                         return true;
                     }
@@ -453,7 +453,7 @@ namespace EldaLia.UpdateDevice.ViewModel
                 return None;
 
             // The connection is disposed after the reads, whether a device is returned or not.
-            using (var t = new FrescoApplication((uint)System.Threading.Thread.CurrentThread.ManagedThreadId, link, MainViewModel.Passphrases, Settings.Default.LastProjectId, LanguageExt.Prelude.Cons(discoveredDevice)))
+            using (var t = new FrescoApplication((uint)System.Threading.Thread.CurrentThread.ManagedThreadId, link, MainViewModel.Passphrases, Properties.Settings.Default.LastProjectId, LanguageExt.Prelude.Cons(discoveredDevice)))
             {
                 var data = new DeviceViewModel(null, LocalFirmware, discoveredDevice)
                 {
@@ -558,7 +558,7 @@ namespace EldaLia.UpdateDevice.ViewModel
                             return None;
                         }
 
-                        if (t.ControllerPropertyGet(discoveredDevice.ControllerAddress, PropertyType.HotelNumber, ref result))
+                        if (t.ControllerPropertyGet(discoveredDevice.ControllerAddress, PropertyType.PROPERTY_NETWORK, ref result))
                         {
                             // Only the first byte of the returned property is used as the network
                             // part of the hotel number.
@@ -567,7 +567,7 @@ namespace EldaLia.UpdateDevice.ViewModel
 
                         try
                         {
-                            if (t.ControllerPropertyGet(discoveredDevice.ControllerAddress, PropertyType.RoomNumber, ref p11LinkAddress))
+                            if (t.ControllerPropertyGet(discoveredDevice.ControllerAddress, PropertyType.PROPERTY_ROOM, ref p11LinkAddress))
                             {
                                 data.RoomName = p11LinkAddress;
                             }
@@ -576,7 +576,7 @@ namespace EldaLia.UpdateDevice.ViewModel
 
                         try
                         {
-                            if (t.ControllerPropertyGet(discoveredDevice.ControllerAddress, PropertyType.RoomID, ref result))
+                            if (t.ControllerPropertyGet(discoveredDevice.ControllerAddress, PropertyType.PROPERTY_ROOM_ID, ref result))
                             {
                                 // Reads the first four bytes as a UInt32 in the machine's byte
                                 // order. A result shorter than four bytes throws, and RoomID stays
@@ -588,7 +588,7 @@ namespace EldaLia.UpdateDevice.ViewModel
 
                         try
                         {
-                            if (t.ControllerPropertyGet(discoveredDevice.ControllerAddress, PropertyType.Name, ref name))
+                            if (t.ControllerPropertyGet(discoveredDevice.ControllerAddress, PropertyType.PROPERTY_NAME, ref name))
                             {
                                 data.Name = name;
                             }

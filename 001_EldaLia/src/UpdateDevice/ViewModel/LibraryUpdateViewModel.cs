@@ -342,6 +342,8 @@ namespace EldaLia.UpdateDevice.ViewModel
             }
         }
 
+        public override TreeViewItemViewModel DeepCopy() => CopyTree.Copy(this, MemberwiseClone());
+
         private static Logger Log { get; } = LogManager.GetCurrentClassLogger();
     }
 }

@@ -431,7 +431,7 @@ namespace PC_Config_Software.App
                     var retryWithPassphrasePrompt = Policy
                             .Handle<BadPasswordException>()
                             .Or<ZipException>(ze => ze.Message.Contains("Missing password"))
-                            .RetryForever((e, _) => {
+                            .RetryForever((Exception e, int _) => {
                                 var p = new FrescoUI.PassphraseDialog(e is BadPasswordException ? "The passphrase did not work. Please provide a different passhrase" : "This project file is encrypted. Please provide a passphrase");
                                 if (p.ShowDialog() == true)
                                 {

@@ -70,6 +70,7 @@ namespace PC_Config_Software.App
         public GroupCollectionViewModel Groups { get; } = new GroupCollectionViewModel();
         public InputCollection Inputs { get; } = new InputCollection();
         public OutputCollection Outputs { get; } = new OutputCollection();
+        public ADR.AdrEditorViewModel AdrEditorViewModel { get; } = new ADR.AdrEditorViewModel();
 
         public ProjectViewModel Project
         {

@@ -9,10 +9,10 @@ namespace PC_Config_Software.ConflictManager
         Update
     }
 
-    /// <summary>The kind of organisation object a room conflict concerns.</summary>
-    public enum AreaRoom
+    /// <summary>A room address (area and room number); equal when both numbers are.</summary>
+    public struct AreaRoom
     {
-        Area,
-        Room
+        public byte Area { get; set; }
+        public uint Room { get; set; }
     }
 }

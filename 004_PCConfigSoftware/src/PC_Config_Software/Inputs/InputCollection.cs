@@ -105,7 +105,7 @@ namespace PC_Config_Software.Inputs
                 // Only Script inputs whose ScriptControllerId equals the old id are moved.
                 foreach (var input in Collection)
                 {
-                    if (input.ControlType == Utility.FrescoFileUtilities.FirmwareControlType.Script)
+                    if (input.ControlType == FrescoFileUtilities.FirmwareControlType2.Script)
                     {
                         if(input.ScriptControllerId == originalHotel)
                         {
@@ -218,7 +218,7 @@ namespace PC_Config_Software.Inputs
             foreach (var input in Collection)
             {
                 // Matching inputs are reset in place and stay in the collection.
-                if (input.RoomId == roomId && input.ObjectId == sceneId && input.ControlType == Utility.FrescoFileUtilities.FirmwareControlType.Scene)
+                if (input.RoomId == roomId && input.ObjectId == sceneId && input.ControlType == FrescoFileUtilities.FirmwareControlType2.Scene)
                 {
                     input.ClearAndReset();
                 }

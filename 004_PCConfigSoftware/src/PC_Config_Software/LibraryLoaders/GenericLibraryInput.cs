@@ -8,7 +8,7 @@ namespace PC_Config_Software.LibraryLoaders
     public class GenericLibraryInput
     {
         public int Repeats { get; set; }
-        public FrescoFileUtilities.FirmwareInputType SwitchType { get; set; } = FrescoFileUtilities.FirmwareInputType.undefined;
+        public FrescoFileUtilities.FirmwareInputType SwitchType { get; set; } = FrescoFileUtilities.FirmwareInputType.Invalid;
         public bool HasTimeout { get; set; }
         public bool HasPhotocellSetPoint { get; set; }
         public bool HasMicrophonics { get; set; }

@@ -63,6 +63,16 @@ namespace PC_Config_Software.Room
             }
         }
 
+        /// <summary>Adds the channel unless the room already has one of its number, keeping channel order.</summary>
+        public bool AddChannel(ChannelAssignmentModel channel)
+        {
+            if (GetChannelAssignment(channel.ChannelNumber) != null) return false;
+            var index = 0;
+            while (index < ChannelAssignmentCollection.Count && ChannelAssignmentCollection[index].ChannelNumber < channel.ChannelNumber) index++;
+            ChannelAssignmentCollection.Insert(index, channel);
+            return true;
+        }
+
         public ChannelAssignmentModel GetChannelAssignment(byte channelNumber) => ChannelAssignmentCollection.FirstOrDefault(c => c.ChannelNumber == channelNumber);
 
         /// <summary>Channels up to and including the last one assigned to a zone or group; 0 when none is.</summary>

@@ -1,3 +1,4 @@
+using PC_Config_Software.ConfigOptions;
 using Core.Security;
 using FrescoUI.Utility;
 using PC_Config_Software.Properties;

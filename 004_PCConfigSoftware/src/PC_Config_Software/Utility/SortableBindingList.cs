@@ -33,8 +33,8 @@ namespace PC_Config_Software.Utility
         {
             if (property == null) return;
             var sorted = direction == ListSortDirection.Ascending
-                ? Items.OrderBy(property.GetValue).ToList()
-                : Items.OrderByDescending(property.GetValue).ToList();
+                ? Items.OrderBy(i => property.GetValue(i)).ToList()
+                : Items.OrderByDescending(i => property.GetValue(i)).ToList();
 
             var raise = RaiseListChangedEvents;
             RaiseListChangedEvents = false;

@@ -105,7 +105,12 @@ namespace PC_Config_Software.ViewModel
             }
         }
 
-        public string SerialAddressAsString => SerialAddress.ToString("X8");
+        /// <summary>The serial address as 8 hex digits; set from hex text.</summary>
+        public string SerialAddressAsString
+        {
+            get { return SerialAddress.ToString("X8"); }
+            set { SerialAddress = uint.Parse(value, System.Globalization.NumberStyles.HexNumber); }
+        }
 
         public bool IsVirtual { get; set; }
 

@@ -45,7 +45,7 @@ namespace PC_Config_Software.Zone
         {
             // Every collection starts with the Unassigned zone at the largest valid id; outputs
             // cleared of a zone point to this id.
-            InternalAddZone(new ZoneModel(Constants.LARGEST_VALID_ZONE_VALUE, "Unassigned"));
+            InternalAddZone(new ZoneModel(Constants.ZoneNotSet, "Unassigned"));
             CollectionViewSource collectionViewSource = new CollectionViewSource { Source = Collection };
             CollectionView = collectionViewSource.View;
         }
@@ -61,7 +61,7 @@ namespace PC_Config_Software.Zone
             Lookup.Clear();
 
             // Re-adds the Unassigned zone so the collection is never without it after a clear.
-            InternalAddZone(new ZoneModel(Constants.LARGEST_VALID_ZONE_VALUE, "Unassigned"));
+            InternalAddZone(new ZoneModel(Constants.ZoneNotSet, "Unassigned"));
         }
 
         public ZoneModel GetZone(UInt32 zoneId)
@@ -168,7 +168,7 @@ namespace PC_Config_Software.Zone
             for (int i = 0; i < Count; i++)
             {
                 // We do not need to write out the unasigned zone
-                if (Collection[i].Id != Constants.LARGEST_VALID_ZONE_VALUE)
+                if (Collection[i].Id != Constants.ZoneNotSet)
                     Collection[i].SaveToXml(writer);
             }
             writer.WriteEndElement();
@@ -505,7 +505,7 @@ namespace PC_Config_Software.Zone
             {
                 if (output.ZoneId == zoneId)
                 {
-                    output.ZoneId = Constants.LARGEST_VALID_ZONE_VALUE;
+                    output.ZoneId = Constants.ZoneNotSet;
                     returnValue = true;
                 }
 
@@ -515,7 +515,7 @@ namespace PC_Config_Software.Zone
                     {
                         if (output.BACnetControlId == zoneId)
                         {
-                            output.BACnetControlId = Constants.LARGEST_VALID_ZONE_VALUE;
+                            output.BACnetControlId = Constants.ZoneNotSet;
                             output.BACnetControlType = FrescoFileUtilities.FirmwareBACnetControlType2.None;
                             returnValue = true;
                         }

@@ -152,7 +152,7 @@ namespace PC_Config_Software.Zone
                 {
                     return Name;
                 }
-                else if (Id == Constants.LARGEST_VALID_ZONE_VALUE)
+                else if (Id == Constants.ZoneNotSet)
                 {
                     return "Unassigned";
                 }

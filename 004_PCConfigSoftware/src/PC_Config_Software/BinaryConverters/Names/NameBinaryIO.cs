@@ -5,8 +5,6 @@ using System.IO;
 using System.Reflection;
 using System.Windows;
 using System.Linq;
-using PC_Config_Software.HardwareTree.DeviceTypes;
-using PC_Config_Software.FrescoServiceWrapper;
 using FrescoService.FirmwareInfo;
 
 namespace PC_Config_Software.BinaryConverters.Names

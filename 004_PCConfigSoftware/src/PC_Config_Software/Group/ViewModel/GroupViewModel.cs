@@ -155,7 +155,7 @@ namespace PC_Config_Software.Group.ViewModel
             }
         }
 
-        /// <summary>Gives the group a new id, and points room channels and schedule events at it.</summary>
+        /// <summary>Gives the group a new id and points the room channels at it.</summary>
         public bool ChangeGroupId(uint oldGroupId, uint newGroupId, SystemDataModel systemData)
         {
             var group = GetGroup(oldGroupId);
@@ -168,7 +168,6 @@ namespace PC_Config_Software.Group.ViewModel
             foreach (var channel in systemData.Areas.Collection.SelectMany(a => a.RoomCollection).SelectMany(r => r.ChannelAssignmentCollection)
                          .Where(c => c.TargetType == Constants.ChannelTargetTypeEnum.Group && c.TargetId == oldGroupId))
                 channel.TargetId = newGroupId;
-            systemData.Schedules.ChangeGroupId(oldGroupId, newGroupId);
 
             RaisePropertyChanged(Constants.EventGroupsUpdated);
             return true;

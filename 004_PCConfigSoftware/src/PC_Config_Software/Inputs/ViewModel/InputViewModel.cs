@@ -50,7 +50,7 @@ namespace PC_Config_Software.Inputs.ViewModel
         private string fileVersion = String.Empty;
         /// <summary>
         /// uint.MaxValue marks an index or target that has not been assigned. SaveToXml skips the
-        /// timeout while ButtonTargetId still holds it.
+        /// timeout while ObjectId still holds it.
         /// </summary>
         private uint inputIndex = UInt32.MaxValue;
         private uint buttonTargetId = UInt32.MaxValue;
@@ -351,7 +351,7 @@ namespace PC_Config_Software.Inputs.ViewModel
             }
         }
 
-        public uint ButtonTargetId
+        public uint ObjectId
         {
             get { return buttonTargetId; }
             set
@@ -363,6 +363,29 @@ namespace PC_Config_Software.Inputs.ViewModel
                 NotifyPropertyChanged("ButtonTargetId");
             }
         }
+        /// <summary>Hotel number (network.controller) of the controller whose script a Script control runs.</summary>
+        public string ScriptControllerId
+        {
+            get { return scriptControllerId; }
+            set
+            {
+                if (scriptControllerId == value)
+                    return;
+
+                scriptControllerId = value;
+                NotifyPropertyChanged(nameof(ScriptControllerId));
+            }
+        }
+        private string scriptControllerId;
+
+        /// <summary>Takes the input off what it controlled: no control, no target, no script.</summary>
+        public void ClearAndReset()
+        {
+            ControlType = FrescoFileUtilities.FirmwareControlType2.None;
+            ObjectId = UInt32.MaxValue;
+            ScriptControllerId = null;
+        }
+
         public uint RoomId
         {
             get { return roomId; }
@@ -698,7 +721,8 @@ namespace PC_Config_Software.Inputs.ViewModel
                 MicrophonicsGracePeriod == input.MicrophonicsGracePeriod &&
                 OccSensitivity == input.occSensitivity &&
                 Backlight == input.Backlight &&
-                ButtonTargetId == input.ButtonTargetId &&
+                ObjectId == input.ObjectId &&
+                ScriptControllerId == input.ScriptControllerId &&
                 RoomId == input.RoomId &&
                 OccupancyTimeout == input.OccupancyTimeout &&
                 TimeoutInMinutes == input.TimeoutInMinutes &&
@@ -728,7 +752,7 @@ namespace PC_Config_Software.Inputs.ViewModel
 
             // An undefined switch type is left out, and on load a missing attribute keeps the
             // value set by the constructor.
-            if (SwitchType != FrescoFileUtilities.FirmwareInputType.undefined)
+            if (SwitchType != FrescoFileUtilities.FirmwareInputType.Invalid)
                 writer.WriteAttributeString("SwitchType", SwitchType.ToString());
 
             writer.WriteAttributeString("InputIndex", InputIndex.ToString());
@@ -736,10 +760,10 @@ namespace PC_Config_Software.Inputs.ViewModel
             writer.WriteAttributeString("HasSetpoint", HasSetpoint.ToString());
             writer.WriteAttributeString("HasMicrophonics", HasMicrophonics.ToString());
             writer.WriteAttributeString("HasMicrophonicsGracePeriod", HasMicrophonicsGracePeriod.ToString());
-            // ButtonTargetId at uint.MaxValue means no target is set, and no timeout is written in
+            // ObjectId at uint.MaxValue means no target is set, and no timeout is written in
             // that case. Occupancy sensors save the enum name, and other inputs save plain
             // minutes.
-            if (HasTimeout && ButtonTargetId != uint.MaxValue)
+            if (HasTimeout && ObjectId != uint.MaxValue)
             {
                 if (SwitchType == FrescoFileUtilities.FirmwareInputType.dalriRioOccupancySensor)
                 {
@@ -753,7 +777,9 @@ namespace PC_Config_Software.Inputs.ViewModel
             writer.WriteAttributeString("WarnTime", WarnTime.ToString());
             writer.WriteAttributeString("LEDBehavior", LEDBehavior.ToString());
             writer.WriteAttributeString("DimWarn", DimWarn.ToString());
-            writer.WriteAttributeString("ButtonTargetId", ButtonTargetId.ToString());
+            writer.WriteAttributeString("ButtonTargetId", ObjectId.ToString());
+            if (ScriptControllerId != null)
+                writer.WriteAttributeString("ScriptControllerId", ScriptControllerId);
             // EventRoomId serves as both the change-notification name and the XML attribute name,
             // and LoadFromXml reads the literal "RoomId". Changing the constant changes the file
             // format.
@@ -835,7 +861,9 @@ namespace PC_Config_Software.Inputs.ViewModel
             if (xmlNode.Attributes["HasMicrophonicsGracePeriod"] != null)
                 HasMicrophonicsGracePeriod = Convert.ToBoolean(xmlNode.Attributes["HasMicrophonicsGracePeriod"].Value);
             if (xmlNode.Attributes["ButtonTargetId"] != null)
-                ButtonTargetId = Convert.ToUInt32(xmlNode.Attributes["ButtonTargetId"].Value);
+                ObjectId = Convert.ToUInt32(xmlNode.Attributes["ButtonTargetId"].Value);
+            if (xmlNode.Attributes["ScriptControllerId"] != null)
+                ScriptControllerId = xmlNode.Attributes["ScriptControllerId"].Value;
             if (xmlNode.Attributes["RoomId"] != null)
                 RoomId = Convert.ToUInt32(xmlNode.Attributes["RoomId"].Value);
 

@@ -96,6 +96,27 @@ namespace PC_Config_Software.LibraryLoaders.ViewModel
         public bool NeutralSupported { get { return neutralSupported; } set { neutralSupported = value; } }
         public bool HSLSupported { get { return hslSupported; } set { hslSupported = value; } }
         public bool WarmSupported { get { return warmSupported; } set { warmSupported = value; } }
+        public bool AlarmInputSupported { get; set; }
+        public bool RelayModeSupported { get; set; }
+        public bool RelayEndStateSupported { get; set; }
+        public bool RelayThrowDelaySupported { get; set; }
+        public bool RelayFadeTimeOnSupported { get; set; }
+        public bool RelayFadeTimeOffSupported { get; set; }
+
+        /// <summary>A copy with its own ranges, so a device output can change its copy without changing the library's.</summary>
+        public OutputCapabilityViewModel Clone()
+        {
+            var clone = (OutputCapabilityViewModel)MemberwiseClone();
+            RangeClass Copy(RangeClass r) => r == null ? null : new RangeClass { DisplayLow = r.DisplayLow, DisplayHigh = r.DisplayHigh, DMXLow = r.DMXLow, DMXHigh = r.DMXHigh };
+            clone.intensityRange = Copy(intensityRange);
+            clone.colorTempRange = Copy(colorTempRange);
+            clone.deltaUVRange = Copy(deltaUVRange);
+            clone.panRange = Copy(panRange);
+            clone.tiltRange = Copy(tiltRange);
+            clone.zoomRange = Copy(zoomRange);
+            clone.focusRange = Copy(focusRange);
+            return clone;
+        }
         public bool DimmingRateSupported
         {
             get { return dimmingRateSupported; }

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Tests.Core
 {
+	[Collection("SecurityModule")]
 	public class SecurityModuleTests : IDisposable
 	{
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "security-" + Guid.NewGuid());

@@ -16,6 +16,7 @@ using Xunit;
 
 namespace Tests.FrescoService
 {
+	[Collection("SecurityModule")]
 	public class FrescoServiceTests
 	{
 		private static SecureString Secure(string text)

@@ -131,6 +131,8 @@ namespace FrescoService.Legacy
 			
 			if (connection == null)
 			{
+				// The controllers' port is the clientport setting.
+				FsProtocol.FS_PORT = myipport;
 				IpLink link = new IpLink("Test Adapter", myipinterface, "255.255.255.0");
 				
 				connection = new FrescoApplication();

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using CommandLine;
+using EldaLia;
 using EldaLia.LocalFirmware.ViewModel;
 using EldaLia.ProductXML;
 using EldaLia.ProductXML.ViewModel;
@@ -34,6 +36,16 @@ namespace Tests.EldaLia
 			Assert.Equal(Constants.ProductType.Invalid, unknown.ProductFamiliesFromXML.Single().ProductType);
 			Assert.Null(unknown.FileVersion);
 			Assert.Null(ProductManifests.ReadXMLFile(Encoding.UTF8.GetBytes("<P><FileVersion Version=\"x\" /></P>")));
+		}
+
+		[Fact]
+		public void CommandLineKeepsTheDefaultPortUnlessGiven()
+		{
+			CommandLineOptions Parse(params string[] args) => ((Parsed<CommandLineOptions>)Parser.Default.ParseArguments<CommandLineOptions>(args)).Value;
+
+			Assert.Equal((61680, (Guid?)null), (Parse().Port, Parse().ProjectId));
+			var id = Guid.NewGuid();
+			Assert.Equal((5000, id), (Parse("--port", "5000", "--projectId", id.ToString()).Port, Parse("--projectId", id.ToString()).ProjectId.Value));
 		}
 
 		[Theory]

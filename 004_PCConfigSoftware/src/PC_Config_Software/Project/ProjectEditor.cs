@@ -317,13 +317,13 @@ namespace PC_Config_Software.Project
             this.SetDirty();
         }
 
-        private void ButtonOpenProject_Click(object sender, EventArgs e)
+        internal void ButtonOpenProject_Click(object sender, EventArgs e)
         {
             this.MainDocument.MainForm.CreateNewProject = false;
             this.MainDocument.DoOpenAction(null);
         }
 
-        private void ButtonNewProject_Click(object sender, EventArgs e)
+        internal void ButtonNewProject_Click(object sender, EventArgs e)
         {
             this.MainDocument.MainForm.CreateNewProject = true;
             this.NewProject();
@@ -336,7 +336,7 @@ namespace PC_Config_Software.Project
             this.MainDocument.DoOpenAction(fileName);
         }
 
-        private void ButtonImport_Click(object sender, EventArgs e)
+        internal void ButtonImport_Click(object sender, EventArgs e)
         {
             this.MainDocument.MainForm.CreateNewProject = false;
             try
@@ -378,7 +378,7 @@ namespace PC_Config_Software.Project
             }
         }
 
-        private void ButtonMerge_Click(object sender, EventArgs e)
+        internal void ButtonMerge_Click(object sender, EventArgs e)
         {
             this.MainDocument.MainForm.CreateNewProject = false;
             if (!this.MainDocument.SaveDirtyData())

@@ -62,9 +62,9 @@ namespace PC_Config_Software.Properties {
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1020, 768")]
-        public global::System.Windows.Size ScreenSize {
+        public global::System.Drawing.Size ScreenSize {
             get {
-                return ((global::System.Windows.Size)(this["ScreenSize"]));
+                return ((global::System.Drawing.Size)(this["ScreenSize"]));
             }
             set {
                 this["ScreenSize"] = value;
@@ -74,9 +74,9 @@ namespace PC_Config_Software.Properties {
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("Normal")]
-        public global::System.Windows.WindowState WindowState {
+        public global::System.Windows.Forms.FormWindowState WindowState {
             get {
-                return ((global::System.Windows.WindowState)(this["WindowState"]));
+                return ((global::System.Windows.Forms.FormWindowState)(this["WindowState"]));
             }
             set {
                 this["WindowState"] = value;

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security;
+using System.Threading;
 using ControllerStandIn;
 using Core.Security;
 using FrescoService.Data;
@@ -232,6 +233,48 @@ namespace Tests.Service
 			{
 				controller.Dispose();
 				File.Delete(settings);
+			}
+		}
+
+		[Fact]
+		public void SerialPanelConnectsRefreshesSetsAndDownloads()
+		{
+			var script = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory);
+			while (!File.Exists(Path.Combine(script, "stubs/serial-panel/serial_panel.py"))) script = Path.GetDirectoryName(script);
+			var start = new ProcessStartInfo("python3", $"\"{script}/stubs/serial-panel/serial_panel.py\" --module 0012ABCD:5:DIM") { RedirectStandardOutput = true, UseShellExecute = false };
+			var s19 = Local("module.s19");
+			File.WriteAllLines(s19, new[] { "S00600004844521B", S1(0x0100, Bytes(16, 1)), S1(0x0110, Bytes(8, 2)), "S9030000FC" });
+			using (var python = Process.Start(start))
+			using (var panel = new FSConnectionPanel())
+			{
+				try
+				{
+					string value = null;
+					Assert.True(panel.Connect(python.StandardOutput.ReadLine()));
+					panel.Refresh();
+					var module = panel.ConnectionStatus().Single();
+					Assert.Equal((0x0012ABCDu, (byte)5, "DIM"), (module.LongAddress, module.ShortAddress, module.ModuleType));
+
+					Assert.Equal(FSPanelStatus.Okay, panel.Get("5", "LEVEL", ref value));
+					Assert.Equal("0", value);
+					Assert.Equal(FSPanelStatus.Okay, panel.Set("5", "LEVEL", new[] { "80" }, ref value));
+					Assert.Equal(FSPanelStatus.Okay, panel.Get("5", "LEVEL", ref value));
+					Assert.Equal("80", value);
+
+					var progress = new List<int>();
+					var done = new ManualResetEventSlim();
+					panel.DownloadProgressEvent += (s, e) => { progress.Add(e.Progress); if (e.Progress == 100) done.Set(); };
+					Assert.Equal(FSPanelStatus.Okay, panel.Download("0012ABCD", new FileS19(s19, true)));
+					Assert.True(done.Wait(10000));
+					Assert.Equal(new[] { 0, 0, 25, 50, 75, 100 }, progress);
+					var line = python.StandardOutput.ReadLineAsync();
+					Assert.True(line.Wait(5000));
+					Assert.Equal("downloaded 2 records to 0012ABCD", line.Result);
+				}
+				finally
+				{
+					python.Kill();
+				}
 			}
 		}
 

@@ -34,8 +34,8 @@ namespace PC_Config_Software.App
         /// <summary>Pages whose control comes with a later part of the program: the text shown in their place.</summary>
         static readonly Dictionary<SelectedPage, string> LaterPages = new Dictionary<SelectedPage, string>
         {
-            { SelectedPage.RoomsTab, "Rooms: OrgTree/OrgEditorControl" },
             { SelectedPage.ZonesTab, "Zones: Zone/ZoneTreeView" },
+            { SelectedPage.GroupTab, "Groups: Group/View/GroupEditorView (WPF; its ViewModelLocator comes with the hardware part)" },
             { SelectedPage.InputTab, "Inputs: Inputs/InputGridViewControl (hardware part)" },
             { SelectedPage.OutputTab, "Outputs: the outputs grid (hardware part)" },
             { SelectedPage.DMXTab, "DMX: DMX/DMXSlotControl (hardware part)" },
@@ -65,6 +65,7 @@ namespace PC_Config_Software.App
             FileManager.Init();
             hardwareTree.Initialize(doc);
             hardwareTree.NodeClicked += (o, e) => SelectEditor((HardwareNode)e.Node);
+            orgEditorControl.Initialize(doc);
             projectEditor.MainDocument = doc;
             doc.PropertyChanged += (o, e) => { if (e.PropertyName == "ArchiveFile") EnableMenus(); };
 
@@ -92,7 +93,7 @@ namespace PC_Config_Software.App
 
         public TreeNodeCollection NodeList => hardwareTree.Nodes;
 
-        public TreeNodeCollection AreaNodeList => areaTree.Nodes;
+        public TreeNodeCollection AreaNodeList => orgEditorControl.AreaTreeNodes;
 
         public HardwareNode SelectedHardwareNode
         {
@@ -161,7 +162,7 @@ namespace PC_Config_Software.App
         Control CreateEditor(HardwareNode node) => null;
 
         /// <summary>False when the visible editor refuses to give up its changes.</summary>
-        public bool SaveLocalData() => true;
+        public bool SaveLocalData() => currentPage != SelectedPage.RoomsTab || orgEditorControl.SaveLocalData();
 
         /// <summary>Pages, Save and Send need an open project; the title names it.</summary>
         public void EnableMenus()
@@ -210,9 +211,8 @@ namespace PC_Config_Software.App
                     return projectEditor;
                 case SelectedPage.HardwareTab:
                     return hardwareSplit;
-                case SelectedPage.GroupTab:
-                    if (WpfHost.Available) return WpfHost.GroupPage(doc);
-                    return PageLabel("Groups: Group/View/GroupEditorView is a WPF view, which cannot load here.");
+                case SelectedPage.RoomsTab:
+                    return orgEditorControl;
                 default:
                     return PageLabel(LaterPages[page] + " comes with a later part of the program.");
             }
@@ -261,8 +261,7 @@ namespace PC_Config_Software.App
         ProjectEditor projectEditor;
         SplitContainer hardwareSplit;
         HardwareTree.HardwareTree hardwareTree;
-        /// <summary>Holds the areas' tree nodes until the Rooms page brings its org tree.</summary>
-        TreeView areaTree;
+        OrgTree.OrgEditorControl orgEditorControl;
         Label editorHeader;
         Panel editorPanel;
 
@@ -270,7 +269,7 @@ namespace PC_Config_Software.App
         {
             SuspendLayout();
             hardwareTree = new HardwareTree.HardwareTree { Dock = DockStyle.Fill, Font = WinFormFonts.SmallFont };
-            areaTree = new TreeView();
+            orgEditorControl = new OrgTree.OrgEditorControl();
             projectEditor = new ProjectEditor();
             editorHeader = new Label { Dock = DockStyle.Top, Height = 40, BackColor = Color.Black, ForeColor = Color.White, Font = WinFormFonts.Header5BoldFont, TextAlign = ContentAlignment.MiddleLeft, Padding = new Padding(10, 0, 0, 0) };
             editorPanel = new Panel { Dock = DockStyle.Fill };

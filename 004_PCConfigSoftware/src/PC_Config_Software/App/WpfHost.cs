@@ -53,7 +53,5 @@ namespace PC_Config_Software.App
         }
 
         public static void SetChecked(Control toolbar, string key) => ((Toolstripbuttons)((ElementHost)toolbar).Child).SetCheckedButton(key);
-
-        public static Control GroupPage(MainDocumentClass doc) => new ElementHost { Child = new Group.View.GroupEditorView() };
     }
 }

@@ -137,7 +137,7 @@ namespace PC_Config_Software.OrgTree
 						var allRoomIds = mainDocument.SystemData.Areas[0].RoomCollection.Select(x => x.Id);
 						var dialog = new SelectRoomView(
 							new SelectRoomViewModel(
-								FirmwareObjType.ROOM,
+								FirmwareObjType.OBJ_TYPE_ROOM,
 								0u,
 								allRoomIds
 							)

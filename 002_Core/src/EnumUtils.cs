@@ -80,7 +80,7 @@ namespace Core
 		/// Matches a description or a member name, ignoring case. The first declared member that
 		/// matches wins. Throws when nothing matches.
 		/// </summary>
-		public static object EnumValueOf(string value, Type enumType)
+		public static object EnumValueOf(this string value, Type enumType)
 		{
 			foreach (var name in Enum.GetNames(enumType))
 			{
@@ -113,7 +113,7 @@ namespace Core
 		/// <summary>
 		/// With None the order from Enum.GetValues is kept, which is by underlying value.
 		/// </summary>
-		public static IEnumerable<KeyValuePair<Enum, string>> ToList(Type type, EnumSortType sort = EnumSortType.None)
+		public static IEnumerable<KeyValuePair<Enum, string>> ToList(this Type type, EnumSortType sort = EnumSortType.None)
 		{
 			if (type == null)
 			{

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using GalaSoft.MvvmLight;
 using LanguageExt;
+using LanguageExt.Common;
 using PC_Config_Software.App;
 using PC_Config_Software.Group.ViewModel;
 using static PC_Config_Software.Utility.FrescoFileUtilities;
@@ -67,7 +68,7 @@ namespace PC_Config_Software.ADR
             return this.GroupId;
           default:
             // Only Zone and Group are expected; any other type throws here.
-            throw new BottomException("AdrObjectViewModel");
+            throw new BottomException();
         }
       }
     }

@@ -61,7 +61,7 @@ namespace PC_Config_Software.CustomControls
 
         private void ChannelSlider_Loaded(object sender, RoutedEventArgs e)
         {
-            if (ChannelAssignment != null && ChannelAssignment.TargetType != ChannelTargetTypeEnum.Unnasigned)
+            if (ChannelAssignment != null && ChannelAssignment.TargetType != ChannelTargetTypeEnum.NA)
             {
                 // Only shade channels copy the stored level into the slider; otherwise the slider
                 // and label keep their XAML defaults.

@@ -100,7 +100,7 @@ namespace PC_Config_Software.CustomControls {
         /// locked.
         /// </summary>
         private void ChannelSlider_Loaded(object sender, RoutedEventArgs e) {
-            if (ChannelAssignment != null && ChannelAssignment.TargetType != Utility.Constants.ChannelTargetTypeEnum.Unknown) {
+            if (ChannelAssignment != null && ChannelAssignment.TargetType != Utility.Constants.ChannelTargetTypeEnum.NA) {
                 if (!ChannelAssignment.NonDimming) {
                     // Shade and non-dimming channels never get their slider value or enable state
                     // set here.

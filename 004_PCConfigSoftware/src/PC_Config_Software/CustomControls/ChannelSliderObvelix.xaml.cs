@@ -86,7 +86,7 @@ namespace PC_Config_Software.CustomControls
         {
             // A null assignment or an Unnasigned target shows a disabled "Not Set" row;
             // ChannelAttribute is never read on that path.
-            if (ChannelAssignment != null && ChannelAssignment.TargetType != ChannelTargetTypeEnum.Unnasigned)
+            if (ChannelAssignment != null && ChannelAssignment.TargetType != ChannelTargetTypeEnum.NA)
             {
                 if (ChannelAssignment.NonDimming)
                     DisplayButtons();

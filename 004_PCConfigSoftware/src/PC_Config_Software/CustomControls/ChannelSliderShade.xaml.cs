@@ -77,7 +77,7 @@ namespace PC_Config_Software.CustomControls
             initializing = true;
             // When the assignment is set and not Static, ChannelAttribute is read without a null
             // check and must be non-null.
-            if (ChannelAssignment != null && (ChannelAssignment.TargetType != Constants.ChannelTargetTypeEnum.Static))
+            if (ChannelAssignment != null && (ChannelAssignment.TargetType != Constants.ChannelTargetTypeEnum.NA))
             {
                 if (ChannelAssignment.ShadeChannel)
                 {                   

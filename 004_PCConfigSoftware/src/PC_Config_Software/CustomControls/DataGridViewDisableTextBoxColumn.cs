@@ -18,11 +18,11 @@ namespace PC_Config_Software.CustomControls
             {
                 ((DataGridViewDisableTextBoxCell)CellTemplate).Enabled = value;
                 // Disable clears ReadOnly, and any other value sets it.
-                if (value == EnableEnum.Disable && ReadOnly)
+                if (value == EnableEnum.Disabled && ReadOnly)
                 {
                     ReadOnly = false;
                 }
-                else if (value != EnableEnum.Disable && !ReadOnly)
+                else if (value != EnableEnum.Disabled && !ReadOnly)
                 {
                     ReadOnly = true;
                 }

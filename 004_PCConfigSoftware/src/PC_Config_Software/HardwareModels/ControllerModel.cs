@@ -32,7 +32,10 @@ namespace PC_Config_Software.HardwareModels
             ImmediateOutputModules = 1 << 10,
             IsGroup = 1 << 11,
             AlwaysOn = 1 << 12,
-            AlwaysOff = 1 << 13
+            AlwaysOff = 1 << 13,
+            // Cleared by the settings writers before writing; their bits were chosen.
+            SecurityTrippedX = 1 << 14,
+            Temp_Display_Fehrnheit = 1 << 15
         }
 
         private int numberOfInputsToDisplay = -1;
@@ -80,6 +83,12 @@ namespace PC_Config_Software.HardwareModels
         /// <summary>True while a load or import fills the model; cleared by EndUpdateAndFireEvent.</summary>
         public bool Updating { get; set; }
 
+        /// <summary>Starts a load or import; EndUpdateAndFireEvent ends it.</summary>
+        public void BeginUpdate() => Updating = true;
+
+        /// <summary>Bytes of the controller's settings record that this version does not understand, written back unchanged.</summary>
+        public byte[] UndefinedData { get; set; }
+
         public override bool IsEqual(object value)
         {
             return value is ControllerModel other && base.IsEqual(value) && NumberOfInputsToDisplay == other.NumberOfInputsToDisplay
@@ -92,6 +101,7 @@ namespace PC_Config_Software.HardwareModels
             writer.WriteAttributeString("NumberOfInputsToDisplay", numberOfInputsToDisplay.ToString());
             writer.WriteAttributeString("NumberOfOutputsToDisplay", numberOfOutputsToDisplay.ToString());
             writer.WriteAttributeString("InputIndex", InputIndex.ToString());
+            if (UndefinedData != null) writer.WriteAttributeString("UndefinedData", Convert.ToBase64String(UndefinedData));
             base.SaveToXml(writer, systemData);
         }
 
@@ -106,6 +116,7 @@ namespace PC_Config_Software.HardwareModels
             if (xmlNode.Attributes?["NumberOfInputsToDisplay"] != null) numberOfInputsToDisplay = Convert.ToInt32(xmlNode.Attributes["NumberOfInputsToDisplay"].Value);
             if (xmlNode.Attributes?["NumberOfOutputsToDisplay"] != null) numberOfOutputsToDisplay = Convert.ToInt32(xmlNode.Attributes["NumberOfOutputsToDisplay"].Value);
             if (xmlNode.Attributes?["InputIndex"] != null) InputIndex = Convert.ToUInt32(xmlNode.Attributes["InputIndex"].Value);
+            if (xmlNode.Attributes?["UndefinedData"] != null) UndefinedData = Convert.FromBase64String(xmlNode.Attributes["UndefinedData"].Value);
             return base.LoadFromXml(xmlNode, systemData);
         }
     }

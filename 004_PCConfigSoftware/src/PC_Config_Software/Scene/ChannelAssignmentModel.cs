@@ -293,7 +293,7 @@ namespace PC_Config_Software.Scene
             if (this.TargetId != uint.MaxValue) {
                 writer.WriteAttributeString("TargetId", this.TargetId.ToString());
             }
-            if (this.TargetType != Constants.ChannelTargetTypeEnum.Unknown) {
+            if (this.TargetType != Constants.ChannelTargetTypeEnum.NA) {
                 writer.WriteAttributeString("TargetType", this.TargetType.ToString());
             }
             writer.WriteAttributeString("ChannelNumber", this.ChannelNumber.ToString());

@@ -165,7 +165,7 @@ namespace PC_Config_Software.Scene
                 NotifyPropertyChanged(nameof(FadeTimeWithDecimal));
                 NotifyPropertyChanged(nameof(FadeTimeInSeconds));
                 NotifyPropertyChanged(nameof(FadeTime));
-                NotifyPropertyChanged(nameof(TransitionTime));
+                NotifyPropertyChanged(nameof(FadeTime));
             }
         }
 
@@ -184,7 +184,7 @@ namespace PC_Config_Software.Scene
                 if (fadeTime != temp)
                 {
                     fadeTime = temp;
-                    NotifyPropertyChanged(nameof(TransitionTime));
+                    NotifyPropertyChanged(nameof(FadeTime));
                 }
                 NotifyPropertyChanged(nameof(FadeTimeWithDecimal));
             }

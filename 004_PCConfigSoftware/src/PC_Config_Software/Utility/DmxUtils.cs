@@ -21,7 +21,7 @@ namespace PC_Config_Software.Utility
 
 			var currentNodeFootprint = dmx.LibraryNode.Footprint;
 
-			foreach (var node in parent.Nodes.Where(n => n.NodeType == Constants.HardwareNodeType.DMXDevice && !n.Equals(dmxDevice)))
+			foreach (var node in parent.Nodes.Cast<HardwareNode>().Where(n => n.NodeType == Constants.HardwareNodeType.DMXDevice && !n.Equals(dmxDevice)))
 			{
 				var device = (DMXModel) node.DataObject;
 				var footprint = device.LibraryNode.Footprint;

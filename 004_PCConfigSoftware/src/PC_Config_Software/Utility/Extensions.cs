@@ -94,7 +94,7 @@ namespace PC_Config_Software.Utility
 			return null;
 		}
 
-		public static IEnumerable<byte?> NextBytes(IEnumerable<byte> inUse, byte start = 0, bool ascending = true, byte end = 255)
+		public static IEnumerable<byte?> NextBytes(this IEnumerable<byte> inUse, byte start = 0, bool ascending = true, byte end = 255)
 		{
 			var hashSet = LanguageExt.Prelude.toSet(inUse);
 			return NextBytes(x => !hashSet.Contains(x), start, ascending, end);
@@ -105,7 +105,7 @@ namespace PC_Config_Software.Utility
 		/// Descending covers start down to end, excluding end, then adds 0 when end is 0. For
 		/// example, start 5 with end 0 gives 5, 4, 3, 2, 1, 0.
 		/// </summary>
-		public static IEnumerable<uint?> NextUInts(Func<uint, bool> isFree, uint start = 0, bool ascending = true, uint end = uint.MaxValue)
+		public static IEnumerable<uint?> NextUInts(this Func<uint, bool> isFree, uint start = 0, bool ascending = true, uint end = uint.MaxValue)
 		{
 			if (ascending)
 			{
@@ -124,7 +124,7 @@ namespace PC_Config_Software.Utility
 			}
 		}
 
-		public static IEnumerable<ushort?> NextUShorts(IEnumerable<ushort> inUse, ushort start = 0, bool ascending = true, ushort min = 0, ushort max = ushort.MaxValue)
+		public static IEnumerable<ushort?> NextUShorts(this IEnumerable<ushort> inUse, ushort start = 0, bool ascending = true, ushort min = 0, ushort max = ushort.MaxValue)
 		{
 			var hashSet = LanguageExt.Prelude.toSet(inUse);
 			return NextUShorts(x => !hashSet.Contains(x), start, ascending, min, max);
@@ -133,7 +133,7 @@ namespace PC_Config_Software.Utility
 		/// <summary>
 		/// Ascending excludes end, so 255 is never yielded by default. Descending includes end.
 		/// </summary>
-		public static IEnumerable<byte?> NextBytes(Func<byte, bool> isFree, byte start = 0, bool ascending = true, byte end = 255)
+		public static IEnumerable<byte?> NextBytes(this Func<byte, bool> isFree, byte start = 0, bool ascending = true, byte end = 255)
 		{
 			if (ascending)
 			{
@@ -154,7 +154,7 @@ namespace PC_Config_Software.Utility
 			}
 		}
 
-		public static IEnumerable<ushort?> NextUShorts(Func<ushort, bool> isFree, ushort start = 0, bool ascending = true, ushort min = 0, ushort max = ushort.MaxValue)
+		public static IEnumerable<ushort?> NextUShorts(this Func<ushort, bool> isFree, ushort start = 0, bool ascending = true, ushort min = 0, ushort max = ushort.MaxValue)
 		{
 			if (ascending)
 			{

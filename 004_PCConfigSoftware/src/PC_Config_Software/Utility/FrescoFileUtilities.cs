@@ -588,12 +588,12 @@ namespace PC_Config_Software.Utility
         /// </summary>
         public static IReadOnlyDictionary<FirmwareObjType, string> FirmwareObjTypeFriendlyNames { get; } = new Dictionary<FirmwareObjType, string>
             {
-                {FirmwareObjType.Zone, "Zone"},
-                {FirmwareObjType.Group, "Group"},
-                {FirmwareObjType.Scene, "Scene"},
-                {FirmwareObjType.Link, "Link"},
-                {FirmwareObjType.Room, "Room"},
-                {FirmwareObjType.Script, "Script"},
+                {FirmwareObjType.OBJ_TYPE_ZONE, "Zone"},
+                {FirmwareObjType.OBJ_TYPE_GROUP, "Group"},
+                {FirmwareObjType.OBJ_TYPE_SCENE, "Scene"},
+                {FirmwareObjType.OBJ_TYPE_LINK, "Link"},
+                {FirmwareObjType.OBJ_TYPE_ROOM, "Room"},
+                {FirmwareObjType.OBJ_TYPE_SCRIPT, "Script"},
             };
 
         /// <summary>

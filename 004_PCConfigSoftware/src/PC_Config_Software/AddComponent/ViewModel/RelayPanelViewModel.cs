@@ -433,12 +433,12 @@ namespace PC_Config_Software.AddComponent.ViewModel
                     if (column == 0)
                     {
                         // Right
-                        serialNumber = cards[innerLoop].DataObject.SerialAddress + (9 - outerLoop);
+                        serialNumber = (uint)(cards[innerLoop].DataObject.SerialAddress + (9 - outerLoop));
                     }
                     else
                     {
                         // Left
-                        serialNumber = cards[innerLoop].DataObject.SerialAddress + outerLoop;
+                        serialNumber = (uint)(cards[innerLoop].DataObject.SerialAddress + outerLoop);
                     }
 
                     this.AddRelay(cards[innerLoop], (byte)(i + 1), 1, serialNumber);

@@ -262,7 +262,7 @@ namespace PC_Config_Software.BinaryConverters.Channels
 						foreach (ChannelAssignmentModel channel in curRoom.ChannelAssignmentCollection)
 						{
 							// Ignore unassigned channels.
-							if (channel.TargetType == Constants.ChannelTargetTypeEnum.Unassigned)
+							if (channel.TargetType == Constants.ChannelTargetTypeEnum.NA)
 							{
 								continue;
 							}

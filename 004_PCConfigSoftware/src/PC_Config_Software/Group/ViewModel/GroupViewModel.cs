@@ -106,6 +106,10 @@ namespace PC_Config_Software.Group.ViewModel
         }
 
         public bool HasOtherAttributes(SystemDataModel systemData) => ZoneCollection.Any(z => systemData.HasOtherAttributes(z.Id));
+
+        /// <summary>True when the group's capability (from OutputCapability) holds more than intensity.</summary>
+        public bool HasOtherAttributes(OutputCapabilityViewModel capability) =>
+            (capability.GetBinaryAttributeFlags() & ~(uint)OutputCapabilityViewModel.BinaryAttributeFlags.Intensity) != 0;
     }
 
     /// <summary>The project's groups, kept in id order.</summary>

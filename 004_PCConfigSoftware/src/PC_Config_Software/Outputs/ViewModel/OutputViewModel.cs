@@ -1881,7 +1881,7 @@ namespace PC_Config_Software.Outputs.ViewModel
 							{
 								this.OutputCapability.ThresholdSupported = true;
 							}
-							else if (((AVIControllerModel)this.ParentDevice).Driver == AVIControllerModel.AviDriver.Legacy
+							else if (((AVIControllerModel)this.ParentDevice).Driver == AVIControllerModel.AviDriver.LutronQSE
 								     || ((AVIControllerModel)this.ParentDevice).Driver == AVIControllerModel.AviDriver.MechoSystemsMni
 								     || ((AVIControllerModel)this.ParentDevice).Driver == AVIControllerModel.AviDriver.SomfyConnectUAI)
 							{

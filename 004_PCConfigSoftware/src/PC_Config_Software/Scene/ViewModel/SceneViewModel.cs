@@ -44,7 +44,7 @@ namespace PC_Config_Software.Scene.ViewModel
 			{
 				ChannelAssignmentModel assignment = room.GetChannelAssignment(currChannelAttributeModel.ChannelNumber);
 
-				if (assignment.TargetType == Constants.ChannelTargetTypeEnum.Undefined ||
+				if (assignment.TargetType == Constants.ChannelTargetTypeEnum.NA ||
 					IsShadeCollection != assignment.ShadeChannel)
 				{
 					continue;
@@ -184,7 +184,7 @@ namespace PC_Config_Software.Scene.ViewModel
 				currChannel.ClearOverlapData();
 
 				//if the channel isn't included in the current scene collection, then it doesn't need to be validated
-				if (!currChannel.Include || currChannel.TargetType == Constants.ChannelTargetTypeEnum.Undefined)
+				if (!currChannel.Include || currChannel.TargetType == Constants.ChannelTargetTypeEnum.NA)
 				{
 					continue;
 				}

@@ -69,7 +69,14 @@ namespace PC_Config_Software.Utility
                     MutexRights.FullControl, AccessControlType.Allow);
             var securitySettings = new MutexSecurity();
             securitySettings.AddAccessRule(allowEveryoneRule);
-            mutex.SetAccessControl(securitySettings);
+            try
+            {
+                mutex.SetAccessControl(securitySettings);
+            }
+            catch (PlatformNotSupportedException)
+            {
+                // Mono keeps no access rules on a mutex; the mutex itself still works.
+            }
         }
 
         public class SingleGlobalInstanceException : Exception

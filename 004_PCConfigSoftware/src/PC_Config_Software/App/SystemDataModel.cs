@@ -234,11 +234,30 @@ namespace PC_Config_Software.App
                     model = new HardwareModels.BusModel();
                     loaded = model.LoadFromXml(xmlNode, this);
                     break;
+                case AVI.AVIControllerModel.XmlNodeName:
+                    model = new AVI.AVIControllerModel();
+                    loaded = model.LoadFromXml(xmlNode, this);
+                    break;
+                case ButtonStation.ViewModel.ButtonStationViewModel.XmlNodeName:
+                    model = new ButtonStation.ViewModel.ButtonStationViewModel();
+                    loaded = model.LoadFromXml(xmlNode, this);
+                    break;
+                case BACNet.ViewModel.BACnetClientDeviceViewModel.XmlNodeName:
+                    model = new BACNet.ViewModel.BACnetClientDeviceViewModel();
+                    loaded = model.LoadFromXml(xmlNode, this);
+                    break;
                 default:
                     return true;
             }
 
-            var node = model is FrescoModel f ? new HardwareNode(f) : new HardwareNode((HardwareModels.BusModel)model);
+            HardwareNode node;
+            switch (model)
+            {
+                case FrescoModel f: node = new HardwareNode(f); break;
+                case HardwareModels.BusModel bus: node = new HardwareNode(bus); break;
+                case BACNet.ViewModel.BACnetClientDeviceViewModel device: node = new HardwareNode(device); break;
+                default: node = new HardwareNode((HardwareModels.ControllerModel)model); break;
+            }
             (parent == null ? HardwareNodes.Nodes : parent.Nodes).Add(node);
 
             foreach (XmlNode child in xmlNode.ChildNodes)

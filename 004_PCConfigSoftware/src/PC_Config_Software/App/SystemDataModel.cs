@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using System.Xml;
 using FrescoService.FirmwareInfo;
 using PC_Config_Software.Area;
+using PC_Config_Software.BACNet.ViewModel;
 using PC_Config_Software.BinaryConverters.Fresco;
 using PC_Config_Software.BinaryConverters.Group;
 using PC_Config_Software.Frescos;
@@ -20,6 +21,8 @@ using PC_Config_Software.Outputs;
 using PC_Config_Software.Outputs.ViewModel;
 using PC_Config_Software.Project.ViewModel;
 using PC_Config_Software.Room;
+using PC_Config_Software.Schedule.ViewModel;
+using PC_Config_Software.Scripts.ViewModel;
 using PC_Config_Software.Utility;
 using PC_Config_Software.ViewModel;
 using PC_Config_Software.Zone;
@@ -54,6 +57,9 @@ namespace PC_Config_Software.App
             AreaNodes = areaNodes;
             HardwareNodes = new HardwareNodeCollection(hardwareNodes, this);
             HardwareNodes.PropertyChanged += Forward;
+            Schedules = new SchedulesViewModel(this);
+            ScriptVM = new ScriptsViewModel(this);
+            BACNet = new BACNetCollectionViewModel(this);
             Areas.PropertyChanged += Forward;
             Zones.PropertyChanged += Forward;
             Groups.PropertyChanged += Forward;
@@ -71,6 +77,12 @@ namespace PC_Config_Software.App
         public InputCollection Inputs { get; } = new InputCollection();
         public OutputCollection Outputs { get; } = new OutputCollection();
         public ADR.AdrEditorViewModel AdrEditorViewModel { get; } = new ADR.AdrEditorViewModel();
+        public SchedulesViewModel Schedules { get; }
+        public ScriptsViewModel ScriptVM { get; }
+        public BACNetCollectionViewModel BACNet { get; }
+
+        /// <summary>The script controllers of the project (ScriptVM.Scripts).</summary>
+        public IEnumerable<ScriptControllerViewModel> ScriptCollection => ScriptVM.Scripts;
 
         public ProjectViewModel Project
         {
@@ -103,6 +115,9 @@ namespace PC_Config_Software.App
             Groups.Clear();
             Inputs.Clear();
             Outputs.Clear();
+            Schedules.Clear();
+            ScriptVM.Clear();
+            BACNet.Collection.Clear();
             SchNames.Clear();
             UndefinedDataInNames = null;
             IsMergeData = false;
@@ -132,6 +147,10 @@ namespace PC_Config_Software.App
                 writer.WriteStartElement(GroupsXmlNodeName);
                 foreach (var group in Groups.Collection) group.SaveToXml(writer);
                 writer.WriteEndElement();
+
+                Schedules.SaveToXml(writer);
+                ScriptVM.SaveToXml(writer);
+                BACNet.SaveToXml(writer);
 
                 writer.WriteEndElement();
                 writer.WriteEndDocument();
@@ -210,6 +229,15 @@ namespace PC_Config_Software.App
                             AddGroup(group, false);
                         }
                         break;
+                    case SchedulesViewModel.XmlNodeName:
+                        Schedules.LoadFromXml(child);
+                        break;
+                    case ScriptsViewModel.XmlNodeName:
+                        result &= ScriptVM.LoadFromXml(child);
+                        break;
+                    case BACNetCollectionViewModel.XmlNodeName:
+                        result &= BACNet.LoadFromXml(child);
+                        break;
                 }
             }
 
@@ -242,8 +270,8 @@ namespace PC_Config_Software.App
                     model = new ButtonStation.ViewModel.ButtonStationViewModel();
                     loaded = model.LoadFromXml(xmlNode, this);
                     break;
-                case BACNet.ViewModel.BACnetClientDeviceViewModel.XmlNodeName:
-                    model = new BACNet.ViewModel.BACnetClientDeviceViewModel();
+                case BACnetClientDeviceViewModel.XmlNodeName:
+                    model = new BACnetClientDeviceViewModel();
                     loaded = model.LoadFromXml(xmlNode, this);
                     break;
                 default:
@@ -255,7 +283,7 @@ namespace PC_Config_Software.App
             {
                 case FrescoModel f: node = new HardwareNode(f); break;
                 case HardwareModels.BusModel bus: node = new HardwareNode(bus); break;
-                case BACNet.ViewModel.BACnetClientDeviceViewModel device: node = new HardwareNode(device); break;
+                case BACnetClientDeviceViewModel device: node = new HardwareNode(device); break;
                 default: node = new HardwareNode((HardwareModels.ControllerModel)model); break;
             }
             (parent == null ? HardwareNodes.Nodes : parent.Nodes).Add(node);

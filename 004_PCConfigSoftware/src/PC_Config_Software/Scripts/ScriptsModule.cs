@@ -36,6 +36,20 @@ namespace PC_Config_Software.Scripts
         }
 
         /// <summary>
+        /// Writes a step and, inside it, its children. A step's SaveToXml leaves its element open
+        /// for them; a comment is an XML comment only, and the Add and NewStep placeholders are
+        /// never written.
+        /// </summary>
+        public static void SaveScriptNode(System.Xml.XmlWriter writer, TreeViewItemViewModel node)
+        {
+            if (node.DataType == TreeViewItemViewModel.TaskItemType.Add || node.DataType == TreeViewItemViewModel.TaskItemType.NewStep) return;
+            node.SaveToXml(writer);
+            if (node.DataType == TreeViewItemViewModel.TaskItemType.Comment) return;
+            foreach (var child in node.Children) SaveScriptNode(writer, child);
+            writer.WriteEndElement();
+        }
+
+        /// <summary>
         /// Removes the node from its parent. Afterwards, if at least two children remain and the
         /// last two are an Exit followed by an Add, the trailing Add is removed as well.
         /// </summary>

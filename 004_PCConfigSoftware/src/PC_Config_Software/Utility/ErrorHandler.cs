@@ -57,7 +57,7 @@ namespace PC_Config_Software.Utility
         /// Information and any unlisted TraceEventType, such as Start or Stop, are logged at Info
         /// level. The pop-up title comes from the ErrorTypes description.
         /// </summary>
-        public static void ErrorMessage(string message, ErrorTypes errorType, string methodWithError,
+        public static void ErrorMessage(string message, ErrorTypes errorType, string methodWithError = null,
             Exception e = null, TraceEventType eventType = TraceEventType.Error)
         {
             // Log

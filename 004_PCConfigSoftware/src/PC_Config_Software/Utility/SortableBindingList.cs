@@ -19,6 +19,9 @@ namespace PC_Config_Software.Utility
         {
         }
 
+        /// <summary>True while a sort reorders the items (their moves raise no list events then).</summary>
+        public bool IsSorting { get; private set; }
+
         protected override bool SupportsSortingCore => true;
         protected override bool IsSortedCore => isSorted;
         protected override PropertyDescriptor SortPropertyCore => sortProperty;
@@ -37,10 +40,12 @@ namespace PC_Config_Software.Utility
                 : Items.OrderByDescending(i => property.GetValue(i)).ToList();
 
             var raise = RaiseListChangedEvents;
+            IsSorting = true;
             RaiseListChangedEvents = false;
             Items.Clear();
             foreach (var item in sorted) Items.Add(item);
             RaiseListChangedEvents = raise;
+            IsSorting = false;
 
             sortProperty = property;
             sortDirection = direction;

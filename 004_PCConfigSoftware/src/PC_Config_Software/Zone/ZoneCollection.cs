@@ -23,7 +23,8 @@ namespace PC_Config_Software.Zone
 
         public ICollectionView CollectionView
         {
-            get { return collectionViewSource; }
+            // Made on first read (WPF bindings only), so the collection also works where WPF cannot load.
+            get { return collectionViewSource ?? (collectionViewSource = new CollectionViewSource { Source = Collection }.View); }
             set
             {
                 if (Equals(collectionViewSource, value))
@@ -46,8 +47,6 @@ namespace PC_Config_Software.Zone
             // Every collection starts with the Unassigned zone at the largest valid id; outputs
             // cleared of a zone point to this id.
             InternalAddZone(new ZoneModel(Constants.ZoneNotSet, "Unassigned"));
-            CollectionViewSource collectionViewSource = new CollectionViewSource { Source = Collection };
-            CollectionView = collectionViewSource.View;
         }
 
         public static String GetNewName(UInt32 zoneId)
@@ -544,7 +543,7 @@ namespace PC_Config_Software.Zone
             }
 
             // Search sub nodes          
-            foreach (var hardwareInsideNode in node.Nodes)
+            foreach (HardwareTree.HardwareNode hardwareInsideNode in node.Nodes)
             {
                 RecursiveRemoveInputsAndOutputForAZone(hardwareInsideNode, zoneId, systemData);
             }
@@ -616,7 +615,7 @@ namespace PC_Config_Software.Zone
             }
 
             // Search sub nodes          
-            foreach (var hardwareInsideNode in node.Nodes)
+            foreach (HardwareTree.HardwareNode hardwareInsideNode in node.Nodes)
             {
                 RecursiveChangeInputsAndOutputForAZone(hardwareInsideNode, originalZoneId, newZoneId, systemData);
             }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Core;
-using Core.Extensions.ViewModels;
 using GalaSoft.MvvmLight;
 using PC_Config_Software.App;
 using PC_Config_Software.BACNet.Model;

@@ -216,7 +216,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioInputs
                             var groupGuid = systemData.Groups.GetGroup(inputIdentity.ControlId);
                             if(groupGuid == null)
                             {
-                                var newGroup = new Group.ViewModel.GroupViewModel(inputIdentity.ControlId, $"Group {inputIdentity.ControlId.ToString()}");
+                                var newGroup = new PC_Config_Software.Group.ViewModel.GroupViewModel(inputIdentity.ControlId, $"Group {inputIdentity.ControlId.ToString()}");
                                 systemData.AddGroup(newGroup, true);
                             }
                         }

@@ -75,7 +75,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
                         // Records with a zero id, an Unfilled type or a zero CRC are treated as
                         // empty slots and skipped without a CRC check.
                         if (dalriRioFirmwareDev.InputOutputId == 0 ||
-                            dalriRioFirmwareDev.OutputType == FrescoFileUtilities.FirmwareOutputType.Unfilled ||
+                            dalriRioFirmwareDev.OutputType == FrescoFileUtilities.FirmwareOutputType.Invalid ||
                             dalriRioFirmwareDev.CRC16 == 0)
                         {
                             continue;
@@ -200,11 +200,11 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
                     if (clusterControllerNode.NodeType == Constants.HardwareNodeType.ZENROTROController)
                     {
                         //Get the dalriRio device nodes
-                        foreach (var device in clusterControllerNode.Nodes)
+                        foreach (HardwareNode device in clusterControllerNode.Nodes)
                         {
                             if (device.NodeType == Constants.HardwareNodeType.Bus && device.DataObject.Bus == Constants.BusTypes.dalriRio)
                             {
-                                foreach (var dalriRioDevice in device.Nodes)
+                                foreach (HardwareNode dalriRioDevice in device.Nodes)
                                 {
                                     if (dalriRioDevice.NodeType == Constants.HardwareNodeType.DalriRioDevice)
                                     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using NLog;
 using PC_Config_Software.App;
@@ -177,7 +178,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
 						        if (theNode != null)
 						        {
 							        //Get the list of outputs for the device, and find the output on the device
-							        IList<OutputViewModel> outputs = systemData.Outputs.GetOutputs(theNode.DataObject);
+							        IList<OutputViewModel> outputs = systemData.Outputs.GetOutputs(theNode.DataObject).ToList();
 							        foreach (OutputViewModel output in outputs)
 							        {
 								        if (output.Index == index)
@@ -337,7 +338,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
 
             //extract the device's outputs
             FirmwareDalriRioOutputStruct testStruct = new FirmwareDalriRioOutputStruct();
-            IList<OutputViewModel> outputs = systemData.Outputs.GetOutputs(node.DataObject);
+            IList<OutputViewModel> outputs = systemData.Outputs.GetOutputs(node.DataObject).ToList();
             foreach (OutputViewModel output in outputs)
             {
                 //Build up the new binary structure

@@ -164,7 +164,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
                         // These checks come before the CRC check, so unused slots never raise CRC
                         // errors.
                         if (dalriRioOutput.InputOutputId == 0 || 
-                            dalriRioOutput.OutputType == FirmwareOutputType.None ||
+                            dalriRioOutput.OutputType == FirmwareOutputType.Invalid ||
                             dalriRioOutput.CRC16 == 0)
                         {
                             // Empty record, or device is not wired

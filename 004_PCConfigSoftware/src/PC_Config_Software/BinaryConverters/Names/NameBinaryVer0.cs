@@ -235,7 +235,7 @@ namespace PC_Config_Software.BinaryConverters.Names
                                     // take the parent device's name too, so the whole assembly
                                     // shows one name.
                                     if (node2.DataObject.LibraryKey != "526") continue;
-                                    foreach (var childNodes in node2.Nodes)
+                                    foreach (HardwareNode childNodes in node2.Nodes)
                                     {
                                         if (childNodes.DataObject.LibraryKey == "526")
                                         {
@@ -355,12 +355,12 @@ namespace PC_Config_Software.BinaryConverters.Names
                 using (var bw = new System.IO.BinaryWriter(System.IO.File.Open(binarypath, System.IO.FileMode.Create)))
                 {
                     bw.Write(ConverterVersion);
-                    foreach (var branch in controllerNode.Nodes)
+                    foreach (HardwareNode branch in controllerNode.Nodes)
                     {
                         // Only bus branches hold devices. Other child node types under the
                         // controller are skipped.
                         if (branch.NodeType != HardwareNodeType.Bus) continue;
-                        foreach (var device in branch.Nodes)
+                        foreach (HardwareNode device in branch.Nodes)
                         {
                             switch (device.NodeType)
                             {
@@ -375,7 +375,7 @@ namespace PC_Config_Software.BinaryConverters.Names
                                     {
                                         // Panel devices own further device nodes, and each of
                                         // those gets its own records.
-                                        foreach (var node in device.Nodes)
+                                        foreach (HardwareNode node in device.Nodes)
                                         {
                                             if (WriteDalriRioAndDmxNames(bw, node, systemData)) rowsSaved++;
                                         }
@@ -661,7 +661,7 @@ namespace PC_Config_Software.BinaryConverters.Names
             {
                 // Only ZENROTRO controllers on the same network as the project node are included.
                 if (node.NodeType != HardwareNodeType.ZENROTROController || projectNode.DataObject.NetworkId != node.DataObject.NetworkId) continue;
-                foreach (var subNode in node.Nodes)
+                foreach (HardwareNode subNode in node.Nodes)
                 {
                     if (subNode.NodeType != HardwareNodeType.AVIController && subNode.NodeType != HardwareNodeType.Button_Station) continue;
                     {

@@ -142,7 +142,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
             {
                 // Create directories if they do not exist
                 Directory.CreateDirectory(path);
-                foreach (var area in systemData.Areas)
+                foreach (var area in systemData.Areas.Collection)
                 {
                     Directory.CreateDirectory(Path.Combine(path, area.Id.ToString()));
                     Directory.CreateDirectory(Path.Combine(path, area.Id.ToString(), "Schedule"));

@@ -48,7 +48,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                 var dup = false;
                 // Create directories if they do not exist
                 Directory.CreateDirectory(path);
-                foreach (var area in systemData.Areas)
+                foreach (var area in systemData.Areas.Collection)
                 {
                     Directory.CreateDirectory(Path.Combine(path, area.Id.ToString()));
                     Directory.CreateDirectory(Path.Combine(path, area.Id.ToString(), "Schedule"));
@@ -61,7 +61,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                             dup = false;
                             foreach (var date in dateList)
                             {
-                                if (day.AssignmentType == date.SpecialDayRecurrence &&
+                                if ((schedule_type_t)day.AssignmentType == date.SpecialDayRecurrence &&
                                     day.Schedule.ScheduleID == date.SpecialDayEventlistID &&
                                     day.AssignmentName == date.SpecialDayName && 
                                     day.RecurrenceID == date.SpecialDayRecurrenceID)
@@ -83,7 +83,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                             }
                             if (!dup)
                             {
-                                var day2 = new SpecialDAY(day.AssignmentName, new List<string> { day.DayText }, day.AssignmentType, "",
+                                var day2 = new SpecialDAY(day.AssignmentName, new List<string> { day.DayText }, (schedule_type_t)day.AssignmentType, "",
                                     day.Schedule.ScheduleID, day.RecurrenceID);
                                 dateList.Add(day2);
                             }

@@ -153,6 +153,12 @@ namespace PC_Config_Software.Inputs.ViewModel
             get { return parentDevice.Name; }
         }
 
+        /// <summary>The input's own name and its device's, for messages and event descriptions.</summary>
+        public string NameAndDevice => Name + " (" + DeviceName + ")";
+
+        /// <summary>The input's id in controller files and schedule events: network, controller, device and index packed (FrescoFileUtilities.EncodeFrescoId).</summary>
+        public uint EvrimexEncodedId => FrescoFileUtilities.EncodeFrescoId(parentDevice.NetworkId, parentDevice.ControllerId, parentDevice.DeviceId, (ushort)InputIndex);
+
         public string DefaultNamePreamble
         {
             get { return defaultNamePreamble; }
@@ -472,6 +478,12 @@ namespace PC_Config_Software.Inputs.ViewModel
                     NotifyPropertyChanged("DimWarn");
                 }
             }
+        }
+        /// <summary>How the timeout warns: DimWarn under the name the controller files use.</summary>
+        public WarningType WarningType
+        {
+            get { return DimWarn ? WarningType.Dim : WarningType.Blink; }
+            set { DimWarn = value == WarningType.Dim; }
         }
         public FrescoFileUtilities.FirmwareControlType2 ControlType
         {

@@ -1,4 +1,4 @@
-using Evrimex.Utils;
+using Fresco.Utils;
 using PC_Config_Software.Schedule.Model;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -164,6 +164,9 @@ namespace PC_Config_Software.Schedule.ViewModel
             }
         }
 
+        /// <summary>The master controller's location, which the sunrise and sunset times follow.</summary>
+        public string GeographicLocation => Master?.GeographicLocation;
+
         public InputCollection Inputs
         {
             get

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Xml;
 using PC_Config_Software.Scripts.Model;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.Messages;
 
 #endregion
 

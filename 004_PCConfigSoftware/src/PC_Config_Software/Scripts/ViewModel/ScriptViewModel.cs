@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Xml;
 using PC_Config_Software.Scripts.Model;
-using PC_Config_Software.Scripts.Utility;
 using PC_Config_Software.Utility;
 using Core;
 

@@ -20,7 +20,7 @@ namespace PC_Config_Software.Scripts.ViewModel
 
         public enum TaskItemType
         {
-            NotSet, Task, Sequence, Condition, ConditionTrue, ConditionFalse, Loop, Exit, Node, OnEnd, Signal, Step, Add, Comment, NewStep, Script, Wait
+            NotSet, Task, Sequence, Condition, ConditionTrue, ConditionFalse, Loop, Exit, Node, OnEnd, Signal, Step, Add, Comment, NewStep, Script, Wait, Set, Get, Controller
         }
 
         /// <summary>Raised (as a property name) when an edit makes the scripts need saving.</summary>
@@ -169,6 +169,17 @@ namespace PC_Config_Software.Scripts.ViewModel
         /// </summary>
         public abstract TreeViewItemViewModel DeepCopy();
 
+        /// <summary>The script controller this node belongs to: the nearest of itself and its ancestors that is one.</summary>
+        public ScriptControllerViewModel Controller
+        {
+            get
+            {
+                for (var node = this; node != null; node = node.Parent)
+                    if (node is ScriptControllerViewModel controller) return controller;
+                return null;
+            }
+        }
+
         protected void OnPropertyChanged(string propertyName) => RaisePropertyChanged(propertyName);
 
         /// <summary>False when the node's settings are incomplete or contradictory.</summary>
@@ -194,7 +205,12 @@ namespace PC_Config_Software.Scripts.ViewModel
         /// <summary>Reads a child node of the XML element into a new child of this node; false when its kind is unknown or fails to load.</summary>
         protected bool LoadChildNode(XmlNode xmlNode)
         {
-            var ctor = ChildTypes.Value[xmlNode.Name].FirstOrDefault();
+            // A comment step is saved as an XML comment; the marker comment that keeps a step's
+            // element from being empty is no step.
+            var name = xmlNode.NodeType != XmlNodeType.Comment ? xmlNode.Name
+                : xmlNode.Value == "!@#$%&*()_DO NOT DELETE" ? null : CommentViewModel.XmlNodeName;
+            if (name == null) return true;
+            var ctor = ChildTypes.Value[name].FirstOrDefault();
             if (ctor == null) return false;
             var child = (TreeViewItemViewModel)ctor.Invoke(new object[] { this });
             var loaded = child.LoadFromXml(xmlNode);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 using System.Xml;
 using PC_Config_Software.Scripts.Model;
-using PC_Config_Software.Scripts.Utility;
 using PC_Config_Software.Utility;
 using System.Linq;
 using System.Collections.ObjectModel;

@@ -1,0 +1,20 @@
+namespace PC_Config_Software.Scripts.Model
+{
+    /// <summary>
+    /// Has no settings of its own, so a memberwise clone is a full copy.
+    /// </summary>
+    public class ExitModel : SubTaskModel
+    {
+        public ExitModel()
+            : base()
+        {
+
+        }
+
+        public override SubTaskModel DeepCopy()
+        {
+            var retval = (ExitModel)this.MemberwiseClone();
+            return retval;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace PC_Config_Software.Scripts.Model
+{
+    /// <summary>
+    /// Has no settings of its own, so a memberwise clone is a full copy.
+    /// </summary>
+    public class FalseModel : SubTaskModel
+    {
+        public FalseModel()
+            : base()
+        {
+
+        }
+
+        public override SubTaskModel DeepCopy()
+        {
+            var retval = (FalseModel)this.MemberwiseClone();
+            return retval;
+        }
+    }
+}

@@ -18,11 +18,6 @@ namespace PC_Config_Software.Inputs
         {
             Collection = new SortedTrulyObservableCollection<InputViewModel>();
             Collection.CollectionChanged += Inputs_CollectionChanged;
-
-            var viewSource = new CollectionViewSource { Source = Collection };
-
-            DisplayableInputView = viewSource.View;
-            DisplayableInputView.Filter = new Predicate<object>(DisplayableInputsFilter);
         }
 
         #endregion ---------------Constructor---------------
@@ -39,7 +34,17 @@ namespace PC_Config_Software.Inputs
 
         public ICollectionView DisplayableInputView
         {
-            get { return displayableInputView; }
+            // Made on first read, so the collection also works where WPF cannot load.
+            get
+            {
+                if (displayableInputView == null)
+                {
+                    var viewSource = new CollectionViewSource { Source = Collection };
+                    DisplayableInputView = viewSource.View;
+                    DisplayableInputView.Filter = new Predicate<object>(DisplayableInputsFilter);
+                }
+                return displayableInputView;
+            }
             private set
             {
                 if (object.Equals(displayableInputView, value))

@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security;
+using System.Text;
+using System.Windows.Forms;
+using Core.Security;
+using Ionic.Zip;
+using LanguageExt;
+using PC_Config_Software.App;
+using PC_Config_Software.Project.ViewModel;
+using PC_Config_Software.Utility;
+using Xunit;
+using static LanguageExt.Prelude;
+
+namespace Tests.PCConfig
+{
+	/// <summary>
+	/// The project file steps under File > New, Save and Open, as MainDocumentClass takes them
+	/// (DoNewAction, DoSaveAction, OpenProjectArchive), without the window.
+	/// </summary>
+	[Collection("SecurityModule")]
+	public class ProjectFileTests : IDisposable
+	{
+		private readonly string _folder = Path.Combine(Path.GetTempPath(), "pcconfig-" + Guid.NewGuid());
+
+		public ProjectFileTests()
+		{
+			Directory.CreateDirectory(_folder);
+			SecurityModule.KeyFilePath = Path.Combine(_folder, "Passphrases.key");
+		}
+
+		public void Dispose() => Directory.Delete(_folder, true);
+
+		private static SecureString Secure(string text)
+		{
+			var secure = new SecureString();
+			foreach (var c in text) secure.AppendChar(c);
+			return secure;
+		}
+
+		/// <summary>DoNewAction: cleared data and the tree's Add placeholders; then ProjectEditor names it.</summary>
+		private static SystemDataModel NewProject(bool encrypted)
+		{
+			var data = new SystemDataModel(new TreeView().Nodes, new TreeView().Nodes);
+			data.ClearAllData();
+			data.HardwareNodes.UpdateAddNodes();
+			data.Project.Name = "Lobby";
+			data.Project.IsEncrypted = encrypted;
+			return data;
+		}
+
+		private static string Xml(SystemDataModel data)
+		{
+			using (var stream = new MemoryStream())
+			{
+				data.SaveToStream(stream);
+				return Encoding.UTF8.GetString(stream.ToArray());
+			}
+		}
+
+		/// <summary>DoSaveAction: the XML stream into the one-entry archive.</summary>
+		private string Save(SystemDataModel data, Func<EncryptedString> passphrase)
+		{
+			var archive = Path.Combine(_folder, "Lobby.fcs");
+			using (var stream = new MemoryStream())
+			{
+				data.SaveToStream(stream);
+				stream.Position = 0;
+				FileManager.SaveDataToArchive(archive, stream, data.Project, passphrase);
+			}
+			return archive;
+		}
+
+		/// <summary>OpenProjectArchive: the id from the comment, then HardwareData.xml into a fresh model.</summary>
+		private static (bool, SystemDataModel) Open(string archive, Option<SecureString> password)
+		{
+			var (id, oldFormat) = FileManager.ZipArchiveDetails(archive);
+			Assert.False(oldFormat);
+			var data = new SystemDataModel(new TreeView().Nodes, new TreeView().Nodes);
+			var read = FileManager.ExtractHardwareDataToStream(archive, s => data.LoadFromStream(s, out _, id.IfNone(Guid.Empty)), password);
+			return (read, data);
+		}
+
+		[Fact]
+		public void NewProjectSavedAsFcsReadsBackEqual()
+		{
+			var project = NewProject(false);
+			Assert.Contains(project.HardwareNodes.Collection, n => n.NodeType == Constants.HardwareNodeType.AddMaster);
+
+			var (read, loaded) = Open(Save(project, () => throw new InvalidOperationException("no passphrase for a plain project")), None);
+
+			Assert.True(read);
+			Assert.Equal(project.Project.Id, loaded.Project.Id);
+			Assert.Equal("Lobby", loaded.Project.Name);
+			Assert.Equal(Xml(project), Xml(loaded));
+		}
+
+		[Fact]
+		public void EncryptedArchiveReadsOnlyWithItsPassphrase()
+		{
+			var project = NewProject(true);
+			var archive = Save(project, () => SecurityModule.ToEncryptedString(Secure("open sesame")));
+
+			// The two failures OpenProjectArchive's retry policy turns into a passphrase prompt.
+			var missing = Record.Exception(() => Open(archive, None));
+			Assert.True(missing is BadPasswordException || missing is ZipException z && z.Message.Contains("Missing password"), missing?.ToString());
+			Assert.Throws<BadPasswordException>(() => Open(archive, Some(Secure("wrong"))));
+
+			var (read, loaded) = Open(archive, Some(Secure("open sesame")));
+			Assert.True(read);
+			Assert.True(loaded.Project.IsEncrypted);
+			Assert.Equal(Xml(project), Xml(loaded));
+		}
+
+		[Fact]
+		public void RecentFilesKeepNewestFirstOnceEachAndOnlyExistingFiles()
+		{
+			var recent = new MRUFileViewModel();
+			recent.RemoveAll();
+			var files = Enumerable.Range(0, 3).Select(i => Path.Combine(_folder, $"p{i}.fcs")).ToArray();
+			foreach (var f in files) File.WriteAllText(f, "");
+
+			foreach (var f in files) recent.Add(f);
+			recent.Add(files[0]);
+			recent.Add(Path.Combine(_folder, "gone.fcs"));
+			Assert.Equal(new[] { files[0], files[2], files[1] }, recent.Collection);
+
+			// A listed file that no longer exists leaves the list when it is added again.
+			File.Delete(files[2]);
+			recent.Add(files[2]);
+			Assert.Equal(new[] { files[0], files[1] }, recent.Collection);
+			recent.RemoveAll();
+		}
+	}
+}

@@ -334,6 +334,7 @@ namespace PC_Config_Software.App
 
             var system = Path.Combine(directory, "System") + Path.DirectorySeparatorChar;
             GroupBinaryIO.ReadBinary(system, this);
+            BinaryConverters.Schedules.SchedulesBinaryIO.ReadBinary(system, this);
 
             HardwareNodes.UpdateAddNodes();
             return true;

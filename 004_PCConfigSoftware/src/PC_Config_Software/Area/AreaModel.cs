@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Xml;
 using PC_Config_Software.OrgTree;
 using PC_Config_Software.Room;
@@ -307,6 +308,8 @@ namespace PC_Config_Software.Area
             {
                 var room = new RoomModel();
                 room.LoadFromXml(roomIterator);
+                // A saved room replaces the one of its id the constructor made (room 0).
+                RoomCollection.Remove(RoomCollection.FirstOrDefault(r => r.Id == room.Id));
                 RoomCollection.Add(room);
             }
             return true;

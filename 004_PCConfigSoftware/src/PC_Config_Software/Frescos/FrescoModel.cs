@@ -1581,11 +1581,10 @@ namespace PC_Config_Software.Frescos
                     Climate = Convert.ToBoolean(xmlNode.Attributes["climate"].Value);
                 }
 
-                // The mere presence of the attribute sets this flag, and its value is not read.
                 // When the attribute is absent, the current value is kept.
                 if (xmlNode.Attributes["EthernetCapable"] != null)
                 {
-                    EthernetCapable = true;
+                    EthernetCapable = Convert.ToBoolean(xmlNode.Attributes["EthernetCapable"].Value);
                 }
 
                 if (xmlNode.Attributes["DisplayLightButton"] != null)

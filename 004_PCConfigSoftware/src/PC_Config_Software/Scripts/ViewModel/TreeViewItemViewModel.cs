@@ -1,8 +1,8 @@
 using GalaSoft.MvvmLight;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Reflection;
 using System.Xml;
 
 namespace PC_Config_Software.Scripts.ViewModel
@@ -191,16 +191,21 @@ namespace PC_Config_Software.Scripts.ViewModel
         {
         }
 
-        /// <summary>
-        /// Node types by their XML element name (their public const XmlNodeName), each made with its
-        /// (TreeViewItemViewModel parent) constructor.
-        /// </summary>
-        private static readonly Lazy<ILookup<string, ConstructorInfo>> ChildTypes = new Lazy<ILookup<string, ConstructorInfo>>(() =>
-            typeof(TreeViewItemViewModel).Assembly.GetTypes()
-                .Where(t => !t.IsAbstract && typeof(TreeViewItemViewModel).IsAssignableFrom(t))
-                .Select(t => (Field: t.GetField("XmlNodeName", BindingFlags.Public | BindingFlags.Static), Ctor: t.GetConstructor(new[] { typeof(TreeViewItemViewModel) })))
-                .Where(x => x.Field != null && x.Field.IsLiteral && x.Ctor != null)
-                .ToLookup(x => (string)x.Field.GetRawConstantValue(), x => x.Ctor));
+        /// <summary>The steps a script file holds, by their XML element name, each made under its parent.</summary>
+        private static readonly Dictionary<string, Func<TreeViewItemViewModel, TreeViewItemViewModel>> ChildTypes = new Dictionary<string, Func<TreeViewItemViewModel, TreeViewItemViewModel>>
+        {
+            [ScriptViewModel.XmlNodeName] = parent => new ScriptViewModel(parent),
+            [CommentViewModel.XmlNodeName] = parent => new CommentViewModel(parent),
+            [ConditionViewModel.XmlNodeName] = parent => new ConditionViewModel(parent),
+            [TrueViewModel.XmlNodeName] = parent => new TrueViewModel(parent),
+            [FalseViewModel.XmlNodeName] = parent => new FalseViewModel(parent),
+            [SetViewModel.XmlNodeName] = parent => new SetViewModel(parent),
+            [GetViewModel.XmlNodeName] = parent => new GetViewModel(parent),
+            [WaitViewModel.XmlNodeName] = parent => new WaitViewModel(parent),
+            [LoopViewModel.XmlNodeName] = parent => new LoopViewModel(parent),
+            [ExitViewModel.XmlNodeName] = parent => new ExitViewModel(parent),
+            [OnEndViewModel.XmlNodeName] = parent => new OnEndViewModel(parent),
+        };
 
         /// <summary>Reads a child node of the XML element into a new child of this node; false when its kind is unknown or fails to load.</summary>
         protected bool LoadChildNode(XmlNode xmlNode)
@@ -210,9 +215,8 @@ namespace PC_Config_Software.Scripts.ViewModel
             var name = xmlNode.NodeType != XmlNodeType.Comment ? xmlNode.Name
                 : xmlNode.Value == "!@#$%&*()_DO NOT DELETE" ? null : CommentViewModel.XmlNodeName;
             if (name == null) return true;
-            var ctor = ChildTypes.Value[name].FirstOrDefault();
-            if (ctor == null) return false;
-            var child = (TreeViewItemViewModel)ctor.Invoke(new object[] { this });
+            if (!ChildTypes.TryGetValue(name, out var create)) return false;
+            var child = create(this);
             var loaded = child.LoadFromXml(xmlNode);
             Children.Add(child);
             return loaded;

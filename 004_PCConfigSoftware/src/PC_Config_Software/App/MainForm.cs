@@ -127,6 +127,7 @@ namespace PC_Config_Software.App
                 control.Dock = DockStyle.Fill;
                 pages[page] = control;
                 pagePanel.Controls.Add(control);
+                if (page == SelectedPage.HardwareTab) hardwareSplit.SplitterDistance = (int)(pagePanel.ClientSize.Width * Settings.Default.HardwareTabSplitterDistance);
             }
             currentPage = page;
             foreach (var p in pages) p.Value.Visible = p.Key == page;
@@ -273,7 +274,8 @@ namespace PC_Config_Software.App
             projectEditor = new ProjectEditor();
             editorHeader = new Label { Dock = DockStyle.Top, Height = 40, BackColor = Color.Black, ForeColor = Color.White, Font = WinFormFonts.Header5BoldFont, TextAlign = ContentAlignment.MiddleLeft, Padding = new Padding(10, 0, 0, 0) };
             editorPanel = new Panel { Dock = DockStyle.Fill };
-            hardwareSplit = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 250 };
+            hardwareSplit = new SplitContainer { Dock = DockStyle.Fill };
+            hardwareSplit.SplitterMoved += (o, e) => Settings.Default.HardwareTabSplitterDistance = (double)hardwareSplit.SplitterDistance / hardwareSplit.Width;
             hardwareSplit.Panel1.Controls.Add(hardwareTree);
             hardwareSplit.Panel2.Controls.Add(editorPanel);
             hardwareSplit.Panel2.Controls.Add(editorHeader);

@@ -128,47 +128,9 @@ namespace PC_Config_Software.OrgTree
 						break;
 
 					case OrgTreeNodeType.AddRoom:
-					{
-						// Tree events stay off while the dialog is open and the tree is changed.
-						// They are turned back on for both outcomes.
-						orgTreePanel.DisableEvents = true;
-
-						// Only allow the user to add a room which isn't already in the Org Chart.
-						var allRoomIds = mainDocument.SystemData.Areas[0].RoomCollection.Select(x => x.Id);
-						var dialog = new SelectRoomView(
-							new SelectRoomViewModel(
-								FirmwareObjType.OBJ_TYPE_ROOM,
-								0u,
-								allRoomIds
-							)
-						).ShowDialog(y => y.Model, AppWindow.MainApp);
-
-						// A null result means the dialog was cancelled. Then both editors are
-						// hidden and the selection is cleared.
-						if (dialog != null)
-						{
-							var model = new Room.RoomModel(dialog.RoomId) {Name = dialog.RoomName};
-							mainDocument.SystemData.Areas[0].AddRoom(model);
-							mainDocument.Dirty = true;
-
-							// If no node is found for the new room, nothing is selected and no
-							// editor opens.
-							var roomNode = orgTreePanel.GetNode(model.Id);
-							if (roomNode != null)
-							{
-								orgTreePanel.SelectedNode = roomNode;
-								DisplayRoomEditor(roomNode);
-							}
-						}
-						else
-						{
-							ClearEditors(null);
-							orgTreePanel.SelectedNode = null;
-						}
-
-						orgTreePanel.DisableEvents = false;
+						// In a method of its own: Mono refuses a whole method that names the WPF room dialog.
+						AddRoom();
 						break;
-					}
 
 					case OrgTreeNodeType.Room:
 						DisplayRoomEditor(orgNode);
@@ -179,6 +141,48 @@ namespace PC_Config_Software.OrgTree
 						break;
 				}
 			}
+		}
+
+		private void AddRoom()
+		{
+			// Tree events stay off while the dialog is open and the tree is changed.
+			// They are turned back on for both outcomes.
+			orgTreePanel.DisableEvents = true;
+
+			// Only allow the user to add a room which isn't already in the Org Chart.
+			var allRoomIds = mainDocument.SystemData.Areas[0].RoomCollection.Select(x => x.Id);
+			var dialog = new SelectRoomView(
+				new SelectRoomViewModel(
+					FirmwareObjType.OBJ_TYPE_ROOM,
+					0u,
+					allRoomIds
+				)
+			).ShowDialog(y => y.Model, AppWindow.MainApp);
+
+			// A null result means the dialog was cancelled. Then both editors are
+			// hidden and the selection is cleared.
+			if (dialog != null)
+			{
+				var model = new Room.RoomModel(dialog.RoomId) {Name = dialog.RoomName};
+				mainDocument.SystemData.Areas[0].AddRoom(model);
+				mainDocument.Dirty = true;
+
+				// If no node is found for the new room, nothing is selected and no
+				// editor opens.
+				var roomNode = orgTreePanel.GetNode(model.Id);
+				if (roomNode != null)
+				{
+					orgTreePanel.SelectedNode = roomNode;
+					DisplayRoomEditor(roomNode);
+				}
+			}
+			else
+			{
+				ClearEditors(null);
+				orgTreePanel.SelectedNode = null;
+			}
+
+			orgTreePanel.DisableEvents = false;
 		}
 
 		/// <summary>

@@ -34,7 +34,6 @@ namespace PC_Config_Software.App
         /// <summary>Pages whose control comes with a later part of the program: the text shown in their place.</summary>
         static readonly Dictionary<SelectedPage, string> LaterPages = new Dictionary<SelectedPage, string>
         {
-            { SelectedPage.ZonesTab, "Zones: Zone/ZoneTreeView" },
             { SelectedPage.GroupTab, "Groups: Group/View/GroupEditorView (WPF; its ViewModelLocator comes with the hardware part)" },
             { SelectedPage.InputTab, "Inputs: Inputs/InputGridViewControl (hardware part)" },
             { SelectedPage.OutputTab, "Outputs: the outputs grid (hardware part)" },
@@ -66,6 +65,8 @@ namespace PC_Config_Software.App
             hardwareTree.Initialize(doc);
             hardwareTree.NodeClicked += (o, e) => SelectEditor((HardwareNode)e.Node);
             orgEditorControl.Initialize(doc);
+            zoneTreeView.Initialize(doc);
+            unassignedOutputList.MainDocument = doc;
             projectEditor.MainDocument = doc;
             doc.PropertyChanged += (o, e) => { if (e.PropertyName == "ArchiveFile") EnableMenus(); };
 
@@ -128,6 +129,9 @@ namespace PC_Config_Software.App
                 pages[page] = control;
                 pagePanel.Controls.Add(control);
                 if (page == SelectedPage.HardwareTab) hardwareSplit.SplitterDistance = (int)(pagePanel.ClientSize.Width * Settings.Default.HardwareTabSplitterDistance);
+                if (page == SelectedPage.ZonesTab) zoneSplit.SplitterDistance = pagePanel.ClientSize.Width / 2;
+                // Hidden first, so showing it raises VisibleChanged: the zone page builds its tree then.
+                control.Visible = false;
             }
             currentPage = page;
             foreach (var p in pages) p.Value.Visible = p.Key == page;
@@ -214,6 +218,8 @@ namespace PC_Config_Software.App
                     return hardwareSplit;
                 case SelectedPage.RoomsTab:
                     return orgEditorControl;
+                case SelectedPage.ZonesTab:
+                    return zoneSplit;
                 default:
                     return PageLabel(LaterPages[page] + " comes with a later part of the program.");
             }
@@ -263,6 +269,9 @@ namespace PC_Config_Software.App
         SplitContainer hardwareSplit;
         HardwareTree.HardwareTree hardwareTree;
         OrgTree.OrgEditorControl orgEditorControl;
+        SplitContainer zoneSplit;
+        Zone.ZoneTreeView zoneTreeView;
+        Zone.UnassignedOutputList unassignedOutputList;
         Label editorHeader;
         Panel editorPanel;
 
@@ -279,6 +288,11 @@ namespace PC_Config_Software.App
             hardwareSplit.Panel1.Controls.Add(hardwareTree);
             hardwareSplit.Panel2.Controls.Add(editorPanel);
             hardwareSplit.Panel2.Controls.Add(editorHeader);
+            zoneTreeView = new Zone.ZoneTreeView { Dock = DockStyle.Fill };
+            unassignedOutputList = new Zone.UnassignedOutputList { Dock = DockStyle.Fill };
+            zoneSplit = new SplitContainer { Dock = DockStyle.Fill };
+            zoneSplit.Panel1.Controls.Add(zoneTreeView);
+            zoneSplit.Panel2.Controls.Add(unassignedOutputList);
             pagePanel = new Panel { Dock = DockStyle.Fill };
 
             var file = new ToolStripMenuItem("&File");

@@ -399,7 +399,7 @@ namespace PC_Config_Software.App
         {
             Zones.RemoveZoneAssignments(zone.Id, this);
             Groups.RemoveZoneFromGroup(zone.Id);
-            Zones.Collection.Remove(zone);
+            Zones.InternalRemoveZone(zone);
             OnPropertyChanged(Constants.EventZonesUpdated);
         }
 

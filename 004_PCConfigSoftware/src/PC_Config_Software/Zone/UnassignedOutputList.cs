@@ -223,6 +223,9 @@ namespace PC_Config_Software.Zone {
             // dataGridView1
             // 
             dataGridView1.AllowDrop = true;
+            // The outputs have no parameterless constructor, so .NET shows no new-row line; Mono
+            // shows one, whose empty Output Type cell CellFormatting cannot read.
+            dataGridView1.AllowUserToAddRows = false;
             dataGridView1.AutoGenerateColumns = false;
             dataGridView1.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
             dataGridView1.BackgroundColor = System.Drawing.Color.FromArgb(133, 143, 154);

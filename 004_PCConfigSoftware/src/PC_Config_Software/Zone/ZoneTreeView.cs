@@ -29,14 +29,20 @@ namespace PC_Config_Software.Zone
         /// <summary>
         /// Created on first use and reused afterwards. Keyboard interop lets the WPF window get key
         /// input while shown modelessly from Windows Forms.
+        /// Made on first read, kept as an object and made by an instance method (a lambda's cached
+        /// delegate would be a static field): Mono refuses a class with a field of a WPF type, and
+        /// a method that names one, and the page must load where WPF does not.
         /// </summary>
-        private Lazy<NewZoneIdWindow> NewZoneIdWindow { get; } =
-            new Lazy<NewZoneIdWindow>(() =>
-            {
-                var w = new NewZoneIdWindow();
-                ElementHost.EnableModelessKeyboardInterop(w);
-                return w;
-            });
+        private object newZoneIdWindow;
+        private Lazy<NewZoneIdWindow> NewZoneIdWindow => (Lazy<NewZoneIdWindow>)(newZoneIdWindow ?? (newZoneIdWindow =
+            new Lazy<NewZoneIdWindow>(CreateNewZoneIdWindow)));
+
+        private NewZoneIdWindow CreateNewZoneIdWindow()
+        {
+            var w = new NewZoneIdWindow();
+            ElementHost.EnableModelessKeyboardInterop(w);
+            return w;
+        }
 
         public ZoneTreeView()
         {
@@ -396,7 +402,7 @@ namespace PC_Config_Software.Zone
                         var index = 0;
                         ZoneModel newZone = null;
                         TreeNode node = null;
-                        foreach (var num in Extensions.NextUShorts(s => !vm.ExistingZoneIds.Contains(s), 
+                        foreach (var num in Utility.Extensions.NextUShorts(s => !vm.ExistingZoneIds.Contains(s), 
                                                          vm.StartingZoneId, true, 1, 65535)
                                                          .Take((int)vm.NumberToCreate))
                         {

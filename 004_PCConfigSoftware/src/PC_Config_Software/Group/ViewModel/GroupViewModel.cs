@@ -159,6 +159,21 @@ namespace PC_Config_Software.Group.ViewModel
             }
         }
 
+        /// <summary>
+        /// The id a group number spinner moves to: from currentId on, in the direction it moved
+        /// from oldId (up when equal), the first id from 1 to 65534 that no group has; oldId when
+        /// there is none that way.
+        /// </summary>
+        public static uint ProposeNewGroupId(uint oldId, uint currentId, SystemDataModel systemData)
+        {
+            var step = currentId < oldId ? -1L : 1L;
+            for (long id = currentId; id >= 1 && id < ushort.MaxValue; id += step)
+            {
+                if (systemData.Groups.GetGroup((uint)id) == null) return (uint)id;
+            }
+            return oldId;
+        }
+
         /// <summary>Gives the group a new id and points the room channels at it.</summary>
         public bool ChangeGroupId(uint oldGroupId, uint newGroupId, SystemDataModel systemData)
         {

@@ -7,23 +7,11 @@ using Xunit;
 namespace Tests.Core
 {
 	[Collection("SecurityModule")]
-	public class SecurityModuleTests : IDisposable
+	public class SecurityModuleTests : TestFolder
 	{
-		private readonly string _folder = Path.Combine(Path.GetTempPath(), "security-" + Guid.NewGuid());
-
-		public SecurityModuleTests()
+		public SecurityModuleTests() : base("security")
 		{
-			Directory.CreateDirectory(_folder);
 			SecurityModule.KeyFilePath = Path.Combine(_folder, "Passphrases.key");
-		}
-
-		public void Dispose() => Directory.Delete(_folder, true);
-
-		private static SecureString Secure(string text)
-		{
-			var secure = new SecureString();
-			foreach (var c in text) secure.AppendChar(c);
-			return secure;
 		}
 
 		private PassphraseCache FilledCache()

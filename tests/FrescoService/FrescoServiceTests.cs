@@ -13,19 +13,13 @@ using FrescoService.Network;
 using FrescoService.Services;
 using FrescoService.Utility;
 using Xunit;
+using static Tests.TestFolder;
 
 namespace Tests.FrescoService
 {
 	[Collection("SecurityModule")]
 	public class FrescoServiceTests
 	{
-		private static SecureString Secure(string text)
-		{
-			var secure = new SecureString();
-			foreach (var c in text) secure.AppendChar(c);
-			return secure;
-		}
-
 		private static string TempFile(params string[] lines)
 		{
 			var path = Path.GetTempFileName();

@@ -20,23 +20,11 @@ namespace Tests.PCConfig
 	/// (DoNewAction, DoSaveAction, OpenProjectArchive), without the window.
 	/// </summary>
 	[Collection("SecurityModule")]
-	public class ProjectFileTests : IDisposable
+	public class ProjectFileTests : TestFolder
 	{
-		private readonly string _folder = Path.Combine(Path.GetTempPath(), "pcconfig-" + Guid.NewGuid());
-
-		public ProjectFileTests()
+		public ProjectFileTests() : base("pcconfig")
 		{
-			Directory.CreateDirectory(_folder);
 			SecurityModule.KeyFilePath = Path.Combine(_folder, "Passphrases.key");
-		}
-
-		public void Dispose() => Directory.Delete(_folder, true);
-
-		private static SecureString Secure(string text)
-		{
-			var secure = new SecureString();
-			foreach (var c in text) secure.AppendChar(c);
-			return secure;
 		}
 
 		/// <summary>DoNewAction: cleared data and the tree's Add placeholders; then ProjectEditor names it.</summary>

@@ -24,14 +24,11 @@ namespace Tests.Service
 	/// module's key file are static: these share a collection with the other tests that set them.
 	/// </summary>
 	[Collection("SecurityModule")]
-	public class StandInTests : IDisposable
+	public class StandInTests : TestFolder
 	{
 		private static readonly IpLink Loopback = new IpLink("lo", "127.0.0.1", "255.0.0.0");
-		private readonly string _folder = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid());
 
-		public StandInTests() => Directory.CreateDirectory(_folder);
-
-		public void Dispose() => Directory.Delete(_folder, true);
+		public StandInTests() : base("standin") { }
 
 		private static int FreePort(SocketType type)
 		{
@@ -69,13 +66,6 @@ namespace Tests.Service
 		{
 			var raw = new[] { (byte)(data.Length + 3), (byte)(address >> 8), (byte)address }.Concat(data).ToArray();
 			return "S1" + BitConverter.ToString(raw).Replace("-", "") + ((byte)~raw.Sum(b => b)).ToString("X2");
-		}
-
-		private static SecureString Secure(string text)
-		{
-			var secure = new SecureString();
-			foreach (var c in text) secure.AppendChar(c);
-			return secure;
 		}
 
 		[Fact]

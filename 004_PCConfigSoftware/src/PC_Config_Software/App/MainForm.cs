@@ -39,7 +39,6 @@ namespace PC_Config_Software.App
             { SelectedPage.OutputTab, "Outputs: the outputs grid (hardware part)" },
             { SelectedPage.DMXTab, "DMX: DMX/DMXSlotControl (hardware part)" },
             { SelectedPage.ScheduleTab, "Schedules: Fresco/Scheduler (schedules part)" },
-            { SelectedPage.ScriptTab, "Scripts: Scripts/ScriptEditorView (scripts part)" },
             { SelectedPage.MappingTab, "Mapping: the mapping view (hardware part)" },
             { SelectedPage.BACnetTab, "BACnet: BACNet/BACnetGridView (hardware part)" },
             { SelectedPage.ADRTab, "ADR: ADR/ADREditorView (hardware part)" },
@@ -220,6 +219,8 @@ namespace PC_Config_Software.App
                     return orgEditorControl;
                 case SelectedPage.ZonesTab:
                     return zoneSplit;
+                case SelectedPage.ScriptTab:
+                    return WpfHost.Available ? WpfHost.ScriptEditor(doc.SystemData.ScriptVM) : PageLabel("Scripts: Scripts/ScriptEditorView is WPF, which does not run here.");
                 default:
                     return PageLabel(LaterPages[page] + " comes with a later part of the program.");
             }

@@ -59,6 +59,7 @@ namespace PC_Config_Software.App
             HardwareNodes.PropertyChanged += Forward;
             Schedules = new SchedulesViewModel(this);
             ScriptVM = new ScriptsViewModel(this);
+            ScriptVM.PropertyChanged += (o, e) => { if (e.PropertyName == TreeViewItemViewModel.ScriptDataIsDirtyEvent) Forward(o, e); };
             BACNet = new BACNetCollectionViewModel(this);
             Areas.PropertyChanged += Forward;
             Zones.PropertyChanged += Forward;

@@ -46,6 +46,9 @@ namespace PC_Config_Software.App
             return new ElementHost { Dock = DockStyle.Top, Height = 48, Child = bar };
         }
 
+        /// <summary>The Scripts page: the script editor over the project's scripts.</summary>
+        public static Control ScriptEditor(Scripts.ViewModel.ScriptsViewModel scripts) => new ElementHost { Child = new Scripts.View.ScriptEditorView(scripts) };
+
         public static void Enable(Control toolbar, string key, bool enable)
         {
             var bar = (Toolstripbuttons)((ElementHost)toolbar).Child;

@@ -26,6 +26,7 @@ namespace PC_Config_Software.Scripts.View
 
         private void ScriptTreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
+            (DataContext as ScriptsViewModel)?.Select(e.NewValue as TreeViewItemViewModel);
             // Raised with null arguments, so handlers must rely on the sender (the TreeView) and
             // not on e.
             SelectedScriptItemChanged?.Invoke(sender, null);

@@ -56,7 +56,7 @@ namespace PC_Config_Software.Scripts.View
             if (DataContext == null)
                 return;
             if (((ScriptsViewModel) DataContext).CurrentScriptController.SelectedItem.GetType() !=
-                typeof(GetViewModel))
+                typeof(ConditionViewModel))
                 return;
             ((ConditionViewModel) ((ScriptsViewModel) DataContext).CurrentScriptController.SelectedItem)
                 .VerifyValueSetting();

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml;
 using PC_Config_Software.Scripts.Model;
 using PC_Config_Software.Utility;
+using Core;
+using static PC_Config_Software.Scripts.Model.SubTaskModel;
 
 namespace PC_Config_Software.Scripts.ViewModel
 {
@@ -17,6 +20,34 @@ namespace PC_Config_Software.Scripts.ViewModel
         {
             DataType = dataType;
         }
+
+        /// <summary>
+        /// The properties each kind of object offers, as the property list groups them: a
+        /// controller's screen timeouts, date and time, a schedule's photocell, suspend and warn,
+        /// an output's present value, a variable's adjust, a timer's start, stop and reset.
+        /// </summary>
+        private static readonly Dictionary<ObjectTypes, PropertyTypes[]> PropertiesOfObject = new Dictionary<ObjectTypes, PropertyTypes[]>
+        {
+            [ObjectTypes.Controller] = new[] { PropertyTypes.screen_idle_timeout, PropertyTypes.screen_dim_timeout, PropertyTypes.screen_off_timeout,
+                PropertyTypes.month, PropertyTypes.day, PropertyTypes.year, PropertyTypes.weekday,
+                PropertyTypes.hour, PropertyTypes.minute, PropertyTypes.time, PropertyTypes.sunrise, PropertyTypes.sunset, PropertyTypes.midday },
+            [ObjectTypes.Schedule] = new[] { PropertyTypes.status, PropertyTypes.Follow_Photocell, PropertyTypes.schedule_suspend, PropertyTypes.in_warn },
+            [ObjectTypes.Zone] = new[] { PropertyTypes.attribute_value, PropertyTypes.status },
+            [ObjectTypes.Group] = new[] { PropertyTypes.attribute_value, PropertyTypes.status },
+            [ObjectTypes.Link] = new[] { PropertyTypes.status },
+            [ObjectTypes.Scene] = new[] { PropertyTypes.status },
+            [ObjectTypes.Channel] = new[] { PropertyTypes.attribute_value, PropertyTypes.status },
+            [ObjectTypes.Input] = new[] { PropertyTypes.status, PropertyTypes.mask, PropertyTypes.unmask, PropertyTypes.timeout, PropertyTypes.occ_mode },
+            [ObjectTypes.Output] = new[] { PropertyTypes.status, PropertyTypes.present_value },
+            [ObjectTypes.DMXOutput] = new[] { PropertyTypes.present_value },
+            [ObjectTypes.Variable] = new[] { PropertyTypes.attribute_value, PropertyTypes.adjust },
+            [ObjectTypes.Timer] = new[] { PropertyTypes.status, PropertyTypes.start, PropertyTypes.stop, PropertyTypes.reset },
+            [ObjectTypes.Script] = new[] { PropertyTypes.status },
+        };
+
+        /// <summary>The properties the object type offers; none until the type is chosen.</summary>
+        public IEnumerable<PropertyTypes> PropertyTypesOfObject =>
+            PropertiesOfObject.TryGetValue(ObjectType, out var properties) ? properties : new PropertyTypes[0];
 
         public ObjectPropertyModel DataModel { get; private set; } = new ObjectPropertyModel();
 
@@ -54,9 +85,14 @@ namespace PC_Config_Software.Scripts.ViewModel
             set { if (DataModel.ValueIsVariable != value) { DataModel.ValueIsVariable = value; Changed(nameof(ValueIsVariable)); } }
         }
 
+        /// <summary>The tree's line: the kind of step, the object and its property, the value.</summary>
+        public string Description => $"{ElementName} {ObjectType.GetDescription()} {Id} {PropertyType.GetDescription()} {(ValueIsVariable ? "variable " : string.Empty)}{Value}";
+
         protected void Changed(string propertyName)
         {
             OnPropertyChanged(propertyName);
+            OnPropertyChanged(nameof(Description));
+            OnPropertyChanged(nameof(PropertyTypesOfObject));
             OnPropertyChanged(ScriptDataIsDirtyEvent);
         }
 

@@ -23,6 +23,8 @@ namespace PC_Config_Software.Scripts.ViewModel
             DataType = TaskItemType.Controller;
         }
 
+        public ScriptsViewModel Owner => owner;
+
         public byte NetworkId { get; }
         public byte ControllerId { get; }
 
@@ -36,6 +38,162 @@ namespace PC_Config_Software.Scripts.ViewModel
 
         public ScriptViewModel GetScript(uint scriptId) => Children.OfType<ScriptViewModel>().FirstOrDefault(s => s.ID == scriptId);
 
+        #region Editing the tree
+
+        private TreeViewItemViewModel selectedItem;
+        private TreeViewItemViewModel clipboard;
+
+        /// <summary>
+        /// The node the editor shows. Leaving a step that fails IsValid deletes it (the tree view
+        /// has asked first); selecting a "click to add" node puts a new step in its place.
+        /// </summary>
+        public TreeViewItemViewModel SelectedItem
+        {
+            get => selectedItem;
+            set
+            {
+                if (selectedItem == value) return;
+                var left = selectedItem;
+                selectedItem = value;
+                if (left != null && left.Parent != null && left.Parent.Children.Contains(left) && !left.IsValid())
+                {
+                    ScriptsModule.DeleteScriptNode(left);
+                    OnPropertyChanged(ScriptDataIsDirtyEvent);
+                }
+                if (value is AddViewModel add)
+                {
+                    var step = new NewStepViewModel(add.Parent);
+                    add.Parent.Children.Insert(add.Parent.Children.IndexOf(add), step);
+                    selectedItem = step;
+                    step.IsSelected = true;
+                }
+                OnPropertyChanged(nameof(SelectedItem));
+            }
+        }
+
+        /// <summary>Script, Loop, True and False hold steps in a list; a Condition holds only its True and False.</summary>
+        private static bool HoldsSteps(TreeViewItemViewModel node) => node != null &&
+            (node.DataType == TaskItemType.Script || node.DataType == TaskItemType.Loop ||
+             node.DataType == TaskItemType.ConditionTrue || node.DataType == TaskItemType.ConditionFalse);
+
+        /// <summary>A script or a step the user wrote, which can be deleted, moved, cut and copied.</summary>
+        private static bool IsMovable(TreeViewItemViewModel node) => node != null && node.Parent != null &&
+            (node.DataType == TaskItemType.Script || HoldsSteps(node.Parent) &&
+             node.DataType != TaskItemType.OnEnd && node.DataType != TaskItemType.Add && node.DataType != TaskItemType.NewStep);
+
+        public bool CanCut() => IsMovable(SelectedItem);
+
+        public bool CanCopy() => CanCut();
+
+        public bool CanDelete() => IsMovable(SelectedItem) || SelectedItem?.DataType == TaskItemType.NewStep;
+
+        /// <summary>A script goes before another script; a step goes before a step or at the top of a list of steps.</summary>
+        public bool CanPaste(TreeViewItemViewModel source, TreeViewItemViewModel target)
+        {
+            if (source == null || target == null || target.Controller != this) return false;
+            if (source.DataType == TaskItemType.Script) return target.DataType == TaskItemType.Script;
+            return source.DataType != TaskItemType.Controller && (HoldsSteps(target) || HoldsSteps(target.Parent));
+        }
+
+        public bool CanPaste() => CanPaste(clipboard, SelectedItem);
+
+        /// <summary>Takes the item out of the tree and keeps it for PasteItem.</summary>
+        public void CutItem(TreeViewItemViewModel item)
+        {
+            if (selectedItem == item) selectedItem = null;
+            ScriptsModule.DeleteScriptNode(item);
+            clipboard = item;
+            OnPropertyChanged(ScriptDataIsDirtyEvent);
+        }
+
+        public void CopyItem(TreeViewItemViewModel item) => clipboard = item.DeepCopy();
+
+        /// <summary>Puts a copy of the kept item before the target, or at the top of the target's steps.</summary>
+        public void PasteItem(TreeViewItemViewModel target)
+        {
+            if (!CanPaste(clipboard, target)) return;
+            var item = clipboard.DeepCopy();
+            var into = clipboard.DataType != TaskItemType.Script && HoldsSteps(target);
+            var parent = into ? target : target.Parent;
+            item.Parent = parent;
+            parent.Children.Insert(into ? 0 : parent.Children.IndexOf(target), item);
+            AddPlaceholders(item);
+            OnPropertyChanged(ScriptDataIsDirtyEvent);
+        }
+
+        public void DeleteItem(TreeViewItemViewModel item)
+        {
+            if (selectedItem == item) selectedItem = null;
+            ScriptsModule.DeleteScriptNode(item);
+            OnPropertyChanged(ScriptDataIsDirtyEvent);
+        }
+
+        /// <summary>Moves the item one place up or down among its siblings, never below the end step or the add node.</summary>
+        public bool CanMove(TreeViewItemViewModel item, int by)
+        {
+            if (!IsMovable(item)) return false;
+            var siblings = item.Parent.Children;
+            var to = siblings.IndexOf(item) + by;
+            return to >= 0 && to < siblings.Count && IsMovable(siblings[to]);
+        }
+
+        public void Move(TreeViewItemViewModel item, int by)
+        {
+            if (!CanMove(item, by)) return;
+            var siblings = item.Parent.Children;
+            var from = siblings.IndexOf(item);
+            siblings.Move(from, from + by);
+            OnPropertyChanged(ScriptDataIsDirtyEvent);
+        }
+
+        /// <summary>A new script with the next free id, its end step and its "click to add" node.</summary>
+        public ScriptViewModel AddScript()
+        {
+            var script = new ScriptViewModel(this) { ID = Children.OfType<ScriptViewModel>().Select(s => s.ID).DefaultIfEmpty(0u).Max() + 1 };
+            script.Children.Add(new OnEndViewModel(script));
+            Children.Add(script);
+            AddPlaceholders(script);
+            OnPropertyChanged(ScriptDataIsDirtyEvent);
+            return script;
+        }
+
+        /// <summary>
+        /// Puts the step of the chosen kind where the new step stands; a condition comes with its
+        /// True and False.
+        /// </summary>
+        public TreeViewItemViewModel ReplaceNewStep(NewStepViewModel newStep, TaskItemType stepType)
+        {
+            var parent = newStep.Parent;
+            var step = CreateChild(stepType.ToString(), parent);
+            if (step is ConditionViewModel)
+            {
+                step.Children.Add(new TrueViewModel(step));
+                step.Children.Add(new FalseViewModel(step));
+            }
+            parent.Children[parent.Children.IndexOf(newStep)] = step;
+            if (selectedItem == newStep) selectedItem = null;
+            AddPlaceholders(step);
+            var next = parent.Children.IndexOf(step) + 1;
+            if (stepType == TaskItemType.Exit && next < parent.Children.Count && parent.Children[next] is AddViewModel) parent.Children.RemoveAt(next);
+            OnPropertyChanged(ScriptDataIsDirtyEvent);
+            return step;
+        }
+
+        /// <summary>
+        /// Gives each list of steps below the node a "click to add" node at its end (before a
+        /// script's end step), except after an Exit. They are never saved.
+        /// </summary>
+        public static void AddPlaceholders(TreeViewItemViewModel node)
+        {
+            foreach (var child in node.Children) AddPlaceholders(child);
+            if (!HoldsSteps(node) || node.Children.Any(c => c.DataType == TaskItemType.Add)) return;
+            var end = node.Children.Count > 0 && node.Children[node.Children.Count - 1].DataType == TaskItemType.OnEnd ? node.Children.Count - 1 : node.Children.Count;
+            if (end > 0 && node.Children[end - 1].DataType == TaskItemType.Exit) return;
+            node.Children.Insert(end, new AddViewModel(node));
+        }
+
+        #endregion
+
         public override TreeViewItemViewModel DeepCopy()
         {
             var copy = new ScriptControllerViewModel(owner, NetworkId, ControllerId) { VariableNames = new ObservableCollection<string>(VariableNames) };
@@ -47,6 +205,9 @@ namespace PC_Config_Software.Scripts.ViewModel
             }
             return copy;
         }
+
+        /// <summary>The controller's part of the scripts file (Scripts.xml) that it runs: as the project holds it.</summary>
+        public void SaveToFresco(XmlWriter writer) => SaveToXml(writer);
 
         public override bool LoadFromXml(XmlNode xmlNode)
         {

@@ -207,6 +207,9 @@ namespace PC_Config_Software.Scripts.ViewModel
             [OnEndViewModel.XmlNodeName] = parent => new OnEndViewModel(parent),
         };
 
+        /// <summary>A new step of the kind saved under this element name (a TaskItemType of the same name).</summary>
+        protected static TreeViewItemViewModel CreateChild(string name, TreeViewItemViewModel parent) => ChildTypes[name](parent);
+
         /// <summary>Reads a child node of the XML element into a new child of this node; false when its kind is unknown or fails to load.</summary>
         protected bool LoadChildNode(XmlNode xmlNode)
         {

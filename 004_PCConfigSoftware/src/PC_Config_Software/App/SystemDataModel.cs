@@ -82,6 +82,9 @@ namespace PC_Config_Software.App
         public ScriptsViewModel ScriptVM { get; }
         public BACNetCollectionViewModel BACNet { get; }
 
+        /// <summary>The sequences of the older sequence editor (Sequence/ViewModel/SequencesViewModel), which nothing opens.</summary>
+        public System.Collections.ObjectModel.ObservableCollection<Sequence.ViewModel.SequenceViewModel> SequenceCollection { get; set; } = new System.Collections.ObjectModel.ObservableCollection<Sequence.ViewModel.SequenceViewModel>();
+
         /// <summary>The script controllers of the project (ScriptVM.Scripts).</summary>
         public IEnumerable<ScriptControllerViewModel> ScriptCollection => ScriptVM.Scripts;
 

@@ -1,3 +1,4 @@
+using TreeViewItemViewModel = PC_Config_Software.Scripts.ViewModel.TreeViewItemViewModel;
 using PC_Config_Software.Sequence.ViewModel;
 
 namespace PC_Config_Software.Sequence.Model

@@ -1,3 +1,4 @@
+using FrescoUI.Utility;
 using System;
 using System.ComponentModel;
 using PC_Config_Software.Utility;

@@ -1,3 +1,4 @@
+using FrescoUI.Utility;
 using System.Windows;
 using System.ComponentModel;
 
@@ -42,7 +43,10 @@ namespace PC_Config_Software.Sequence.Model
             [Description("Color")]
             color,
             [Description("Intensity")]
-            intensity
+            intensity,
+            /// <summary>A step whose action takes no property, as an increment.</summary>
+            [Description("Unused")]
+            Unused
         }
     }
 }

@@ -4,7 +4,7 @@ namespace PC_Config_Software.Sequence.View
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using Evrimex.ColorPicker.Tool;
+    using Fresco.ColorPicker.Tool;
     using PC_Config_Software.Sequence.ViewModel;
 
     /// <summary>

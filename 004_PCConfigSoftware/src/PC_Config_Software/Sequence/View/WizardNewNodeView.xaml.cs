@@ -1,5 +1,6 @@
 namespace PC_Config_Software.Sequence.View
 {
+    using TreeViewItemViewModel = PC_Config_Software.Scripts.ViewModel.TreeViewItemViewModel;
     using System.Collections.Generic;
     using System.Windows;
     using System.Windows.Controls;

@@ -1,3 +1,4 @@
+using TreeViewItemViewModel = PC_Config_Software.Scripts.ViewModel.TreeViewItemViewModel;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System;
@@ -78,11 +79,11 @@ namespace PC_Config_Software.Sequence.ViewModel
                 }
                 if (DataModel.HasProperty == true && this.Property != SubTaskModel.PropertyType.NotSet)
                 {
-                    description += Utility.EnumUtils.GetDescription(this.Property) + " ";
+                    description += Core.EnumUtils.GetDescription(this.Property) + " ";
                 }
                 if (DataModel.HasTest == true && this.Property != SubTaskModel.PropertyType.NotSet)
                 {
-                    description += Utility.EnumUtils.GetDescription(this.Test) + " ";
+                    description += Core.EnumUtils.GetDescription(this.Test) + " ";
                 }
                 if (DataModel.HasValue == true && this.Property != SubTaskModel.PropertyType.NotSet)
                 {
@@ -90,7 +91,7 @@ namespace PC_Config_Software.Sequence.ViewModel
                 }
                 if (DataModel.HasTrigger == true && this.Property != SubTaskModel.PropertyType.NotSet)
                 {
-                    description += "(Trigger: " + Utility.EnumUtils.GetDescription(this.Trigger) + ") ";
+                    description += "(Trigger: " + Core.EnumUtils.GetDescription(this.Trigger) + ") ";
                 }
 
                 return description;
@@ -344,7 +345,7 @@ namespace PC_Config_Software.Sequence.ViewModel
                 if (xmlNode.Attributes["object_type"] != null)
                 {
                     attribute = "object_type";
-                    this.ObjectType = (SubTaskModel.ObjectTypes)Utility.EnumUtils.EnumValueOf(xmlNode.Attributes["object_type"].Value, typeof(SubTaskModel.ObjectTypes));
+                    this.ObjectType = (SubTaskModel.ObjectTypes)Core.EnumUtils.EnumValueOf(xmlNode.Attributes["object_type"].Value, typeof(SubTaskModel.ObjectTypes));
                 }
                 if (xmlNode.Attributes["id"] != null)
                 {
@@ -354,7 +355,7 @@ namespace PC_Config_Software.Sequence.ViewModel
                 if (xmlNode.Attributes["action"] != null)
                 {
                     attribute = "action";
-                    this.Action = (ConditionModel.ActionTypes)Utility.EnumUtils.EnumValueOf(xmlNode.Attributes["action"].Value, typeof(ConditionModel.ActionTypes));
+                    this.Action = (ConditionModel.ActionTypes)Core.EnumUtils.EnumValueOf(xmlNode.Attributes["action"].Value, typeof(ConditionModel.ActionTypes));
                 }
                 if (xmlNode.Attributes["property"] != null)
                 {

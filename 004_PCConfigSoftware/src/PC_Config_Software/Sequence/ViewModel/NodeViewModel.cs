@@ -1,3 +1,4 @@
+using TreeViewItemViewModel = PC_Config_Software.Scripts.ViewModel.TreeViewItemViewModel;
 using System;
 using System.Xml;
 using System.Xml.Serialization;

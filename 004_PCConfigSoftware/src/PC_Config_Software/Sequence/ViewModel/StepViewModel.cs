@@ -1,12 +1,11 @@
+using TreeViewItemViewModel = PC_Config_Software.Scripts.ViewModel.TreeViewItemViewModel;
 using System;
 using System.Linq;
 using System.Xml;
 using System.Windows.Media;
 
 using PC_Config_Software.Sequence.Model;
-using PC_Config_Software.Sequence.Model.SubTasks;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Global;
 
 using System.Collections.ObjectModel;
 using System.Reflection;
@@ -77,7 +76,7 @@ namespace PC_Config_Software.Sequence.ViewModel
                 // An Increment step with no property shows " by " before its value instead of the
                 // property text.
                 if ((DataModel.HasProperty) && (Property != SubTaskModel.PropertyType.Unused))
-                    desc += EnumUtils.GetDescription(Property) + " to ";
+                    desc += Core.EnumUtils.GetDescription(Property) + " to ";
                 else if (Action == StepModel.ActionTypes.Increment)
                     desc += " by ";
 
@@ -122,7 +121,7 @@ namespace PC_Config_Software.Sequence.ViewModel
 
 
                 if ((DataModel.HasProperty) && (Property != SubTaskModel.PropertyType.Unused))
-                    desc += EnumUtils.GetDescription(Property) + " to ";
+                    desc += Core.EnumUtils.GetDescription(Property) + " to ";
 
           
 

@@ -1,11 +1,10 @@
+using TreeViewItemViewModel = PC_Config_Software.Scripts.ViewModel.TreeViewItemViewModel;
 using System;
 using System.Linq;
 using System.Xml;
 
 using PC_Config_Software.Sequence.Model;
-using PC_Config_Software.Sequence.Model.Tasks;
 
-using PC_Config_Software.Sequence.Model.SubTasks;
 using PC_Config_Software.Utility;
 
 using System.Collections.ObjectModel;
@@ -78,7 +77,7 @@ namespace PC_Config_Software.Sequence.ViewModel
                     desc += Name.ToString() + " ";
 
                 if (DataModel.HasStart)
-                    desc += "Start: " + EnumUtils.GetDescription(Start) + " ";
+                    desc += "Start: " + Core.EnumUtils.GetDescription(Start) + " ";
                 if (DataModel.HasDelay)
                     desc += "Delay: " + Delay;
  

@@ -1,9 +1,9 @@
+using TreeViewItemViewModel = PC_Config_Software.Scripts.ViewModel.TreeViewItemViewModel;
 using System;
 using System.Linq;
 using System.Xml;
 
 using PC_Config_Software.Sequence.Model;
-using PC_Config_Software.Sequence.Model.SubTasks;
 using PC_Config_Software.Utility;
 
 using System.Collections.ObjectModel;

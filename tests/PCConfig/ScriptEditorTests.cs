@@ -144,6 +144,11 @@ namespace Tests.PCConfig
 			Assert.Equal(new[] { TaskItemType.Loop, TaskItemType.Exit, TaskItemType.OnEnd }, script.Children.Select(c => c.DataType).ToArray());
 			controller.DeleteItem(exit);
 			Assert.Equal(new[] { TaskItemType.Loop, TaskItemType.OnEnd }, script.Children.Select(c => c.DataType).ToArray());
+
+			vm.Select(script);
+			vm.CopyCommand.Execute(null);
+			vm.PasteCommand.Execute(null);
+			Assert.Equal(new uint[] { 2, 1 }, controller.Children.OfType<ScriptViewModel>().Select(s => s.ID).ToArray());
 		}
 	}
 }

@@ -113,6 +113,7 @@ namespace PC_Config_Software.Scripts.ViewModel
         {
             if (!CanPaste(clipboard, target)) return;
             var item = clipboard.DeepCopy();
+            if (item is ScriptViewModel script && GetScript(script.ID) != null) script.ID = NextScriptId;
             var into = clipboard.DataType != TaskItemType.Script && HoldsSteps(target);
             var parent = into ? target : target.Parent;
             item.Parent = parent;
@@ -146,10 +147,12 @@ namespace PC_Config_Software.Scripts.ViewModel
             OnPropertyChanged(ScriptDataIsDirtyEvent);
         }
 
+        private uint NextScriptId => Children.OfType<ScriptViewModel>().Select(s => s.ID).DefaultIfEmpty(0u).Max() + 1;
+
         /// <summary>A new script with the next free id, its end step and its "click to add" node.</summary>
         public ScriptViewModel AddScript()
         {
-            var script = new ScriptViewModel(this) { ID = Children.OfType<ScriptViewModel>().Select(s => s.ID).DefaultIfEmpty(0u).Max() + 1 };
+            var script = new ScriptViewModel(this) { ID = NextScriptId };
             script.Children.Add(new OnEndViewModel(script));
             Children.Add(script);
             AddPlaceholders(script);

@@ -99,7 +99,14 @@ namespace PC_Config_Software.Scripts.ViewModel
 
         private TreeViewItemViewModel Selected => CurrentScriptController?.SelectedItem;
 
-        public ICommand AddScriptCommand => addScriptCommand ?? (addScriptCommand = new DelegateCommand(o => AddScript(SelectedFresco).IsSelected = true, o => SelectedFresco != null));
+        public ICommand AddScriptCommand => addScriptCommand ?? (addScriptCommand = new DelegateCommand(o => Show(AddScript(SelectedFresco)), o => SelectedFresco != null));
+
+        /// <summary>Expands the new script's controller and selects the script.</summary>
+        private static void Show(ScriptViewModel script)
+        {
+            script.IsExpanded = true;
+            script.IsSelected = true;
+        }
 
         public ICommand DeleteCommand => deleteCommand ?? (deleteCommand = new DelegateCommand(o => CurrentScriptController.DeleteItem(Selected), o => CurrentScriptController?.CanDelete() == true));
 

@@ -143,7 +143,7 @@ namespace Tests.PCConfig
 			var exit = AddStep(vm, script, TaskItemType.Exit);
 			Assert.Equal(new[] { TaskItemType.Loop, TaskItemType.Exit, TaskItemType.OnEnd }, script.Children.Select(c => c.DataType).ToArray());
 			controller.DeleteItem(exit);
-			Assert.Equal(new[] { TaskItemType.Loop, TaskItemType.OnEnd }, script.Children.Select(c => c.DataType).ToArray());
+			Assert.Equal(new[] { TaskItemType.Loop, TaskItemType.Add, TaskItemType.OnEnd }, script.Children.Select(c => c.DataType).ToArray());
 
 			vm.Select(script);
 			vm.CopyCommand.Execute(null);

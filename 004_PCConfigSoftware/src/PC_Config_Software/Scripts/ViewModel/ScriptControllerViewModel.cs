@@ -97,11 +97,12 @@ namespace PC_Config_Software.Scripts.ViewModel
 
         public bool CanPaste() => CanPaste(clipboard, SelectedItem);
 
-        /// <summary>Takes the item out of the tree and keeps it for PasteItem.</summary>
+        /// <summary>Takes the item out of the tree and keeps it for PasteItem; a list left without its "click to add" node gets it back.</summary>
         public void CutItem(TreeViewItemViewModel item)
         {
             if (selectedItem == item) selectedItem = null;
             ScriptsModule.DeleteScriptNode(item);
+            AddPlaceholders(item.Parent);
             clipboard = item;
             OnPropertyChanged(ScriptDataIsDirtyEvent);
         }
@@ -126,6 +127,7 @@ namespace PC_Config_Software.Scripts.ViewModel
         {
             if (selectedItem == item) selectedItem = null;
             ScriptsModule.DeleteScriptNode(item);
+            AddPlaceholders(item.Parent);
             OnPropertyChanged(ScriptDataIsDirtyEvent);
         }
 

@@ -1,15 +1,7 @@
-using Fresco.Logic2;
 using Fresco.Utils;
-using Fresco.Utils.BusinessLogic;
-using Fresco.Utils.BusinessLogic.NonBusinessResultsLogic;
-using Fresco.Utils.Settings;
 using Fresco.Utils.ViewModel;
-using FrescoService.Utils;
 using GalaSoft.MvvmLight.Messaging;
-using PC_Config_Proj.Utils;
 using PC_Config_Software.App;
-using PC_Config_Software.UI;
-using PC_Config_Software.UI.Helper_Classes;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

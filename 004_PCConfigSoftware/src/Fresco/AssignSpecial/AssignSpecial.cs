@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Data;
 using System.Collections.ObjectModel;
 using PC_Config_Software.App;
-using Fresco.ObvelixSwitch;
 using Fresco.Utils.ViewModel;
 using Fresco.Utils;
 

@@ -1,5 +1,3 @@
-using PC_Config_Software.Controls;
-using PC_Config_Software.MetaDataFiles;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -7,12 +5,9 @@ using System.Windows.Controls;
 using System.Linq;
 using System.Windows.Input;
 using Fresco.Utils.CalendarChangeSch;
-using hmiCommand = Fresco.Utils.hmiCommand;
 using Fresco.Utils.ViewModel;
 using Fresco.Utils;
-using PC_Config_Software.DataFiles;
 using PC_Config_Software.App;
-using PC_Config_Software.SystemInfo;
 
 
 namespace Fresco.CalendarView

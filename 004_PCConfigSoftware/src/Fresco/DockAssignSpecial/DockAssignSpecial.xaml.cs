@@ -1,4 +1,3 @@
-using PC_Config_Software.MetaDataFiles;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -9,6 +9,7 @@ using Fresco.Utils;
 using System.Collections;
 using System.Text.RegularExpressions;
 using Fresco.Utils.ViewModel;
+using Fresco.Calendar;
 
 namespace Fresco.DockCalendar
 {

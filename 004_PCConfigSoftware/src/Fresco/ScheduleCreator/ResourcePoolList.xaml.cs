@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using Fresco.ScheduleObjects;
 
 namespace Fresco.ScheduleCreator
 {

@@ -1316,7 +1316,7 @@ namespace Fresco.ScheduleCreator
                                 {
                                     if (comboBox_id_input.SelectedIndex != -1)
                                     {
-                                        InputModel temp = (InputModel)comboBox_id_input.SelectedItem;
+                                        PC_Config_Software.Inputs.ViewModel.InputViewModel temp = (PC_Config_Software.Inputs.ViewModel.InputViewModel)comboBox_id_input.SelectedItem;
                                         if (temp != null)
                                         {
                                             // dalriRio occupancy and daylight inputs can't take a
@@ -1435,7 +1435,7 @@ namespace Fresco.ScheduleCreator
             EventListModel selectedEvent = (EventListModel)eventListView.SelectedItem;
             if (selectedEvent != null)
             {
-                OutputCapabilityModel outCap = GetOutputCapability();
+                PC_Config_Software.LibraryLoaders.ViewModel.OutputCapabilityViewModel outCap = GetOutputCapability();
 
                 if (outCap != null)
                 {
@@ -1558,7 +1558,7 @@ namespace Fresco.ScheduleCreator
             EventListModel selectedEvent = (EventListModel)eventListView.SelectedItem;
             if (selectedEvent != null)
             {
-                OutputCapabilityModel outCap = GetOutputCapability();
+                PC_Config_Software.LibraryLoaders.ViewModel.OutputCapabilityViewModel outCap = GetOutputCapability();
 
                 if (outCap != null)
                 {
@@ -1593,7 +1593,7 @@ namespace Fresco.ScheduleCreator
             EventListModel selectedEvent = (EventListModel)eventListView.SelectedItem;
             if (selectedEvent != null)
             {
-                OutputCapabilityModel outCap = GetOutputCapability();
+                PC_Config_Software.LibraryLoaders.ViewModel.OutputCapabilityViewModel outCap = GetOutputCapability();
 
                 if (outCap != null)
                 {
@@ -1631,9 +1631,9 @@ namespace Fresco.ScheduleCreator
         /// selected or the lookup fails. Inputs and rooms fall through and return null without a
         /// message.
         /// </summary>
-        private OutputCapabilityModel GetOutputCapability()
+        private PC_Config_Software.LibraryLoaders.ViewModel.OutputCapabilityViewModel GetOutputCapability()
         {
-            OutputCapabilityModel outCap = null;
+            PC_Config_Software.LibraryLoaders.ViewModel.OutputCapabilityViewModel outCap = null;
             if (comboObjType.SelectedIndex == 0)
             {
                 if (comboBox_id_zone.SelectedIndex == -1)
@@ -1662,10 +1662,10 @@ namespace Fresco.ScheduleCreator
                            MessageBoxButton.OK);
                     return null;
                 }
-                uint ObjId = ((GroupModel)comboBox_id_group.SelectedItem).Id;
+                uint ObjId = ((PC_Config_Software.Group.ViewModel.GroupModel)comboBox_id_group.SelectedItem).Id;
                 try
                 {
-                    outCap = mainDocument_Creator.SystemData.Groups.GetGroup(ObjId).OutputCapability;
+                    outCap = mainDocument_Creator.SystemData.Groups.GetGroup(ObjId).OutputCapability(mainDocument_Creator.SystemData);
                 }
                 catch (Exception ex)
                 {
@@ -1683,7 +1683,7 @@ namespace Fresco.ScheduleCreator
                 }
                 // The channel is fetched by its position in the channel combo, which relies on the
                 // combo listing the room's channel assignments in the same order.
-                ChannelAssignmentModel ca = ((RoomModel)roomID.SelectedItem).GetChannelAssignment(lowerByteObjID_channel.SelectedIndex);
+                ChannelAssignmentModel ca = ((RoomModel)roomID.SelectedItem).GetChannelAssignment((byte)lowerByteObjID_channel.SelectedIndex);
                 if( ca.TargetType == Constants.ChannelTargetTypeEnum.Zone )
                 {
                     try
@@ -1701,7 +1701,7 @@ namespace Fresco.ScheduleCreator
                 {
                     try
                     {
-                        outCap = mainDocument_Creator.SystemData.Groups.GetGroup(ca.TargetId).OutputCapability;
+                        outCap = mainDocument_Creator.SystemData.Groups.GetGroup(ca.TargetId).OutputCapability(mainDocument_Creator.SystemData);
                     }
                     catch (Exception ex)
                     {
@@ -1711,7 +1711,7 @@ namespace Fresco.ScheduleCreator
                 }
                 // For an unassigned channel a message is shown, and null is returned because
                 // outCap was never set.
-                if (ca.TargetType == Constants.ChannelTargetTypeEnum.Unassigned)
+                if (ca.TargetType == Constants.ChannelTargetTypeEnum.NA)
                 {
                     Utils.ChangeSchNameDlg.ChangeSchNameDlg.Show("The selected control object doesn't support color, color temperature or delta UV.", " ",
                             MessageBoxButton.OK);

@@ -20,10 +20,9 @@ using Fresco.Utils;
 using Fresco.Utils.FileUtils;
 using Fresco.Utils.ViewModel;
 using PC_Config_Software.App;
-using PC_Config_Software.FirmwareInfo;
+using FrescoService.FirmwareInfo;
 using PC_Config_Software.Utility;
 using System.IO;
-using PC_Config_Software.Utility.Dialog;
 
 namespace Fresco.Scheduler
 {

@@ -46,14 +46,36 @@ namespace Fresco.Utils
         public UInt32 date;
     }
 
-    public enum parameter_inputMask_type_t : byte
+    public enum inputmask_ctrl_type_e : byte
     {
         MASK_TYPE_NONE = 0,
-        MASK_ONS = 1,
-        MASK_OFFS = 2,
-        MASK_TIMEOUTS = 3,
+        INPUTMASK_ONS = 1,
+        INPUTMASK_OFFS = 2,
+        INPUTMASK_TIMEOUTS = 3,
         MASK_TYPE_LAST = 4,
     };
+
+    public enum action_set_link_status_e : byte
+    {
+        SET_LINK = 1,
+        SET_NOLINK = 2,
+    }
+
+    public static class ReadSchedulerFilesConstants
+    {
+        public const string SLASH = "/";
+        public const string SPACE = " ";
+        public const string COLON = ":";
+        /// <summary>Minutes added to sunrise and sunset outside and inside daylight-saving time.</summary>
+        public const byte DST_ADD_0 = 0;
+        public const byte DST_ADD_60 = 60;
+    }
+
+    public static class DataStructuralConstants
+    {
+        public const int ZERO = 0;
+        public const int TWO = 2;
+    }
  
     public enum schedule_type_t : byte
     {

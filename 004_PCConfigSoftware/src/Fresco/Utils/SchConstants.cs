@@ -78,16 +78,6 @@ namespace Fresco.Utils {
     };
 
     /// <summary>
-    /// Defines the one-time (absolute) type date, containing year, month and day
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct onetime_date_t {
-        public ushort year;
-        public byte month;
-        public byte day;
-    };
-
-    /// <summary>
     /// Defines the annual type date, contianing month and day
     /// </summary>
     [StructLayout(LayoutKind.Explicit, Pack = 1)]
@@ -126,16 +116,6 @@ namespace Fresco.Utils {
 
     //--------------------------------------
     // Exported day schedule structure
-
-    public enum schedule_type_t : byte {
-        SCHEDULE_TYPE_NONE = 0,
-        SCHEDULE_TYPE_ONETIME = 1,
-        SCHEDULE_TYPE_ONETIMEREC = 2,
-        SCHEDULE_TYPE_DATE = 3,
-        SCHEDULE_TYPE_DAYOFWEEK = 4,
-        SCHEDULE_TYPE_ALWAYS = 5,
-        SCHEDULE_TYPE_LAST = 6,
-    };
 
     /// <summary>
     /// onetime (4 bytes), annual (2) and weekday (1) all start at offset 6 and share storage. Only
@@ -180,7 +160,9 @@ namespace Fresco.Utils {
         [FieldOffset(6)]
         public byte weekday;
 
-		[FieldOffset(12)]
+		// A reference, never marshalled: its offset is pointer-aligned so 64-bit runtimes load the
+		// type; the record's bytes on disk are day_schedule_t's.
+		[FieldOffset(16)]
 		public byte[] undefinedData;
     }
 

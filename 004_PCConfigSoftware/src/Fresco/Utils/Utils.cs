@@ -1,6 +1,6 @@
 using Fresco.Utils.ViewModel;
-using PC_Config_Software.Group;
-using PC_Config_Software.Inputs;
+using PC_Config_Software.Group.ViewModel;
+using PC_Config_Software.Inputs.ViewModel;
 using PC_Config_Software.Scene;
 using PC_Config_Software.Zone;
 using System;
@@ -353,7 +353,7 @@ namespace Fresco.Utils
             uint _event_parameter, string _event_time_hr, string _event_time_min,string _event_time_ampm, string _event_name,
             ZoneModel _event_lowerByteObjID_showName_zone, GroupModel _event_lowerByteObjID_showName_group,
             ChannelAssignmentModel _event_lowerByteObjID_showName_channel, SceneModel _event_lowerByteObjID_showName_scene, 
-            InputModel _event_lowerByteObjID_showName_input, ushort _event_time_in_minutes = 0, byte _event_lowerByteObjID = 1, uint _event_upperByteRoomID = 1, 
+            InputViewModel _event_lowerByteObjID_showName_input, ushort _event_time_in_minutes = 0, byte _event_lowerByteObjID = 1, uint _event_upperByteRoomID = 1, 
             string _event_time_offset = "after", byte[] _undefinedData = null)
         {
             Event_id_time_type = _event_id_time_type;
@@ -488,7 +488,7 @@ namespace Fresco.Utils
             set;
         }
 
-        public InputModel Event_lowerByteObjID_showName_input
+        public InputViewModel Event_lowerByteObjID_showName_input
         {
             get;
             set;

@@ -8,6 +8,7 @@ using Polly;
 using PC_Config_Software.CustomControls;
 using PC_Config_Software.Frescos;
 using PC_Config_Software.HardwareTree;
+using PC_Config_Software.Inputs;
 using PC_Config_Software.Project.ViewModel;
 using PC_Config_Software.Properties;
 using PC_Config_Software.Utility;
@@ -128,6 +129,14 @@ namespace PC_Config_Software.App
 
         public ushort SunsetMinutes => SunRiseAndSet.CalculateSunRiseSet(Master).Sunset;
 
+        /// <summary>Today's sunrise and sunset as hh:mm for the scheduler; null without a controller, whose location they need.</summary>
+        public string Sunrise => Master == null ? null : TimeSpan.FromMinutes(SunriseMinutes).ToString(@"hh\:mm");
+
+        public string Sunset => Master == null ? null : TimeSpan.FromMinutes(SunsetMinutes).ToString(@"hh\:mm");
+
+        /// <summary>The project's inputs, as the scheduler reads them.</summary>
+        public InputCollection Inputs => SystemData.Inputs;
+
         public string StagingFolder { get; set; }
 
         public MainForm MainForm { get; }
@@ -210,6 +219,7 @@ namespace PC_Config_Software.App
                 return;
             }
 
+            MainForm.SaveSchedules?.Invoke();
             try
             {
                 // A copy gets a new Guid, so it has its own archive comment and its own passphrase
@@ -355,6 +365,7 @@ namespace PC_Config_Software.App
 
         public void DoSendAction()
         {
+            MainForm.SaveSchedules?.Invoke();
             MainForm.ProcessTabChange(MainForm.SelectedPage.SendPanelTab);
         }
 

@@ -38,7 +38,6 @@ namespace PC_Config_Software.App
             { SelectedPage.InputTab, "Inputs: Inputs/InputGridViewControl (hardware part)" },
             { SelectedPage.OutputTab, "Outputs: the outputs grid (hardware part)" },
             { SelectedPage.DMXTab, "DMX: DMX/DMXSlotControl (hardware part)" },
-            { SelectedPage.ScheduleTab, "Schedules: Fresco/Scheduler (schedules part)" },
             { SelectedPage.ScriptTab, "Scripts: Scripts/ScriptEditorView (scripts part)" },
             { SelectedPage.MappingTab, "Mapping: the mapping view (hardware part)" },
             { SelectedPage.BACnetTab, "BACnet: BACNet/BACnetGridView (hardware part)" },
@@ -116,6 +115,11 @@ namespace PC_Config_Software.App
         /// <summary>Set by the project page: true for New, false for Open, Import, Merge and recent files.</summary>
         public bool CreateNewProject { get; set; }
 
+        /// <summary>The Schedules page's load (true for a new project) and save, set when WpfHost makes the page.</summary>
+        public Action<bool> LoadSchedules { get; set; }
+
+        public Action SaveSchedules { get; set; }
+
         /// <summary>Shows the page; a visible editor that refuses to give up its data keeps the current one.</summary>
         public void ProcessTabChange(SelectedPage page)
         {
@@ -192,6 +196,7 @@ namespace PC_Config_Software.App
         public void SetGUIForNewProject()
         {
             projectEditor.LoadData(false);
+            LoadSchedules?.Invoke(CreateNewProject);
             SelectEditor(null);
             EnableMenus();
             ProcessTabChange(CreateNewProject ? SelectedPage.ProjectTab : SelectedPage.HardwareTab);
@@ -220,6 +225,8 @@ namespace PC_Config_Software.App
                     return orgEditorControl;
                 case SelectedPage.ZonesTab:
                     return zoneSplit;
+                case SelectedPage.ScheduleTab:
+                    return WpfHost.Available ? WpfHost.Schedules(this, doc) : PageLabel("Schedules: the scheduler (Fresco/Scheduler) is WPF, which does not run here.");
                 default:
                     return PageLabel(LaterPages[page] + " comes with a later part of the program.");
             }

@@ -46,6 +46,27 @@ namespace PC_Config_Software.App
             return new ElementHost { Dock = DockStyle.Top, Height = 48, Child = bar };
         }
 
+        /// <summary>
+        /// The Schedules page: the scheduler over the ScheduleViewModel of the locator its dialogs
+        /// bind to, loaded now and whenever a project opens (btnLoad), saved to the staging folder
+        /// whenever the project is saved or sent (btnSave).
+        /// </summary>
+        public static Control Schedules(MainForm form, MainDocumentClass doc)
+        {
+            StartApplication();
+            var locator = new Fresco.Utils.ViewModel.ViewModelLocator();
+            System.Windows.Application.Current.Resources["Locator"] = locator;
+            var scheduler = new Fresco.Scheduler.Scheduler(doc) { DataContext = locator.ScheduleViewModel };
+            form.LoadSchedules = newProject =>
+            {
+                scheduler.btnLoad(newProject);
+                scheduler.SwitchScreen(true);
+            };
+            form.SaveSchedules = () => scheduler.btnSave();
+            form.LoadSchedules(form.CreateNewProject);
+            return new ElementHost { Child = scheduler };
+        }
+
         public static void Enable(Control toolbar, string key, bool enable)
         {
             var bar = (Toolstripbuttons)((ElementHost)toolbar).Child;

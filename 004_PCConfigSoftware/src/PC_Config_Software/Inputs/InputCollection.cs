@@ -72,6 +72,22 @@ namespace PC_Config_Software.Inputs
             }
         }
 
+        /// <summary>
+        /// The input of the network, controller, device and index a schedule event names; each
+        /// answer is kept until ClearLookupTable, which a reload of the schedules calls first.
+        /// </summary>
+        public InputViewModel GetInputUsingLookupTable(byte networkId, byte controllerId, int deviceId, ushort inputIndex)
+        {
+            var id = FrescoFileUtilities.EncodeFrescoId(networkId, controllerId, deviceId, inputIndex);
+            if (!lookupTable.TryGetValue(id, out var input))
+                lookupTable[id] = input = Collection.FirstOrDefault(i => i.EvrimexEncodedId == id);
+            return input;
+        }
+
+        public void ClearLookupTable() => lookupTable.Clear();
+
+        private readonly Dictionary<uint, InputViewModel> lookupTable = new Dictionary<uint, InputViewModel>();
+
         #endregion ---------------Properties---------------
 
         #region ---------------Private Functions---------------

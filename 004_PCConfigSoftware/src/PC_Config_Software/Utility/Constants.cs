@@ -963,6 +963,12 @@ namespace PC_Config_Software.Utility
 		}
 
 		/// <summary>
+		/// The scheduler's staging folder for this run, one of the acuity_schedule_* folders
+		/// CleanTempDirectory removes; its files go under BIN\SYSTEM\AREA\(area)\SCHEDULE.
+		/// </summary>
+		public static readonly string LocalScheduleFilePath = Path.Combine(Path.GetTempPath(), "acuity_schedule_" + Environment.TickCount);
+
+		/// <summary>
 		/// Deletes leftover temp folders matching the two name patterns. Any exception is
 		/// swallowed. The first folder that fails to delete, for example one that is still locked,
 		/// stops the rest of the loop, and the second pattern is skipped if the first throws.

@@ -123,7 +123,7 @@ namespace PC_Config_Software.Utility
         /// <param name="lon">double</param>
         /// <param name="lat">double</param>
         /// <returns></returns>
-        private static SunRise_Set SunRiseSet(uint year, byte month, byte day, double lon,
+        internal static SunRise_Set SunRiseSet(uint year, byte month, byte day, double lon,
             double lat)
         {
             SunRise_Set sunrise_sunset = new SunRise_Set();
@@ -242,7 +242,7 @@ namespace PC_Config_Software.Utility
         /// on Wednesday (3), the 2nd Sunday is 1 + 2*7 + 0 - 3 = 12. A week number past the last
         /// occurrence gives a day beyond the month's end, which no Day equals.
         /// </summary>
-        private static byte GetDstDate(byte dst_month, byte dst_week_of_month, byte dst_day_of_week)
+        internal static byte GetDstDate(byte dst_month, byte dst_week_of_month, byte dst_day_of_week)
         {
             int date = 1;
             DateTime dst = new DateTime(DateTime.Now.Year, dst_month, 1);

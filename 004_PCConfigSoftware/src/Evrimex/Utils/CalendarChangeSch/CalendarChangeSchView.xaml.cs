@@ -5,11 +5,10 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
-using Evrimex.Utils.ViewModel;
-using Evrimex.Utils.WebServer;
+using Fresco.Utils.ViewModel;
 using System.Text.RegularExpressions;
 
-namespace Evrimex.Utils.CalendarChangeSch
+namespace Fresco.Utils.CalendarChangeSch
 {
     public partial class CalendarChangeSchView : Window
     {

@@ -1,5 +1,3 @@
-using Fresco.Utilities;
-using PCPing;
 using PC_Config_Software.Utility;
 using System;
 using System.Diagnostics;
@@ -137,7 +135,7 @@ namespace Fresco.Utils.CustomDialog
                             // a digit string.
                             if (!IsDigitsOnly(Utilities.SpecialDateOfDay.Replace("/", "")))
                             {
-                                this.daydate.Foreground = new SolidColorBrush(Colors.Red);
+                                this.daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                                 return;
                             }
                             else
@@ -164,7 +162,7 @@ namespace Fresco.Utils.CustomDialog
                                                 }
                                                 else
                                                 {
-                                                    this.daydate.Foreground = new SolidColorBrush(Colors.Red);
+                                                    this.daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                                                 }
                                             }
                                         }
@@ -175,12 +173,12 @@ namespace Fresco.Utils.CustomDialog
                                     }
                                     else
                                     {
-                                        this.daydate.Foreground = new SolidColorBrush(Colors.Red);
+                                        this.daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                                     }
                                 }
                                 else
                                 {
-                                    this.daydate.Foreground = new SolidColorBrush(Colors.Red);
+                                    this.daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                                 }
                             }
                         }
@@ -309,7 +307,7 @@ namespace Fresco.Utils.CustomDialog
 
                 if (Regex.Matches(daydate.Text, "/").Count == 0)
                 {
-                    daydate.Foreground = new SolidColorBrush(Colors.Gainsboro);
+                    daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Gainsboro);
                 }
 
                 if (Regex.Matches(daydate.Text, "/").Count == 2)
@@ -322,7 +320,7 @@ namespace Fresco.Utils.CustomDialog
                 }
                 if (!IsDigitsOnly(daydate.Text.Replace("/", "")))
                 {
-                    daydate.Foreground = new SolidColorBrush(Colors.Red);
+                    daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                 }
                 else
                 {
@@ -337,11 +335,11 @@ namespace Fresco.Utils.CustomDialog
                             {
                                 if (Convert.ToInt64(arr[0]) > 12)
                                 {
-                                    daydate.Foreground = new SolidColorBrush(Colors.Red);
+                                    daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                                 }
                                 else
                                 {
-                                    daydate.Foreground = new SolidColorBrush(Colors.Gainsboro);
+                                    daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Gainsboro);
                                 }
                             }
                             this.annual.IsChecked = true;
@@ -363,11 +361,11 @@ namespace Fresco.Utils.CustomDialog
                             {
                                 if (Convert.ToInt64(arr[1]) > 31)
                                 {
-                                    daydate.Foreground = new SolidColorBrush(Colors.Red);
+                                    daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                                 }
                                 else
                                 {
-                                    daydate.Foreground = new SolidColorBrush(Colors.Gainsboro);
+                                    daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Gainsboro);
                                 }
                             }
                         }
@@ -380,7 +378,7 @@ namespace Fresco.Utils.CustomDialog
                     else
                     {
 
-                        daydate.Foreground = new SolidColorBrush(Colors.Red);
+                        daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                     }
                 }
             }

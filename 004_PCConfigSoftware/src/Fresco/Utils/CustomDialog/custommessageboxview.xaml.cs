@@ -129,7 +129,7 @@ namespace Fresco.Utils.CustomDialog
                         // depends on the machine.
                         if (!DateTime.TryParse(Utilities.SpecialDateOfDay, out myDate))
                         {
-                            daydate.Foreground = new SolidColorBrush(Colors.Red);
+                            daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                             return;
                         }
                         // With three parts the year is range-checked. For example, "12/25/2024"
@@ -146,7 +146,7 @@ namespace Fresco.Utils.CustomDialog
                                     return;
                                 }
                                 else
-                                    daydate.Foreground = new SolidColorBrush(Colors.Red);
+                                    daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                             }
                         }
                         else
@@ -157,7 +157,7 @@ namespace Fresco.Utils.CustomDialog
                     }
                     else
                     {
-                        daydate.Foreground = new SolidColorBrush(Colors.Red);
+                        daydate.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                         return;
                     }
                 }
@@ -219,7 +219,7 @@ namespace Fresco.Utils.CustomDialog
                 // Text with no slash resets the colour. Later branches may still override it.
                 if (Regex.Matches(tb.Text, "/").Count == 0)
                 {
-                    tb.Foreground = new SolidColorBrush(Colors.Gainsboro);
+                    tb.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Gainsboro);
                 }
                 // One time can only be chosen once a full month/day/year entry has two slashes.
                 if (Regex.Matches(tb.Text, "/").Count == 2)
@@ -246,11 +246,11 @@ namespace Fresco.Utils.CustomDialog
                              if (Convert.ToInt64(words[0]) > 12)
                              {
 
-                                 tb.Foreground = new SolidColorBrush(Colors.Red);
+                                 tb.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
 
                              }
                              else
-                                 tb.Foreground = new SolidColorBrush(Colors.Gainsboro);
+                                 tb.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Gainsboro);
                          }
                          annual.IsChecked = true;
                         }
@@ -269,11 +269,11 @@ namespace Fresco.Utils.CustomDialog
                                 if (Convert.ToInt64(words[1]) > 31)
                                 {
 
-                                    tb.Foreground = new SolidColorBrush(Colors.Red);
+                                    tb.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
 
                                 }
                                 else
-                                    tb.Foreground = new SolidColorBrush(Colors.Gainsboro);
+                                    tb.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Gainsboro);
                             }
                         }
                         else
@@ -285,12 +285,12 @@ namespace Fresco.Utils.CustomDialog
                     }
                     else
                     {
-                        tb.Foreground = new SolidColorBrush(Colors.Red);
+                        tb.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                     }
                 }
                 else
                 {
-                    tb.Foreground = new SolidColorBrush(Colors.Red);
+                    tb.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Red);
                 }
             }
             catch (InvalidCastException excep)

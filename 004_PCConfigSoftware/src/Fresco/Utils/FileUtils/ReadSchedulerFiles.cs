@@ -752,7 +752,7 @@ namespace Fresco.Utils.FileUtils
                                     }
                                 }
 
-                                GroupModel _group = null;
+                                PC_Config_Software.Group.ViewModel.GroupModel _group = null;
                                 if (_eventRead.obj_type == obj_type_t.OBJ_TYPE_GROUP)
                                 {
                                     var existingResults = mainDocWinForms.SystemData.Groups.Collection.FirstOrDefault(i => i.Id == _eventRead.obj_id);
@@ -762,7 +762,7 @@ namespace Fresco.Utils.FileUtils
                                     }
                                 }
 
-                                InputModel _input = null;
+                                PC_Config_Software.Inputs.ViewModel.InputViewModel _input = null;
                                 if (_eventRead.obj_type == obj_type_t.OBJ_TYPE_INPUT)
                                 {
                                     // Input obj_id layout: bits 24 to 31 are the source, 16 to 23
@@ -957,7 +957,7 @@ namespace Fresco.Utils.FileUtils
                                     }
                                 }
 
-                                GroupModel _group = null;
+                                PC_Config_Software.Group.ViewModel.GroupModel _group = null;
                                 if (_eventRead.obj_type == obj_type_t.OBJ_TYPE_GROUP)
                                 {
                                     var existingResults = mainDocWinForms.SystemData.Groups.Collection.FirstOrDefault(i => i.Id == _eventRead.obj_id);
@@ -967,7 +967,7 @@ namespace Fresco.Utils.FileUtils
                                     }
                                 }
 
-                                InputModel _input = null;
+                                PC_Config_Software.Inputs.ViewModel.InputViewModel _input = null;
                                 if (_eventRead.obj_type == obj_type_t.OBJ_TYPE_INPUT && mainDocWinForms.Inputs.Collection != null)
                                 {
                                     byte _source = (byte)(_eventRead.obj_id >> 24);

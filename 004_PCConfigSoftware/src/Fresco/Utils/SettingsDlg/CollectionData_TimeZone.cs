@@ -6,9 +6,7 @@ using System.Windows;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 
-using Fresco.Utils.ConfigDlg;
 using Fresco.Utils.SettingsDlg;
-using Fresco.Devices.FrescoDefs;
 
 namespace Fresco.Utils.SettingsDlg
 {

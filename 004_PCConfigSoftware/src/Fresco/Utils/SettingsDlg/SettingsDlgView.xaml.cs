@@ -229,7 +229,8 @@ namespace Fresco.Utils.SettingsDlg
                     thisSettings.Latitude = _latitude;
                     thisSettings.TimeZone = _timezone;
 
-                    byte month, time_of_change, week_of_month, day_of_week,time_offset;
+                    byte month, week_of_month, day_of_week;
+                    ushort time_of_change, time_offset;
 
                     // Flags and the daylight saving rule must be written to the current model
                     // before CalculateSunRiseSet runs, because that method reads them from

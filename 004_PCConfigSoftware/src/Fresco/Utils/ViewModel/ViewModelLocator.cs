@@ -1,6 +1,6 @@
 using GalaSoft.MvvmLight.Ioc;
 using Fresco.Utils.ViewModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Fresco.Utils.ViewModel
 {

@@ -10,11 +10,11 @@ namespace PC_Config_Software.Scheduler.ScheduleCreator
     public partial class ColorTempDialog : Window
     {       
         private EventListModel selectedEvent;
-        private ScheduleCreator scheduleCreator;
+        private Fresco.ScheduleCreator.ScheduleCreator scheduleCreator;
         private int colorTemphigh;
         private int colorTemplow;
 
-        public ColorTempDialog(EventListModel selectedEventItem, ScheduleCreator schCreator, int _colorTemplow, int _colorTemphigh)
+        public ColorTempDialog(EventListModel selectedEventItem, Fresco.ScheduleCreator.ScheduleCreator schCreator, int _colorTemplow, int _colorTemphigh)
         {
             selectedEvent = selectedEventItem;
             scheduleCreator = schCreator;

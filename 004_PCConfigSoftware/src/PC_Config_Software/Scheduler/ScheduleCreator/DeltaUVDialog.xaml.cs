@@ -12,12 +12,12 @@ namespace PC_Config_Software.Scheduler.ScheduleCreator
     public partial class DeltaUVDialog : Window
     {
         private EventListModel selectedEvent;
-        private ScheduleCreator scheduleCreator;
+        private Fresco.ScheduleCreator.ScheduleCreator scheduleCreator;
         private int deltaUVlow;
         private int deltaUVHigh;
         private int deltaUVvalue;
 
-        public DeltaUVDialog(EventListModel selectedEventItem, ScheduleCreator schCreator, int _deltaUVlow, int _deltaUVHigh, int _deltaUVvalue)
+        public DeltaUVDialog(EventListModel selectedEventItem, Fresco.ScheduleCreator.ScheduleCreator schCreator, int _deltaUVlow, int _deltaUVHigh, int _deltaUVvalue)
         {
             selectedEvent = selectedEventItem;
             scheduleCreator = schCreator;

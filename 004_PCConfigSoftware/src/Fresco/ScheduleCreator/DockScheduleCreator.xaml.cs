@@ -1,27 +1,15 @@
 using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
 
 namespace Fresco.ScheduleCreator
 {
     /// <summary>
-    /// The dock tile of the schedule creator page, as DockAssignSpecial: lit while the mouse is over it.
+    /// The dock tile of the schedule creator page; Scheduler switches to the page when it is clicked.
     /// </summary>
     public partial class DockScheduleCreator : UserControl
     {
         public DockScheduleCreator()
         {
             InitializeComponent();
-        }
-
-        private void Tile_MouseEnter(object sender, MouseEventArgs e)
-        {
-            backgnd.Background = new SolidColorBrush(Color.FromArgb(85, 240, 248, 255));
-        }
-
-        private void Tile_MouseLeave(object sender, MouseEventArgs e)
-        {
-            backgnd.Background = new SolidColorBrush(Colors.Transparent);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Fresco.Utils;
 using Fresco.Utils.FileUtils;
 using Fresco.Utils.ViewModel;
@@ -54,7 +55,11 @@ namespace Tests.PCConfig
 			WriteSchedulerFiles.WriteDayScheduleFile(folder, vm, out var names, 2, null, null);
 			WriteSchedulerFiles.WriteEventList(folder, vm.DayScheduleCollection, 2);
 			Assert.Equal("Holiday", names[4]);
-			Assert.True(File.Exists(Path.Combine(_folder, "SPDAY.BIN")));
+			using (var spday = File.OpenRead(Path.Combine(_folder, "SPDAY.BIN")))
+			{
+				var special = (List<SpecialDAY>)new BinaryFormatter().Deserialize(spday);
+				Assert.Equal(new[] { ("Christmas", 4), ("Opening", 4) }, special.Select(d => (d.SpecialDayName, d.SpecialDayEventlistID)));
+			}
 
 			// The document the program hands in: its project, with the area the events' rooms are looked up in.
 			var doc = (MainDocumentClass)FormatterServices.GetUninitializedObject(typeof(MainDocumentClass));

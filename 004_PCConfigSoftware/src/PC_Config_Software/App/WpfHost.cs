@@ -55,7 +55,7 @@ namespace PC_Config_Software.App
         {
             StartApplication();
             var locator = new Fresco.Utils.ViewModel.ViewModelLocator();
-            System.Windows.Application.Current.Resources["Locator"] = locator;
+            System.Windows.Application.Current.Resources["SchedulerLocator"] = locator;
             var scheduler = new Fresco.Scheduler.Scheduler(doc) { DataContext = locator.ScheduleViewModel };
             form.LoadSchedules = newProject =>
             {

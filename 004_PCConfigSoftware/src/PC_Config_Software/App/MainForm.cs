@@ -38,7 +38,6 @@ namespace PC_Config_Software.App
             { SelectedPage.InputTab, "Inputs: Inputs/InputGridViewControl (hardware part)" },
             { SelectedPage.OutputTab, "Outputs: the outputs grid (hardware part)" },
             { SelectedPage.DMXTab, "DMX: DMX/DMXSlotControl (hardware part)" },
-            { SelectedPage.ScheduleTab, "Schedules: Fresco/Scheduler (schedules part)" },
             { SelectedPage.MappingTab, "Mapping: the mapping view (hardware part)" },
             { SelectedPage.BACnetTab, "BACnet: BACNet/BACnetGridView (hardware part)" },
             { SelectedPage.ADRTab, "ADR: ADR/ADREditorView (hardware part)" },
@@ -114,6 +113,11 @@ namespace PC_Config_Software.App
 
         /// <summary>Set by the project page: true for New, false for Open, Import, Merge and recent files.</summary>
         public bool CreateNewProject { get; set; }
+
+        /// <summary>The Schedules page's load (true for a new project) and save, set when WpfHost makes the page.</summary>
+        public Action<bool> LoadSchedules { get; set; }
+
+        public Action SaveSchedules { get; set; }
 
         /// <summary>Shows the page; a visible editor that refuses to give up its data keeps the current one.</summary>
         public void ProcessTabChange(SelectedPage page)
@@ -191,6 +195,7 @@ namespace PC_Config_Software.App
         public void SetGUIForNewProject()
         {
             projectEditor.LoadData(false);
+            LoadSchedules?.Invoke(CreateNewProject);
             SelectEditor(null);
             EnableMenus();
             ProcessTabChange(CreateNewProject ? SelectedPage.ProjectTab : SelectedPage.HardwareTab);
@@ -221,6 +226,8 @@ namespace PC_Config_Software.App
                     return zoneSplit;
                 case SelectedPage.ScriptTab:
                     return WpfHost.Available ? WpfHost.ScriptEditor(doc.SystemData.ScriptVM) : PageLabel("Scripts: Scripts/ScriptEditorView is WPF, which does not run here.");
+                case SelectedPage.ScheduleTab:
+                    return WpfHost.Available ? WpfHost.Schedules(this, doc) : PageLabel("Schedules: the scheduler (Fresco/Scheduler) is WPF, which does not run here.");
                 default:
                     return PageLabel(LaterPages[page] + " comes with a later part of the program.");
             }

@@ -274,6 +274,19 @@ namespace PC_Config_Software.App
                     model = new BACnetClientDeviceViewModel();
                     loaded = model.LoadFromXml(xmlNode, this);
                     break;
+                case Lever.LeverControllerModel.XmlNodeName:
+                    model = new Lever.LeverControllerModel();
+                    loaded = model.LoadFromXml(xmlNode, this);
+                    break;
+                case HardwareModels.DalriRioDeviceModel.XmlNodeName:
+                    model = HardwareModels.DalriRioDeviceModel.LoadFromXml(xmlNode, this, DalriRioLibrary.ReadLibrary());
+                    loaded = true;
+                    break;
+                case HardwareModels.DMXModel.XmlNodeName:
+                    ushort.TryParse(xmlNode.Attributes?["LibraryKey"]?.Value, out var fixtureId);
+                    model = new HardwareModels.DMXModel(DeviceDMXLibrary.ReadLibrary().GetNodeByModelId(fixtureId), 0, 0, 0);
+                    loaded = model.LoadFromXml(xmlNode, this);
+                    break;
                 default:
                     return true;
             }
@@ -284,6 +297,8 @@ namespace PC_Config_Software.App
                 case FrescoModel f: node = new HardwareNode(f); break;
                 case HardwareModels.BusModel bus: node = new HardwareNode(bus); break;
                 case BACnetClientDeviceViewModel device: node = new HardwareNode(device); break;
+                case HardwareModels.DalriRioDeviceModel device: node = new HardwareNode(device); break;
+                case HardwareModels.DMXModel device: node = new HardwareNode(device); break;
                 default: node = new HardwareNode((HardwareModels.ControllerModel)model); break;
             }
             (parent == null ? HardwareNodes.Nodes : parent.Nodes).Add(node);

@@ -205,7 +205,7 @@ namespace PC_Config_Software.LibraryLoaders
             {
                 var doc = new XmlDocument();
 
-                doc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources\\HardwareLibrary.xml"));
+                doc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "HardwareLibrary.xml"));
 
                 foreach (XmlNode controllerNode in doc.SelectNodes("/hardware_library/controller"))
                 {

@@ -80,7 +80,7 @@ namespace PC_Config_Software.LibraryLoaders
                 XmlDocument libraryXml = new XmlDocument();
                 libraryXml.Load(
                     Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-                    "Resources\\norman_module_library.xml"));
+                    "Resources", "norman_module_library.xml"));
                 foreach (XmlNode moduleNode in libraryXml.SelectNodes
                     ("/hardware_library/module"))
                 {

@@ -273,7 +273,8 @@ namespace PC_Config_Software.Utility
 			AddNormanSlot = 14,
 			AVIController = 15,
 			BACnetBusDevice = 16,
-			AddBACnet = 17
+			AddBACnet = 17,
+			LeverController = 18
 		}
 
 		#endregion HardwareNodeType

@@ -2,10 +2,19 @@ namespace PC_Config_Software.AddComponent.ViewModel
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Windows.Input;
     using App;
+    using AVI;
+    using ButtonStation.ViewModel;
+    using Frescos;
     using FrescoUI.Utility;
     using GalaSoft.MvvmLight;
+    using HardwareModels;
+    using HardwareTree;
+    using LibraryLoaders;
+    using Utility;
+    using ViewModel;
     using Zone;
 
     /// <summary>
@@ -85,6 +94,54 @@ namespace PC_Config_Software.AddComponent.ViewModel
 
             this.MaxNumberOfDevices = maxNumberOfDevices;
         }
+
+        /// <summary>
+        /// The dialog of a tree's Add node: the library entries that can go there (controllers of
+        /// the controller library under the Add Master and Add Device nodes, the dalriRio or DMX
+        /// library's devices under a bus), as many as the free ids allow.
+        /// </summary>
+        public static AddDeviceViewModel ForAddNode(SystemDataModel systemData, HardwareNode addNode)
+        {
+            var bus = addNode.Parent;
+            List<object> devices;
+            int free;
+            switch (addNode.NodeType)
+            {
+                case Constants.HardwareNodeType.AddDalriRio:
+                    devices = DalriRioLibrary.ReadLibrary().Nodes.Cast<object>().ToList();
+                    free = FreeIds(bus, Constants.HardwareNodeType.DalriRioDevice);
+                    break;
+                case Constants.HardwareNodeType.AddDMX:
+                    devices = DeviceDMXLibrary.ReadLibrary().Nodes.Cast<object>().ToList();
+                    free = FreeIds(bus, Constants.HardwareNodeType.DMXDevice);
+                    break;
+                default:
+                    devices = ControllerLibrary.LibraryNodeCollection.Where(n => bus == null ? n.NodeType == Constants.HardwareNodeType.ZENROTROController
+                        : n.NodeType == Constants.HardwareNodeType.ZENROTROController || n.NodeType == Constants.HardwareNodeType.AVIController || n.NodeType == Constants.HardwareNodeType.Button_Station).Cast<object>().ToList();
+                    free = 1;
+                    break;
+            }
+
+            var viewModel = new AddDeviceViewModel(systemData, bus != null && bus.NodeType == Constants.HardwareNodeType.Bus, Math.Max(free, 1)) { Parent = bus };
+            viewModel.Devices.AddRange(devices);
+            viewModel.SelectedDevice = devices.FirstOrDefault();
+            return viewModel;
+        }
+
+        private static int FreeIds(HardwareNode bus, Constants.HardwareNodeType type) =>
+            HardwareNodeCollection.MaxDeviceNumber - bus.Descendants().Count(n => n.NodeType == type);
+
+        /// <summary>The library entries to choose from (each has a Name).</summary>
+        public List<object> Devices { get; } = new List<object>();
+
+        /// <summary>The chosen library entry.</summary>
+        public object SelectedDevice { get; set; }
+
+        /// <summary>The node the devices go under: a bus, a network's master, or null for a new network.</summary>
+        public HardwareNode Parent { get; set; }
+
+        /// <summary>The nodes the last Save added.</summary>
+        public List<HardwareNode> AddedNodes { get; } = new List<HardwareNode>();
 
         /// <summary>
         /// Gets the maximum number of devices that can be created at a time.
@@ -250,6 +307,78 @@ namespace PC_Config_Software.AddComponent.ViewModel
                     // shares one zone.
                     this.SystemData.Zones.AddZone(newZone, true);
                 }
+
+                for (var i = 0; i < this.NumberOfDevicesToAdd && this.SelectedDevice != null; i++)
+                {
+                    var node = this.AddDevice();
+                    this.AddedNodes.Add(node);
+                    if (this.ZoneId != 0)
+                    {
+                        foreach (var output in this.SystemData.Outputs.GetOutputs(node.DataObject))
+                        {
+                            output.ZoneId = this.ZoneId;
+                        }
+                    }
+                }
+
+                this.SystemData.HardwareNodes.UpdateAddNodes();
+        }
+
+        /// <summary>
+        /// One device of the chosen library entry, with the lowest free ids: a new network's master
+        /// takes the lowest network id no master uses and controller id 1, a controller the lowest
+        /// controller id of its network, a bus device the lowest device id of its type on the bus's
+        /// controller.
+        /// </summary>
+        private HardwareNode AddDevice()
+        {
+            var nodes = this.SystemData.HardwareNodes;
+            HardwareNode node;
+            switch (this.SelectedDevice)
+            {
+                case DalriRioLibraryNode device:
+                    node = new HardwareNode(new DalriRioDeviceModel(device, this.Parent.DataObject.NetworkId, this.Parent.DataObject.ControllerId,
+                        nodes.GetLowestAvailableDeviceNumber(this.Parent, Constants.HardwareNodeType.DalriRioDevice).Value, this.SystemData));
+                    break;
+                case DeviceDMXLibraryNode fixture:
+                    var dmx = new DMXModel(fixture, this.Parent.DataObject.NetworkId, this.Parent.DataObject.ControllerId,
+                        nodes.GetLowestAvailableDeviceNumber(this.Parent, Constants.HardwareNodeType.DMXDevice).Value);
+                    node = new HardwareNode(dmx);
+                    this.SystemData.AddOutputForDmx(dmx, fixture);
+                    break;
+                default:
+                    var library = (ControllerLibraryNode)this.SelectedDevice;
+                    ControllerModel controller;
+                    switch (library.NodeType)
+                    {
+                        case Constants.HardwareNodeType.AVIController:
+                            controller = new AVIControllerModel(library, this.SystemData);
+                            break;
+                        case Constants.HardwareNodeType.Button_Station:
+                            controller = new ButtonStationViewModel(library, this.SystemData);
+                            break;
+                        default:
+                            controller = new FrescoModel(library, this.SystemData);
+                            break;
+                    }
+
+                    if (this.Parent == null)
+                    {
+                        controller.NetworkId = (byte)Enumerable.Range(1, 254).First(id => nodes.CheckNetworkIdUniqueness((byte)id, null));
+                        controller.ControllerId = 1;
+                    }
+                    else
+                    {
+                        controller.NetworkId = this.Parent.DataObject.NetworkId;
+                        controller.ControllerId = (byte)Enumerable.Range(1, 254).First(id => nodes.GetControllerNode(controller.NetworkId, (byte)id) == null);
+                    }
+
+                    node = controller is FrescoModel fresco ? new HardwareNode(fresco) : new HardwareNode(controller);
+                    break;
+            }
+
+            nodes.AddHardwareNode(this.Parent, node);
+            return node;
         }
     }
 }

@@ -1,0 +1,77 @@
+using System.Linq;
+using PC_Config_Software.AddComponent.ViewModel;
+using PC_Config_Software.App;
+using PC_Config_Software.HardwareModels;
+using PC_Config_Software.HardwareTree;
+using PC_Config_Software.LibraryLoaders;
+using PC_Config_Software.Utility;
+using Xunit;
+
+namespace Tests.PCConfig
+{
+	/// <summary>The hardware page: the libraries shipped beside the program and the Add nodes' add step.</summary>
+	public class HardwarePageTests
+	{
+		[Fact]
+		public void LibrariesLoadTheirShippedFilesAndFindADeviceByItsKey()
+		{
+			Assert.Equal(Constants.HardwareNodeType.ZENROTROController, ControllerLibrary.GetNode("1").NodeType);
+			Assert.True(ControllerLibrary.GetNode("1").EthernetCapable);
+			Assert.Equal(8, ControllerLibrary.LargestRemoteButtonStation);
+			var dalriRio = DalriRioLibrary.ReadLibrary();
+			Assert.Equal(Constants.OutputTypeEnum.DalriRioDimmer, dalriRio.GetNode(400).Outputs.Single().OutputCapability.OutputType);
+			Assert.Equal(4, dalriRio.GetNodeByModelId("100").Inputs.Single().Repeats + 1);
+			Assert.NotNull(dalriRio.GetNodeByModelId("526"));
+			var fixture = DeviceDMXLibrary.ReadLibrary().GetNodeByModelId(2);
+			Assert.Equal(2, fixture.Footprint);
+			Assert.True(fixture.LibraryOutput.OutputCapability.ColorTempSupported);
+			Assert.Equal(64, NormanModuleLibrary.GetNodeByModelId("LMP-DALI").Outputs.Single().Repeats + 1);
+		}
+
+		private static AddDeviceViewModel Add(SystemDataModel sd, HardwareNode addNode, string name, int count = 1)
+		{
+			var add = AddDeviceViewModel.ForAddNode(sd, addNode);
+			add.SelectedDevice = add.Devices.First(d => (string)d.GetType().GetProperty("Name").GetValue(d) == name);
+			add.NumberOfDevicesToAdd = count;
+			add.AddComponentCommand.Execute(null);
+			return add;
+		}
+
+		private static HardwareNode AddNode(SystemDataModel sd, Constants.HardwareNodeType type, HardwareNode under = null) =>
+			(under == null ? sd.HardwareNodes.Collection : under.Descendants()).First(n => n.NodeType == type);
+
+		[Fact]
+		public void AddedControllersDalriRioDevicesAndDmxFixturesTakeTheLowestFreeIds()
+		{
+			var sd = new SystemDataModel();
+			sd.HardwareNodes.UpdateAddNodes();
+			var master = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddMaster), "Lighting Controller").AddedNodes.Single();
+			var second = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddMaster), "Lighting Controller").AddedNodes.Single();
+			var station = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddController, master), "4 Button Station").AddedNodes.Single();
+			Assert.Equal((1, 1), (master.DataObject.NetworkId, master.DataObject.ControllerId));
+			Assert.Equal((2, 1), (second.DataObject.NetworkId, second.DataObject.ControllerId));
+			Assert.Equal((1, 2), (station.DataObject.NetworkId, station.DataObject.ControllerId));
+			Assert.Same(master, station.Parent);
+
+			var bus = master.Nodes.Cast<HardwareNode>().First(n => n.DataObject.Bus == Constants.BusTypes.dalriRio);
+			var dimmers = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddDalriRio, master), "Dimmer", 3).AddedNodes;
+			Assert.Equal(new[] { 1, 2, 3 }, dimmers.Select(n => n.DataObject.DeviceId));
+			sd.HardwareNodes.DeleteHardwareNode(dimmers[1]);
+			var add = AddDeviceViewModel.ForAddNode(sd, AddNode(sd, Constants.HardwareNodeType.AddDalriRio, master));
+			Assert.Equal(125, add.MaxNumberOfDevices);
+			add.SelectedDevice = add.Devices.OfType<DalriRioLibraryNode>().First(d => d.Model == "400");
+			add.ZoneId = 9;
+			add.AddComponentCommand.Execute(null);
+			var dimmer = (DalriRioDeviceModel)add.AddedNodes.Single().DataObject;
+			Assert.Equal((1, 1, 2), (dimmer.NetworkId, dimmer.ControllerId, dimmer.DeviceId));
+			Assert.Same(bus, add.AddedNodes[0].Parent);
+			Assert.Equal(9u, sd.Outputs.GetOutputs(dimmer).Single().ZoneId);
+			Assert.Equal(Constants.HardwareNodeType.AddDalriRio, bus.LastNode is HardwareNode last ? last.NodeType : 0);
+
+			var fixtures = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddDMX, second), "RGB", 2).AddedNodes;
+			Assert.Equal(new[] { 1, 2 }, fixtures.Select(n => n.DataObject.DeviceId));
+			Assert.All(fixtures, n => Assert.Equal(2, n.DataObject.NetworkId));
+			Assert.True(sd.Outputs.GetOutputs(fixtures[0].DataObject).Single().OutputCapability.RGBSupported);
+		}
+	}
+}

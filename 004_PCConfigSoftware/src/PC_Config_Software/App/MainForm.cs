@@ -159,12 +159,28 @@ namespace PC_Config_Software.App
         }
 
         /// <summary>
-        /// The editor of each node type comes with the hardware part (gaps file 4): ZENROTRO
-        /// controllers Frescos/SettingsControl (WPF), dalriRio devices DalriRio/DalriRioEditor, the
-        /// DMX bus DMX/DMXSlotControl, BACnet devices BACnetClientEditorView, the Add nodes the
-        /// add-device flow. Until then every node has a blank editor.
+        /// The editor of the node's type: ZENROTRO controllers Frescos/SettingsControl, the Add nodes
+        /// the add-device buttons (both WPF, so blank where WPF does not run). Still blank until
+        /// their part comes: dalriRio devices DalriRio/DalriRioEditor, the DMX bus
+        /// DMX/DMXSlotControl, relay panels RelayPanelEditorView, BACnet devices
+        /// BACnetClientEditorView.
         /// </summary>
-        Control CreateEditor(HardwareNode node) => null;
+        Control CreateEditor(HardwareNode node)
+        {
+            if (node == null || !WpfHost.Available) return null;
+            switch (node.NodeType)
+            {
+                case Utility.Constants.HardwareNodeType.ZENROTROController:
+                    return WpfHost.ControllerEditor(doc, node);
+                case Utility.Constants.HardwareNodeType.AddMaster:
+                case Utility.Constants.HardwareNodeType.AddController:
+                case Utility.Constants.HardwareNodeType.AddDalriRio:
+                case Utility.Constants.HardwareNodeType.AddDMX:
+                    return WpfHost.AddNodeEditor(this, doc, node);
+                default:
+                    return null;
+            }
+        }
 
         /// <summary>False when the visible editor refuses to give up its changes.</summary>
         public bool SaveLocalData() => currentPage != SelectedPage.RoomsTab || orgEditorControl.SaveLocalData();

@@ -1,6 +1,12 @@
 using System;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
+using PC_Config_Software.AddComponent.View;
+using PC_Config_Software.AddComponent.ViewModel;
+using PC_Config_Software.Frescos;
+using PC_Config_Software.HardwareTree;
+using PC_Config_Software.LibraryLoaders;
+using PC_Config_Software.Utility;
 
 namespace PC_Config_Software.App
 {
@@ -44,6 +50,49 @@ namespace PC_Config_Software.App
             bar.ExecuteMethod_Save += (o, e) => doc.DoSaveAction();
             bar.ExecuteMethod_Send += (o, e) => doc.DoSendAction();
             return new ElementHost { Dock = DockStyle.Top, Height = 48, Child = bar };
+        }
+
+        /// <summary>The controller node's editor: SettingsControl with its location, virtual inputs and user accounts.</summary>
+        public static Control ControllerEditor(MainDocumentClass doc, HardwareNode node)
+        {
+            var editor = new SettingsControl(doc);
+            editor.Initialize(node);
+            return new ElementHost { Child = editor };
+        }
+
+        /// <summary>
+        /// An Add node's editor: Add opens AddDeviceView over the library entries the node can take
+        /// (with AddDeviceViewModel's add step); under a dalriRio bus, Add Relay Panel opens
+        /// RelayPanelView. The tree then shows the new nodes.
+        /// </summary>
+        public static Control AddNodeEditor(MainForm form, MainDocumentClass doc, HardwareNode node)
+        {
+            var panel = new System.Windows.Controls.StackPanel { Margin = new System.Windows.Thickness(10) };
+            var add = new System.Windows.Controls.Button { Content = node.Text, Margin = new System.Windows.Thickness(3) };
+            add.Click += (o, e) =>
+            {
+                if (new AddDeviceView(AddDeviceViewModel.ForAddNode(doc.SystemData, node)).ShowDialog() == true) Added(form, doc);
+            };
+            panel.Children.Add(add);
+            if (node.NodeType == Constants.HardwareNodeType.AddDalriRio)
+            {
+                var relays = new System.Windows.Controls.Button { Content = "<Click To Add Relay Panel>", Margin = new System.Windows.Thickness(3) };
+                relays.Click += (o, e) =>
+                {
+                    new RelayPanelView { DataContext = new RelayPanelViewModel(node.Parent, doc.SystemData, DalriRioLibrary.ReadLibrary()) }.ShowDialog();
+                    doc.SystemData.HardwareNodes.UpdateAddNodes();
+                    Added(form, doc);
+                };
+                panel.Children.Add(relays);
+            }
+            return new ElementHost { Child = panel };
+        }
+
+        /// <summary>The project is dirty, and the Add node's editor (whose node the add step replaced) goes.</summary>
+        private static void Added(MainForm form, MainDocumentClass doc)
+        {
+            doc.Dirty = true;
+            form.BeginInvoke(new Action(() => form.SelectEditor(null)));
         }
 
         public static void Enable(Control toolbar, string key, bool enable)

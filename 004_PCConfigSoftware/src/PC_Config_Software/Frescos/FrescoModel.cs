@@ -286,6 +286,9 @@ namespace PC_Config_Software.Frescos
             }
         }
 
+        /// <summary>The designer's notes on the controller (the editor's Notes box).</summary>
+        public string Notes { get; set; } = string.Empty;
+
         private bool _Bluetooth;
         public bool Bluetooth
         {
@@ -1382,6 +1385,7 @@ namespace PC_Config_Software.Frescos
             writer.WriteAttributeString("av", AV.ToString());
             writer.WriteAttributeString("dst", DST.ToString());
             writer.WriteAttributeString("Bluetooth", Bluetooth.ToString());
+            writer.WriteAttributeString("Notes", Notes);
             // The formatted values are saved. On load they pass back through the formatted
             // setters, so a default ID or port is not turned into an explicit one.
             writer.WriteAttributeString("BacNetID", this.FormattedBACnetID.ToString());
@@ -1610,6 +1614,11 @@ namespace PC_Config_Software.Frescos
                 if (xmlNode.Attributes["dst"] != null)
                 {
                     DST = Convert.ToBoolean(xmlNode.Attributes["dst"].Value);
+                }
+
+                if (xmlNode.Attributes["Notes"] != null)
+                {
+                    Notes = xmlNode.Attributes["Notes"].Value;
                 }
 
                 if (xmlNode.Attributes["Bluetooth"] != null)

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Text.RegularExpressions;
 using System.Net;
 using System.Linq;
-using Fresco.ObvelixSwitch;
 using System.ComponentModel;
 
 
@@ -20,6 +19,10 @@ using PC_Config_Software.Utility;
 using PC_Config_Software.Room;
 using static PC_Config_Software.Utility.FrescoFileUtilities;
 using PC_Config_Software.Frescos.Settings;
+using PC_Config_Software.Frescos.View;
+using PC_Config_Software.Frescos.ViewModel;
+using PC_Config_Software.User.View;
+using Core;
 using PC_Config_Software.LibraryLoaders;
 using PC_Config_Software.ViewModel;
 using PC_Config_Software.User;
@@ -46,6 +49,7 @@ namespace PC_Config_Software.Frescos
         private FrescoModel master;
         private bool initializing;
         private bool automaticSetShowLightsButton = false;
+        private readonly FrescoEditorViewModel frescoEditor;
         #endregion
 
         #region Constructor
@@ -56,6 +60,7 @@ namespace PC_Config_Software.Frescos
 
             mainDocument = document;
             mainDocument.PropertyChanged += new PropertyChangedEventHandler(MainDocument_PropertyChanged);
+            frescoEditor = new FrescoEditorViewModel(document);
             
             InitializeComponent();
             
@@ -228,7 +233,7 @@ namespace PC_Config_Software.Frescos
             SetEthernetViewable(LocalFrescoModel.EthernetCapable);
 
             // Handle location tab
-            locationSettings.Initialize(MainDocument, (FrescoModel)node.DataObject);
+            locationSettings.Initialize(MainDocument, node, frescoEditor);
 
             ScreenInitialize(MainDocument, (FrescoModel)node.DataObject);
 
@@ -1373,16 +1378,12 @@ namespace PC_Config_Software.Frescos
 
         #region Initialization
         /// <summary>
-        /// The WinForms virtual input editor is hosted through WindowsFormsHost and created on
-        /// every Loaded event, so a reload adds another host.
+        /// The virtual inputs view, over the same FrescoEditorViewModel as the location tab, is
+        /// created on every Loaded event, so a reload adds another view.
         /// </summary>
         private void SettingsControlLoaded(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.Integration.WindowsFormsHost host = new System.Windows.Forms.Integration.WindowsFormsHost();
-            VirtualInputEditorControl inputEditor = new VirtualInputEditorControl(CurrentNode, MainDocument);
-            host.Child = inputEditor;
-
-            VirtualInputsGrid.Children.Add(host);
+            VirtualInputsGrid.Children.Add(new VirtualInputsView { DataContext = frescoEditor });
         }
 
 

@@ -80,6 +80,13 @@ namespace PC_Config_Software.HardwareModels
 
         public string NameAndHotel => $"{Name} ({HotelNumber})";
 
+        /// <summary>The controller library model (LibraryKey), under the name the controller editor uses.</summary>
+        public string ControllerLibraryKey
+        {
+            get => LibraryKey;
+            set => LibraryKey = value;
+        }
+
         /// <summary>True while a load or import fills the model; cleared by EndUpdateAndFireEvent.</summary>
         public bool Updating { get; set; }
 

@@ -20,6 +20,14 @@ namespace PC_Config_Software.AddComponent.View
         }
 
         /// <summary>
+        /// The relay count chosen: eight relays a card.
+        /// </summary>
+        private void RelayCount_Checked(object sender, RoutedEventArgs e)
+        {
+            ((ViewModel.RelayPanelViewModel)this.DataContext).NumberOfCards = int.Parse((string)((System.Windows.Controls.RadioButton)sender).Content) / 8;
+        }
+
+        /// <summary>
         /// Handles the Save_Button_Click event.
         /// </summary>
         /// <param name="sender">The sender.</param>

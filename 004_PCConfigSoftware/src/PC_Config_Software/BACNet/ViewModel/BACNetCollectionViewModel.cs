@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.Xml;
 using PC_Config_Software.App;
@@ -33,6 +34,12 @@ namespace PC_Config_Software.BACNet.ViewModel
                 else loaded = false;
             }
             return loaded;
+        }
+
+        /// <summary>The maps of the network take its new id.</summary>
+        public void ChangeNetworkId(byte oldId, byte newId)
+        {
+            foreach (var entry in Collection.Where(e => e.NetworkId == oldId)) entry.NetworkId = newId;
         }
 
         public void SaveToXml(XmlWriter writer)

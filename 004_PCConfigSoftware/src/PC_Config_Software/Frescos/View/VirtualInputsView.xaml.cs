@@ -1,6 +1,10 @@
 namespace PC_Config_Software.Frescos.View
 {
     using FrescoUI.Utility;
+    using GalaSoft.MvvmLight.Messaging;
+    using PC_Config_Software.Frescos.ViewModel;
+    using PC_Config_Software.Shared.SelectRoom;
+    using PC_Config_Software.Utility;
     using System.Windows;
     using System.Windows.Controls;
 
@@ -12,6 +16,16 @@ namespace PC_Config_Software.Frescos.View
         public VirtualInputsView()
         {
             this.InitializeComponent();
+
+            // The view model's Add asks for the linked room; the chosen room goes back on its result token.
+            Messenger.Default.Register<NotificationMessage>(this, message =>
+            {
+                if (message.Notification == FrescoEditorViewModel.ShowSelectRoomForInputDialog && this.IsVisible)
+                {
+                    var room = new SelectRoomView(new SelectRoomViewModel(FirmwareObjType.OBJ_TYPE_ROOM)).ShowDialog(v => v.Model, Window.GetWindow(this));
+                    Messenger.Default.Send(room, FrescoEditorViewModel.ShowSelectRoomForInputResult);
+                }
+            });
         }
 
         /// <summary>

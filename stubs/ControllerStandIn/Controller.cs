@@ -76,7 +76,8 @@ namespace ControllerStandIn
         public string Passphrase { get; set; }
 
         /// <summary>
-        /// What the controller did that no reply shows: executed files, resets, test data set.
+        /// What the controller did that no reply shows: executed files, resets, test data set,
+        /// identify blinks.
         /// </summary>
         public List<string> Events { get; } = new List<string>();
 
@@ -281,6 +282,12 @@ namespace ControllerStandIn
         {
             var head = p.Take(13).ToArray();
             var property = (PropertyId)p.DecodeUShort(9);
+            if ((ZenrotroProperty)property == ZenrotroProperty.PROPERTY_IDENTIFY && request.Command == (byte)ZenrotroCommandMode.ZENROTRO_PROPSET)
+            {
+                // Any object blinks (1) or stops (0): object type, id, value.
+                Note($"identify {p[0]} {p.DecodeULong(1)} {p[14]}");
+                return Reply(request, ZenrotroStatus.ZENROTRO_STATUS_OK, head);
+            }
             if (p[0] == (byte)ObjectType.Initialization && request.Command == (byte)ZenrotroCommandMode.ZENROTRO_PROPSET)
             {
                 var value = p.Skip(14).Take(p[13]).ToArray();

@@ -7,7 +7,12 @@ using System.Windows.Forms;
 using Core.Security;
 using Ionic.Zip;
 using LanguageExt;
+using PC_Config_Software.AddComponent.ViewModel;
 using PC_Config_Software.App;
+using PC_Config_Software.Frescos;
+using PC_Config_Software.Frescos.ViewModel;
+using PC_Config_Software.User.Model;
+using PC_Config_Software.User.ViewModel;
 using PC_Config_Software.Project.ViewModel;
 using PC_Config_Software.Utility;
 using Xunit;
@@ -82,6 +87,39 @@ namespace Tests.PCConfig
 			Assert.Equal(project.Project.Id, loaded.Project.Id);
 			Assert.Equal("Lobby", loaded.Project.Name);
 			Assert.Equal(Xml(project), Xml(loaded));
+		}
+
+		[Fact]
+		public void ControllerUserAccountAndChosenLocationReachTheFcsAndReadBack()
+		{
+			using (var form = new MainForm())
+			{
+				var doc = new MainDocumentClass(form);
+				doc.SystemData.HardwareNodes.UpdateAddNodes();
+				var add = AddDeviceViewModel.ForAddNode(doc.SystemData, doc.SystemData.HardwareNodes.Collection.Single(n => n.NodeType == Constants.HardwareNodeType.AddMaster));
+				add.AddComponentCommand.Execute(null);
+				var controller = (FrescoModel)add.AddedNodes.Single().DataObject;
+
+				// UsersView's Add: the new user as UserAddEditDialogView leaves it, then added and updated.
+				var users = new UsersViewModel(controller.UserAccounts, doc);
+				var user = new UserAddEditViewModel(new UserModel(), users.UserCollection) { Name = "Night guard", Password = "4321", PasswordConfirmation = "4321", Access = FrescoFileUtilities.FirmwareUserAccess.Configure };
+				user.Validate();
+				Assert.False(user.HasErrors);
+				users.UpdateUser(users.AddNewUser(user));
+				Assert.True(doc.Dirty);
+
+				// LocationSettingControl: the chosen place's degrees, written back in minutes.
+				var london = GeoLocationsViewModel.Locations.Single(l => l.Name.StartsWith("London"));
+				controller.Latitude = (short)GeoLocationsViewModel.ConvertDegreesToMinutes(GeoLocationsViewModel.GetGeoLocationLatitudeDegrees(london));
+				controller.Longitude = (short)GeoLocationsViewModel.ConvertDegreesToMinutes(GeoLocationsViewModel.GetGeoLocationLongitudeDegrees(london));
+				controller.TimeZone = london.TimeZone;
+
+				var (read, loaded) = Open(Save(doc.SystemData, () => throw new InvalidOperationException("plain project")), None);
+				Assert.True(read);
+				var back = (FrescoModel)loaded.HardwareNodes[0].DataObject;
+				Assert.Equal(new UserModel { Name = "Night guard", Password = "4321", Access = FrescoFileUtilities.FirmwareUserAccess.Configure }, back.UserAccounts.Collection.Single());
+				Assert.Equal((3091, -8, 0), ((int)back.Latitude, (int)back.Longitude, (int)back.TimeZone));
+			}
 		}
 
 		[Fact]

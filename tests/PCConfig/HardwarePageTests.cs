@@ -1,9 +1,17 @@
+using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using ControllerStandIn;
+using FrescoService.Network;
+using FrescoService.Services;
 using PC_Config_Software.AddComponent.ViewModel;
 using PC_Config_Software.App;
+using PC_Config_Software.Frescos;
 using PC_Config_Software.HardwareModels;
 using PC_Config_Software.HardwareTree;
 using PC_Config_Software.LibraryLoaders;
+using PC_Config_Software.NetworkTools;
 using PC_Config_Software.Utility;
 using Xunit;
 
@@ -72,6 +80,39 @@ namespace Tests.PCConfig
 			Assert.Equal(new[] { 1, 2 }, fixtures.Select(n => n.DataObject.DeviceId));
 			Assert.All(fixtures, n => Assert.Equal(2, n.DataObject.NetworkId));
 			Assert.True(sd.Outputs.GetOutputs(fixtures[0].DataObject).Single().OutputCapability.RGBSupported);
+		}
+	}
+
+	/// <summary>The controller page's Flash to Find against the controller stand-in (FsProtocol.FS_PORT is shared).</summary>
+	[Collection("SecurityModule")]
+	public class ControllerFlashTests : TestFolder
+	{
+		public ControllerFlashTests() : base("flash") { }
+
+		[Fact]
+		public void FlashToFindBlinksTheControllerUntilClickedAgain()
+		{
+			FsProtocol.FS_PORT = (ushort)Service.StandInTests.FreePort(SocketType.Dgram);
+			using (var controller = new Controller { Port = FsProtocol.FS_PORT, Root = Path.Combine(_folder, "controller") }.Start())
+			using (var owner = new Form())
+			using (var pickLoopback = new Timer { Interval = 50, Enabled = true })
+			{
+				// The user in NetworkConnectionForm: the loopback adapter, then Connect.
+				pickLoopback.Tick += (s, e) =>
+				{
+					var dialog = Application.OpenForms.OfType<NetworkConnectionForm>().FirstOrDefault();
+					if (dialog == null) return;
+					var links = dialog.Controls.OfType<ComboBox>().Single();
+					links.SelectedItem = links.Items.Cast<IpLink>().First(l => l.Interface == "127.0.0.1");
+					dialog.AcceptButton.PerformClick();
+				};
+				var model = new FrescoModel { NetworkId = 1, ControllerId = 1, SerialAddress = controller.Serial };
+
+				Assert.Same(model, NetworkFunctions.Flash(owner, model));
+				Assert.Null(NetworkFunctions.Flash(owner, model));
+				var blink = $"identify {(byte)ObjectType.Initialization} 0 ";
+				Assert.Equal(new[] { blink + 1, blink + 0 }, controller.Events.Where(e => e.StartsWith("identify")));
+			}
 		}
 	}
 }

@@ -30,7 +30,7 @@ namespace Tests.Service
 
 		public StandInTests() : base("standin") { }
 
-		private static int FreePort(SocketType type)
+		internal static int FreePort(SocketType type)
 		{
 			using (var socket = new Socket(AddressFamily.InterNetwork, type, type == SocketType.Dgram ? ProtocolType.Udp : ProtocolType.Tcp))
 			{

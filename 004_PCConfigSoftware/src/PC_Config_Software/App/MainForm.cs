@@ -294,7 +294,7 @@ namespace PC_Config_Software.App
         void InitializeComponent()
         {
             SuspendLayout();
-            hardwareTree = new HardwareTree.HardwareTree { Dock = DockStyle.Fill, Font = WinFormFonts.SmallFont };
+            hardwareTree = new HardwareTree.HardwareTree { Dock = DockStyle.Fill, Font = WinFormFonts.SmallFont, BackColor = Utility.Constants.ColorBackground };
             orgEditorControl = new OrgTree.OrgEditorControl();
             projectEditor = new ProjectEditor();
             editorHeader = new Label { Dock = DockStyle.Top, Height = 40, BackColor = Color.Black, ForeColor = Color.White, Font = WinFormFonts.Header5BoldFont, TextAlign = ContentAlignment.MiddleLeft, Padding = new Padding(10, 0, 0, 0) };

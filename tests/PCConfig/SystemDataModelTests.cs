@@ -32,7 +32,7 @@ namespace Tests.PCConfig
 			return node;
 		}
 
-		private static string Save(SystemDataModel sd)
+		internal static string Save(SystemDataModel sd)
 		{
 			using (var stream = new MemoryStream())
 			{

@@ -13,13 +13,14 @@ namespace PC_Config_Software.App
             return systemData.GetRoom(0, input.RoomId) ?? new RoomModel(input.RoomId);
         }
 
-        /// <summary>Removes the room from its area and clears the inputs that act in it.</summary>
+        /// <summary>Removes the room, with its scenes and channels, from its area and clears the inputs that act in it.</summary>
         public static void RemoveRoom(SystemDataModel systemData, RoomModel room)
         {
             var area = systemData.Areas.Collection.FirstOrDefault(a => a.RoomCollection.Contains(room));
             if (area == null) return;
 
-            systemData.Areas.RemoveRoomFromArea(area.Id, room.Id);
+            // The overload taking the room also clears its scenes and channel assignments.
+            area.RemoveRoom(room);
             foreach (var input in systemData.Inputs.Collection.Where(i => i.RoomId == room.Id))
                 input.RoomId = 0;
         }

@@ -114,12 +114,9 @@ namespace PC_Config_Software.Room
                     result &= channel.LoadFromXml(child);
                     ChannelAssignmentCollection.Add(channel);
                 }
-                else if (child.Name == SceneCollection.XmlNodeName)
-                {
-                    result &= Scenes.LoadFromXml(child);
-                }
             }
-            return result;
+            // The scene collection reads its scene_collection child from the room's node.
+            return result & Scenes.LoadFromXml(xmlNode);
         }
     }
 }

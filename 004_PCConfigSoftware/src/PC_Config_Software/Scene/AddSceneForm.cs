@@ -66,9 +66,15 @@ namespace PC_Config_Software.Scene
             List<string> failedDatabaseChanges = sceneEditorControl1.FixData();
             if (failedDatabaseChanges != null && failedDatabaseChanges.Count > 0)
             {
-                System.Windows.MessageBox.Show("Errors were encountered while making scene modifications" + Environment.NewLine + string.Join(Environment.NewLine, failedDatabaseChanges), "Scene Modification");
+                ShowErrors(failedDatabaseChanges);
             }
             Close();
+        }
+
+        // In a method of its own: Mono refuses a whole method that names the WPF message box.
+        private static void ShowErrors(List<string> failedDatabaseChanges)
+        {
+            System.Windows.MessageBox.Show("Errors were encountered while making scene modifications" + Environment.NewLine + string.Join(Environment.NewLine, failedDatabaseChanges), "Scene Modification");
         }
 
         private void ResetScreen()

@@ -679,7 +679,7 @@ namespace PC_Config_Software.Scene
 
             if(this.channelAssignment.TargetType == Constants.ChannelTargetTypeEnum.Group)
             {
-                GroupModel group = systemData.Groups.GetGroup(this.channelAssignment.TargetId);
+                Group.ViewModel.GroupViewModel group = systemData.Groups.GetGroup(this.channelAssignment.TargetId);
                 if (group != null)
                 {
                     TargetName = group.FormattedName;

@@ -4,13 +4,12 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using Fresco.Common;
 using PC_Config_Software.Room;
 using PC_Config_Software.App;
-using PC_Config_Software.Channel;
 using PC_Config_Software.CustomControls;
 using System.Data;
-using PC_Config_Software.LibraryLoaders;
+using PC_Config_Software.LibraryLoaders.ViewModel;
+using PC_Config_Software.Utility;
 
 namespace PC_Config_Software.Scene
 {
@@ -259,7 +258,7 @@ namespace PC_Config_Software.Scene
                     // and included. The value order must follow the table column order above.
                     dataTable.Rows.Add(new object[] { group.Id, group.Name, tempColor, 100, 0, 0, 0, 0, 0, 0, true, null });
 
-                    AddDataGridRow(currentRow, group.OutputCapability, dataGridView1, dataTable);
+                    AddDataGridRow(currentRow, group.OutputCapability(mainDocument.SystemData), dataGridView1, dataTable);
 
                     currentRow++;
                 }
@@ -282,9 +281,9 @@ namespace PC_Config_Software.Scene
                     // The channel is looked up in the room by the attribute's channel number.
                     ChannelAssignmentModel channel = room.GetChannelAssignment(channelAtrribute.ChannelNumber);
 
-                    // Channels with no target get no row and do not advance currentRow. This keeps
+                    // Channels with no target, or not in the room, get no row and do not advance currentRow. This keeps
                     // the grid row index aligned with the table row index.
-                    if (channel.TargetType != EnumChannelTargetType.NONE)
+                    if (channel != null && channel.TargetType != Constants.ChannelTargetTypeEnum.NA)
                     {
                         // The stored intensity is divided by 1000 for display, so 75000 is shown
                         // as 75. The attribute itself is kept in the last column.
@@ -312,7 +311,7 @@ namespace PC_Config_Software.Scene
         /// currentRow. A column added here covers every row, but earlier rows keep its disabled
         /// default cells.
         /// </summary>
-        private static void AddDataGridRow(int currentRow, OutputCapabilityModel outputCapability, DataGridView dataGridView1, DataTable dataTable)
+        private static void AddDataGridRow(int currentRow, OutputCapabilityViewModel outputCapability, DataGridView dataGridView1, DataTable dataTable)
         {
             if (outputCapability.ColorSupported)
             {

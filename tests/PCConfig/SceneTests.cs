@@ -30,7 +30,7 @@ namespace Tests.PCConfig
 			foreach (var id in new uint[] { 3, 4 })
 			{
 				sd.Zones.AddZone(new ZoneModel(id, string.Empty), false);
-				var output = new OutputViewModel(fresco) { ZoneId = id };
+				var output = new OutputViewModel(fresco) { ZoneId = id, Index = id };
 				output.OutputCapability.IntensitySupported = true;
 				sd.Outputs.Add(output, false);
 			}

@@ -30,6 +30,7 @@ namespace PC_Config_Software.Scene
         private MainDocumentClass mainDocument;
         private RoomModel room;
         private DataTable dataTable;
+        private DataTable filled;
         /// <summary>True while the grid lists the project's groups and zones (the room has no channel yet).</summary>
         private bool pickTargets;
 
@@ -53,6 +54,7 @@ namespace PC_Config_Software.Scene
             numericFadeTime.ValueChanged += (o, e) => NotifyPropertyChanged("FadeTime");
             grid.CellValueChanged += (o, e) => NotifyPropertyChanged("Channels");
             grid.CellClick += Grid_CellClick;
+            Load += (o, e) => FillGrid();
             buttonMassChange.Click += (o, e) =>
             {
                 using (var form = new SceneChannelMassChangeForm(mainDocument, grid)) form.ShowDialog(this);
@@ -81,11 +83,21 @@ namespace PC_Config_Software.Scene
             numericFadeTime.Value = Math.Max(0, Math.Min(numericFadeTime.Maximum, scene.FadeTimeWithDecimal));
 
             pickTargets = room.GetLastAssignedChannel() == 0;
-            SceneUtility.FillSceneGrid(document, ref dataTable, grid, room, pickTargets ? null : scene);
+            if (IsHandleCreated) FillGrid();
+        }
+
+        /// <summary>
+        /// Filled once shown: showing the grid makes its bound rows again (under Mono), and the
+        /// cells that SceneUtility enabled would go back to their columns' state.
+        /// </summary>
+        private void FillGrid()
+        {
+            SceneUtility.FillSceneGrid(mainDocument, ref dataTable, grid, room, pickTargets ? null : Scene);
             // Several cells at once for the mass change.
             grid.MultiSelect = true;
-            // What the grid was filled with, so FixData writes only what was edited.
-            dataTable.AcceptChanges();
+            // What the grid was filled with, so FixData writes only what was edited. (Accepting the
+            // table's changes instead would make the grid's rows again, without SceneUtility's enabled cells.)
+            filled = dataTable.Copy();
             otherAttributes.Visible = false;
         }
 
@@ -105,6 +117,7 @@ namespace PC_Config_Software.Scene
             for (var row = 0; row < dataTable.Rows.Count; row++)
             {
                 var values = dataTable.Rows[row];
+                var original = filled.Rows[row];
                 var attribute = values["Node"] as ChannelAttributeModel;
                 ChannelAssignmentModel channel;
                 if (pickTargets)
@@ -132,18 +145,18 @@ namespace PC_Config_Software.Scene
                 else
                 {
                     channel = room.GetChannelAssignment(attribute.ChannelNumber);
-                    if (Changed(values, "Include")) attribute.Include = (bool)values["Include"];
+                    if (Changed(values, original, "Include")) attribute.Include = (bool)values["Include"];
                 }
 
-                if (Changed(values, "ChannelName")) channel.Name = values["ChannelName"] as string;
-                if (Changed(values, "Color")) attribute.MyColor = (Color)values["Color"];
-                if (Changed(values, "Intensity")) attribute.Intensity = Convert.ToInt32(values["Intensity"]) * ChannelAttributeModel.IntensityMultiplier;
-                if (Changed(values, "Pan")) attribute.Pan = Convert.ToInt32(values["Pan"]);
-                if (Changed(values, "Tilt")) attribute.Tilt = Convert.ToInt32(values["Tilt"]);
-                if (Changed(values, "Zoom")) attribute.Zoom = Convert.ToInt32(values["Zoom"]);
-                if (Changed(values, "Focus")) attribute.Focus = Convert.ToInt32(values["Focus"]);
-                if (Changed(values, "ColorTemp")) attribute.ColorTemp = Convert.ToInt32(values["ColorTemp"]);
-                if (Changed(values, "DeltaUV")) attribute.DeltaUV = Convert.ToInt32(values["DeltaUV"]);
+                if (Changed(values, original, "ChannelName")) channel.Name = values["ChannelName"] as string;
+                if (Changed(values, original, "Color")) attribute.MyColor = (Color)values["Color"];
+                if (Changed(values, original, "Intensity")) attribute.Intensity = Convert.ToInt32(values["Intensity"]) * ChannelAttributeModel.IntensityMultiplier;
+                if (Changed(values, original, "Pan")) attribute.Pan = Convert.ToInt32(values["Pan"]);
+                if (Changed(values, original, "Tilt")) attribute.Tilt = Convert.ToInt32(values["Tilt"]);
+                if (Changed(values, original, "Zoom")) attribute.Zoom = Convert.ToInt32(values["Zoom"]);
+                if (Changed(values, original, "Focus")) attribute.Focus = Convert.ToInt32(values["Focus"]);
+                if (Changed(values, original, "ColorTemp")) attribute.ColorTemp = Convert.ToInt32(values["ColorTemp"]);
+                if (Changed(values, original, "DeltaUV")) attribute.DeltaUV = Convert.ToInt32(values["DeltaUV"]);
             }
 
             if (!room.Scenes.Collection.Contains(Scene) && !room.Scenes.Add(Scene, true))
@@ -151,7 +164,7 @@ namespace PC_Config_Software.Scene
             return failed;
         }
 
-        private static bool Changed(DataRow values, string column) => !Equals(values[column], values[column, DataRowVersion.Original]);
+        private static bool Changed(DataRow values, DataRow original, string column) => !Equals(values[column], original[column]);
 
         /// <summary>A click on a channel of the scene shows its advanced attributes, if its target has any.</summary>
         private void Grid_CellClick(object sender, DataGridViewCellEventArgs e)

@@ -10,6 +10,7 @@ using PC_Config_Software.Room;
 using PC_Config_Software.Scene;
 using PC_Config_Software.Utility;
 using PC_Config_Software.Zone;
+using PC_Config_Software.Zone.ViewModel;
 using Xunit;
 
 namespace Tests.PCConfig
@@ -94,18 +95,25 @@ namespace Tests.PCConfig
 			Assert.Equal(new[] { 25000, 25000 }, scene.ChannelAttributeCollection.Take(2).Select(c => c.Intensity));
 		}
 
-		/// <summary>The org tree's Delete (SystemDataModule.RemoveRoom): the room leaves with its scenes and channels.</summary>
+		/// <summary>
+		/// A zone renumbered on the Zones page (ChangeZoneIdViewModel) takes the room's channel with it;
+		/// the org tree's Delete (SystemDataModule.RemoveRoom): the room leaves with its scenes and channels.
+		/// </summary>
 		[Fact]
-		public void DeletedRoomTakesItsScenes()
+		public void RenumberedZoneKeepsTheRoomsChannelAndADeletedRoomTakesItsScenes()
 		{
 			var (doc, room) = Project();
-			room.AddChannel(new ChannelAssignmentModel { TargetType = Constants.ChannelTargetTypeEnum.Zone, TargetId = 3 });
+			var channel = new ChannelAssignmentModel { TargetType = Constants.ChannelTargetTypeEnum.Zone, TargetId = 3 };
+			room.AddChannel(channel);
 			room.Scenes.Add(new SceneModel(1), false);
 
-			SystemDataModule.RemoveRoom(doc.SystemData, room);
+			new ChangeZoneIdViewModel { SystemData = doc.SystemData, Zone = doc.SystemData.Zones.GetZone(3), ProposedZoneId = "9" }.ProcessZoneIdChangeCommand.Execute(null);
+			Assert.Equal(9u, channel.TargetId);
 
+			SystemDataModule.RemoveRoom(doc.SystemData, room);
 			Assert.Null(doc.SystemData.Areas.GetSceneCollection(0, 5));
 			Assert.Empty(room.Scenes.Collection);
+			Assert.Empty(room.ChannelAssignmentCollection);
 			Assert.DoesNotContain(SceneModel.XmlNodeName, SystemDataModelTests.Save(doc.SystemData));
 		}
 	}

@@ -52,9 +52,10 @@ namespace PC_Config_Software.Scene
                 NotifyPropertyChanged(nameof(CurrentSceneName));
             };
             numericFadeTime.ValueChanged += (o, e) => NotifyPropertyChanged("FadeTime");
-            grid.CellValueChanged += (o, e) => NotifyPropertyChanged("Channels");
+            // Not while SceneUtility fills the grid.
+            grid.CellValueChanged += (o, e) => { if (filled != null) NotifyPropertyChanged("Channels"); };
             grid.CellClick += Grid_CellClick;
-            Load += (o, e) => FillGrid();
+            Load += (o, e) => { if (room != null) FillGrid(); };
             buttonMassChange.Click += (o, e) =>
             {
                 using (var form = new SceneChannelMassChangeForm(mainDocument, grid)) form.ShowDialog(this);
@@ -92,6 +93,7 @@ namespace PC_Config_Software.Scene
         /// </summary>
         private void FillGrid()
         {
+            filled = null;
             SceneUtility.FillSceneGrid(mainDocument, ref dataTable, grid, room, pickTargets ? null : Scene);
             // Several cells at once for the mass change.
             grid.MultiSelect = true;

@@ -177,7 +177,7 @@ namespace PC_Config_Software.Scene
             pan.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
 
             tilt = new DataGridViewDisableNumericUpDownColumn();
-            tilt.HeaderText = "tilt";
+            tilt.HeaderText = "Tilt";
             tilt.Name = tilt.DataPropertyName = "tilt";
             tilt.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
             tilt.Enabled = EnableEnum.Disabled;

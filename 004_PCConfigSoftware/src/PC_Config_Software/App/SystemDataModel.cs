@@ -377,14 +377,25 @@ namespace PC_Config_Software.App
         }
 
         /// <summary>What the outputs of the zone can do together: the union of their capabilities.</summary>
-        public OutputCapabilityViewModel GetZoneOutputCapability(uint zoneId)
-        {
-            uint flags = 0;
-            foreach (var output in Outputs.Collection.Where(o => o.ZoneId == zoneId))
-                flags |= output.OutputCapability.GetBinaryAttributeFlags();
+        public OutputCapabilityViewModel GetZoneOutputCapability(uint zoneId) => Combine(Outputs.Collection.Where(o => o.ZoneId == zoneId).Select(o => o.OutputCapability));
 
+        /// <summary>
+        /// What the capabilities can do together, with the first one's ranges (the flags carry none,
+        /// and the attribute sliders read them); none gives empty ranges.
+        /// </summary>
+        public static OutputCapabilityViewModel Combine(IEnumerable<OutputCapabilityViewModel> capabilities)
+        {
+            var all = capabilities.ToList();
             var capability = new OutputCapabilityViewModel();
-            capability.ParseBinaryAttributeFlags(flags);
+            capability.ParseBinaryAttributeFlags(all.Aggregate(0u, (flags, c) => flags | c.GetBinaryAttributeFlags()));
+            var first = all.FirstOrDefault() ?? new OutputCapabilityViewModel();
+            capability.IntensityRange = first.IntensityRange ?? new RangeClass();
+            capability.ColorTempRange = first.ColorTempRange ?? new RangeClass();
+            capability.DeltaUVRange = first.DeltaUVRange ?? new RangeClass();
+            capability.PanRange = first.PanRange ?? new RangeClass();
+            capability.TiltRange = first.TiltRange ?? new RangeClass();
+            capability.ZoomRange = first.ZoomRange ?? new RangeClass();
+            capability.FocusRange = first.FocusRange ?? new RangeClass();
             return capability;
         }
 

@@ -7,6 +7,7 @@ using PC_Config_Software;
 using PC_Config_Software.App;
 using PC_Config_Software.CustomControls;
 using PC_Config_Software.Group;
+using PC_Config_Software.Group.ViewModel;
 using PC_Config_Software.Zone;
 using PC_Config_Software.Utility;
 using GalaSoft.MvvmLight.Messaging;
@@ -679,7 +680,7 @@ namespace PC_Config_Software.Scene
 
             if(this.channelAssignment.TargetType == Constants.ChannelTargetTypeEnum.Group)
             {
-                Group.ViewModel.GroupViewModel group = systemData.Groups.GetGroup(this.channelAssignment.TargetId);
+                GroupModel group = systemData.Groups.GetGroup(this.channelAssignment.TargetId);
                 if (group != null)
                 {
                     TargetName = group.FormattedName;

@@ -26,7 +26,7 @@ namespace PC_Config_Software.Scene
         private readonly NumericUpDown numericFadeTime = new NumericUpDown { DecimalPlaces = 1, Increment = 0.1m, Maximum = 3600, Width = 70 };
         private readonly Button buttonMassChange = new Button { Text = "Mass Change...", AutoSize = true };
         private readonly DataGridView grid = new DataGridView { Name = "dataGridViewChannels", Dock = DockStyle.Fill };
-        private readonly OtherChannelAttributeControl otherAttributes = new OtherChannelAttributeControl { Dock = DockStyle.Bottom, Visible = false };
+        private readonly OtherChannelAttributeControl otherAttributes = new OtherChannelAttributeControl { Dock = DockStyle.Bottom, AutoSize = false, Height = 180, Visible = false };
         private MainDocumentClass mainDocument;
         private RoomModel room;
         private DataTable dataTable;

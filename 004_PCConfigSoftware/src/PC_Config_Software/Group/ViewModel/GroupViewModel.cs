@@ -98,11 +98,7 @@ namespace PC_Config_Software.Group.ViewModel
         /// <summary>What the outputs of the group's zones can do together.</summary>
         public OutputCapabilityViewModel OutputCapability(SystemDataModel systemData)
         {
-            uint flags = 0;
-            foreach (var zone in ZoneCollection) flags |= systemData.GetZoneOutputCapability(zone.Id).GetBinaryAttributeFlags();
-            var capability = new OutputCapabilityViewModel();
-            capability.ParseBinaryAttributeFlags(flags);
-            return capability;
+            return SystemDataModel.Combine(ZoneCollection.Select(zone => systemData.GetZoneOutputCapability(zone.Id)));
         }
 
         public bool HasOtherAttributes(SystemDataModel systemData) => ZoneCollection.Any(z => systemData.HasOtherAttributes(z.Id));

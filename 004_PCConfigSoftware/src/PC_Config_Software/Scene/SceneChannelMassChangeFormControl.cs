@@ -7,6 +7,7 @@ using PC_Config_Software;
 using PC_Config_Software.App;
 using PC_Config_Software.CustomControls;
 using PC_Config_Software.Group;
+using PC_Config_Software.Group.ViewModel;
 using PC_Config_Software.Zone;
 using PC_Config_Software.Utility;
 using GalaSoft.MvvmLight.Messaging;

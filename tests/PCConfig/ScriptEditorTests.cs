@@ -13,14 +13,7 @@ using static PC_Config_Software.Scripts.ViewModel.TreeViewItemViewModel;
 
 namespace Tests.PCConfig
 {
-	/// <summary>Run alone: Mono's WinForms (the project's tree nodes) crashes when other tests make forms at the same time.</summary>
-	[CollectionDefinition("ScriptEditor", DisableParallelization = true)]
-	public class ScriptEditorCollection
-	{
-	}
-
 	/// <summary>The Scripts page's jobs through its view models, as the editor's toolbox, tree and step wizards call them.</summary>
-	[Collection("ScriptEditor")]
 	public class ScriptEditorTests
 	{
 		private static SystemDataModel Project(out FrescoModel fresco)

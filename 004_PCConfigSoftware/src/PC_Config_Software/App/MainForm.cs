@@ -35,12 +35,9 @@ namespace PC_Config_Software.App
         static readonly Dictionary<SelectedPage, string> LaterPages = new Dictionary<SelectedPage, string>
         {
             { SelectedPage.GroupTab, "Groups: Group/View/GroupEditorView (WPF; its ViewModelLocator comes with the hardware part)" },
-            { SelectedPage.InputTab, "Inputs: Inputs/InputGridViewControl (hardware part)" },
-            { SelectedPage.OutputTab, "Outputs: the outputs grid (hardware part)" },
             { SelectedPage.DMXTab, "DMX: DMX/DMXSlotControl (hardware part)" },
             { SelectedPage.ScheduleTab, "Schedules: Fresco/Scheduler (schedules part)" },
             { SelectedPage.ScriptTab, "Scripts: Scripts/ScriptEditorView (scripts part)" },
-            { SelectedPage.MappingTab, "Mapping: the mapping view (hardware part)" },
             { SelectedPage.BACnetTab, "BACnet: BACNet/BACnetGridView (hardware part)" },
             { SelectedPage.ADRTab, "ADR: ADR/ADREditorView (hardware part)" },
             { SelectedPage.ImportPanelTab, "Import: Import/ImportPanel (transfer part)" },
@@ -66,6 +63,10 @@ namespace PC_Config_Software.App
             hardwareTree.NodeClicked += (o, e) => SelectEditor((HardwareNode)e.Node);
             orgEditorControl.Initialize(doc);
             zoneTreeView.Initialize(doc);
+            inputGridViewControl.Initialize(doc);
+            inputGridViewControl.VisibleChanged += (o, e) => { if (inputGridViewControl.Visible) inputGridViewControl.FillDataGrid(doc, doc.SystemData.Inputs.Collection, true); };
+            outputGridViewControl.Initialize(doc);
+            outputGridViewControl.VisibleChanged += (o, e) => { if (outputGridViewControl.Visible) outputGridViewControl.FillDataGrid(doc, doc.SystemData.Outputs.Collection); };
             unassignedOutputList.MainDocument = doc;
             projectEditor.MainDocument = doc;
             doc.PropertyChanged += (o, e) => { if (e.PropertyName == "ArchiveFile") EnableMenus(); };
@@ -236,6 +237,12 @@ namespace PC_Config_Software.App
                     return orgEditorControl;
                 case SelectedPage.ZonesTab:
                     return zoneSplit;
+                case SelectedPage.InputTab:
+                    return inputGridViewControl;
+                case SelectedPage.OutputTab:
+                    return outputGridViewControl;
+                case SelectedPage.MappingTab:
+                    return WpfHost.Available ? WpfHost.MappingView(doc) : PageLabel("Mapping: its view is WPF, which does not run here.");
                 default:
                     return PageLabel(LaterPages[page] + " comes with a later part of the program.");
             }
@@ -288,6 +295,8 @@ namespace PC_Config_Software.App
         SplitContainer zoneSplit;
         Zone.ZoneTreeView zoneTreeView;
         Zone.UnassignedOutputList unassignedOutputList;
+        Inputs.InputGridViewControl inputGridViewControl;
+        Outputs.OutputGridViewControl outputGridViewControl;
         Label editorHeader;
         Panel editorPanel;
 
@@ -309,6 +318,9 @@ namespace PC_Config_Software.App
             zoneSplit = new SplitContainer { Dock = DockStyle.Fill };
             zoneSplit.Panel1.Controls.Add(zoneTreeView);
             zoneSplit.Panel2.Controls.Add(unassignedOutputList);
+            inputGridViewControl = new Inputs.InputGridViewControl();
+            inputGridViewControl.Grid.Dock = DockStyle.Fill;
+            outputGridViewControl = new Outputs.OutputGridViewControl();
             pagePanel = new Panel { Dock = DockStyle.Fill };
 
             var file = new ToolStripMenuItem("&File");

@@ -95,6 +95,22 @@ namespace PC_Config_Software.App
             form.BeginInvoke(new Action(() => form.SelectEditor(null)));
         }
 
+        /// <summary>The Mapping page: MappingView over the hardware tree's mapping rows, made again each time it shows.</summary>
+        public static Control MappingView(MainDocumentClass doc)
+        {
+            var model = new Mapping.ViewModel.MappingCollectionViewModel();
+            var view = new Mapping.View.MappingView();
+            var host = new ElementHost { Child = view };
+            host.VisibleChanged += (o, e) =>
+            {
+                if (!host.Visible) return;
+                model.BuildMappingCollection(doc.SystemData.HardwareNodes);
+                view.DataContext = null;
+                view.DataContext = model;
+            };
+            return host;
+        }
+
         public static void Enable(Control toolbar, string key, bool enable)
         {
             var bar = (Toolstripbuttons)((ElementHost)toolbar).Child;

@@ -13,6 +13,13 @@ namespace PC_Config_Software.CustomControls
             this.CellTemplate = new DataGridViewDisableComboBoxCell();
         }
 
+        /// <summary>The font of the column's cells.</summary>
+        public System.Drawing.Font Font
+        {
+            get => DefaultCellStyle.Font;
+            set => DefaultCellStyle.Font = value;
+        }
+
         public EnableEnum Enabled
         {
             get

@@ -48,7 +48,7 @@ namespace PC_Config_Software.Inputs
                 (FrescoFileUtilities.FirmwareControlType2)row.Cells[controlTypeComboBoxColumn.Name].Value !=
                 FrescoFileUtilities.FirmwareControlType2.Script &&
                 (FrescoFileUtilities.FirmwareControlType2)row.Cells[controlTypeComboBoxColumn.Name].Value !=
-                FrescoFileUtilities.FirmwareControlType2.Unassigned &&
+                FrescoFileUtilities.FirmwareControlType2.None &&
                 (FirmwareButtonType2)row.Cells[ButtonType.Name].Value != FirmwareButtonType2.Off &&
                 input.AttributeSet)
             {
@@ -301,7 +301,7 @@ namespace PC_Config_Software.Inputs
                                         {
                                             if (f.ShowDialog(this) == DialogResult.Cancel)
                                             {
-                                                Grid.Rows[e.RowIndex].Cells[roomIdComboBoxColumn.Name].Value = 0;
+                                                Grid.Rows[e.RowIndex].Cells[roomIdComboBoxColumn.Name].Value = 0u;
                                             }
                                         }
                                     }
@@ -311,7 +311,7 @@ namespace PC_Config_Software.Inputs
                                         {
                                             if (f.ShowDialog(this) == DialogResult.Cancel)
                                             {
-                                                Grid.Rows[e.RowIndex].Cells[roomIdComboBoxColumn.Name].Value = 0;
+                                                Grid.Rows[e.RowIndex].Cells[roomIdComboBoxColumn.Name].Value = 0u;
                                             }
                                         }
                                     }
@@ -392,10 +392,8 @@ namespace PC_Config_Software.Inputs
                                             {
                                                 if (IsOtherPhotocellOnObject(fm, input, input.ObjectId))
                                                 {
-                                                    if (System.Windows.MessageBox.Show(
-                                                            $"There is already a photocell assigned to this {input.ControlType} for {fm.NameAndDevice}.  Are you sure you want to add this one?",
-                                                            "Warning", MessageBoxButton.YesNo,
-                                                            MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                                                    if (!ConfirmPhotocell(
+                                                            $"There is already a photocell assigned to this {input.ControlType} for {fm.NameAndDevice}.  Are you sure you want to add this one?"))
                                                     {
                                                         // The handler is detached while the value is
                                                         // reverted, so the revert does not run this method
@@ -442,6 +440,11 @@ namespace PC_Config_Software.Inputs
 
             // Photocells are told apart by HardwareAddress, so the input being edited never
             // matches itself.
+            // The WPF box in a function of its own: Mono, which has no WPF, refuses a whole method
+            // that names a WPF type, and then runs the rest of this handler.
+            bool ConfirmPhotocell(string text) =>
+                System.Windows.MessageBox.Show(text, "Warning", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes;
+
             bool IsOtherPhotocellOnObject(InputViewModel other, InputViewModel current, uint objectId)
             {
                 return other.SwitchType == FrescoFileUtilities.FirmwareInputType.dalriRioDaylight &&

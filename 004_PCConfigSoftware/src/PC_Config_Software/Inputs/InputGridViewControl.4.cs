@@ -13,11 +13,6 @@ namespace PC_Config_Software.Inputs
     {
         private static Logger Log { get; } = LogManager.GetCurrentClassLogger();
 
-        #region Private Variables
-
-        public DataGridView Grid { get; private set; }
-        #endregion Private Variables
-
 
         /// <summary>
         /// True when rowInput is a different input (network, controller, bus, device and input

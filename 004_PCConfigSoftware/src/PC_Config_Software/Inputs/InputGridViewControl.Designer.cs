@@ -312,7 +312,7 @@ namespace PC_Config_Software.Inputs
             // 
             // DeviceName
             // 
-            this.DeviceName.DataPropertyName = "DeviceNameVisible";
+            this.DeviceName.DataPropertyName = "DeviceName";
             this.DeviceName.HeaderText = "Switch Name";
             this.DeviceName.Name = "DeviceName";
             this.DeviceName.ReadOnly = true;
@@ -320,7 +320,7 @@ namespace PC_Config_Software.Inputs
             // 
             // SwitchType
             // 
-            this.SwitchType.DataPropertyName = "SwitchTypeVisible";
+            this.SwitchType.DataPropertyName = "SwitchType";
             this.SwitchType.HeaderText = "Switch Type";
             this.SwitchType.Name = "SwitchType";
             this.SwitchType.ReadOnly = true;

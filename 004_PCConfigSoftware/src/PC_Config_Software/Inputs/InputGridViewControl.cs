@@ -1,14 +1,11 @@
 using NLog;
 using PC_Config_Software.App;
 using PC_Config_Software.Area;
-using PC_Config_Software.Control.Types;
 using PC_Config_Software.CustomControls;
 using PC_Config_Software.Group;
-using PC_Config_Software.GroupMode;
 using PC_Config_Software.Inputs.ViewModel;
 using PC_Config_Software.Room;
 using PC_Config_Software.Scene;
-using PC_Config_Software.Script;
 using PC_Config_Software.Utility;
 using PC_Config_Software.Zone;
 using System;

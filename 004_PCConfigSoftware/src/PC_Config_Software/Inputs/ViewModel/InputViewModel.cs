@@ -384,6 +384,30 @@ namespace PC_Config_Software.Inputs.ViewModel
         }
         private string scriptControllerId;
 
+        /// <summary>The script a Script control runs: the target id, as for the other control types.</summary>
+        public uint ScriptNumber
+        {
+            get { return ObjectId; }
+            set
+            {
+                if (ObjectId == value)
+                    return;
+
+                ObjectId = value;
+                NotifyPropertyChanged(nameof(ScriptNumber));
+            }
+        }
+
+        /// <summary>Where the input sits: network, controller, bus, device and input index.</summary>
+        public string HardwareAddress => $"{NetworkId}.{ControllerId}.{Bus}.{DeviceId}.{InputIndex}";
+
+        /// <summary>Button stations' and BACnet devices' inputs choose what a press does.</summary>
+        public bool HasButtonType => parentDevice.HardwareType == Constants.HardwareNodeType.Button_Station || parentDevice.HardwareType == Constants.HardwareNodeType.BACnetBusDevice;
+
+        public bool HasBacnetThreshold { get; set; }
+
+        public FrescoFileUtilities.BACnetSubscriptionMode BACnetSubscriptionMode { get; set; }
+
         /// <summary>Takes the input off what it controlled: no control, no target, no script.</summary>
         public void ClearAndReset()
         {

@@ -4,12 +4,10 @@ using NLog;
 using PC_Config_Software.App;
 using FrescoUI.Utility;
 using System.Windows.Controls.Primitives;
-using PC_Config_Software.Shared.HelpView;
 using PC_Config_Software.Utility;
 using MahApps.Metro.Controls;
 using PC_Config_Software.Inputs.ViewModel;
 using PC_Config_Software.Shared.SelectRoom;
-using static PC_Config_Software.Data.ReadCompactBinary.ReadCompactBinaryUtility;
 using static PC_Config_Software.Utility.FrescoFileUtilities;
 
 namespace PC_Config_Software.Inputs.View

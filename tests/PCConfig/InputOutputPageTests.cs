@@ -176,7 +176,10 @@ namespace Tests.PCConfig
 			Assert.False(grid.Columns["Relay"].Visible);
 		}
 
-		/// <summary>OutputMassChangeForm over the zone cells of two rows writes the chosen zone into both outputs.</summary>
+		/// <summary>
+		/// The mass changes over cells of two rows: OutputMassChangeForm writes the chosen zone into
+		/// both outputs, InputMassChangeForm the chosen control type into both inputs.
+		/// </summary>
 		[Fact]
 		public void MassChangeSetsTheZoneOfEverySelectedRow()
 		{
@@ -191,6 +194,17 @@ namespace Tests.PCConfig
 				zones.SelectedIndex = ((System.Collections.IList)zones.DataSource).Cast<ZoneModel>().ToList().FindIndex(z => z.Id == 5);
 			}
 			Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.Equal(5u, ((OutputViewModel)r.DataBoundItem).ZoneId));
+
+			grid = ShowPage(MainForm.SelectedPage.InputTab);
+			grid.ClearSelection();
+			foreach (DataGridViewRow row in grid.Rows) row.Cells["controlTypeComboBoxColumn"].Selected = true;
+			using (var change = new InputMassChangeForm((InputGridViewControl)grid.Parent))
+			{
+				change.Show();
+				var types = Find<ComboBox>(change);
+				types.SelectedValue = FirmwareControlType2.Channel;
+			}
+			Assert.All(sd.Inputs.Collection, i => Assert.Equal(FirmwareControlType2.Channel, i.ControlType));
 		}
 
 		/// <summary>The mapping rows are the controller and the dalriRio devices; two devices at one address are flagged with each other's number.</summary>

@@ -50,6 +50,8 @@ namespace PC_Config_Software.Inputs
                 return;
             }
             columnsBound = true;
+            // The designer's columns only, none made for the input's other properties.
+            Grid.AutoGenerateColumns = false;
             Bind(controlTypeComboBoxColumn, nameof(InputViewModel.ControlType), EnumList(typeof(FrescoFileUtilities.FirmwareControlType2)));
             Bind(ControlAttributeType, nameof(InputViewModel.ControlAttributeType), EnumList(typeof(FrescoFileUtilities.FirmwareControlAttributeType)));
             Bind(controlIdComboBoxColumn, nameof(InputViewModel.ObjectId), null);
@@ -71,7 +73,22 @@ namespace PC_Config_Software.Inputs
             TimeoutInMinutes.Maximum = ushort.MaxValue;
             WarnTime.DataPropertyName = nameof(InputViewModel.WarnTime);
             WarnTime.Maximum = byte.MaxValue;
+            // The input's address and library values, which the handlers read from the row, stay out of sight.
+            foreach (var column in new DataGridViewColumn[] { fileVersionDataGridViewTextBoxColumn, defaultNameDataGridViewTextBoxColumn, inputIndexDataGridViewTextBoxColumn,
+                ParentDevice, networkIdDataGridViewTextBoxColumn, controllerIdDataGridViewTextBoxColumn, busDataGridViewTextBoxColumn, deviceIdDataGridViewTextBoxColumn, HasTimeout })
+            {
+                column.Visible = false;
+            }
 
+            // Each input offers the control types its switch allows.
+            Grid.DataBindingComplete += (o, e) =>
+            {
+                foreach (DataGridViewRow row in Grid.Rows)
+                {
+                    var cell = (DataGridViewComboBoxCell)row.Cells[controlTypeComboBoxColumn.Name];
+                    cell.DataSource = ((InputViewModel)row.DataBoundItem).ValidControlType.Select(t => new KeyValuePair<Enum, string>(t, Core.EnumUtils.GetDescription(t))).ToList();
+                }
+            };
             Grid.CellValueChanged += DataGridView1_CellValueChanged;
             Grid.CurrentCellDirtyStateChanged += DataGridView1_CurrentCellDirtyStateChanged;
             Grid.MouseClick += DataGridView1_MouseClick;

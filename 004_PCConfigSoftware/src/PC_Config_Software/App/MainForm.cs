@@ -35,7 +35,6 @@ namespace PC_Config_Software.App
         static readonly Dictionary<SelectedPage, string> LaterPages = new Dictionary<SelectedPage, string>
         {
             { SelectedPage.GroupTab, "Groups: Group/View/GroupEditorView (WPF; its ViewModelLocator comes with the hardware part)" },
-            { SelectedPage.DMXTab, "DMX: DMX/DMXSlotControl (hardware part)" },
             { SelectedPage.BACnetTab, "BACnet: BACNet/BACnetGridView (hardware part)" },
             { SelectedPage.ADRTab, "ADR: ADR/ADREditorView (hardware part)" },
             { SelectedPage.ImportPanelTab, "Import: Import/ImportPanel (transfer part)" },
@@ -163,15 +162,26 @@ namespace PC_Config_Software.App
         }
 
         /// <summary>
-        /// The editor of the node's type: ZENROTRO controllers Frescos/SettingsControl, the Add nodes
-        /// the add-device buttons (both WPF, so blank where WPF does not run). Still blank until
-        /// their part comes: dalriRio devices DalriRio/DalriRioEditor, the DMX bus
-        /// DMX/DMXSlotControl, relay panels RelayPanelEditorView, BACnet devices
-        /// BACnetClientEditorView.
+        /// The editor of the node's type: dalriRio devices DalriRio/DalriRioEditor, the DMX bus its
+        /// controller's DMX/DMXSlotControl (both WinForms); ZENROTRO controllers
+        /// Frescos/SettingsControl, the Add nodes the add-device buttons, relay panels
+        /// RelayPanelEditorView (WPF, so blank where WPF does not run). Still blank until their
+        /// part comes: BACnet devices BACnetClientEditorView.
         /// </summary>
         Control CreateEditor(HardwareNode node)
         {
-            if (node == null || !WpfHost.Available) return null;
+            if (node == null) return null;
+            if (node.NodeType == Utility.Constants.HardwareNodeType.DalriRioDevice && !node.DataObject.IsVirtual)
+            {
+                var dalriRio = new DalriRio.DalriRioEditor(doc);
+                dalriRio.Initialize(node);
+                return dalriRio;
+            }
+            if (node.NodeType == Utility.Constants.HardwareNodeType.Bus && node.DataObject.Bus == Utility.Constants.BusTypes.DMX)
+            {
+                return new DMX.DMXSlotControl(doc) { ControllerNode = node.Parent };
+            }
+            if (!WpfHost.Available) return null;
             switch (node.NodeType)
             {
                 case Utility.Constants.HardwareNodeType.ZENROTROController:
@@ -249,11 +259,29 @@ namespace PC_Config_Software.App
                     return inputGridViewControl;
                 case SelectedPage.OutputTab:
                     return outputGridViewControl;
+                case SelectedPage.DMXTab:
+                    var dmx = new DMX.DMXSlotControl(doc);
+                    dmx.VisibleChanged += (o, e) =>
+                    {
+                        if (dmx.Visible && DmxController() is HardwareNode controller) dmx.ControllerNode = controller;
+                    };
+                    return dmx;
                 case SelectedPage.MappingTab:
                     return WpfHost.Available ? WpfHost.MappingView(doc) : PageLabel("Mapping: its view is WPF, which does not run here.");
                 default:
                     return PageLabel(LaterPages[page] + " comes with a later part of the program.");
             }
+        }
+
+        /// <summary>The DMX page's controller: the selected node's, else the first with a DMX bus.</summary>
+        HardwareNode DmxController()
+        {
+            bool hasDmx(HardwareNode n) => n.Nodes.Cast<HardwareNode>().Any(b => b.NodeType == Utility.Constants.HardwareNodeType.Bus && b.DataObject.Bus == Utility.Constants.BusTypes.DMX);
+            for (var node = SelectedHardwareNode; node != null; node = node.Parent)
+            {
+                if (hasDmx(node)) return node;
+            }
+            return HardwareModule.Descendants(NodeList).FirstOrDefault(hasDmx);
         }
 
         static Label PageLabel(string text) => new Label { Text = text, TextAlign = ContentAlignment.MiddleCenter, Font = WinFormFonts.MediumFont };

@@ -8,7 +8,6 @@ using PC_Config_Software.HardwareModels;
 using PC_Config_Software.Utility;
 using PC_Config_Software.App;
 using PC_Config_Software.LibraryLoaders;
-using PC_Config_Software.Messaging;
 using PC_Config_Software.RelayPanel.Utility;
 using PC_Config_Software.HardwareTree;
 using Core;

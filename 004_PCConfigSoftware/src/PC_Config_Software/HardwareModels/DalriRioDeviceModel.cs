@@ -954,6 +954,9 @@ namespace PC_Config_Software.HardwareModels
         /// </summary>
         public bool IsArpPanel => LibraryKey == "526";
 
+        /// <summary>The name and system id, as the editor's serial overlap message names a device.</summary>
+        public string NameAndHotel => $"{Name} ({HotelNumber})";
+
         /// <summary>
         /// Gets a value indicating whether IsArpRelay.
         /// </summary>

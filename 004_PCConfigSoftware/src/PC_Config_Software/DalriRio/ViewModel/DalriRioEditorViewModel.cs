@@ -7,9 +7,7 @@ using PC_Config_Software.HardwareTree;
 using PC_Config_Software.Inputs.ViewModel;
 using PC_Config_Software.LibraryLoaders;
 using PC_Config_Software.Outputs.ViewModel;
-using PC_Config_Software.ProjectUpgradeManager;
 using PC_Config_Software.Utility;
-using PC_Config_Software.Utility.AdjustMinMaxValuesManager;
 
 namespace PC_Config_Software.DalriRio.ViewModel
 {

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Xceed.Wpf.Toolkit;
 using static System.Globalization.NumberStyles;
 using static System.StringComparison;
-using static PC_Config_Software.Utility.DalriRioNodeExtensions;
 using System.Windows;
 
 namespace PC_Config_Software.RelayPanel.View

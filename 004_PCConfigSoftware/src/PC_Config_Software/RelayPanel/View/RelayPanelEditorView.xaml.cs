@@ -9,7 +9,6 @@ using static System.StringComparison;
 using FrescoUI.Utility;
 using PC_Config_Software.RelayPanel.ViewModel;
 using Xceed.Wpf.Toolkit;
-using static PC_Config_Software.Utility.DalriRioNodeExtensions;
 
 namespace PC_Config_Software.RelayPanel.View
 {

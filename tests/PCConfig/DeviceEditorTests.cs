@@ -1,0 +1,75 @@
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PC_Config_Software.AddComponent.ViewModel;
+using PC_Config_Software.App;
+using PC_Config_Software.DalriRio;
+using PC_Config_Software.DMX;
+using PC_Config_Software.HardwareModels;
+using PC_Config_Software.HardwareTree;
+using PC_Config_Software.Inputs.ViewModel;
+using PC_Config_Software.Utility;
+using Xunit;
+using static PC_Config_Software.Utility.FrescoFileUtilities;
+
+namespace Tests.PCConfig
+{
+	/// <summary>The dalriRio device editor and the DMX page in the main window under Xvfb.</summary>
+	public class DeviceEditorTests : System.IDisposable
+	{
+		private readonly MainForm form = new MainForm();
+		private readonly MainDocumentClass doc;
+		private readonly HardwareNode master;
+
+		public DeviceEditorTests()
+		{
+			form.Show();
+			doc = (MainDocumentClass)typeof(MainForm).GetField("doc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+			doc.SystemData.HardwareNodes.UpdateAddNodes();
+			master = Add(Constants.HardwareNodeType.AddMaster, "Lighting Controller").Single();
+		}
+
+		public void Dispose() => form.Dispose();
+
+		private System.Collections.Generic.List<HardwareNode> Add(Constants.HardwareNodeType addType, string name, int count = 1)
+		{
+			var add = AddDeviceViewModel.ForAddNode(doc.SystemData, (master == null ? doc.SystemData.HardwareNodes.Collection : master.Descendants()).First(n => n.NodeType == addType));
+			add.SelectedDevice = add.Devices.First(d => (string)d.GetType().GetProperty("Name").GetValue(d) == name);
+			add.NumberOfDevicesToAdd = count;
+			add.AddComponentCommand.Execute(null);
+			return add.AddedNodes;
+		}
+
+		private static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
+
+		private static T Find<T>(Control parent) where T : Control =>
+			parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
+
+		[Fact]
+		public void DalriRioEditorWritesASettingAndAnInputToTheDevice()
+		{
+			var node = Add(Constants.HardwareNodeType.AddDalriRio, "Photocell").Single();
+			var device = (DalriRioDeviceModel)node.DataObject;
+			form.EnableMenus();
+			form.ProcessTabChange(MainForm.SelectedPage.HardwareTab);
+			doc.Dirty = false;
+			form.SelectEditor(node);
+			var editor = Find<DalriRioEditor>(form);
+			Assert.False(doc.Dirty);
+
+			Find<ComboBox>(editor, "comboBoxCloudDetection").SelectedValue = DalriRioEnabledState.Disabled;
+			Assert.Equal(DalriRioEnabledState.Disabled, device.CloudDetection);
+			Assert.True(doc.Dirty, "setting");
+
+			doc.Dirty = false;
+			typeof(DalriRioEditor).GetMethod("OnLabelInputsClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { null, null });
+			Application.DoEvents();
+			var row = Find<DataGridView>(editor, "Grid").Rows[0];
+			row.Cells["controlTypeComboBoxColumn"].Value = FirmwareControlType2.Zone;
+			var input = (InputViewModel)row.DataBoundItem;
+			Assert.Same(device, input.ParentDevice);
+			Assert.Equal(FirmwareControlType2.Zone, input.ControlType);
+			Assert.True(doc.Dirty);
+		}
+	}
+}

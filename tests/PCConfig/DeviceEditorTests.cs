@@ -71,5 +71,34 @@ namespace Tests.PCConfig
 			Assert.Equal(FirmwareControlType2.Zone, input.ControlType);
 			Assert.True(doc.Dirty);
 		}
+
+		/// <summary>
+		/// The DMX page: the controller's fixtures at their start slots, two that share slots shown
+		/// as one overlap, and a fixture dragged to a free slot takes it as its start address.
+		/// </summary>
+		[Fact]
+		public void DmxPagePlacesFixturesReportsOverlapsAndMovesAFixture()
+		{
+			var fixtures = Add(Constants.HardwareNodeType.AddDMX, "RGB", 3);
+			var starts = new short[] { 1, 3, 10 };
+			for (int i = 0; i < 3; i++) ((DMXModel)fixtures[i].DataObject).StartAddress = starts[i];
+			form.EnableMenus();
+			form.ProcessTabChange(MainForm.SelectedPage.DMXTab);
+			var page = Find<DMXSlotControl>(form);
+			var cells = (DMXCellManager)typeof(DMXSlotControl).GetField("dmxCellManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+			Assert.Equal(new[] { 0, 2, 9 }, cells.DmxDeviceToCellMap.Select(c => c.CellNumber));
+			Assert.Equal(new[] { true, true, false }, cells.DmxDeviceToCellMap.Select(c => c.Overlapped));
+			Assert.Equal((0, 5), (cells.DmxDeviceToCellMap[1].VirtualCellNumber, cells.DmxDeviceToCellMap[1].VirtualFootprint));
+			Assert.Equal(new[] { fixtures[0].Text, fixtures[1].Text }, cells.GetDeviceNames(3));
+
+			// Slot 3's fixture dropped on slot 40 (column 8 of row 2).
+			var area = page.DisplayRectangle;
+			int width = area.Width / 32, height = area.Height / 16;
+			Cursor.Position = page.PointToScreen(new System.Drawing.Point((area.Width - width * 32) / 2 + 7 * width + width / 2, (area.Height - height * 16) / 2 + height + height / 2));
+			typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(page, new object[] { new DragEventArgs(new DataObject(3), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move) });
+			Assert.Equal(40, ((DMXModel)fixtures[1].DataObject).StartAddress);
+			Assert.All(cells.DmxDeviceToCellMap, c => Assert.False(c.Overlapped));
+		}
 	}
 }

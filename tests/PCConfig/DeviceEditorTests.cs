@@ -8,6 +8,9 @@ using PC_Config_Software.DMX;
 using PC_Config_Software.HardwareModels;
 using PC_Config_Software.HardwareTree;
 using PC_Config_Software.Inputs.ViewModel;
+using PC_Config_Software.LibraryLoaders;
+using PC_Config_Software.RelayPanel.ViewModel;
+using GalaSoft.MvvmLight.Messaging;
 using PC_Config_Software.Utility;
 using Xunit;
 using static PC_Config_Software.Utility.FrescoFileUtilities;
@@ -99,6 +102,47 @@ namespace Tests.PCConfig
 				.Invoke(page, new object[] { new DragEventArgs(new DataObject(3), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move) });
 			Assert.Equal(40, ((DMXModel)fixtures[1].DataObject).StartAddress);
 			Assert.All(cells.DmxDeviceToCellMap, c => Assert.False(c.Overlapped));
+		}
+
+		/// <summary>
+		/// A relay panel (as the add step builds it: the enclosure over its card and relay) asks for the change-parent dialog; a serial that another panel on
+		/// the bus has is refused, a free one goes to the panel, its cards and relays.
+		/// </summary>
+		[Fact]
+		public void RelayPanelTakesANewParentSerialOnlyWhenNoOtherDeviceHasIt()
+		{
+			var bus = master.Nodes.Cast<HardwareNode>().First(n => n.DataObject.Bus == Constants.BusTypes.dalriRio);
+			var library = DalriRioLibrary.ReadLibrary();
+			HardwareNode Device(string model, uint serial, bool panel) => new HardwareNode(new DalriRioDeviceModel(library.GetNodeByModelId(model))
+				{ SerialAddress = serial, ParentSerial = serial & 0xF00, IsVirtual = panel, CardNumber = 1, HardwareType = Constants.HardwareNodeType.DalriRioDevice });
+			foreach (var serial in new uint[] { 0x100, 0x200 })
+			{
+				var enclosure = Device("526", serial, true);
+				enclosure.Nodes.Add(Device("526", serial + 0x10, false));
+				enclosure.Nodes.Add(Device("527", serial + 0x11, false));
+				bus.Nodes.Add(enclosure);
+			}
+			var panel = bus.Nodes.Cast<HardwareNode>().First(n => n.DataObject.IsVirtual);
+			ChangeParentAddressViewModel dialog = null;
+			Messenger.Default.Register<ChangeParentAddressViewModel>(this, RelayPanelEditorViewModel.ShowChangeParentDialog, m => dialog = m);
+			new RelayPanelEditorViewModel(panel, doc).ShowChangeParentDialogCommand.Execute(null);
+			Messenger.Default.Unregister(this);
+			Application.DoEvents(); // runs the messenger's clean-up, posted to the window's context
+			Assert.Equal(0x100u, dialog.CurrentParent);
+			doc.Dirty = false;
+
+			dialog.NewParent = 0x200;
+			dialog.MassEditCommand.Execute(null);
+			Assert.True(dialog.ParentAlreadyExists);
+			Assert.Equal(0x100u, ((DalriRioDeviceModel)panel.DataObject).ParentSerial);
+			Assert.False(doc.Dirty);
+
+			dialog.NewParent = 0x300;
+			dialog.MassEditCommand.Execute(null);
+			Assert.False(dialog.ParentAlreadyExists);
+			Assert.All(panel.Descendants().Concat(new[] { panel }), n => Assert.Equal(0x300u, ((DalriRioDeviceModel)n.DataObject).ParentSerial));
+			Assert.Equal(0x300u, dialog.CurrentParent);
+			Assert.True(doc.Dirty);
 		}
 	}
 }

@@ -186,6 +186,8 @@ namespace PC_Config_Software.App
             {
                 case Utility.Constants.HardwareNodeType.ZENROTROController:
                     return WpfHost.ControllerEditor(doc, node);
+                case Utility.Constants.HardwareNodeType.DalriRioDevice:
+                    return WpfHost.RelayPanelEditor(doc, node);
                 case Utility.Constants.HardwareNodeType.AddMaster:
                 case Utility.Constants.HardwareNodeType.AddController:
                 case Utility.Constants.HardwareNodeType.AddDalriRio:

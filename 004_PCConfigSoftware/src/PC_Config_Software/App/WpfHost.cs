@@ -85,6 +85,22 @@ namespace PC_Config_Software.App
         }
 
         /// <summary>
+        /// A relay panel's editor: RelayPanelEditorView over its RelayPanelEditorViewModel. The
+        /// converters its XAML takes from the application's resources are added there.
+        /// </summary>
+        public static Control RelayPanelEditor(MainDocumentClass doc, HardwareNode node)
+        {
+            StartApplication();
+            var resources = System.Windows.Application.Current.Resources;
+            foreach (var key in new[] { "Bool2Visibility", "Vis2Visibility", "Emg2Visibility" })
+            {
+                if (!resources.Contains(key)) resources[key] = new FrescoUI.Utility.Bool2VisibilityConverter();
+            }
+            if (!resources.Contains("BoolArrayToBoolConverter")) resources["BoolArrayToBoolConverter"] = new FrescoUI.Utility.BoolArrayToBoolConverter();
+            return new ElementHost { Child = new RelayPanel.View.RelayPanelEditorView { DataContext = new RelayPanel.ViewModel.RelayPanelEditorViewModel(node, doc) } };
+        }
+
+        /// <summary>
         /// An Add node's editor: Add opens AddDeviceView over the library entries the node can take
         /// (with AddDeviceViewModel's add step); under a dalriRio bus, Add Relay Panel opens
         /// RelayPanelView. The tree then shows the new nodes.

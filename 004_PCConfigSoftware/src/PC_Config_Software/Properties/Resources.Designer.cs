@@ -180,6 +180,42 @@ namespace PC_Config_Software.Properties {
         /// <summary>
         ///   Looks up a localized string.
         /// </summary>
+        internal static string Disable {
+            get {
+                return ResourceManager.GetString("Disable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string EmergencyMode {
+            get {
+                return ResourceManager.GetString("EmergencyMode", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string Enable {
+            get {
+                return ResourceManager.GetString("Enable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string Err_ParentAddressExistsText {
+            get {
+                return ResourceManager.GetString("Err_ParentAddressExistsText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
         internal static string CustomButtonStyles {
             get {
                 return ResourceManager.GetString("CustomButtonStyles", resourceCulture);

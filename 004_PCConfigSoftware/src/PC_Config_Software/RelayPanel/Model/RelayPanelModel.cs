@@ -18,10 +18,15 @@ namespace PC_Config_Software.RelayPanel.Model
         private byte busResetDurationValue = 4;
         private byte externalTriggerTypeCode;
 
-        public RelayPanelModel(HardwareNode panelNode)
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<HardwareNode, RelayPanelModel> Panels = new System.Runtime.CompilerServices.ConditionalWeakTable<HardwareNode, RelayPanelModel>();
+
+        private RelayPanelModel(HardwareNode panelNode)
         {
             Node = panelNode;
         }
+
+        /// <summary>The panel node's model, one a node, so its settings stay while the node does.</summary>
+        public static RelayPanelModel For(HardwareNode panelNode) => Panels.GetValue(panelNode, n => new RelayPanelModel(n));
 
         public HardwareNode Node { get; }
 

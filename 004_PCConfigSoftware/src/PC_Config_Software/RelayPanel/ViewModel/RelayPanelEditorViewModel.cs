@@ -19,7 +19,7 @@ namespace PC_Config_Software.RelayPanel.ViewModel
 
         public RelayPanelEditorViewModel(HardwareNode panelNode, MainDocumentClass mainDocument)
         {
-            Model = new RelayPanelModel(panelNode);
+            Model = RelayPanelModel.For(panelNode);
             Model.PropertyChanged += (o, e) => mainDocument.Dirty = true;
             ShowChangeParentDialogCommand = new DelegateCommand(o => Messenger.Default.Send(new ChangeParentAddressViewModel(Model, AreThereDeleted), ShowChangeParentDialog));
             RefreshCommand = new DelegateCommand(o => RaisePropertyChanged(nameof(Model)));

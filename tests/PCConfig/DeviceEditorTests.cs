@@ -77,7 +77,7 @@ namespace Tests.PCConfig
 
 		/// <summary>
 		/// The DMX page: the controller's fixtures at their start slots, two that share slots shown
-		/// as one overlap, and a fixture dragged to a free slot takes it as its start address.
+		/// as one overlap, and a fixture dragged to a free slot takes it as its start address, which marks the project dirty.
 		/// </summary>
 		[Fact]
 		public void DmxPagePlacesFixturesReportsOverlapsAndMovesAFixture()
@@ -94,6 +94,7 @@ namespace Tests.PCConfig
 			Assert.Equal((0, 5), (cells.DmxDeviceToCellMap[1].VirtualCellNumber, cells.DmxDeviceToCellMap[1].VirtualFootprint));
 			Assert.Equal(new[] { fixtures[0].Text, fixtures[1].Text }, cells.GetDeviceNames(3));
 
+			doc.Dirty = false;
 			// Slot 3's fixture dropped on slot 40 (column 8 of row 2).
 			var area = page.DisplayRectangle;
 			int width = area.Width / 32, height = area.Height / 16;
@@ -102,6 +103,7 @@ namespace Tests.PCConfig
 				.Invoke(page, new object[] { new DragEventArgs(new DataObject(3), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move) });
 			Assert.Equal(40, ((DMXModel)fixtures[1].DataObject).StartAddress);
 			Assert.All(cells.DmxDeviceToCellMap, c => Assert.False(c.Overlapped));
+			Assert.True(doc.Dirty);
 		}
 
 		/// <summary>

@@ -27,7 +27,19 @@ namespace PC_Config_Software.HardwareModels
 
         public DeviceDMXLibraryNode LibraryNode { get; }
 
-        public short StartAddress { get; set; }
+        private short startAddress;
+
+        /// <summary>The first slot (1-512); a change reaches the project like the other models' changes.</summary>
+        public short StartAddress
+        {
+            get => startAddress;
+            set
+            {
+                if (startAddress == value) return;
+                startAddress = value;
+                NotifyPropertyChanged(nameof(StartAddress));
+            }
+        }
 
         public byte Universe { get; set; }
 

@@ -2,7 +2,7 @@ using bltest.ViewModel;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Threading;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 
 namespace bltest.ViewModel

@@ -39,8 +39,6 @@ namespace PC_Config_Software.App
             { SelectedPage.OutputTab, "Outputs: the outputs grid (hardware part)" },
             { SelectedPage.DMXTab, "DMX: DMX/DMXSlotControl (hardware part)" },
             { SelectedPage.MappingTab, "Mapping: the mapping view (hardware part)" },
-            { SelectedPage.BACnetTab, "BACnet: BACNet/BACnetGridView (hardware part)" },
-            { SelectedPage.ADRTab, "ADR: ADR/ADREditorView (hardware part)" },
             { SelectedPage.ImportPanelTab, "Import: Import/ImportPanel (transfer part)" },
             { SelectedPage.SendPanelTab, "Send: Export/SendPanel (transfer part)" },
         };
@@ -163,10 +161,9 @@ namespace PC_Config_Software.App
 
         /// <summary>
         /// The editor of the node's type: ZENROTRO controllers Frescos/SettingsControl, the Add nodes
-        /// the add-device buttons (both WPF, so blank where WPF does not run). Still blank until
-        /// their part comes: dalriRio devices DalriRio/DalriRioEditor, the DMX bus
-        /// DMX/DMXSlotControl, relay panels RelayPanelEditorView, BACnet devices
-        /// BACnetClientEditorView.
+        /// the add-device buttons, BACnet devices BACnetClientEditorView (all WPF, so blank where WPF
+        /// does not run). Still blank until their part comes: dalriRio devices DalriRio/DalriRioEditor,
+        /// the DMX bus DMX/DMXSlotControl, relay panels RelayPanelEditorView.
         /// </summary>
         Control CreateEditor(HardwareNode node)
         {
@@ -180,6 +177,8 @@ namespace PC_Config_Software.App
                 case Utility.Constants.HardwareNodeType.AddDalriRio:
                 case Utility.Constants.HardwareNodeType.AddDMX:
                     return WpfHost.AddNodeEditor(this, doc, node);
+                case Utility.Constants.HardwareNodeType.BACnetBusDevice:
+                    return WpfHost.BACnetClientEditor(doc, node);
                 default:
                     return null;
             }
@@ -244,6 +243,10 @@ namespace PC_Config_Software.App
                     return WpfHost.Available ? WpfHost.ScriptEditor(doc.SystemData.ScriptVM) : PageLabel("Scripts: Scripts/ScriptEditorView is WPF, which does not run here.");
                 case SelectedPage.ScheduleTab:
                     return WpfHost.Available ? WpfHost.Schedules(this, doc) : PageLabel("Schedules: the scheduler (Fresco/Scheduler) is WPF, which does not run here.");
+                case SelectedPage.BACnetTab:
+                    return WpfHost.Available ? WpfHost.BACnetGrid(doc) : PageLabel("BACnet: BACNet/View/BACnetGridView is WPF, which does not run here.");
+                case SelectedPage.ADRTab:
+                    return WpfHost.Available ? WpfHost.AdrEditor(doc) : PageLabel("ADR: ADR/ADREditorView is WPF, which does not run here.");
                 default:
                     return PageLabel(LaterPages[page] + " comes with a later part of the program.");
             }

@@ -122,6 +122,7 @@ namespace PC_Config_Software.App
             Schedules.Clear();
             ScriptVM.Clear();
             BACNet.Collection.Clear();
+            AdrEditorViewModel.Clear();
             SchNames.Clear();
             UndefinedDataInNames = null;
             IsMergeData = false;
@@ -155,6 +156,7 @@ namespace PC_Config_Software.App
                 Schedules.SaveToXml(writer);
                 ScriptVM.SaveToXml(writer);
                 BACNet.SaveToXml(writer);
+                ADR.AdrModule.SaveAdrServersToXml(writer, AdrEditorViewModel.AdrServers);
 
                 writer.WriteEndElement();
                 writer.WriteEndDocument();
@@ -241,6 +243,9 @@ namespace PC_Config_Software.App
                         break;
                     case BACNetCollectionViewModel.XmlNodeName:
                         result &= BACNet.LoadFromXml(child);
+                        break;
+                    case ADR.AdrModule.AdrXmlNodeName:
+                        foreach (var server in ADR.AdrModule.LoadAdrServersFromXml(child, this)) AdrEditorViewModel.AddAdr(server);
                         break;
                 }
             }

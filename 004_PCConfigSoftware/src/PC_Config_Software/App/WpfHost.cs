@@ -76,6 +76,32 @@ namespace PC_Config_Software.App
             return new ElementHost { Child = scheduler };
         }
 
+        /// <summary>
+        /// The ADR page: the project's ADR servers, one per network, with the controllers of the
+        /// project to pick from again whenever a project opens or the controllers change.
+        /// </summary>
+        public static Control AdrEditor(MainDocumentClass doc)
+        {
+            var adr = doc.SystemData.AdrEditorViewModel;
+            adr.SystemData = doc.SystemData;
+            doc.SystemData.PropertyChanged += (o, e) =>
+            {
+                if (e.PropertyName == MainDocumentClass.EventAllDataUpdated || e.PropertyName == Constants.EventHardwareTreeUpdated || e.PropertyName == Constants.EventHardwareControllerChanged) adr.SystemData = doc.SystemData;
+            };
+            return new ElementHost { Child = new ADR.AdrEditorView { AdrEditorViewModel = adr, MainDocument = doc } };
+        }
+
+        /// <summary>The BACnet page: the BACnet map of a network's controller, and adding to it.</summary>
+        public static Control BACnetGrid(MainDocumentClass doc) => new ElementHost { Child = new BACNet.View.BACnetGridView { DataContext = new BACNet.ViewModel.BACnetGridViewModel(doc.SystemData) } };
+
+        /// <summary>A BACnet client device node's editor: its name, device instance, inputs and outputs.</summary>
+        public static Control BACnetClientEditor(MainDocumentClass doc, HardwareNode node)
+        {
+            var model = new BACNet.ViewModel.BACnetClientEditorViewModel();
+            model.Initialize(doc.SystemData, node);
+            return new ElementHost { Child = new BACNet.View.BACnetClientEditorView(model) };
+        }
+
         /// <summary>The controller node's editor: SettingsControl with its location, virtual inputs and user accounts.</summary>
         public static Control ControllerEditor(MainDocumentClass doc, HardwareNode node)
         {

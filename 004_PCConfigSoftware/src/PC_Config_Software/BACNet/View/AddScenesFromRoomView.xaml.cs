@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using BACnet;
 using FrescoUI.Utility;
 using MahApps.Metro.Controls;
 using PC_Config_Software.Shared.SelectRoom;

@@ -2,10 +2,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using MahApps.Metro.Controls;
-using MoreLinq;
 using PC_Config_Software.App;
 using PC_Config_Software.BACNet.ViewModel;
-using PC_Config_Software.CMP;
 using PC_Config_Software.Shared.SelectRoom;
 using PC_Config_Software.Utility;
 using FrescoUI.Utility;
@@ -84,6 +82,13 @@ namespace PC_Config_Software.BACNet.View
         private void DataGridBacnet_GotFocus(object sender, RoutedEventArgs e)
         {
             WpfExtensions.DataGrid_EditAndFocus(sender as DataGrid, e);
+        }
+
+        private void AddScenesButton_Click(object sender, RoutedEventArgs e)
+        {
+            var room = WpfExtensions.ShowDialog(new AddScenesFromRoomView(Model.SystemData), v => v.CurrentRoom, AppWindow.MainApp);
+            if (room != null)
+                Model.AddScenes(room);
         }
 
         public void CancelEdit()

@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Xml;
 using PC_Config_Software.App;
+using PC_Config_Software.Utility;
 
 namespace PC_Config_Software.BACNet.ViewModel
 {
@@ -34,6 +36,25 @@ namespace PC_Config_Software.BACNet.ViewModel
                 else loaded = false;
             }
             return loaded;
+        }
+
+        /// <summary>True when a map of the network already maps the same object the same way.</summary>
+        public bool Exists(BACNetViewModel map)
+        {
+            return Collection.Any(e => e.NetworkId == map.NetworkId && e.MapType == map.MapType && e.ObjectType == map.ObjectType && e.ObjectId == map.ObjectId);
+        }
+
+        /// <summary>
+        /// A map whose BACnet object (type and instance) another map of its network already has
+        /// takes the lowest free instance of its type. Returns the maps of the network that still
+        /// share their BACnet object with another.
+        /// </summary>
+        public IEnumerable<BACNetViewModel> ValidateAndCorrectObjectInstances(BACNetViewModel map)
+        {
+            var network = Collection.Where(e => e.NetworkId == map.NetworkId).ToList();
+            bool taken(uint instance) => network.Any(e => !ReferenceEquals(e, map) && e.BACnetObjectType == map.BACnetObjectType && e.ObjectInstance == instance);
+            if (taken(map.ObjectInstance)) map.ObjectInstance = Extensions.NextUInts(x => !taken(x)).First().Value;
+            return network.GroupBy(e => new { e.BACnetObjectType, e.ObjectInstance }).Where(g => g.Count() > 1).SelectMany(g => g).ToList();
         }
 
         /// <summary>The maps of the network take its new id.</summary>

@@ -34,6 +34,9 @@ namespace PC_Config_Software.Scripts.ViewModel
         public IList<FrescoModel> Frescos => systemData.HardwareNodes.GetListOfNodes(HardwareNodeType.ZENROTROController)
             .Select(n => n.DataObject).OfType<FrescoModel>().ToList();
 
+        /// <summary>The controllers that hold a script.</summary>
+        public IEnumerable<FrescoModel> FrescosWithScripts => Frescos.Where(f => GetScriptController(f.HotelNumber)?.Children.OfType<ScriptViewModel>().Any() == true);
+
         /// <summary>The script controller with this hotel number ("network.controller"), or null.</summary>
         public ScriptControllerViewModel GetScriptController(string hotelNumber) => Scripts.FirstOrDefault(s => s.HotelNumber == hotelNumber);
 

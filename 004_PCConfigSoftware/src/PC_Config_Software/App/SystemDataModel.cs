@@ -61,6 +61,12 @@ namespace PC_Config_Software.App
             ScriptVM = new ScriptsViewModel(this);
             ScriptVM.PropertyChanged += (o, e) => { if (e.PropertyName == TreeViewItemViewModel.ScriptDataIsDirtyEvent) Forward(o, e); };
             BACNet = new BACNetCollectionViewModel(this);
+            // A map added, removed or edited changes the project.
+            BACNet.Collection.CollectionChanged += (o, e) =>
+            {
+                foreach (var map in e.NewItems?.OfType<BACNetViewModel>() ?? Enumerable.Empty<BACNetViewModel>()) map.PropertyChanged += (m, a) => OnPropertyChanged(nameof(BACNet));
+                OnPropertyChanged(nameof(BACNet));
+            };
             Areas.PropertyChanged += Forward;
             Zones.PropertyChanged += Forward;
             Groups.PropertyChanged += Forward;

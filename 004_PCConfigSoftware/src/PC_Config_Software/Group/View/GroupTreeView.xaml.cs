@@ -36,7 +36,9 @@ namespace PC_Config_Software.Group.View {
                     Messenger.Default.Send(deleteResult, "DeleteGroupConfirmation");
                     break;
                 case "AddGroup":
-                    new AddGroupView().ShowDialog(AppWindow.MainApp);
+                    // Saved or not goes back under "AddGroupConfirmation", as the delete's answer does.
+                    var added = new AddGroupView().ShowDialog(AppWindow.MainApp) == true;
+                    Messenger.Default.Send(added ? MessageBoxResult.Yes : MessageBoxResult.No, "AddGroupConfirmation");
                     break;
                 case "ChangeGroupId":
                     try {

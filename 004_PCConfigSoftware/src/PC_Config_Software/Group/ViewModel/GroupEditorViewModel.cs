@@ -3,6 +3,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using FrescoUI.Utility;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using PC_Config_Software.App;
@@ -14,7 +16,8 @@ namespace PC_Config_Software.Group.ViewModel
     /// <summary>
     /// State of the group page (Group/View: GroupTreeView, ZonesView, AddGroupView): the project,
     /// the group and zone selected in the tree, the zones that can go into groups and the id a new
-    /// group gets. A "Yes" sent back under "DeleteGroupConfirmation" deletes the selected group.
+    /// group gets. A "Yes" sent back under "DeleteGroupConfirmation" deletes the selected group, and
+    /// one under "AddGroupConfirmation" adds a group with NewGroupID.
     /// </summary>
     public class GroupEditorViewModel : ViewModelBase
     {
@@ -73,6 +76,13 @@ namespace PC_Config_Software.Group.ViewModel
             set => Set(nameof(NewGroupID), ref newGroupId, value);
         }
 
+        /// <summary>The page's buttons: GroupTreeView shows the add and delete dialogs and the id change.</summary>
+        public ICommand AddGroupCommand => new DelegateCommand(o => Messenger.Default.Send(new NotificationMessage("AddGroup")), o => systemData != null);
+
+        public ICommand DeleteGroupCommand => new DelegateCommand(o => Messenger.Default.Send(new NotificationMessage("DeleteGroup")), o => selectedGroup != null);
+
+        public ICommand ChangeGroupIdCommand => new DelegateCommand(o => Messenger.Default.Send(new NotificationMessage("ChangeGroupId")), o => selectedGroup != null);
+
         /// <summary>The project's zones that can go into groups: all but the Unassigned one (ZonesView).</summary>
         public IEnumerable<ZoneModel> ZoneCollection =>
             systemData?.Zones.Collection.Where(z => z.Id != Constants.ZoneNotSet).ToList() ?? new List<ZoneModel>();
@@ -103,7 +113,8 @@ namespace PC_Config_Software.Group.ViewModel
             RaisePropertyChanged(nameof(ZoneCollection));
         }
 
-        private void RegisterDeleteConfirmation() =>
+        private void RegisterDeleteConfirmation()
+        {
             Messenger.Default.Register<MessageBoxResult>(this, "DeleteGroupConfirmation", answer =>
             {
                 if (answer == MessageBoxResult.Yes && selectedGroup != null && systemData != null)
@@ -111,5 +122,14 @@ namespace PC_Config_Software.Group.ViewModel
                     systemData.Groups.Delete(selectedGroup, systemData);
                 }
             });
+            // AddGroupView saved: the group takes the id it shows.
+            Messenger.Default.Register<MessageBoxResult>(this, "AddGroupConfirmation", answer =>
+            {
+                if (answer == MessageBoxResult.Yes && systemData != null)
+                {
+                    systemData.AddGroup(new GroupViewModel(NewGroupID, string.Empty), true);
+                }
+            });
+        }
     }
 }

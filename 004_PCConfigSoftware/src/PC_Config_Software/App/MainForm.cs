@@ -34,7 +34,6 @@ namespace PC_Config_Software.App
         /// <summary>Pages whose control comes with a later part of the program: the text shown in their place.</summary>
         static readonly Dictionary<SelectedPage, string> LaterPages = new Dictionary<SelectedPage, string>
         {
-            { SelectedPage.GroupTab, "Groups: Group/View/GroupEditorView (WPF; its ViewModelLocator comes with the hardware part)" },
             { SelectedPage.InputTab, "Inputs: Inputs/InputGridViewControl (hardware part)" },
             { SelectedPage.OutputTab, "Outputs: the outputs grid (hardware part)" },
             { SelectedPage.DMXTab, "DMX: DMX/DMXSlotControl (hardware part)" },
@@ -243,6 +242,8 @@ namespace PC_Config_Software.App
                     return WpfHost.Available ? WpfHost.ScriptEditor(doc.SystemData.ScriptVM) : PageLabel("Scripts: Scripts/ScriptEditorView is WPF, which does not run here.");
                 case SelectedPage.ScheduleTab:
                     return WpfHost.Available ? WpfHost.Schedules(this, doc) : PageLabel("Schedules: the scheduler (Fresco/Scheduler) is WPF, which does not run here.");
+                case SelectedPage.GroupTab:
+                    return WpfHost.Available ? WpfHost.GroupEditor(doc) : PageLabel("Groups: Group/View/GroupEditorView is WPF, which does not run here.");
                 case SelectedPage.BACnetTab:
                     return WpfHost.Available ? WpfHost.BACnetGrid(doc) : PageLabel("BACnet: BACNet/View/BACnetGridView is WPF, which does not run here.");
                 case SelectedPage.ADRTab:

@@ -91,13 +91,24 @@ namespace PC_Config_Software.App
             return new ElementHost { Child = new ADR.AdrEditorView { AdrEditorViewModel = adr, MainDocument = doc } };
         }
 
+        /// <summary>
+        /// The Groups page: the group tree and the zones over the locator's GroupEditorViewModel,
+        /// which follows the project.
+        /// </summary>
+        public static Control GroupEditor(MainDocumentClass doc)
+        {
+            var locator = new ViewModelLocator();
+            locator.GroupEditorViewModel.SystemData = doc.SystemData;
+            return new ElementHost { Child = new Group.View.GroupEditorView { DataContext = locator } };
+        }
+
         /// <summary>The BACnet page: the BACnet map of a network's controller, and adding to it.</summary>
         public static Control BACnetGrid(MainDocumentClass doc) => new ElementHost { Child = new BACNet.View.BACnetGridView { DataContext = new BACNet.ViewModel.BACnetGridViewModel(doc.SystemData) } };
 
         /// <summary>A BACnet client device node's editor: its name, device instance, inputs and outputs.</summary>
         public static Control BACnetClientEditor(MainDocumentClass doc, HardwareNode node)
         {
-            var model = new BACNet.ViewModel.BACnetClientEditorViewModel();
+            var model = new ViewModelLocator().BACnetClientEditorViewModel;
             model.Initialize(doc.SystemData, node);
             return new ElementHost { Child = new BACNet.View.BACnetClientEditorView(model) };
         }

@@ -29,6 +29,10 @@ namespace Tests.PCConfig
 
 			add.CurrentZone = corridor;
 			add.AddCommand.Execute(null);
+			// A map deleted can be added again.
+			sd.BACNet.Collection.Clear();
+			add.AddCommand.Execute(null);
+			Assert.Single(page.Maps);
 			// The same zone mapped the same way again is refused; another zone takes the next instance.
 			Assert.False(add.AddCommand.CanExecute(null));
 			add.CurrentZone = hall;

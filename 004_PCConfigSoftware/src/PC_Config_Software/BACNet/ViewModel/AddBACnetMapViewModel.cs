@@ -278,7 +278,8 @@ namespace PC_Config_Software.BACNet.ViewModel
 			get => bacnetViewModel;
 			private set
 			{
-				if (this.bacnetViewModel == value)
+				// The same object, not an equal one: a map deleted and made again is a new map.
+				if (ReferenceEquals(this.bacnetViewModel, value))
 				{
 					return;
 				}

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Xml;
 using FrescoService.FirmwareInfo;
 using MoreLinq;
-using PC_Config_Software.Analog;
 using PC_Config_Software.App;
 using PC_Config_Software.BinaryConverters;
 using PC_Config_Software.BinaryConverters.ADR;
@@ -219,7 +218,7 @@ namespace PC_Config_Software.Export
                 
                         foreach (ScriptControllerViewModel script in scripts)
                         {
-                            script.SaveToFresco(writer);
+                            script.SaveToXml(writer);
                         }
 
                         writer.WriteEndElement();

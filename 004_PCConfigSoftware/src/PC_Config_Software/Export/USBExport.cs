@@ -57,7 +57,7 @@ namespace PC_Config_Software.Export
             else
             {
                 infoTxt = new InfoTxtModel();
-                infoTxt.ReadInfoFile(drive + "\\info.txt");
+                infoTxt.ReadInfoFile(drive + "\\INFO.TXT");
             }
 
             worker.ReportProgress(10, "Identifying attached controller ...");

@@ -811,6 +811,9 @@ namespace PC_Config_Software.HardwareModels
             }
         }
 
+        /// <summary>The bytes of the device's record in nDevices.bin past the known layout, written back unchanged.</summary>
+        public byte[] UndefinedData { get; set; }
+
         /// <summary>
         ///     Gets or sets ParentSerial.
         /// </summary>

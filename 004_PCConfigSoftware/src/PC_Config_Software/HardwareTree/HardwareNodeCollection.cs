@@ -314,5 +314,14 @@ namespace PC_Config_Software.HardwareTree
 
         /// <summary>Every node under node, not node itself.</summary>
         public static IEnumerable<HardwareNode> Descendants(this HardwareNode node) => Descendants(node.Nodes);
+
+        /// <summary>The nodes directly under the collection.</summary>
+        public static IEnumerable<HardwareNode> Children(this TreeNodeCollection nodes) => nodes.Cast<HardwareNode>();
+
+        /// <summary>The nodes directly under node.</summary>
+        public static IEnumerable<HardwareNode> Children(this HardwareNode node) => node.Nodes.Children();
+
+        /// <summary>The data objects of the nodes that are of type T.</summary>
+        public static IEnumerable<T> ComponentsOfType<T>(this IEnumerable<HardwareNode> nodes) => nodes.Select(n => n.DataObject).OfType<T>();
     }
 }

@@ -367,6 +367,45 @@ namespace PC_Config_Software.Utility
         }
 
         /// <summary>
+        /// Writes a record file in the layout of its version: version 0 holds the version byte and
+        /// then the records back to back (no record size, no extra bytes); later versions are
+        /// written by WriteBinary. Returns the number of records written.
+        /// </summary>
+        internal static int WriteRecords<T>(string path, byte version, IEnumerable<(T t, byte[] extraData)> ts, ushort extraDataSize = 0)
+            where T : struct, ICrc
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            if (version != 0) return WriteBinary(path, version, ts, extraDataSize);
+            var count = 0;
+            using (var bw = new BinaryWriter(File.Open(path, FileMode.Create)))
+            {
+                bw.Write(version);
+                foreach (var t in ts)
+                {
+                    bw.Write(FSUtility.BytesFromStruct(t.t, null, 0));
+                    count++;
+                }
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// Reads the records of a file written by WriteRecords, in the layout of the version byte it
+        /// holds.
+        /// </summary>
+        internal static IEnumerable<(T, byte[] extraData)> ReadRecords<T>(string fullPath) where T : struct, ICrc
+        {
+            var version = GetVersionNumber(fullPath);
+            if (version != 0) return ReadStructs<T>(fullPath, version);
+            var size = Marshal.SizeOf(typeof(T));
+            var bytes = File.ReadAllBytes(fullPath);
+            return Enumerable.Range(0, (bytes.Length - 1) / size)
+                .Select(i => bytes.Skip(1 + i * size).Take(size).ToArray())
+                .Where(b => GetCRC16(b) == FSUtility.StructFromBytes<T>(b).CRC)
+                .Select(b => (FSUtility.StructFromBytes<T>(b), new byte[0]));
+        }
+
+        /// <summary>
         /// Writes the layout that ReadStructs expects: one version byte, a 16-bit little-endian
         /// record size, then one record per item. FileMode.Create replaces any existing file.
         /// Returns the number of records written. An empty sequence leaves a 3-byte file that holds

@@ -32,7 +32,7 @@ namespace PC_Config_Software.BinaryConverters.Astro
 
                     default:
                         ErrorHandler.ErrorMessage($"Unsupported file version ({fileVersion}), can not read astronomic file",
-                            ErrorTypes.IncompatibleVersion, System.Reflection.MethodBase.GetCurrentMethod().Name, level: TraceEventType.Error);
+                            ErrorTypes.IncompatibleVersion, System.Reflection.MethodBase.GetCurrentMethod().Name, eventType: TraceEventType.Error);
                         return false;
                 }
             }
@@ -66,7 +66,7 @@ namespace PC_Config_Software.BinaryConverters.Astro
                 default:
                     ErrorHandler.ErrorMessage(
                         $"Unsupported Firmware version ({infoTxt.AstroFileVersion}), can not write astronomic file",
-                        ErrorTypes.IncompatibleVersion, System.Reflection.MethodBase.GetCurrentMethod().Name, level: TraceEventType.Error);
+                        ErrorTypes.IncompatibleVersion, System.Reflection.MethodBase.GetCurrentMethod().Name, eventType: TraceEventType.Error);
                     return -1;
             }
 

@@ -82,7 +82,7 @@ namespace PC_Config_Software.BinaryConverters.Astro
                     {
                         // The CRC is checked over the whole record as read. A failing record is
                         // counted in the message number but is not loaded.
-                        if (firmwareAstro.CRC16 != readBytes.GetCRC16())
+                        if (firmwareAstro.CRC16 != FrescoFileUtilities.GetCRC16(readBytes))
                         {
                             ErrorHandler.ErrorMessage($"Error in CRC calculation in astronomic file for record #{++itemsRead}",
                                 ErrorTypes.CorruptedData, System.Reflection.MethodBase.GetCurrentMethod().Name);
@@ -223,7 +223,7 @@ namespace PC_Config_Software.BinaryConverters.Astro
                     // with the field at zero, and the second pass stores the computed CRC in the
                     // buffer.
                     Marshal.StructureToPtr(firmwareAstro, pinnedPacket.AddrOfPinnedObject(), true);
-                    firmwareAstro.CRC16 = readBytes.GetCRC16();
+                    firmwareAstro.CRC16 = FrescoFileUtilities.GetCRC16(readBytes);
                     Marshal.StructureToPtr(firmwareAstro, pinnedPacket.AddrOfPinnedObject(), true);
 
                     writer.Write(readBytes, 0, readBytes.Length);

@@ -86,7 +86,7 @@ namespace PC_Config_Software.BinaryConverters.Astro
                     if (firmwareAstro.CRC16 != 0)
                     {
                         // A failing record is counted in the message number but is not loaded.
-                        if (firmwareAstro.CRC16 != readBytes.GetCRC16())
+                        if (firmwareAstro.CRC16 != FrescoFileUtilities.GetCRC16(readBytes))
                         {
                             ErrorHandler.ErrorMessage($"Error in CRC calculation in astronomic file for record #{++itemsRead}",
                                 ErrorTypes.CorruptedData, System.Reflection.MethodBase.GetCurrentMethod().Name);
@@ -261,7 +261,7 @@ namespace PC_Config_Software.BinaryConverters.Astro
 
                 // The CRC is computed after the extra bytes are copied in, so it covers them.
                 // CRC16 is still zero at this point, and the second marshal stores the result.
-                firmwareAstro.CRC16 = readBytes.GetCRC16();
+                firmwareAstro.CRC16 = FrescoFileUtilities.GetCRC16(readBytes);
                 Marshal.StructureToPtr(firmwareAstro, pinnedPacket.AddrOfPinnedObject(), true);
 
                 writer.Write(readBytes, 0, readBytes.Length);

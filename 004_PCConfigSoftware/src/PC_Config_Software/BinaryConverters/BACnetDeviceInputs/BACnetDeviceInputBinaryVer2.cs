@@ -162,13 +162,13 @@ namespace PC_Config_Software.BinaryConverters.BACnetDeviceInputs
 					{
 						counter += WriteInputs(theFile, controllerNode, extraDataSize, systemData);
 
-						foreach (var controllerSubnets in controllerNode.Nodes)
+						foreach (HardwareNode controllerSubnets in controllerNode.Nodes)
 						{
 							if (controllerSubnets.NodeType != HardwareNodeType.Bus || controllerSubnets.DataObject.Bus != BusTypes.BACnet)
 							{
 								continue;
 							}
-							foreach (var device in controllerSubnets.Nodes)
+							foreach (HardwareNode device in controllerSubnets.Nodes)
 							{
 								if (device.NodeType == HardwareNodeType.BACnetBusDevice)
 								{
@@ -253,7 +253,7 @@ namespace PC_Config_Software.BinaryConverters.BACnetDeviceInputs
 			{
 				if (systemData.Groups.GetGroup(firmwareBACnetDeviceInputStruct.ControlId) == null)
 				{
-					var group = new Group.ViewModel.GroupViewModel(firmwareBACnetDeviceInputStruct.ControlId,
+					var group = new PC_Config_Software.Group.ViewModel.GroupViewModel(firmwareBACnetDeviceInputStruct.ControlId,
 						"Group " + firmwareBACnetDeviceInputStruct.ControlId);
 					systemData.AddGroup(group, true);
 				}

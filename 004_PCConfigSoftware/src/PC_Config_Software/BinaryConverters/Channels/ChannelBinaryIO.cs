@@ -2,16 +2,12 @@ using System;
 using System.Reflection;
 using System.Linq;
 using System.IO;
-using PC_Config_Software.Hardware;
-using PC_Config_Software.Materials;
-using PC_Config_Software.Channels;
 using PC_Config_Software.Outputs;
 using PC_Config_Software.Scene;
 using PC_Config_Software.Utility;
 using NLog;
 using PC_Config_Software.App;
 using PC_Config_Software.Room;
-using EvrimexService.FirmwareInfo;
 using FrescoService.FirmwareInfo;
 
 namespace PC_Config_Software.BinaryConverters.Channels
@@ -41,7 +37,7 @@ namespace PC_Config_Software.BinaryConverters.Channels
 
                 if (Directory.Exists(dirPath))
                 {
-                    string[] files = Directory.GetFiles(dirPath, "C*.Bin");
+                    string[] files = Directory.GetFiles(dirPath, "C*.bin");
                     // Sorted in invariant culture so files load in the same order on every
                     // machine.
                     Array.Sort(files, StringComparer.InvariantCulture);

@@ -107,20 +107,20 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                             HardwareNode dev = new HardwareNode(new DalriRioDeviceModel(n, controllerNode.DataObject.NetworkId, controllerNode.DataObject.ControllerId, dalriRioFirmwareDev.Id, systemData, true)
                             {
                                 SerialAddress = dalriRioFirmwareDev.Serial,
-                                SunlightDiscountFactor = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.SunlightDiscountFactor, FrescoFileUtilities.DalriRioSunlightDiscountValue.Off),
-                                PhotocellTransitionOn = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.PhotocellTransitionOn, FrescoFileUtilities.DalriRioPhotocellTransitionTime.Off),
-                                PhotocellTransitionOff = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.PhotocellTransitionOff, FrescoFileUtilities.DalriRioPhotocellTransitionTime.Off),
+                                SunlightDiscountFactor = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.SunlightDiscountFactor, FrescoFileUtilities.DalriRioSunlightDiscountValue.One),
+                                PhotocellTransitionOn = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.PhotocellTransitionOn, FrescoFileUtilities.DalriRioPhotocellTransitionTime.FortyFiveSeconds),
+                                PhotocellTransitionOff = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.PhotocellTransitionOff, FrescoFileUtilities.DalriRioPhotocellTransitionTime.FortyFiveSeconds),
                                 AdcPhotocellOnOffEnabled = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.ADCPhotocellOnOffEnabled, FrescoFileUtilities.DalriRioADCPhotocellOnOffEnabled.Enabled),
                                 CloudDetection = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.CloudDetection, FrescoFileUtilities.DalriRioEnabledState.Disabled),
-                                PhotocellMode = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.PhotocellMode, FrescoFileUtilities.DalriRioPhotocellMode.SparceZone),
-                                DualZonePhotocellMode = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.DualZonePhotocellMode, FrescoFileUtilities.DalriRioPhotocellDualZoneMode.Median),
-                                DualZoneOffPoint = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.DualZoneOffPoint, FrescoFileUtilities.DalriRioDualZoneOffPoint.Default),
+                                PhotocellMode = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.PhotocellMode, FrescoFileUtilities.DalriRioPhotocellMode.OnOff),
+                                DualZonePhotocellMode = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.DualZonePhotocellMode, FrescoFileUtilities.DalriRioPhotocellDualZoneMode.Default),
+                                DualZoneOffPoint = Core.EnumUtils.DefaultIfNotDefined(dalriRioFirmwareDev.DualZoneOffPoint, FrescoFileUtilities.DalriRioDualZoneOffPoint.OneHundedTenPercent),
                             });
 
                             bool setserial = false;
                             // Only the first dalriRio bus under the controller receives devices; if
                             // there is none the device is reported and dropped.
-                            foreach (var n1 in controllerNode.Nodes)
+                            foreach (HardwareNode n1 in controllerNode.Nodes)
                             {
                                 if (n1.NodeType == Constants.HardwareNodeType.Bus && n1.DataObject.Bus == Constants.BusTypes.dalriRio)
                                 {
@@ -173,11 +173,11 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
 
 
                     //Get the dalriRio device nodes
-                    foreach (var device in clusterControllerNode.Nodes)
+                    foreach (HardwareNode device in clusterControllerNode.Nodes)
                     {
                         if (device.NodeType == Constants.HardwareNodeType.Bus && device.DataObject.Bus == Constants.BusTypes.dalriRio)
                         {
-                            foreach (var dalriRioDevice in device.Nodes)
+                            foreach (HardwareNode dalriRioDevice in device.Nodes)
                             {
                                 if (dalriRioDevice.NodeType == Constants.HardwareNodeType.DalriRioDevice)
                                 {

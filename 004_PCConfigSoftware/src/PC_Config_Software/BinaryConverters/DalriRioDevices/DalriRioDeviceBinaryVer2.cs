@@ -203,7 +203,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                                     {
                                         SerialAddress = firmwareStructFromFile.Serial,
                                         MicrophonicsGracePeriod = firmwareStructFromFile.MicrophonicsGracePeriod
-                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioMicrophonicsGracePeriod.gp_none)
+                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioMicrophonicsGracePeriod.Zero)
                                     };
                                     // Which overlay to use is decided by the library entry, not by
                                     // anything stored in the record, so changing a model's GFX
@@ -211,38 +211,38 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                                     if (!node.IsGFX())
                                     {
                                         model.SunlightDiscountFactor = firmwareStructFromFile.FirmwareDalriRioPhotocell.SunlightDiscountFactor
-                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioSunlightDiscountValue.nlsd_mid);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioSunlightDiscountValue.Five);
                                         model.PhotocellTransitionOn = firmwareStructFromFile.FirmwareDalriRioPhotocell.PhotocellTransitionOn
-                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.nlpst_Time_4min);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.FiveMinutes);
                                         model.PhotocellTransitionOff = firmwareStructFromFile.FirmwareDalriRioPhotocell.PhotocellTransitionOff
-                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.nlpst_Time_4min);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.FiveMinutes);
                                         model.AdcPhotocellOnOffEnabled = firmwareStructFromFile.FirmwareDalriRioPhotocell.ADCPhotocellOnOffEnabled
-                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioADCPhotocellOnOffEnabled.nlpon_Enabled);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioADCPhotocellOnOffEnabled.Enabled);
                                         model.CloudDetection = firmwareStructFromFile.FirmwareDalriRioPhotocell.CloudDetection
-                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioEnabledState.nles_Disabled);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioEnabledState.Disabled);
                                         model.PhotocellMode = firmwareStructFromFile.FirmwareDalriRioPhotocell.PhotocellMode
-                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellMode.pcm_Single_Zone);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellMode.OnOff);
                                         model.DualZonePhotocellMode = firmwareStructFromFile.FirmwareDalriRioPhotocell.DualZonePhotocellMode
-                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellDualZoneMode.pdzm_Dynamic);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellDualZoneMode.Default);
                                         model.DualZoneOffPoint = firmwareStructFromFile.FirmwareDalriRioPhotocell.DualZoneOffPoint
-                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioDualZoneOffPoint.pzo_0dot2fc);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.DalriRioDualZoneOffPoint.OneHundedTenPercent);
                                     }
                                     else
                                     {
                                         model.ScreenSaverMode = firmwareStructFromFile.FirmwareDalriRioGFX.ScreenSaverMode
-                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioScreenSaverMode.nl_showSaver);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioScreenSaverMode.DalriRioLogo);
                                         model.ScreenBrightness = firmwareStructFromFile.FirmwareDalriRioGFX.ActiveScreenBrightness
-                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxActiveScreenBrightness.b100p);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxActiveScreenBrightness.OneHundredPercent);
                                         model.ScreenSaverTimeout = firmwareStructFromFile.FirmwareDalriRioGFX.ScreenSaverTimeout
-                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.to10min);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.TenMinutes);
                                         model.BacklightTimeout = firmwareStructFromFile.FirmwareDalriRioGFX.ScreenBacklightTimeout
-                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.to10min);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.TenMinutes);
                                         model.IdleScreenBrightness = firmwareStructFromFile.FirmwareDalriRioGFX.IdleScreenBrightness
-                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxIdleScreenBrightness.b100p);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxIdleScreenBrightness.OneHundredPercent);
                                         model.ScreenOffTimeout = firmwareStructFromFile.FirmwareDalriRioGFX.SetupScreenTimeout
-                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.to10min);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.TenMinutes);
                                         model.GfxPasswordProtection = firmwareStructFromFile.FirmwareDalriRioGFX.PasswordProtection
-                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxPasswordProtectionType.on);
+                                            .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxPasswordProtectionType.Always);
                                     }
 
                                     // read additional data

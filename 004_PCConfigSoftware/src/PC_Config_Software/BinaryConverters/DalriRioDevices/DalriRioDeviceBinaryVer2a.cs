@@ -187,11 +187,11 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                         if (!dalririoModel.IsGFX())
                         {
                             hardwareDalriRioDevice.SunlightDiscountFactor = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.SunlightDiscountFactor
-                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioSunlightDiscountValue.Off);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioSunlightDiscountValue.One);
                             hardwareDalriRioDevice.PhotocellTransitionOn = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.PhotocellTransitionOn
-                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.Slowest);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.TwentyFiveMinutes);
                             hardwareDalriRioDevice.PhotocellTransitionOff = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.PhotocellTransitionOff
-                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.Slowest);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.TwentyFiveMinutes);
                             hardwareDalriRioDevice.AdcPhotocellOnOffEnabled = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.ADCPhotocellOnOffEnabled
                                 .DefaultIfNotDefined(FrescoFileUtilities.DalriRioADCPhotocellOnOffEnabled.Enabled);
                             hardwareDalriRioDevice.CloudDetection = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.CloudDetection
@@ -199,26 +199,26 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                             hardwareDalriRioDevice.PhotocellMode = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.PhotocellMode
                                 .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellMode.OnOff);
                             hardwareDalriRioDevice.DualZonePhotocellMode = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.DualZonePhotocellMode
-                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellDualZoneMode.NotInDualZone);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellDualZoneMode.Default);
                             hardwareDalriRioDevice.DualZoneOffPoint = firmwareDalriRioDevices.FirmwareDalriRioPhotocell.DualZoneOffPoint
-                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioDualZoneOffPoint.NoDifference);
+                                .DefaultIfNotDefined(FrescoFileUtilities.DalriRioDualZoneOffPoint.OneHundedTenPercent);
                         }
                         else
                         {
                             hardwareDalriRioDevice.ScreenSaverMode = firmwareDalriRioDevices.FirmwareDalriRioGFX.ScreenSaverMode
-                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioScreenSaverMode.Clock);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioScreenSaverMode.DalriRioLogo);
                             hardwareDalriRioDevice.ScreenBrightness = firmwareDalriRioDevices.FirmwareDalriRioGFX.ActiveScreenBrightness
-                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxActiveScreenBrightness.Percent100);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxActiveScreenBrightness.OneHundredPercent);
                             hardwareDalriRioDevice.ScreenSaverTimeout = firmwareDalriRioDevices.FirmwareDalriRioGFX.ScreenSaverTimeout
-                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.Seconds60);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.OneMinute);
                             hardwareDalriRioDevice.BacklightTimeout = firmwareDalriRioDevices.FirmwareDalriRioGFX.ScreenBacklightTimeout
-                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.Seconds60);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.OneMinute);
                             hardwareDalriRioDevice.IdleScreenBrightness = firmwareDalriRioDevices.FirmwareDalriRioGFX.IdleScreenBrightness
-                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxIdleScreenBrightness.Percent100);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxIdleScreenBrightness.OneHundredPercent);
                             hardwareDalriRioDevice.ScreenOffTimeout = firmwareDalriRioDevices.FirmwareDalriRioGFX.SetupScreenTimeout
-                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.Seconds60);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.OneMinute);
                             hardwareDalriRioDevice.GfxPasswordProtection = firmwareDalriRioDevices.FirmwareDalriRioGFX.PasswordProtection
-                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxPasswordProtectionType.NoPassword);
+                                .DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxPasswordProtectionType.Never);
                         }
                         
 

@@ -118,8 +118,8 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                         var device1 = new DalriRioDeviceModel(libraryItem, controllerNode.DataObject.NetworkId, controllerNode.DataObject.ControllerId, device.Id, systemData, true)
                         {
                             SerialAddress = device.Serial,
-                            MicrophonicsGracePeriod = device.MicrophonicsGracePeriod.DefaultIfNotDefined(FrescoFileUtilities.DalriRioMicrophonicsGracePeriod.s180),
-                            RelayThrowDelay = device.RelayThrowDelay.DefaultIfNotDefined(FrescoFileUtilities.DalriRioRelayThrowDelay.None),
+                            MicrophonicsGracePeriod = device.MicrophonicsGracePeriod.DefaultIfNotDefined(FrescoFileUtilities.DalriRioMicrophonicsGracePeriod.Sixty),
+                            RelayThrowDelay = device.RelayThrowDelay.DefaultIfNotDefined(FrescoFileUtilities.DalriRioRelayThrowDelay.FiftyMS),
                             BroadcastingPoles = device.Capabilities.BroadcastingPoles,
                             LowerColorTemperature = device.Capabilities.LowerColorTemperature,
                             UpperColorTemperature = device.Capabilities.UpperColorTemperature,
@@ -132,24 +132,24 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
 
                         if (!libraryItem.IsGFX())
                         {
-                            device1.SunlightDiscountFactor = device.FirmwareDalriRioPhotocell.SunlightDiscountFactor.DefaultIfNotDefined(FrescoFileUtilities.DalriRioSunlightDiscountValue._30);
-                            device1.PhotocellTransitionOn = device.FirmwareDalriRioPhotocell.PhotocellTransitionOn.DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime._0_00_01);
-                            device1.PhotocellTransitionOff = device.FirmwareDalriRioPhotocell.PhotocellTransitionOff.DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime._0_00_01);
-                            device1.AdcPhotocellOnOffEnabled = device.FirmwareDalriRioPhotocell.ADCPhotocellOnOffEnabled.DefaultIfNotDefined(FrescoFileUtilities.DalriRioADCPhotocellOnOffEnabled.ADC_1);
+                            device1.SunlightDiscountFactor = device.FirmwareDalriRioPhotocell.SunlightDiscountFactor.DefaultIfNotDefined(FrescoFileUtilities.DalriRioSunlightDiscountValue.Three);
+                            device1.PhotocellTransitionOn = device.FirmwareDalriRioPhotocell.PhotocellTransitionOn.DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.FortyFiveSeconds);
+                            device1.PhotocellTransitionOff = device.FirmwareDalriRioPhotocell.PhotocellTransitionOff.DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellTransitionTime.FortyFiveSeconds);
+                            device1.AdcPhotocellOnOffEnabled = device.FirmwareDalriRioPhotocell.ADCPhotocellOnOffEnabled.DefaultIfNotDefined(FrescoFileUtilities.DalriRioADCPhotocellOnOffEnabled.Enabled);
                             device1.CloudDetection = device.FirmwareDalriRioPhotocell.CloudDetection.DefaultIfNotDefined(FrescoFileUtilities.DalriRioEnabledState.Disabled);
-                            device1.PhotocellMode = device.FirmwareDalriRioPhotocell.PhotocellMode.DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellMode.AlwaysLearn);
-                            device1.DualZonePhotocellMode = device.FirmwareDalriRioPhotocell.DualZonePhotocellMode.DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellDualZoneMode.Timer);
-                            device1.DualZoneOffPoint = device.FirmwareDalriRioPhotocell.DualZoneOffPoint.DefaultIfNotDefined(FrescoFileUtilities.DalriRioDualZoneOffPoint.Lumens_50);
+                            device1.PhotocellMode = device.FirmwareDalriRioPhotocell.PhotocellMode.DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellMode.OnOff);
+                            device1.DualZonePhotocellMode = device.FirmwareDalriRioPhotocell.DualZonePhotocellMode.DefaultIfNotDefined(FrescoFileUtilities.DalriRioPhotocellDualZoneMode.Default);
+                            device1.DualZoneOffPoint = device.FirmwareDalriRioPhotocell.DualZoneOffPoint.DefaultIfNotDefined(FrescoFileUtilities.DalriRioDualZoneOffPoint.OneHundedFiftyPercent);
                         }
                         else
                         {
-                            device1.GfxPasswordProtection = device.FirmwareDalriRioGFX.PasswordProtection.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxPasswordProtectionType.DISABLE);
-                            device1.ScreenBrightness = device.FirmwareDalriRioGFX.ActiveScreenBrightness.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxActiveScreenBrightness.ActiveLevel_7);
-                            device1.IdleScreenBrightness = device.FirmwareDalriRioGFX.IdleScreenBrightness.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxIdleScreenBrightness.IdleLevel_3);
-                            device1.ScreenSaverMode = device.FirmwareDalriRioGFX.ScreenSaverMode.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioScreenSaverMode.ON);
-                            device1.BacklightTimeout = device.FirmwareDalriRioGFX.ScreenBacklightTimeout.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout._5_Minute);
-                            device1.ScreenSaverTimeout = device.FirmwareDalriRioGFX.ScreenSaverTimeout.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout._4_Minute);
-                            device1.ScreenOffTimeout = device.FirmwareDalriRioGFX.SetupScreenTimeout.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout._4_Minute);
+                            device1.GfxPasswordProtection = device.FirmwareDalriRioGFX.PasswordProtection.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxPasswordProtectionType.Never);
+                            device1.ScreenBrightness = device.FirmwareDalriRioGFX.ActiveScreenBrightness.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxActiveScreenBrightness.OneHundredPercent);
+                            device1.IdleScreenBrightness = device.FirmwareDalriRioGFX.IdleScreenBrightness.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxIdleScreenBrightness.ThirtyPercent);
+                            device1.ScreenSaverMode = device.FirmwareDalriRioGFX.ScreenSaverMode.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioScreenSaverMode.DalriRioLogo);
+                            device1.BacklightTimeout = device.FirmwareDalriRioGFX.ScreenBacklightTimeout.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.FiveMinutes);
+                            device1.ScreenSaverTimeout = device.FirmwareDalriRioGFX.ScreenSaverTimeout.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.ThreeMinutes);
+                            device1.ScreenOffTimeout = device.FirmwareDalriRioGFX.SetupScreenTimeout.DefaultIfNotDefined(FrescoFileUtilities.FirmwareDalriRioGfxScreenTimeout.ThreeMinutes);
                         }
 
                         // Bytes past the known struct are kept verbatim so a later write can carry
@@ -181,7 +181,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                     {
                         // In a DC2DC group the panel device itself becomes the parent node, and
                         // the remaining devices of the group become its children.
-                        return Seq(models.Partition(s=>s.IsDc2DcPanel).MapFirst(s=> new HardwareNode(s.First())));
+                        return Seq1(models.Partition(s=>s.IsDc2DcPanel).MapFirst(s=> new HardwareNode(s.First())));
                     }
 
                     if (models.Any(s => s.IsPartOfPanel && s.ParentSerial != 0))
@@ -221,7 +221,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                                     return newArp;
                                 });
                         
-                        return Seq((existingArp, models.AsEnumerable()));
+                        return Seq1((existingArp, models.AsEnumerable()));
                     }
 
                     return models.Select(s => (new HardwareNode(s), Enumerable.Empty<DalriRioDeviceModel>()));
@@ -311,9 +311,9 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                             // A DC2DC panel is a real device, so it is written before its
                             // children. An ARP panel is only a container rebuilt on load, so only
                             // its children are written. Any other device writes just itself.
-                            IEnumerable<HardwareNode> childDevices = device.IsDc2DcPanel ? Seq(node2).Concat(node2.Children()) :
+                            IEnumerable<HardwareNode> childDevices = device.IsDc2DcPanel ? Seq1(node2).Concat(node2.Children()) :
                                 device.IsArpPanel ? node2.Children() :
-                                Seq(node2);
+                                Seq1(node2);
 
                             foreach (var dalriRioChild in childDevices.ComponentsOfType<DalriRioDeviceModel>())
                             {

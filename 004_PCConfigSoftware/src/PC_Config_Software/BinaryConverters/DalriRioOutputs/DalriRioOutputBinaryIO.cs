@@ -25,8 +25,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
 					return DalriRioOutputBinaryVer1.ReadBinary(pathAndFileName, clusterControllerNode, systemData);
 				case 2:
 					// Version 2 files have three layouts: firmware below 111.0 uses Ver2, 111.x
-					// uses Ver2a; the layout of 112.0 or later (and of file version 3) is not known
-					// here, so those are reported as unsupported.
+					// uses Ver2a, and 112.0 or later uses the Ver3 reader.
 					if (infoTxt.NumericFirmwareVersion < new Version("111.0"))
 					{
 						return DalriRioOutputBinaryVer2.ReadBinary(pathAndFileName, clusterControllerNode, systemData);
@@ -35,7 +34,10 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
 					if (infoTxt.NumericFirmwareVersion >= new Version("111.0") && infoTxt.NumericFirmwareVersion < new Version("112.0"))
 						return DalriRioOutputBinaryVer2a.ReadBinary(pathAndFileName, clusterControllerNode,
 							systemData);
-					goto default;
+
+					return DalriRioOutputBinaryVer3.ReadBinary(pathAndFileName, clusterControllerNode, systemData);
+				case 3:
+					return DalriRioOutputBinaryVer3.ReadBinary(pathAndFileName, clusterControllerNode, systemData);
 				default:
 					// Logged at Information level, so an unknown version is reported but less
 					// severe.
@@ -63,8 +65,13 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
 					if (infoTxt.NumericFirmwareVersion >= new Version("111.0") && infoTxt.NumericFirmwareVersion < new Version("112.0"))
 						return DalriRioOutputBinaryVer2a.WriteBinary(pathAndFileName, clusterControllerNode,
 							FrescoFileUtilities.UnknownDataSize<DalriRioOutputBinaryVer2a.FirmwareDalriRioOutputStruct>(infoTxt.DalriRioOutputRecordSize), systemData);
-					// Version 2 on firmware 112.0 or later (the Ver3 layout) is not known here.
-					goto default;
+					// Version 2 on firmware 112.0 or later writes the Ver3 layout, the same as the
+					// reader.
+					return DalriRioOutputBinaryVer3.WriteBinary(pathAndFileName, clusterControllerNode,
+						FrescoFileUtilities.UnknownDataSize<DalriRioOutputBinaryVer3.FirmwareDalriRioOutputStruct>(infoTxt.DalriRioOutputRecordSize), systemData);
+				case 3:
+					return DalriRioOutputBinaryVer3.WriteBinary(pathAndFileName, clusterControllerNode,
+						FrescoFileUtilities.UnknownDataSize<DalriRioOutputBinaryVer3.FirmwareDalriRioOutputStruct>(infoTxt.DalriRioOutputRecordSize), systemData);
 				default:
 					ErrorHandler.ErrorMessage("Unsupported Firmware version (" + infoTxt.DalriRioOutputVersion + "), can not write dalriRio output file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
 					return -1;

@@ -32,14 +32,17 @@ namespace PC_Config_Software.BinaryConverters.Names
             if (File.Exists(Path.Combine(path, @"names.bin")))
             {
                 int version = FrescoFileUtilities.GetVersionNumber(path, @"names.bin");
-                // Only version 0 has a reader (the layout of version 2 is not known here). Any other
-                // stored version is reported as incompatible and makes the method return false.
+                // Only versions 0 and 2 have readers. Any other stored version, including 1, is
+                // reported as incompatible and makes the method return false.
                 switch (version)
                 {
                     case 0:
                         // The reader's outcome is not checked. Only an unsupported version makes
                         // this method return false.
                         NameBinaryVer0.ReadBinary(path, clusterControllerNode, systemData);
+                        break;
+                    case 2:
+                        NameBinaryVer2.ReadBinary(path, clusterControllerNode, systemData);
                         break;
                     default:
                         ErrorHandler.ErrorMessage($"Unsupported file version ({version}), can not read names file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
@@ -72,8 +75,13 @@ namespace PC_Config_Software.BinaryConverters.Names
                 case (byte)Firmware.NamesFileVersion.NamesVersion1:
                     successFlag += NameBinaryVer0.SaveOtherControllerNamesToBinary(path, clusterControllerNode, mainDocument);
                     break;
-                // An unknown version, and version 2 whose layout is not known here, writes nothing
-                // and returns -1.
+                case (byte)Firmware.NamesFileVersion.NamesVersion2:
+                    // The version 2 record size is taken from the info file's NamesFileRecordSize
+                    // rather than from the struct alone. This keeps each written record the size
+                    // the firmware reports.
+                    successFlag += NameBinaryVer2.SaveOtherControllerNamesToBinary(path, clusterControllerNode, mainDocument, FrescoFileUtilities.UnknownDataSize<NameBinaryVer2.FirmwareNameStruct>(infoTxt.NamesFileRecordSize));
+                    break;
+                // An unknown version writes nothing and returns -1.
                 default:
                     ErrorHandler.ErrorMessage($"Unsupported Firmware version ({infoTxt.AstroFileVersion}), can not write names file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
                     return -1;
@@ -102,6 +110,10 @@ namespace PC_Config_Software.BinaryConverters.Names
                 case (byte)Firmware.NamesFileVersion.NamesVersion1:
                     successFlag += NameBinaryVer0.SaveGlobalNamesToBinary(path, mainDocument);
                     break;
+                case (byte)Firmware.NamesFileVersion.NamesVersion2:
+                    // The record size comes from the info file, as in the other version 2 writers.
+                    successFlag += NameBinaryVer2.SaveGlobalNamesToBinary(path, mainDocument, FrescoFileUtilities.UnknownDataSize<NameBinaryVer2.FirmwareNameStruct>(infoTxt.NamesFileRecordSize));
+                    break;
                 // An unknown version writes nothing and returns -1.
                 default:
                     ErrorHandler.ErrorMessage($"Unsupported Firmware version ({infoTxt.AstroFileVersion}), can not write names file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
@@ -129,6 +141,11 @@ namespace PC_Config_Software.BinaryConverters.Names
                     // Versions 0 and 1 share the version 0 writer. It takes systemData along with
                     // the cluster node.
                     successFlag += NameBinaryVer0.SaveLocalNamesToBinary(path, clusterControllerNode, systemData);
+                    break;
+                case (byte)Firmware.NamesFileVersion.NamesVersion2:
+                    // The version 2 writer takes the record size from the info file before
+                    // systemData. Keep this argument order if the signature changes.
+                    successFlag += NameBinaryVer2.SaveLocalNamesToBinary(path, clusterControllerNode, FrescoFileUtilities.UnknownDataSize<NameBinaryVer2.FirmwareNameStruct>(infoTxt.NamesFileRecordSize), systemData);
                     break;
                 // An unknown version writes nothing and returns -1.
                 default:

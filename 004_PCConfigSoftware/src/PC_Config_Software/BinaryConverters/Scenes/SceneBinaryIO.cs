@@ -19,7 +19,7 @@ namespace PC_Config_Software.BinaryConverters.Scenes
 	        {
 		        if (Directory.Exists(Path.Combine(path, "Scenes")))
 		        {
-					var sceneFiles = Directory.GetFiles(Path.Combine(path, "Scenes"), "S*.Bin");
+					var sceneFiles = Directory.GetFiles(Path.Combine(path, "Scenes"), "S*.bin");
 					Array.Sort(sceneFiles, StringComparer.InvariantCulture);
 			        foreach (var file in sceneFiles)
 			        {

@@ -4,10 +4,8 @@ using System.Runtime.InteropServices;
 using PC_Config_Software.Utility;
 using PC_Config_Software.Room;
 using PC_Config_Software.App;
-using PC_Config_Software.Processor;
 using PC_Config_Software.Model;
 using System.IO;
-using PC_Config_Software.ConfigMemory;
 using PC_Config_Software.Scene;
 using System.Diagnostics;
 using System.Xaml;
@@ -15,12 +13,8 @@ using System.Text.RegularExpressions;
 using System.Reflection;
 
 using PC_Config_Software.Area;
-using PC_Config_Software.DMX.Dimming_Curve;
 using PC_Config_Software.LibraryLoaders.ViewModel;
-using Fresco.Service;
-using PC_Config_Software.App.ViewModels;
 using NLog;
-using PC_Config_Software.ConfigMemory.ViewModel;
 
 namespace PC_Config_Software.BinaryConverters.Scenes
 {
@@ -118,7 +112,7 @@ namespace PC_Config_Software.BinaryConverters.Scenes
                                 else
                                 {
                                     validOffset++;
-                                    if (sceneStruct.SceneType == FrescoFileUtilities.FirmwareSceneType.None)
+                                    if (sceneStruct.SceneType == FrescoFileUtilities.FirmwareSceneType.Deleted)
                                     {
                                         // This drains 72 channel-attribute-sized blocks after the
                                         // record, so the stream position moves past data beyond
@@ -292,7 +286,7 @@ namespace PC_Config_Software.BinaryConverters.Scenes
                                                             {
                                                                 // An attribute is excluded when the user unchecked
                                                                 // it or when the channel drives no target.
-                                                                if (!sceneChannelModel.Include || assignment.TargetType == ChannelAssignmentModel.ChannelTargetTypeEnum.None)
+                                                                if (!sceneChannelModel.Include || assignment.TargetType == Constants.ChannelTargetTypeEnum.NA)
                                                                 {
                                                                     sceneData.FirmwareSceneChannelAttributes[j].Included = (byte)0;
                                                                 }

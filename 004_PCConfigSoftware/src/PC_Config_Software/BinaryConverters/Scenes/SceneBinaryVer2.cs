@@ -126,7 +126,7 @@ namespace PC_Config_Software.BinaryConverters.Scenes
 
                 sceneChecksumError++;
 
-                if (firmwareSceneStruct.SceneType == FrescoFileUtilities.FirmwareSceneType.Unused)
+                if (firmwareSceneStruct.SceneType == FrescoFileUtilities.FirmwareSceneType.Deleted)
                 {
                   for (byte sceneChannelIndex = 0; sceneChannelIndex < 72; sceneChannelIndex++)
                   {
@@ -279,7 +279,7 @@ namespace PC_Config_Software.BinaryConverters.Scenes
                       sceneStruct.SceneType = scene.SceneType;
                       // Padding with NULs fills the fixed 32-char name field.
                       sceneStruct.Name = scene.Name.PadRight(32, '\0').ToCharArray();
-                      if (scene.SceneType != FrescoFileUtilities.FirmwareSceneType.Unused)
+                      if (scene.SceneType != FrescoFileUtilities.FirmwareSceneType.Deleted)
                       {
                         if (scene.SceneType == FrescoFileUtilities.FirmwareSceneType.Static)
                         {
@@ -297,7 +297,7 @@ namespace PC_Config_Software.BinaryConverters.Scenes
                               {
                                 // A channel counts as included only when the scene includes it and
                                 // it is assigned to a target.
-                                if (channelAttributes.Include && channelAssignment.TargetType != ChannelAssignmentModel.TargetTypeEnum.Unassigned)
+                                if (channelAttributes.Include && channelAssignment.TargetType != Constants.ChannelTargetTypeEnum.NA)
                                 {
                                   sceneStruct.FirmwareSceneChannelAttributes[firmwareSceneChannelIndex].Included = 1;
                                 }

@@ -20,7 +20,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                     {
                         if (Directory.Exists(dir + @"\Schedule") && areaNumber == 0)
                         {
-                            var scheduleFiles = Directory.GetFiles(dir + @"\Schedule", "SCH*.Bin");
+                            var scheduleFiles = Directory.GetFiles(dir + @"\Schedule", "SCH*.BIN");
                             Array.Sort(scheduleFiles, StringComparer.InvariantCulture);
                             foreach (var file in scheduleFiles)
                             {

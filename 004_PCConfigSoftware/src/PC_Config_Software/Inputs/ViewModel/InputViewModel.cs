@@ -357,6 +357,17 @@ namespace PC_Config_Software.Inputs.ViewModel
             }
         }
 
+        /// <summary>The input's id as a BACnet device inputs record (bacin.bin) holds it.</summary>
+        public uint RawInputIndex { get; set; }
+
+        /// <summary>A BACnet device's input: the object read, its type, and how it is watched.</summary>
+        public uint BACnetObjectInstance { get; set; }
+        public FrescoFileUtilities.FirmwareBACnetObjectType BACnetAttributeType { get; set; }
+        public FrescoFileUtilities.BACnetSubscriptionMode BACnetSubscriptionMode { get; set; }
+        public uint BACnetPollingRate { get; set; }
+        public byte BACnetThreshold { get; set; }
+        public ushort BACnetCOVTimeout { get; set; }
+
         public uint ObjectId
         {
             get { return buttonTargetId; }

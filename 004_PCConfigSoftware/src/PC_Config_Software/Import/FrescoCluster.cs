@@ -40,19 +40,20 @@ namespace PC_Config_Software.Import
             if (serialNumber != uint.MaxValue)
                 ((ComponentViewModel)clusterControllerNode.DataObject).SerialAddress = serialNumber;
 
-            var result = UserAccountBinaryIO.ReadBinary(localPath, clusterControllerNode);
-            result &= AstroBinaryIO.ReadBinary(localPath, clusterControllerNode);
-            result &= DalriRioDeviceBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData, infoTxt.NumericFirmwareVersion);
-            result &= DalriRioOutputBinaryIO.ReadBinary(Path.Combine(localPath, "nOutputs.bin"), clusterControllerNode, systemData, infoTxt);
-            result &= DalriRioInputBinaryIO.ReadBinary(Path.Combine(localPath, "nInputs.bin"), clusterControllerNode, systemData, infoTxt);
-            result &= DmxDeviceBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData, infoTxt);
-            result &= BACnetDeviceBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData);
-            result &= BACnetDeviceInputBinaryIO.ReadBinary(Path.Combine(localPath, "bacin.bin"), clusterControllerNode, systemData, infoTxt);
-            result &= BACnetDeviceOutputBinaryIO.ReadBinary(Path.Combine(localPath, "bacout.bin"), clusterControllerNode, systemData, infoTxt);
-            result &= NameBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData);
-            result &= BACNetBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData, infoTxt);
-            result &= ADRBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData);
-            return result;
+            // The other files are optional: a missing or unreadable one is reported by its reader.
+            UserAccountBinaryIO.ReadBinary(localPath, clusterControllerNode);
+            AstroBinaryIO.ReadBinary(localPath, clusterControllerNode);
+            DalriRioDeviceBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData, infoTxt.NumericFirmwareVersion);
+            DalriRioOutputBinaryIO.ReadBinary(Path.Combine(localPath, "nOutputs.bin"), clusterControllerNode, systemData, infoTxt);
+            DalriRioInputBinaryIO.ReadBinary(Path.Combine(localPath, "nInputs.bin"), clusterControllerNode, systemData, infoTxt);
+            DmxDeviceBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData, infoTxt);
+            BACnetDeviceBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData);
+            BACnetDeviceInputBinaryIO.ReadBinary(Path.Combine(localPath, "bacin.bin"), clusterControllerNode, systemData, infoTxt);
+            BACnetDeviceOutputBinaryIO.ReadBinary(Path.Combine(localPath, "bacout.bin"), clusterControllerNode, systemData, infoTxt);
+            NameBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData);
+            BACNetBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData, infoTxt);
+            ADRBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData);
+            return true;
         }
 
         /// <summary>

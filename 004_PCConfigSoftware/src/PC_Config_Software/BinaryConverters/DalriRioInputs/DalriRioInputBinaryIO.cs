@@ -17,6 +17,9 @@ namespace PC_Config_Software.BinaryConverters.DalriRioInputs
 			var versionNumber = FrescoFileUtilities.GetVersionNumber(pathAndFileName);
 			switch (versionNumber)
 			{
+				// No inputs file: nothing to read.
+				case -100:
+					return true;
 				case 2:
 					return DalriRioInputBinaryVer2a.ReadBinary(pathAndFileName, clusterControllerNode, systemData);
 				default:
@@ -30,6 +33,9 @@ namespace PC_Config_Software.BinaryConverters.DalriRioInputs
 		{
 			switch (infoTxt.DalriRioInputVersion)
 			{
+				// Firmware whose INFO.TXT names no inputs file gets none.
+				case 0:
+					return 0;
 				case 2:
 					return DalriRioInputBinaryVer2a.WriteBinary(pathAndFileName, clusterControllerNode,
 						FrescoFileUtilities.UnknownDataSize<DalriRioInputBinaryVer2a.FirmwareDalriRioInputsStruct>(infoTxt.DalriRioInputRecordSize), systemData);

@@ -1,0 +1,161 @@
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using FrescoService.FirmwareInfo;
+using PC_Config_Software.AddComponent.ViewModel;
+using PC_Config_Software.App;
+using PC_Config_Software.Area;
+using PC_Config_Software.BinaryConverters.Fresco;
+using PC_Config_Software.Export;
+using PC_Config_Software.Frescos;
+using PC_Config_Software.Group.ViewModel;
+using PC_Config_Software.HardwareModels;
+using PC_Config_Software.HardwareTree;
+using PC_Config_Software.Import;
+using PC_Config_Software.Room;
+using PC_Config_Software.Scene;
+using PC_Config_Software.Schedule.Model;
+using PC_Config_Software.Schedule.ViewModel;
+using PC_Config_Software.User.Model;
+using PC_Config_Software.Utility;
+using PC_Config_Software.Zone;
+using Xunit;
+
+namespace Tests.PCConfig
+{
+	/// <summary>
+	/// The Send and Import pages' drive steps: USBExport.SaveBinaryToUSB onto a folder standing for
+	/// the controller's drive, USBLoad back from it.
+	/// </summary>
+	public class TransferTests : TestFolder
+	{
+		public TransferTests() : base("transfer")
+		{
+			// The option that lets the Send page find the attached controller in the project by itself.
+			var settings = typeof(MainDocumentClass).Assembly.GetType("PC_Config_Software.Properties.Settings").GetProperty("Default").GetValue(null);
+			((System.Configuration.ApplicationSettingsBase)settings)["AutomaticFrescoIDForTransfer"] = true;
+		}
+
+		private string Drive => _folder + Path.DirectorySeparatorChar;
+
+		private static HardwareNode Add(SystemDataModel sd, HardwareNode addNode, string name)
+		{
+			var add = AddDeviceViewModel.ForAddNode(sd, addNode);
+			add.SelectedDevice = add.Devices.First(d => (string)d.GetType().GetProperty("Name").GetValue(d) == name);
+			add.AddComponentCommand.Execute(null);
+			return add.AddedNodes.Single();
+		}
+
+		private static HardwareNode AddNode(SystemDataModel sd, Constants.HardwareNodeType type) =>
+			sd.HardwareNodes.Collection.Descendants().First(n => n.NodeType == type);
+
+		/// <summary>A controller with a dalriRio dimmer and a DMX fixture, a user, zones, a group, a room with a scene, a schedule.</summary>
+		private static (SystemDataModel, HardwareNode) Project()
+		{
+			var sd = new SystemDataModel();
+			sd.HardwareNodes.UpdateAddNodes();
+			var master = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddMaster), "Lighting Controller");
+			Add(sd, AddNode(sd, Constants.HardwareNodeType.AddDalriRio), "Dimmer");
+			((DMXModel)Add(sd, AddNode(sd, Constants.HardwareNodeType.AddDMX), "RGB").DataObject).StartAddress = 9;
+			((FrescoModel)master.DataObject).UserAccounts.Add(new UserModel { Name = "admin", Password = "4321", Access = FrescoFileUtilities.FirmwareUserAccess.Admin }, true);
+
+			var zone = new ZoneModel(7, "Corridor");
+			sd.Zones.AddZone(zone);
+			sd.Zones.AddZone(new ZoneModel(8, "Stairs"));
+			var group = new GroupViewModel(2, "All lights");
+			group.AddZone(zone);
+			sd.AddGroup(group, false);
+
+			var room = new RoomModel(3u) { Name = "Hall" };
+			room.AddChannel(new ChannelAssignmentModel { ChannelNumber = 0, TargetType = Constants.ChannelTargetTypeEnum.Zone, TargetId = 7, Name = "Lights" });
+			var scene = new SceneModel(1) { Valid = true, Name = "Evening", FadeTime = 30, SceneType = FrescoFileUtilities.FirmwareSceneType.Static };
+			scene.NumberOfChannels = room.NumberOfChannels;
+			scene.GetChannel(0).Intensity = 40;
+			room.Scenes.Add(scene, false);
+			sd.Areas.GetArea(0).AddRoom(room);
+
+			var schedule = sd.Schedules.NewSchedule(4);
+			schedule.ScheduleName = "Night";
+			schedule.Add(new ScheduleEventViewModel(sd.Schedules, 1) { ObjectType = ObjectType.Zone, ObjectId = 7, ActionType = ActionType.SetLevel, Parameter = 40, TimeType = ScheduleEventModel.EventTimeType.TimeClock, Time = 1320 });
+			sd.Schedules.ScheduleCollection.Add(schedule);
+			sd.Schedules.Assignments.GetWeekDay(ScheduleAssignmentModel.DaysOfWeek.Friday).Schedule = schedule;
+			return (sd, master);
+		}
+
+		/// <summary>The window's document over a project, as SendBinaryForm hands it to USBExport.</summary>
+		private static MainDocumentClass Document(SystemDataModel sd)
+		{
+			var doc = (MainDocumentClass)FormatterServices.GetUninitializedObject(typeof(MainDocumentClass));
+			doc.SystemData = sd;
+			return doc;
+		}
+
+		private SystemDataModel SendAndImport(SystemDataModel sd, HardwareNode master)
+		{
+			// The drive of a controller that already holds a program: its settings identify it.
+			var info = new InfoTxtModel();
+			if (File.Exists(Path.Combine(_folder, "INFO.TXT"))) info.ReadInfoFile(Path.Combine(_folder, "INFO.TXT"));
+			var local = Directory.CreateDirectory(Path.Combine(_folder, "Bin", "Local")).FullName + Path.DirectorySeparatorChar;
+			FrescoBinaryIO.WriteBinary(local, master, info, sd);
+
+			var worker = new BackgroundWorker { WorkerReportsProgress = true };
+			Assert.True(new USBExport(Document(sd), default).SaveBinaryToUSB(Drive, worker, new DoWorkEventArgs(null), ref info));
+			var loaded = new SystemDataModel();
+			Assert.True(new USBLoad().LoadBinary(loaded, Drive));
+			return loaded;
+		}
+
+		private static string Xml(System.Action<System.Xml.XmlWriter> save)
+		{
+			var text = new StringWriter();
+			using (var writer = System.Xml.XmlWriter.Create(text)) save(writer);
+			return text.ToString();
+		}
+
+		private static void AssertEqualProjects(SystemDataModel sent, SystemDataModel loaded)
+		{
+			string Devices(SystemDataModel sd) => string.Join(";", sd.HardwareNodes.Collection.Descendants().Select(n => n.DataObject)
+				.Where(o => o != null && !string.IsNullOrEmpty(o.HotelNumber) && o.HardwareType != Constants.HardwareNodeType.Bus && !o.HardwareType.ToString().StartsWith("Add"))
+				.Select(o => $"{o.HardwareType} {o.HotelNumber} {o.LibraryKey}"));
+			Assert.Equal(Devices(sent), Devices(loaded));
+			Assert.Equal(9, loaded.HardwareNodes.Collection.Descendants().Select(n => n.DataObject).OfType<DMXModel>().Single().StartAddress);
+			var user = ((FrescoModel)loaded.HardwareNodes.Collection.Descendants().First(n => n.DataObject is FrescoModel).DataObject).UserAccounts.Collection.Single();
+			Assert.Equal(("admin", "4321", FrescoFileUtilities.FirmwareUserAccess.Admin), (user.Name, user.Password, user.Access));
+			Assert.Equal(sent.Zones.Collection.Select(z => z.Id + z.Name), loaded.Zones.Collection.Select(z => z.Id + z.Name));
+			Assert.Equal("Corridor", loaded.GetGroupContainingZone(7).ZoneCollection.Single().Name);
+			var room = loaded.GetRoom(0, 3);
+			Assert.Equal(Xml(sent.GetRoom(0, 3).GetChannelAssignment(0).SaveToXml), Xml(room.GetChannelAssignment(0).SaveToXml));
+			// A scene holds the room's channels; the attributes its zone's outputs lack are not sent.
+			string Scene(SceneModel s) => $"{s.Id} {s.Name} {s.FadeTime} {s.SceneType} {s.NumberOfChannels} {s.GetChannel(0).Include} {s.GetChannel(0).Intensity}";
+			Assert.Equal(Scene(sent.GetRoom(0, 3).Scenes.GetScene(1)), Scene(room.Scenes.GetScene(1)));
+			Assert.Equal(4, loaded.Schedules.Assignments.GetWeekDay(ScheduleAssignmentModel.DaysOfWeek.Friday).Schedule.ScheduleID);
+			Assert.Equal(1320, loaded.Schedules.ScheduleCollection.Single().Collection.Single().Time);
+		}
+
+		/// <summary>No INFO.TXT on the drive: every file is written and read in version 0.</summary>
+		[Fact]
+		public void ProjectSentToADriveWithoutInfoFileImportsBackEqual()
+		{
+			var (sd, master) = Project();
+			var loaded = SendAndImport(sd, master);
+			Assert.Equal(0, File.ReadAllBytes(Path.Combine(_folder, "Bin", "System", "zones.bin"))[0]);
+			AssertEqualProjects(sd, loaded);
+		}
+
+		/// <summary>An INFO.TXT asking for the newest versions, with longer records than the program knows.</summary>
+		[Fact]
+		public void ProjectSentToADriveAskingForTheNewestVersionsImportsBackEqual()
+		{
+			File.WriteAllLines(Path.Combine(_folder, "INFO.TXT"), new[] { "FIRMWARE:FR10X200.30", "SERIAL_ID:1A2B" }
+				.Concat(new[] { "SETTINGS", "DEVICES", "INPUTS", "DMX", "CONTROLLERS", "GROUPS", "SCENES", "CHANNELS", "SCHEDULES", "EVENTS", "ASTRO", "BACNET", "BACNET_DEVICES", "BACNET_INPUTS", "BACNET_OUTPUTS", "ADR_CONFIG", "ADR_OBJECTS", "USERS" }.Select(k => k + ":2"))
+				.Concat(new[] { "OUTPUTS:3", "NAMES:2,60", "ZONES:2,20", "ROOMS:2,16" }));
+			var (sd, master) = Project();
+			var loaded = SendAndImport(sd, master);
+			Assert.Equal(3, File.ReadAllBytes(Path.Combine(_folder, "Bin", "Local", "nOutputs.bin"))[0]);
+			Assert.Equal(2, File.ReadAllBytes(Path.Combine(_folder, "Bin", "System", "names.bin"))[0]);
+			AssertEqualProjects(sd, loaded);
+			Assert.Equal(0x1A2Bu, loaded.HardwareNodes.Collection.Descendants().First(n => n.DataObject is FrescoModel).DataObject.SerialAddress);
+		}
+	}
+}

@@ -7,6 +7,7 @@ using PC_Config_Software.AddComponent.ViewModel;
 using PC_Config_Software.App;
 using PC_Config_Software.Area;
 using PC_Config_Software.BinaryConverters.Fresco;
+using PC_Config_Software.ConflictManager;
 using PC_Config_Software.Export;
 using PC_Config_Software.Frescos;
 using PC_Config_Software.Group.ViewModel;
@@ -131,6 +132,37 @@ namespace Tests.PCConfig
 			Assert.Equal(Scene(sent.GetRoom(0, 3).Scenes.GetScene(1)), Scene(room.Scenes.GetScene(1)));
 			Assert.Equal(4, loaded.Schedules.Assignments.GetWeekDay(ScheduleAssignmentModel.DaysOfWeek.Friday).Schedule.ScheduleID);
 			Assert.Equal(1320, loaded.Schedules.ScheduleCollection.Single().Collection.Single().Time);
+		}
+
+		/// <summary>
+		/// Import's merge: a room of the imported project that the open one has is reassigned to the
+		/// proposed free number (the room picker is WPF and does not open here); the imported network,
+		/// zone and rooms join the open project's.
+		/// </summary>
+		[Fact]
+		public void MergedProjectKeepsBothConflictingRoomsAsConflictManagerResolvesThem()
+		{
+			var (open, _) = Project();
+			var (imported, master) = Project();
+			master.DataObject.NetworkId = 2;
+			imported.GetRoom(0, 3).Name = "Office";
+			imported.Zones.AddZone(new ZoneModel(9, "Porch"));
+			var openRoom = open.GetRoom(0, 3);
+
+			using (var merge = new ConflictManager(Document(open), imported))
+			{
+				Assert.True(merge.ConflictExist);
+				var conflict = merge.RoomConflicts.Single();
+				Assert.Equal(1u, conflict.NewRoomId);
+				Assert.ThrowsAny<System.Exception>(() => conflict.Resolution = ConflictResolution.Update);
+				merge.MergeData();
+			}
+
+			Assert.Same(openRoom, open.GetRoom(0, 3));
+			Assert.Equal("Office", open.GetRoom(0, 1).Name);
+			Assert.Equal("Evening", open.GetRoom(0, 1).Scenes.GetScene(1).Name);
+			Assert.Equal(new byte[] { 1, 2 }, open.HardwareNodes.Collection.Where(n => n.NodeType == Constants.HardwareNodeType.ZENROTROController).Select(n => n.DataObject.NetworkId));
+			Assert.Equal("Porch", open.Zones.GetZone(9).Name);
 		}
 
 		/// <summary>No INFO.TXT on the drive: every file is written and read in version 0.</summary>

@@ -82,16 +82,16 @@ namespace PC_Config_Software.ConflictManager
             }
         }
 
-        public ConflictManager.ConflictResolution Resolution
+        public ConflictResolution Resolution
         {
             // Only one radio button in the group can be checked. Invalid is returned only when
             // none is.
             get
             {
-                if ( radioButtonIgnore.Checked ) return ConflictManager.ConflictResolution.Ignore;
-                if ( radioButtonOverwrite.Checked ) return ConflictManager.ConflictResolution.Overwrite;
-                if ( radioButtonReassign.Checked ) return ConflictManager.ConflictResolution.Update;
-                return ConflictManager.ConflictResolution.Invalid;
+                if ( radioButtonIgnore.Checked ) return ConflictResolution.Ignore;
+                if ( radioButtonOverwrite.Checked ) return ConflictResolution.Overwrite;
+                if ( radioButtonReassign.Checked ) return ConflictResolution.Update;
+                return ConflictResolution.Invalid;
             }
             set
             {
@@ -100,13 +100,13 @@ namespace PC_Config_Software.ConflictManager
                 // room picker.
                 switch ( value )
                 {
-                    case ConflictManager.ConflictResolution.Ignore:
+                    case ConflictResolution.Ignore:
                         radioButtonIgnore.Checked = true;
                         break;
-                    case ConflictManager.ConflictResolution.Overwrite:
+                    case ConflictResolution.Overwrite:
                         radioButtonOverwrite.Checked = true;
                         break;
-                    case ConflictManager.ConflictResolution.Update:
+                    case ConflictResolution.Update:
                         radioButtonReassign.Checked = true;
                         break;
                 }

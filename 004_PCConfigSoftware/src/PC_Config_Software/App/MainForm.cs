@@ -43,8 +43,6 @@ namespace PC_Config_Software.App
             { SelectedPage.MappingTab, "Mapping: the mapping view (hardware part)" },
             { SelectedPage.BACnetTab, "BACnet: BACNet/BACnetGridView (hardware part)" },
             { SelectedPage.ADRTab, "ADR: ADR/ADREditorView (hardware part)" },
-            { SelectedPage.ImportPanelTab, "Import: Import/ImportPanel (transfer part)" },
-            { SelectedPage.SendPanelTab, "Send: Export/SendPanel (transfer part)" },
         };
 
         readonly MainDocumentClass doc;
@@ -236,6 +234,10 @@ namespace PC_Config_Software.App
                     return orgEditorControl;
                 case SelectedPage.ZonesTab:
                     return zoneSplit;
+                case SelectedPage.ImportPanelTab:
+                    return new Import.ImportPanel { MainDocument = doc };
+                case SelectedPage.SendPanelTab:
+                    return new Export.SendPanel { MainDocument = doc };
                 default:
                     return PageLabel(LaterPages[page] + " comes with a later part of the program.");
             }
@@ -320,8 +322,7 @@ namespace PC_Config_Software.App
             file.DropDownItems.Add(new ToolStripMenuItem("&Import from a device...", null, (o, e) => projectEditor.ButtonImport_Click(o, e)));
             file.DropDownItems.Add(mergeItem = new ToolStripMenuItem("&Merge from a device...", null, (o, e) => projectEditor.ButtonMerge_Click(o, e)));
             file.DropDownItems.Add(sendItem = new ToolStripMenuItem("Sen&d to a device...", null, (o, e) => doc.DoSendAction()));
-            // FactoryReset comes with the transfer part: its click is `new FactoryReset.FactoryReset(doc).ShowDialog(this)`.
-            file.DropDownItems.Add(new ToolStripMenuItem("Factory &reset...") { Enabled = false });
+            file.DropDownItems.Add(new ToolStripMenuItem("Factory &reset...", null, (o, e) => { using (var reset = new FactoryReset.FactoryReset(doc)) reset.ShowDialog(this); }));
             file.DropDownItems.Add(new ToolStripSeparator());
             file.DropDownItems.Add(recentItem = new ToolStripMenuItem("&Recent projects"));
             recentItem.DropDownItems.Add("(none)");

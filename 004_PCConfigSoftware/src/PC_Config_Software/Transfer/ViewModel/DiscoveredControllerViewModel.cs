@@ -111,6 +111,12 @@ namespace PC_Config_Software.Transfer.ViewModel
             }
         }
 
+        /// <summary>The controller's application firmware version, which picks the transfer protocol.</summary>
+        public System.Version FirmwareVersion { get; set; } = new System.Version(0, 0);
+
+        /// <summary>The connection discovery found the controller on.</summary>
+        public FrescoService.Network.IpConnection Connection { get; set; }
+
         public IpLink NetworkCardIPLink
         {
             get

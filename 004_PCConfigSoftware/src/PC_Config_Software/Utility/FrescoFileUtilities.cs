@@ -367,6 +367,56 @@ namespace PC_Config_Software.Utility
         }
 
         /// <summary>
+        /// Reads a record file of version 0 or 2 and hands each valid record with its extra bytes to
+        /// apply. A missing file is not an error; another version or a read error is reported (what
+        /// names the file) and gives false.
+        /// </summary>
+        internal static bool ReadRecordFile<T>(string file, string what, Action<T, byte[]> apply) where T : struct, ICrc
+        {
+            var version = GetVersionNumber(file);
+            if (version == -100) return true;
+            if (version != 0 && version != 2)
+            {
+                ErrorHandler.ErrorMessage($"Unsupported file version ({version}), can not read {what} file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
+                return false;
+            }
+            try
+            {
+                foreach (var (record, extra) in ReadRecords<T>(file)) apply(record, extra);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.ErrorMessage($"Error loading {what} file ({file}).", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, ex);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Writes a record file in the layout INFO.TXT asks for (requested 0 or 1: version 0; 2:
+        /// version 2, with the extra bytes that its record size leaves past T). Returns the number of
+        /// records written; -1, reported, for another version or a write error.
+        /// </summary>
+        internal static int WriteRecordFile<T>(string file, string what, byte requested, ushort recordSize, IEnumerable<(T t, byte[] extraData)> records)
+            where T : struct, ICrc
+        {
+            if (requested > 2)
+            {
+                ErrorHandler.ErrorMessage($"Unsupported Firmware version ({requested}), can not write {what} file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
+                return -1;
+            }
+            try
+            {
+                return WriteRecords(file, (byte)(requested == 2 ? 2 : 0), records, UnknownDataSize<T>(recordSize));
+            }
+            catch (IOException ex)
+            {
+                ErrorHandler.ErrorMessage($"Error writing the {what} file ({file}).", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, ex);
+                return -1;
+            }
+        }
+
+        /// <summary>
         /// Writes a record file in the layout of its version: version 0 holds the version byte and
         /// then the records back to back (no record size, no extra bytes); later versions are
         /// written by WriteBinary. Returns the number of records written.

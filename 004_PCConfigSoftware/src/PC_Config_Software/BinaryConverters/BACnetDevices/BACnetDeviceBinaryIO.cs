@@ -1,7 +1,5 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using FrescoService.FirmwareInfo;
 using FrescoService.Utility;
@@ -35,62 +33,21 @@ namespace PC_Config_Software.BinaryConverters.BACnetDevices
 
         public static bool ReadBinary(string path, HardwareNode clusterControllerNode, SystemDataModel systemData)
         {
-            var file = Path.Combine(path, BACnetDeviceFileName);
-            var version = FrescoFileUtilities.GetVersionNumber(file);
             var bus = BACnetBus(clusterControllerNode);
-            if (version == -100 || bus == null) return true;
-            if (version != 0 && version != 2)
+            return bus == null || FrescoFileUtilities.ReadRecordFile<FirmwareBACnetDeviceStruct>(Path.Combine(path, BACnetDeviceFileName), "BACnet device", (record, extra) =>
             {
-                ErrorHandler.ErrorMessage("Unsupported file version (" + version + "), can not read BACnet device file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
-                return false;
-            }
-            try
-            {
-                foreach (var (record, extra) in FrescoFileUtilities.ReadRecords<FirmwareBACnetDeviceStruct>(file))
-                {
-                    if (clusterControllerNode.GetAttachedDevice(Constants.BusTypes.BACnet, record.DeviceId) != null) continue;
-                    var device = new BACnetClientDeviceViewModel(clusterControllerNode.DataObject.NetworkId, clusterControllerNode.DataObject.ControllerId, record.DeviceId, record.ObjectInstance);
-                    systemData.HardwareNodes.AddHardwareNode(bus, new HardwareNode(device));
-                }
-            }
-            catch (Exception ex)
-            {
-                ErrorHandler.ErrorMessage("Error loading BACnet device file (" + file + ").", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, ex);
-                return false;
-            }
-            return true;
+                if (clusterControllerNode.GetAttachedDevice(Constants.BusTypes.BACnet, record.DeviceId) != null) return;
+                var device = new BACnetClientDeviceViewModel(clusterControllerNode.DataObject.NetworkId, clusterControllerNode.DataObject.ControllerId, record.DeviceId, record.ObjectInstance);
+                systemData.HardwareNodes.AddHardwareNode(bus, new HardwareNode(device));
+            });
         }
 
         public static int WriteBinary(string path, HardwareNode clusterControllerNode, InfoTxtModel infoTxt)
         {
-            var file = Path.Combine(path, BACnetDeviceFileName);
-            var devices = BACnetBus(clusterControllerNode)?.Children().Select(n => n.DataObject).OfType<BACnetClientDeviceViewModel>().ToList();
-            if (devices == null || devices.Count == 0) return 0;
-            byte version;
-            switch (infoTxt.BACnetDeviceFileVersion)
-            {
-                case 0:
-                case 1:
-                    version = 0;
-                    break;
-                case 2:
-                    version = 2;
-                    break;
-                default:
-                    ErrorHandler.ErrorMessage("Unsupported Firmware version (" + infoTxt.BACnetDeviceFileVersion + "), can not write BACnet device file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
-                    return -1;
-            }
-            try
-            {
-                return FrescoFileUtilities.WriteRecords(file, version,
-                    devices.Select(d => (new FirmwareBACnetDeviceStruct { DeviceId = (byte)d.DeviceId, ObjectInstance = d.ObjectInstance }, (byte[])null)),
-                    FrescoFileUtilities.UnknownDataSize<FirmwareBACnetDeviceStruct>(infoTxt.BACnetDeviceFileRecordSize));
-            }
-            catch (IOException ex)
-            {
-                ErrorHandler.ErrorMessage("Error writing the BACnet device file (" + file + ").", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, ex);
-                return -1;
-            }
+            var devices = BACnetBus(clusterControllerNode)?.Children().ComponentsOfType<BACnetClientDeviceViewModel>().ToList();
+            return devices == null || devices.Count == 0 ? 0 :
+                FrescoFileUtilities.WriteRecordFile(Path.Combine(path, BACnetDeviceFileName), "BACnet device", infoTxt.BACnetDeviceFileVersion, infoTxt.BACnetDeviceFileRecordSize,
+                    devices.Select(d => (new FirmwareBACnetDeviceStruct { DeviceId = (byte)d.DeviceId, ObjectInstance = d.ObjectInstance }, (byte[])null)));
         }
     }
 }

@@ -1,7 +1,5 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using FrescoService.FirmwareInfo;
 using FrescoService.Utility;
@@ -36,83 +34,40 @@ namespace PC_Config_Software.BinaryConverters.Rooms
 
         public static bool ReadBinary(string path, SystemDataModel systemData)
         {
-            var file = Path.Combine(path, RoomsFileName);
-            var version = FrescoFileUtilities.GetVersionNumber(file);
-            // A missing file is not an error.
-            if (version == -100) return true;
-            if (version != 0 && version != 2)
-            {
-                ErrorHandler.ErrorMessage("Unsupported file version (" + version + "), can not read room file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
-                return false;
-            }
             var result = true;
-            try
+            result &= FrescoFileUtilities.ReadRecordFile<FirmwareRoomStruct>(Path.Combine(path, RoomsFileName), "room", (record, extra) =>
             {
-                foreach (var (record, _) in FrescoFileUtilities.ReadRecords<FirmwareRoomStruct>(file))
+                if (record.IsValid != FrescoFileUtilities.FirmwareRecordType.Valid) return;
+                var areaId = FrescoFileUtilities.DecodeControllerArea(record.AreaAndRoom);
+                var roomId = FrescoFileUtilities.DecodeControllerRoom(record.AreaAndRoom);
+                var area = systemData.Areas.GetArea(areaId);
+                if (area == null)
                 {
-                    if (record.IsValid != FrescoFileUtilities.FirmwareRecordType.Valid) continue;
-                    var areaId = FrescoFileUtilities.DecodeControllerArea(record.AreaAndRoom);
-                    var roomId = FrescoFileUtilities.DecodeControllerRoom(record.AreaAndRoom);
-                    var area = systemData.Areas.GetArea(areaId);
-                    if (area == null)
-                    {
-                        area = new AreaModel { Id = areaId, Name = "Area " + areaId };
-                        systemData.Areas.Add(area, false);
-                    }
-                    var room = area.GetRoom(roomId);
-                    if (room == null)
-                    {
-                        room = new RoomModel(roomId);
-                        area.AddRoom(room);
-                    }
-                    room.NumberOfChannels = record.NumberOfChannels;
-
-                    var roomPath = Path.Combine(path, "Area", areaId.ToString(), "Room", roomId.ToString("x"));
-                    result &= ChannelBinaryIO.ReadBinary(roomPath, systemData, room);
-                    result &= SceneBinaryIO.ReadBinary(roomPath, room);
+                    area = new AreaModel { Id = areaId, Name = "Area " + areaId };
+                    systemData.Areas.Add(area, false);
                 }
-            }
-            catch (Exception ex)
-            {
-                ErrorHandler.ErrorMessage("Error loading rooms file (" + file + ").", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, ex);
-                return false;
-            }
+                var room = area.GetRoom(roomId);
+                if (room == null)
+                {
+                    room = new RoomModel(roomId);
+                    area.AddRoom(room);
+                }
+                room.NumberOfChannels = record.NumberOfChannels;
+
+                var roomPath = Path.Combine(path, "Area", areaId.ToString(), "Room", roomId.ToString("x"));
+                result &= ChannelBinaryIO.ReadBinary(roomPath, systemData, room);
+                result &= SceneBinaryIO.ReadBinary(roomPath, room);
+            });
             return result;
         }
 
-        public static int WriteBinary(string path, SystemDataModel systemData, InfoTxtModel infoTxt)
-        {
-            var file = Path.Combine(path, RoomsFileName);
-            byte version;
-            switch (infoTxt.RoomFileVersion)
-            {
-                case 0:
-                case 1:
-                    version = 0;
-                    break;
-                case 2:
-                    version = 2;
-                    break;
-                default:
-                    ErrorHandler.ErrorMessage("Unsupported Firmware version (" + infoTxt.RoomFileVersion + "), can not write room file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
-                    return -1;
-            }
-            try
-            {
-                var records = systemData.Areas.Collection.SelectMany(a => a.RoomCollection.Select(r => (new FirmwareRoomStruct
+        public static int WriteBinary(string path, SystemDataModel systemData, InfoTxtModel infoTxt) =>
+            FrescoFileUtilities.WriteRecordFile(Path.Combine(path, RoomsFileName), "room", infoTxt.RoomFileVersion, infoTxt.RoomFileRecordSize,
+                systemData.Areas.Collection.SelectMany(a => a.RoomCollection.Select(r => (new FirmwareRoomStruct
                 {
                     IsValid = FrescoFileUtilities.FirmwareRecordType.Valid,
                     AreaAndRoom = FrescoFileUtilities.EncodeAreaAndRoom(a.Id, r.Id),
                     NumberOfChannels = r.NumberOfChannels
-                }, (byte[])null))).ToList();
-                return FrescoFileUtilities.WriteRecords(file, version, records,
-                    FrescoFileUtilities.UnknownDataSize<FirmwareRoomStruct>(infoTxt.RoomFileRecordSize));
-            }
-            catch (IOException ex)
-            {
-                ErrorHandler.ErrorMessage("Error writing the rooms file (" + file + ").", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, ex);
-                return -1;
-            }
-        }
+                }, (byte[])null))).ToList());
     }
 }

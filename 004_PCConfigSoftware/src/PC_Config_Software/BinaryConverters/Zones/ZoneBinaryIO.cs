@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using FrescoService.FirmwareInfo;
 using FrescoService.Utility;
@@ -28,67 +27,22 @@ namespace PC_Config_Software.BinaryConverters.Zones
             public ushort CRC { get { return CRC16; } set { CRC16 = value; } }
         }
 
-        public static bool ReadBinary(string path, SystemDataModel systemData)
-        {
-            var file = Path.Combine(path, ZonesFileName);
-            var version = FrescoFileUtilities.GetVersionNumber(file);
-            // A missing file is not an error.
-            if (version == -100) return true;
-            if (version != 0 && version != 2)
+        public static bool ReadBinary(string path, SystemDataModel systemData) =>
+            FrescoFileUtilities.ReadRecordFile<FirmwareZoneStruct>(Path.Combine(path, ZonesFileName), "zone", (record, extra) =>
             {
-                ErrorHandler.ErrorMessage("Unsupported file version (" + version + "), can not read zone file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
-                return false;
-            }
-            try
-            {
-                foreach (var (record, extra) in FrescoFileUtilities.ReadRecords<FirmwareZoneStruct>(file))
+                if (record.IsValid != FrescoFileUtilities.FirmwareRecordType.Valid) return;
+                var zone = systemData.Zones.GetZone(record.ZoneId);
+                if (zone == null)
                 {
-                    if (record.IsValid != FrescoFileUtilities.FirmwareRecordType.Valid) continue;
-                    var zone = systemData.Zones.GetZone(record.ZoneId);
-                    if (zone == null)
-                    {
-                        zone = new ZoneModel(record.ZoneId, "Zone " + record.ZoneId);
-                        systemData.Zones.AddZone(zone, false);
-                    }
-                    if (extra.Length > 0) zone.UndefinedData = extra;
+                    zone = new ZoneModel(record.ZoneId, "Zone " + record.ZoneId);
+                    systemData.Zones.AddZone(zone, false);
                 }
-            }
-            catch (System.Exception ex)
-            {
-                ErrorHandler.ErrorMessage("Error loading zones file (" + file + ").", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, ex);
-                return false;
-            }
-            return true;
-        }
+                if (extra.Length > 0) zone.UndefinedData = extra;
+            });
 
-        public static int WriteBinary(string path, MainDocumentClass mainDocument, InfoTxtModel infoTxt)
-        {
-            var file = Path.Combine(path, ZonesFileName);
-            byte version;
-            switch (infoTxt.ZonesFileVersion)
-            {
-                case 0:
-                case 1:
-                    version = 0;
-                    break;
-                case 2:
-                    version = 2;
-                    break;
-                default:
-                    ErrorHandler.ErrorMessage("Unsupported Firmware version (" + infoTxt.ZonesFileVersion + "), can not write zone file", ErrorTypes.IncompatibleVersion, MethodBase.GetCurrentMethod().Name);
-                    return -1;
-            }
-            try
-            {
-                return FrescoFileUtilities.WriteRecords(file, version,
-                    mainDocument.SystemData.Zones.Collection.Select(z => (new FirmwareZoneStruct { IsValid = FrescoFileUtilities.FirmwareRecordType.Valid, ZoneId = z.Id }, z.UndefinedData)),
-                    FrescoFileUtilities.UnknownDataSize<FirmwareZoneStruct>(infoTxt.ZonesFileRecordSize));
-            }
-            catch (IOException ex)
-            {
-                ErrorHandler.ErrorMessage("Error writing the zones file (" + file + ").", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, ex);
-                return -1;
-            }
-        }
+        public static int WriteBinary(string path, MainDocumentClass mainDocument, InfoTxtModel infoTxt) =>
+            FrescoFileUtilities.WriteRecordFile(Path.Combine(path, ZonesFileName), "zone", infoTxt.ZonesFileVersion, infoTxt.ZonesFileRecordSize,
+                mainDocument.SystemData.Zones.Collection.Where(z => z.Id != Constants.ZoneNotSet)
+                    .Select(z => (new FirmwareZoneStruct { IsValid = FrescoFileUtilities.FirmwareRecordType.Valid, ZoneId = z.Id }, z.UndefinedData)));
     }
 }

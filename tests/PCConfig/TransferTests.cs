@@ -165,6 +165,18 @@ namespace Tests.PCConfig
 			Assert.Equal("Porch", open.Zones.GetZone(9).Name);
 		}
 
+		/// <summary>File > Factory reset, drive branch: the controller's Bin tree goes, its INFO.TXT stays.</summary>
+		[Fact]
+		public void FactoryResetOfADriveDeletesItsProgram()
+		{
+			var (sd, master) = Project();
+			File.WriteAllText(Path.Combine(_folder, "INFO.TXT"), "FIRMWARE:FR10X200.30");
+			SendAndImport(sd, master);
+			PC_Config_Software.FactoryReset.FactoryReset.ResetDrive(Drive);
+			Assert.False(Directory.Exists(Path.Combine(_folder, "Bin")));
+			Assert.True(File.Exists(Path.Combine(_folder, "INFO.TXT")));
+		}
+
 		/// <summary>No INFO.TXT on the drive: every file is written and read in version 0.</summary>
 		[Fact]
 		public void ProjectSentToADriveWithoutInfoFileImportsBackEqual()

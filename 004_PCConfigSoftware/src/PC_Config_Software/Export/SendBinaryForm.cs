@@ -116,8 +116,7 @@ namespace PC_Config_Software.Export
 
                 if (e.Error is IncompatibleVersionException)
                 {
-                    System.Windows.MessageBox.Show(e.Error.Message, "Incompatible Touchscreen Firmware Version",
-                        System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
+                    ShowIncompatibleVersion(e.Error.Message);
                 }
                 else
                 {
@@ -158,6 +157,13 @@ namespace PC_Config_Software.Export
             // The close button appears only after completion. With ControlBox off, the user cannot
             // close the form while a transfer runs.
             this.buttonClose.Visible = true;
+        }
+
+        /// <summary>The WPF box in a method of its own, so the rest of the completion runs where WPF does not.</summary>
+        private static void ShowIncompatibleVersion(string message)
+        {
+            System.Windows.MessageBox.Show(message, "Incompatible Touchscreen Firmware Version",
+                System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
         }
 
         private void BackgroundWorker1_ProgressChanged(object sender, ProgressChangedEventArgs e)

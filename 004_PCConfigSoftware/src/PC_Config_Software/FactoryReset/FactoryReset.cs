@@ -75,26 +75,18 @@ namespace PC_Config_Software.FactoryReset
         {
             if (ConfirmReset() == MessageBoxResult.Yes)
             {
-                DirectoryInfo di = new DirectoryInfo(e.PropertyName + "\\Bin");
-                // A missing Bin folder counts as already reset, so the success message still
-                // shows.
-                if (di.Exists)
+                try
                 {
-                    try
-                    {
-                        // This delete is recursive, and a failure can leave the folder partly
-                        // deleted.
-                        di.Delete(true);
-                    }
-                    catch (Exception ex)
-                    {
-                        Log.Warn(ex, "There was an error during the factory reset");
-                        System.Windows.MessageBox.Show(
-                            "There was an error during the factory reset.\n\nPlease check the Fresco drive for errors.",
-                            "Reset Fresco", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                        Visible = false;
-                        return;
-                    }
+                    ResetDrive(e.PropertyName);
+                }
+                catch (Exception ex)
+                {
+                    Log.Warn(ex, "There was an error during the factory reset");
+                    System.Windows.MessageBox.Show(
+                        "There was an error during the factory reset.\n\nPlease check the Fresco drive for errors.",
+                        "Reset Fresco", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    Visible = false;
+                    return;
                 }
                 System.Windows.MessageBox.Show(
                     "The Fresco has been set to the factory defaults.\n\nPlease  eject the Fresco drive from your computer, remove the cable, and from the Fresco station select Menu>Setup>Reset.  Reboot may take up to 2 minutes. ",
@@ -102,6 +94,20 @@ namespace PC_Config_Software.FactoryReset
             }
             // Reached after both Yes and No.
             Visible = false;
+        }
+
+        /// <summary>
+        /// The drive's reset, in a method of its own that names no WPF type: its Bin folder is
+        /// deleted. A missing Bin folder counts as already reset, so the success message still
+        /// shows. This delete is recursive, and a failure can leave the folder partly deleted.
+        /// </summary>
+        public static void ResetDrive(string drive)
+        {
+            DirectoryInfo di = new DirectoryInfo(drive + "\\Bin");
+            if (di.Exists)
+            {
+                di.Delete(true);
+            }
         }
 
         private void OnEthernetConnectionControl1PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -193,7 +193,7 @@ namespace PC_Config_Software.Import
 
                     // Shown whichever mode was used, after the panel has already been re-enabled.
                     if(!result)
-                        System.Windows.MessageBox.Show("An error occurred while importing from the Fresco controller. Please review your project for any errors or omissions before exporting", "Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                        ShowImportError();
                     ErrorHandler.SumarizeMessages = false;
                     ErrorHandler.DisplaySummarizedMessages();
                 }
@@ -222,5 +222,10 @@ namespace PC_Config_Software.Import
 
         #endregion
 
+        /// <summary>The WPF box in a method of its own, so the transfer handler also runs where WPF does not.</summary>
+        private static void ShowImportError()
+        {
+            System.Windows.MessageBox.Show("An error occurred while importing from the Fresco controller. Please review your project for any errors or omissions before exporting", "Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+        }
     }
 }

@@ -79,8 +79,9 @@ namespace PC_Config_Software.Utility
                     break;
             }
 
-            // Pop-up message
-            ErrorMessage(message, errorType.GetDescription(), methodWithError, e, eventType);
+            // Pop-up message (the box is WPF, in a method of its own, reached only when shown)
+            if (eventType < TraceEventType.Information && !SumarizeMessages)
+                ErrorMessage(message, errorType.GetDescription(), methodWithError, e, eventType);
 
             // Summary list
             if (SumarizeMessages && eventType != TraceEventType.Information) {
@@ -161,14 +162,19 @@ namespace PC_Config_Software.Utility
             if (ErrorRecords.Count > 0) {
                 var joinedMessages =
                     string.Join(Environment.NewLine, ErrorRecords.Select(x => x.ErrorMessage));
-                System.Windows.MessageBox.Show(joinedMessages, "Error Summary", System.Windows.MessageBoxButton.OK,
-                    MessageBoxImage.Hand);
+                ShowSummary(joinedMessages);
             }
 
             // The list is cleared even when nothing was shown, so the next batch starts empty.
             // SumarizeMessages is left unchanged.
             ErrorRecords.Clear();
         }
+        static void ShowSummary(string joinedMessages)
+        {
+            System.Windows.MessageBox.Show(joinedMessages, "Error Summary", System.Windows.MessageBoxButton.OK,
+                MessageBoxImage.Hand);
+        }
+
         /// <summary>
         /// This method displays a dialog box with the error.  This is the last stop for the error, and
         /// the title of the dialog box.

@@ -126,6 +126,7 @@ namespace Tests.PCConfig
 			Assert.Equal(sent.Zones.Collection.Select(z => z.Id + z.Name), loaded.Zones.Collection.Select(z => z.Id + z.Name));
 			Assert.Equal("Corridor", loaded.GetGroupContainingZone(7).ZoneCollection.Single().Name);
 			var room = loaded.GetRoom(0, 3);
+			Assert.Equal("Hall", room.Name);
 			Assert.Equal(Xml(sent.GetRoom(0, 3).GetChannelAssignment(0).SaveToXml), Xml(room.GetChannelAssignment(0).SaveToXml));
 			// A scene holds the room's channels; the attributes its zone's outputs lack are not sent.
 			string Scene(SceneModel s) => $"{s.Id} {s.Name} {s.FadeTime} {s.SceneType} {s.NumberOfChannels} {s.GetChannel(0).Include} {s.GetChannel(0).Intensity}";

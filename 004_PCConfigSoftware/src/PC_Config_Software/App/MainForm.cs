@@ -35,8 +35,6 @@ namespace PC_Config_Software.App
         static readonly Dictionary<SelectedPage, string> LaterPages = new Dictionary<SelectedPage, string>
         {
             { SelectedPage.DMXTab, "DMX: DMX/DMXSlotControl (hardware part)" },
-            { SelectedPage.ImportPanelTab, "Import: Import/ImportPanel (transfer part)" },
-            { SelectedPage.SendPanelTab, "Send: Export/SendPanel (transfer part)" },
         };
 
         readonly MainDocumentClass doc;
@@ -255,6 +253,10 @@ namespace PC_Config_Software.App
                     return outputGridViewControl;
                 case SelectedPage.MappingTab:
                     return WpfHost.Available ? WpfHost.MappingView(doc) : PageLabel("Mapping: its view is WPF, which does not run here.");
+                case SelectedPage.ImportPanelTab:
+                    return new Import.ImportPanel { MainDocument = doc };
+                case SelectedPage.SendPanelTab:
+                    return new Export.SendPanel { MainDocument = doc };
                 default:
                     return PageLabel(LaterPages[page] + " comes with a later part of the program.");
             }
@@ -344,8 +346,7 @@ namespace PC_Config_Software.App
             file.DropDownItems.Add(new ToolStripMenuItem("&Import from a device...", null, (o, e) => projectEditor.ButtonImport_Click(o, e)));
             file.DropDownItems.Add(mergeItem = new ToolStripMenuItem("&Merge from a device...", null, (o, e) => projectEditor.ButtonMerge_Click(o, e)));
             file.DropDownItems.Add(sendItem = new ToolStripMenuItem("Sen&d to a device...", null, (o, e) => doc.DoSendAction()));
-            // FactoryReset comes with the transfer part: its click is `new FactoryReset.FactoryReset(doc).ShowDialog(this)`.
-            file.DropDownItems.Add(new ToolStripMenuItem("Factory &reset...") { Enabled = false });
+            file.DropDownItems.Add(new ToolStripMenuItem("Factory &reset...", null, (o, e) => { using (var reset = new FactoryReset.FactoryReset(doc)) reset.ShowDialog(this); }));
             file.DropDownItems.Add(new ToolStripSeparator());
             file.DropDownItems.Add(recentItem = new ToolStripMenuItem("&Recent projects"));
             recentItem.DropDownItems.Add("(none)");

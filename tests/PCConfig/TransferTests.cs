@@ -196,7 +196,10 @@ namespace Tests.PCConfig
 				.Concat(new[] { "SETTINGS", "DEVICES", "INPUTS", "DMX", "CONTROLLERS", "GROUPS", "SCENES", "CHANNELS", "SCHEDULES", "EVENTS", "ASTRO", "BACNET", "BACNET_DEVICES", "BACNET_INPUTS", "BACNET_OUTPUTS", "ADR_CONFIG", "ADR_OBJECTS", "USERS" }.Select(k => k + ":2"))
 				.Concat(new[] { "OUTPUTS:3", "NAMES:2,60", "ZONES:2,20", "ROOMS:2,16" }));
 			var (sd, master) = Project();
+			sd.ScriptVM.AddScript((FrescoModel)master.DataObject).Name = "Evening";
 			var loaded = SendAndImport(sd, master);
+			// Firmware 200 and later gets the controller's scripts as XML.
+			Assert.Contains("Evening", File.ReadAllText(Path.Combine(_folder, "Bin", "Local", "Scripts.xml")));
 			Assert.Equal(3, File.ReadAllBytes(Path.Combine(_folder, "Bin", "Local", "nOutputs.bin"))[0]);
 			Assert.Equal(2, File.ReadAllBytes(Path.Combine(_folder, "Bin", "System", "names.bin"))[0]);
 			AssertEqualProjects(sd, loaded);

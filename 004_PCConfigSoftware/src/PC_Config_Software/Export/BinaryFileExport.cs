@@ -218,7 +218,7 @@ namespace PC_Config_Software.Export
                 
                         foreach (ScriptControllerViewModel script in scripts)
                         {
-                            script.SaveToXml(writer);
+                            script.SaveToFresco(writer);
                         }
 
                         writer.WriteEndElement();

@@ -34,11 +34,6 @@ namespace PC_Config_Software.App
         /// <summary>Pages whose control comes with a later part of the program: the text shown in their place.</summary>
         static readonly Dictionary<SelectedPage, string> LaterPages = new Dictionary<SelectedPage, string>
         {
-            { SelectedPage.GroupTab, "Groups: Group/View/GroupEditorView (WPF; its ViewModelLocator comes with the hardware part)" },
-            { SelectedPage.BACnetTab, "BACnet: BACNet/BACnetGridView (hardware part)" },
-            { SelectedPage.ADRTab, "ADR: ADR/ADREditorView (hardware part)" },
-            { SelectedPage.ImportPanelTab, "Import: Import/ImportPanel (transfer part)" },
-            { SelectedPage.SendPanelTab, "Send: Export/SendPanel (transfer part)" },
         };
 
         readonly MainDocumentClass doc;
@@ -165,8 +160,8 @@ namespace PC_Config_Software.App
         /// The editor of the node's type: dalriRio devices DalriRio/DalriRioEditor, the DMX bus its
         /// controller's DMX/DMXSlotControl (both WinForms); ZENROTRO controllers
         /// Frescos/SettingsControl, the Add nodes the add-device buttons, relay panels
-        /// RelayPanelEditorView (WPF, so blank where WPF does not run). Still blank until their
-        /// part comes: BACnet devices BACnetClientEditorView.
+        /// RelayPanelEditorView, BACnet devices BACnetClientEditorView (WPF, so blank where WPF does
+        /// not run).
         /// </summary>
         Control CreateEditor(HardwareNode node)
         {
@@ -193,6 +188,8 @@ namespace PC_Config_Software.App
                 case Utility.Constants.HardwareNodeType.AddDalriRio:
                 case Utility.Constants.HardwareNodeType.AddDMX:
                     return WpfHost.AddNodeEditor(this, doc, node);
+                case Utility.Constants.HardwareNodeType.BACnetBusDevice:
+                    return WpfHost.BACnetClientEditor(doc, node);
                 default:
                     return null;
             }
@@ -257,6 +254,12 @@ namespace PC_Config_Software.App
                     return WpfHost.Available ? WpfHost.ScriptEditor(doc.SystemData.ScriptVM) : PageLabel("Scripts: Scripts/ScriptEditorView is WPF, which does not run here.");
                 case SelectedPage.ScheduleTab:
                     return WpfHost.Available ? WpfHost.Schedules(this, doc) : PageLabel("Schedules: the scheduler (Fresco/Scheduler) is WPF, which does not run here.");
+                case SelectedPage.GroupTab:
+                    return WpfHost.Available ? WpfHost.GroupEditor(doc) : PageLabel("Groups: Group/View/GroupEditorView is WPF, which does not run here.");
+                case SelectedPage.BACnetTab:
+                    return WpfHost.Available ? WpfHost.BACnetGrid(doc) : PageLabel("BACnet: BACNet/View/BACnetGridView is WPF, which does not run here.");
+                case SelectedPage.ADRTab:
+                    return WpfHost.Available ? WpfHost.AdrEditor(doc) : PageLabel("ADR: ADR/ADREditorView is WPF, which does not run here.");
                 case SelectedPage.InputTab:
                     return inputGridViewControl;
                 case SelectedPage.OutputTab:
@@ -270,6 +273,10 @@ namespace PC_Config_Software.App
                     return dmx;
                 case SelectedPage.MappingTab:
                     return WpfHost.Available ? WpfHost.MappingView(doc) : PageLabel("Mapping: its view is WPF, which does not run here.");
+                case SelectedPage.ImportPanelTab:
+                    return new Import.ImportPanel { MainDocument = doc };
+                case SelectedPage.SendPanelTab:
+                    return new Export.SendPanel { MainDocument = doc };
                 default:
                     return PageLabel(LaterPages[page] + " comes with a later part of the program.");
             }
@@ -370,8 +377,7 @@ namespace PC_Config_Software.App
             file.DropDownItems.Add(new ToolStripMenuItem("&Import from a device...", null, (o, e) => projectEditor.ButtonImport_Click(o, e)));
             file.DropDownItems.Add(mergeItem = new ToolStripMenuItem("&Merge from a device...", null, (o, e) => projectEditor.ButtonMerge_Click(o, e)));
             file.DropDownItems.Add(sendItem = new ToolStripMenuItem("Sen&d to a device...", null, (o, e) => doc.DoSendAction()));
-            // FactoryReset comes with the transfer part: its click is `new FactoryReset.FactoryReset(doc).ShowDialog(this)`.
-            file.DropDownItems.Add(new ToolStripMenuItem("Factory &reset...") { Enabled = false });
+            file.DropDownItems.Add(new ToolStripMenuItem("Factory &reset...", null, (o, e) => { using (var reset = new FactoryReset.FactoryReset(doc)) reset.ShowDialog(this); }));
             file.DropDownItems.Add(new ToolStripSeparator());
             file.DropDownItems.Add(recentItem = new ToolStripMenuItem("&Recent projects"));
             recentItem.DropDownItems.Add("(none)");

@@ -61,6 +61,12 @@ namespace PC_Config_Software.App
             ScriptVM = new ScriptsViewModel(this);
             ScriptVM.PropertyChanged += (o, e) => { if (e.PropertyName == TreeViewItemViewModel.ScriptDataIsDirtyEvent) Forward(o, e); };
             BACNet = new BACNetCollectionViewModel(this);
+            // A map added, removed or edited changes the project.
+            BACNet.Collection.CollectionChanged += (o, e) =>
+            {
+                foreach (var map in e.NewItems?.OfType<BACNetViewModel>() ?? Enumerable.Empty<BACNetViewModel>()) map.PropertyChanged += (m, a) => OnPropertyChanged(nameof(BACNet));
+                OnPropertyChanged(nameof(BACNet));
+            };
             Areas.PropertyChanged += Forward;
             Zones.PropertyChanged += Forward;
             Groups.PropertyChanged += Forward;
@@ -122,6 +128,7 @@ namespace PC_Config_Software.App
             Schedules.Clear();
             ScriptVM.Clear();
             BACNet.Collection.Clear();
+            AdrEditorViewModel.Clear();
             SchNames.Clear();
             UndefinedDataInNames = null;
             IsMergeData = false;
@@ -155,6 +162,7 @@ namespace PC_Config_Software.App
                 Schedules.SaveToXml(writer);
                 ScriptVM.SaveToXml(writer);
                 BACNet.SaveToXml(writer);
+                ADR.AdrModule.SaveAdrServersToXml(writer, AdrEditorViewModel.AdrServers);
 
                 writer.WriteEndElement();
                 writer.WriteEndDocument();
@@ -241,6 +249,9 @@ namespace PC_Config_Software.App
                         break;
                     case BACNetCollectionViewModel.XmlNodeName:
                         result &= BACNet.LoadFromXml(child);
+                        break;
+                    case ADR.AdrModule.AdrXmlNodeName:
+                        foreach (var server in ADR.AdrModule.LoadAdrServersFromXml(child, this)) AdrEditorViewModel.AddAdr(server);
                         break;
                 }
             }

@@ -31,11 +31,6 @@ namespace PC_Config_Software.App
             { SelectedPage.ADRTab, "adr" }, { SelectedPage.SendPanelTab, "export" },
         };
 
-        /// <summary>Pages whose control comes with a later part of the program: the text shown in their place.</summary>
-        static readonly Dictionary<SelectedPage, string> LaterPages = new Dictionary<SelectedPage, string>
-        {
-        };
-
         readonly MainDocumentClass doc;
         readonly Dictionary<SelectedPage, Control> pages = new Dictionary<SelectedPage, Control>();
         readonly Dictionary<SelectedPage, ToolStripMenuItem> pageItems = new Dictionary<SelectedPage, ToolStripMenuItem>();
@@ -278,7 +273,7 @@ namespace PC_Config_Software.App
                 case SelectedPage.SendPanelTab:
                     return new Export.SendPanel { MainDocument = doc };
                 default:
-                    return PageLabel(LaterPages[page] + " comes with a later part of the program.");
+                    throw new ArgumentOutOfRangeException(nameof(page));
             }
         }
 

@@ -92,7 +92,7 @@ namespace PC_Config_Software.CustomControls {
         }
 
         private void ChannelSlider_Loaded(object sender, RoutedEventArgs e) {
-            if (ChannelAssignment != null && ChannelAssignment.TargetType != Utility.Constants.ChannelTargetTypeEnum.Unknown) {
+            if (ChannelAssignment != null && ChannelAssignment.TargetType != Utility.Constants.ChannelTargetTypeEnum.NA) {
                 if (!ChannelAssignment.NonDimming) {
                     DisplaySlider();
                 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -387,6 +388,20 @@ namespace ControllerStandIn
                     return Reply(request, ZenrotroStatus.ZENROTRO_STATUS_OK, head);
                 case ZenrotroFileOperation.FILE_OPERATION_EXECUTE:
                     Note($"execute {id}.{index}");
+                    if (id == (byte)ZenrotroFileId.FILE_ID_PROGRAMMING && content.Length > 0)
+                    {
+                        // The program is a zip of the controller's file tree: it is installed there.
+                        using (var zip = ZipFile.OpenRead(path))
+                        {
+                            foreach (var entry in zip.Entries.Where(e => e.Name.Length > 0))
+                            {
+                                var target = Local(entry.FullName);
+                                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                                entry.ExtractToFile(target, true);
+                            }
+                        }
+                    }
+
                     return Reply(request, ZenrotroStatus.ZENROTRO_STATUS_OK, head);
                 default:
                     return Reply(request, ZenrotroStatus.ZENROTRO_STATUS_NOT_ALLOWED, head);
@@ -498,6 +513,13 @@ namespace ControllerStandIn
                     _readData = exists ? File.ReadAllBytes(path) : null;
                     return exists ? Block(request, 0) : Status(request, 1);
                 case FileOperations.OPER_DELETE:
+                    // An empty folder is deleted as a file is.
+                    if (Directory.Exists(path) && !Directory.EnumerateFileSystemEntries(path).Any())
+                    {
+                        Directory.Delete(path);
+                        return Status(request, 0);
+                    }
+
                     File.Delete(path);
                     return Status(request, exists ? 0u : 1u);
                 case FileOperations.OPER_MDIR:

@@ -125,27 +125,14 @@ namespace PC_Config_Software.FactoryReset
         }
 
         /// <summary>
-        /// Empties the remote Bin folder but keeps the folder itself: files first, then each
-        /// subdirectory. A null list counts as empty. It always returns true.
+        /// Empties the remote Bin folder but keeps the folder itself (EraseBin), then asks whether to
+        /// reboot. It always returns true.
         /// </summary>
         private bool DeleteBinVer1()
         {
             using (NetworkConnector networkConnector = new NetworkConnector(ethernetConnectionControl1.SelectedController, MainDocument.Passphrases, MainDocument.SystemData.Project.Id))
             {
-                string[] fileList = null;
-                string[] directoryList = null;
-
-                networkConnector.FileList("\\Bin", ref fileList);
-                foreach (string filename in fileList ?? new string[0])
-                {
-                    networkConnector.DeleteFile("\\Bin\\" + filename);
-                }
-
-                networkConnector.DirectoryList("\\Bin", ref directoryList);
-                foreach (string dirname in directoryList ?? new string[0])
-                {
-                    networkConnector.EraseDirectory("\\Bin\\" + dirname);
-                }
+                EraseBin(networkConnector);
 
                 // Asked while the connector is still open, because the reboot goes through it.
                 MessageBoxResult result2 = System.Windows.MessageBox.Show(
@@ -157,6 +144,28 @@ namespace PC_Config_Software.FactoryReset
                 }
 
                 return true;
+            }
+        }
+
+        /// <summary>
+        /// The network's reset, in a method of its own that names no WPF type: the controller's Bin
+        /// folder is emptied, files first, then each subdirectory. A null list counts as empty.
+        /// </summary>
+        public static void EraseBin(NetworkConnector networkConnector)
+        {
+            string[] fileList = null;
+            string[] directoryList = null;
+
+            networkConnector.FileList("\\Bin", ref fileList);
+            foreach (string filename in fileList ?? new string[0])
+            {
+                networkConnector.DeleteFile("\\Bin\\" + filename);
+            }
+
+            networkConnector.DirectoryList("\\Bin", ref directoryList);
+            foreach (string dirname in directoryList ?? new string[0])
+            {
+                networkConnector.EraseDirectory("\\Bin\\" + dirname);
             }
         }
 

@@ -3,13 +3,14 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using FrescoService.Services;
 using PC_Config_Software.App;
 using PC_Config_Software.Transfer.ViewModel;
 
 namespace PC_Config_Software.Transfer
 {
     /// <summary>
-    /// Lists the controllers that a search on the network finds (EthernetConnectionViewModel); its
+    /// Lists the controllers that a search on the chosen network interface finds (EthernetConnectionViewModel); its
     /// action button or a double click picks one and raises PropertyChanged("ControllerClicked").
     /// With UseFirmwareFilter only controllers whose application version starts with
     /// FirmwareFilter are listed.
@@ -22,12 +23,18 @@ namespace PC_Config_Software.Transfer
         private readonly Label labelStatus = new Label { Dock = DockStyle.Bottom, Height = 30 };
         private readonly Button buttonAction = new Button { Text = "OK", AutoSize = true };
         private readonly Button buttonSearch = new Button { Text = "Search for Controllers", AutoSize = true };
+        private readonly ComboBox comboBoxLinks = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260 };
 
         public EthernetConnectionControl()
         {
             Font = WinFormFonts.SmallFont;
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36 };
-            buttons.Controls.AddRange(new Control[] { buttonAction, buttonSearch });
+            buttons.Controls.AddRange(new Control[] { buttonAction, comboBoxLinks, buttonSearch });
+            // The network interface searched on: every adapter, or one of them.
+            comboBoxLinks.Items.Add(IpLink.AllLinks);
+            comboBoxLinks.Items.AddRange(new IpConnectivityService().Enumerate().Cast<object>().ToArray());
+            comboBoxLinks.SelectedIndexChanged += (s, e) => model.Link = (IpLink)comboBoxLinks.SelectedItem;
+            comboBoxLinks.SelectedIndex = 0;
             Controls.Add(listBoxControllers);
             Controls.Add(labelStatus);
             Controls.Add(buttons);

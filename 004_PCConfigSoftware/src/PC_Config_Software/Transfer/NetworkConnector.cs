@@ -20,7 +20,7 @@ namespace PC_Config_Software.Transfer
         public NetworkConnector(DiscoveredControllerViewModel controller, PassphraseCache cache, Guid projectId)
         {
             destination = controller.SerialNumber;
-            connection = new FrescoApplication(1, controller.NetworkCardIPLink, cache, projectId);
+            connection = new FrescoApplication(1, controller.NetworkCardIPLink, cache, projectId, new[] { controller.Connection });
             var infoFile = Path.GetTempFileName();
             VersionIdentified = connection.FileRead(destination, "\\INFO.TXT", infoFile);
             InfoText = VersionIdentified ? InfoTxtModel.ReadFile(infoFile) ?? new InfoTxtModel() : new InfoTxtModel();

@@ -6,11 +6,11 @@ using System.Windows.Controls;
 namespace PC_Config_Software.NetworkTools
 {
     /// <summary>
-    /// Interaction logic for NetworkConnector.xaml
+    /// Interaction logic for NetworkAdapterPicker.xaml
     /// </summary>
-    public partial class NetworkConnector : UserControl
+    public partial class NetworkAdapterPicker : UserControl
     {
-        public NetworkConnector()
+        public NetworkAdapterPicker()
         {
             InitializeComponent();
             FillNetworkComboBox();

@@ -1,4 +1,11 @@
 using System.ComponentModel;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using ControllerStandIn;
+using Core.Security;
+using FsProtocol = FrescoService.Network.FsProtocol;
+using FrescoService.Services;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -18,6 +25,8 @@ using PC_Config_Software.Room;
 using PC_Config_Software.Scene;
 using PC_Config_Software.Schedule.Model;
 using PC_Config_Software.Schedule.ViewModel;
+using PC_Config_Software.Transfer;
+using PC_Config_Software.Transfer.ViewModel;
 using PC_Config_Software.User.Model;
 using PC_Config_Software.Utility;
 using PC_Config_Software.Zone;
@@ -26,9 +35,12 @@ using Xunit;
 namespace Tests.PCConfig
 {
 	/// <summary>
-	/// The Send and Import pages' drive steps: USBExport.SaveBinaryToUSB onto a folder standing for
-	/// the controller's drive, USBLoad back from it.
+	/// The Send and Import pages' steps: on a drive, USBExport.SaveBinaryToUSB onto a folder standing
+	/// for the controller's drive, USBLoad back from it; on the network, EthernetExport, EthernetLoad
+	/// and EthernetLoadVer2 against the controller stand-in found by EthernetConnectionViewModel.
+	/// FsProtocol.FS_PORT and the security module's key file are static, as in the other tests that set them.
 	/// </summary>
+	[Collection("SecurityModule")]
 	public class TransferTests : TestFolder
 	{
 		public TransferTests() : base("transfer")
@@ -105,6 +117,103 @@ namespace Tests.PCConfig
 			var loaded = new SystemDataModel();
 			Assert.True(new USBLoad().LoadBinary(loaded, Drive));
 			return loaded;
+		}
+
+		/// <summary>The controller stand-in, found on loopback as the Ethernet list finds it.</summary>
+		private (Controller, DiscoveredControllerViewModel) Discover(string firmware, PassphraseCache cache, string passphrase = null)
+		{
+			FsProtocol.FS_PORT = (ushort)Service.StandInTests.FreePort(SocketType.Dgram);
+			var controller = new Controller { Port = FsProtocol.FS_PORT, Root = Path.Combine(_folder, "controller"), Firmware = firmware, Passphrase = passphrase }.Start();
+			var list = new EthernetConnectionViewModel { Link = new IpLink("lo", "127.0.0.1", "255.0.0.0") };
+			System.Threading.Tasks.Task.Run(() => list.DiscoverAsync(cache, ProjectId)).Wait();
+			return (controller, list.Controllers.ControllerCollection.Single());
+		}
+
+		private static readonly System.Guid ProjectId = System.Guid.NewGuid();
+
+		/// <summary>SendBinaryForm's network step; its reboot question is answered Yes.</summary>
+		private static bool SendOverNetwork(SystemDataModel sd, PassphraseCache cache, DiscoveredControllerViewModel controller)
+		{
+			sd.Project.Id = ProjectId;
+			var doc = Document(sd);
+			typeof(MainDocumentClass).GetField("_passphraseCache", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(doc, new System.Lazy<PassphraseCache>(() => cache));
+			using (var timer = new Timer { Interval = 100, Enabled = true })
+			{
+				timer.Tick += (s, e) => Application.OpenForms.OfType<RebootForm>().ToList().ForEach(f => f.DialogResult = DialogResult.Yes);
+				return new EthernetExport(doc, Screen.PrimaryScreen).SaveBinaryToEthernet(controller, new BackgroundWorker { WorkerReportsProgress = true }, new DoWorkEventArgs(null));
+			}
+		}
+
+		private static SystemDataModel Imported(System.Func<SystemDataModel, bool> load)
+		{
+			var loaded = new SystemDataModel();
+			loaded.Project.Id = ProjectId;
+			Assert.True(load(loaded));
+			return loaded;
+		}
+
+		/// <summary>Firmware older than 200.30: the files one by one over the legacy file system, and back.</summary>
+		[Fact]
+		public void ProjectSentOverTheNetworkToOlderFirmwareImportsBackEqual()
+		{
+			var (sd, _) = Project();
+			var (controller, found) = Discover("FR12S200.20", PassphraseCache.Empty);
+			using (controller)
+			{
+				Assert.Equal(new System.Version(200, 20), found.FirmwareVersion);
+				Assert.True(SendOverNetwork(sd, PassphraseCache.Empty, found));
+				Assert.Equal(new[] { "reset" }, controller.Events);
+				Assert.True(File.Exists(Path.Combine(controller.Root, "Bin", "System", "zones.bin")));
+				using (var load = new EthernetLoad())
+					AssertEqualProjects(sd, Imported(loaded => load.LoadBinary(loaded, PassphraseCache.Empty, found)));
+			}
+		}
+
+		/// <summary>Firmware 200.30 and later: the zipped program written, executed, the controller reset; and read back.</summary>
+		[Fact]
+		public void ProjectSentOverTheNetworkAsOneProgramImportsBackEqual()
+		{
+			var (sd, _) = Project();
+			var (controller, found) = Discover("FR12S200.31", PassphraseCache.Empty);
+			using (controller)
+			{
+				Assert.True(SendOverNetwork(sd, PassphraseCache.Empty, found));
+				Assert.Equal(new[] { "execute 15.0", "reset" }, controller.Events);
+				AssertEqualProjects(sd, Imported(loaded => EthernetLoadVer2.LoadBinary(loaded, PassphraseCache.Empty, found)));
+			}
+		}
+
+		/// <summary>An encrypted project: its passphrase seals the frames; another one gets no answer.</summary>
+		[Fact]
+		public void EncryptedProjectIsSentAndImportedWithItsPassphraseOnly()
+		{
+			SecurityModule.KeyFilePath = Path.Combine(_folder, "Passphrases.key");
+			PassphraseCache Cache(string passphrase) => SecurityModule.AddOrUpdateProject(PassphraseCache.Empty, ProjectId,
+				(SecurityModule.ToEncryptedString(Secure(passphrase)), Secure(passphrase).ToEncryptedHash()));
+			var (sd, _) = Project();
+			var (controller, found) = Discover("FR12S200.31", Cache("open sesame"), "open sesame");
+			using (controller)
+			{
+				Assert.True(found.Connection.Encrypted);
+				Assert.True(SendOverNetwork(sd, Cache("open sesame"), found));
+				AssertEqualProjects(sd, Imported(loaded => EthernetLoadVer2.LoadBinary(loaded, Cache("open sesame"), found)));
+				Assert.False(SendOverNetwork(sd, Cache("open sesame!"), found));
+			}
+		}
+
+		/// <summary>File > Factory reset, network branch: the controller's Bin tree is emptied, the folder stays.</summary>
+		[Fact]
+		public void FactoryResetOverTheNetworkEmptiesTheBinTree()
+		{
+			var (sd, _) = Project();
+			var (controller, found) = Discover("FR12S200.31", PassphraseCache.Empty);
+			using (controller)
+			{
+				Assert.True(SendOverNetwork(sd, PassphraseCache.Empty, found));
+				using (var connector = new NetworkConnector(found, PassphraseCache.Empty, ProjectId))
+					PC_Config_Software.FactoryReset.FactoryReset.EraseBin(connector);
+				Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(controller.Root, "Bin")));
+			}
 		}
 
 		private static string Xml(System.Action<System.Xml.XmlWriter> save)

@@ -19,7 +19,7 @@ namespace PC_Config_Software.Transfer
     {
         private readonly EthernetConnectionViewModel model = new EthernetConnectionViewModel();
         private readonly Label labelTitle = new Label { Dock = DockStyle.Top, Height = 40, BackColor = System.Drawing.Color.Black, ForeColor = System.Drawing.Color.White, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
-        private readonly ListBox listBoxControllers = new ListBox { Dock = DockStyle.Fill };
+        private readonly ListBox listBoxControllers = new ListBox { Dock = DockStyle.Fill, FormattingEnabled = true };
         private readonly Label labelStatus = new Label { Dock = DockStyle.Bottom, Height = 30 };
         private readonly Button buttonAction = new Button { Text = "OK", AutoSize = true };
         private readonly Button buttonSearch = new Button { Text = "Search for Controllers", AutoSize = true };

@@ -28,6 +28,8 @@ namespace PC_Config_Software.FactoryReset
             InitializeComponent();
 
             MainDocument = mainDocument;
+            // The search opens encrypted controllers with the project's passphrases.
+            ethernetConnectionControl1.MainDocument = mainDocument;
             // This must come after InitializeComponent, which wires TransferTypeChanged. The
             // handler then picks the visible panel and the instructions. Until then both panels
             // are visible at the same location.

@@ -8,9 +8,9 @@ using PC_Config_Software.Transfer.ViewModel;
 namespace PC_Config_Software.Transfer
 {
     /// <summary>
-    /// A connection to one discovered controller's file system over the legacy file protocol:
-    /// reading its INFO.TXT on opening (VersionIdentified, InfoText), listing, reading, writing and
-    /// deleting files and folders, and resetting it.
+    /// A connection to one discovered controller's file system over the legacy file protocol: asking
+    /// its versions on opening (VersionIdentified) and reading its INFO.TXT (InfoText, empty without
+    /// one), listing, reading, writing and deleting files and folders, and resetting it.
     /// </summary>
     public class NetworkConnector : IDisposable
     {
@@ -21,13 +21,14 @@ namespace PC_Config_Software.Transfer
         {
             destination = controller.SerialNumber;
             connection = new FrescoApplication(1, controller.NetworkCardIPLink, cache, projectId, new[] { controller.Connection });
+            string application = null, boot = null, protocol = null;
+            VersionIdentified = connection.Version(destination, ref application, ref boot, ref protocol);
             var infoFile = Path.GetTempFileName();
-            VersionIdentified = connection.FileRead(destination, "\\INFO.TXT", infoFile);
-            InfoText = VersionIdentified ? InfoTxtModel.ReadFile(infoFile) ?? new InfoTxtModel() : new InfoTxtModel();
+            InfoText = VersionIdentified && connection.FileRead(destination, "\\INFO.TXT", infoFile) ? InfoTxtModel.ReadFile(infoFile) ?? new InfoTxtModel() : new InfoTxtModel();
             File.Delete(infoFile);
         }
 
-        /// <summary>The controller answered and its INFO.TXT was read.</summary>
+        /// <summary>The controller answered the request for its versions.</summary>
         public bool VersionIdentified { get; }
 
         public InfoTxtModel InfoText { get; }

@@ -210,6 +210,7 @@ namespace Tests.PCConfig
 			using (controller)
 			{
 				Assert.True(SendOverNetwork(sd, PassphraseCache.Empty, found));
+				Assert.True(File.Exists(Path.Combine(controller.Root, "Bin", "Local", "Settings.bin")));
 				using (var connector = new NetworkConnector(found, PassphraseCache.Empty, ProjectId))
 					PC_Config_Software.FactoryReset.FactoryReset.EraseBin(connector);
 				Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(controller.Root, "Bin")));

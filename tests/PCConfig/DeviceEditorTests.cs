@@ -34,14 +34,8 @@ namespace Tests.PCConfig
 
 		public void Dispose() => form.Dispose();
 
-		private System.Collections.Generic.List<HardwareNode> Add(Constants.HardwareNodeType addType, string name, int count = 1)
-		{
-			var add = AddDeviceViewModel.ForAddNode(doc.SystemData, (master == null ? doc.SystemData.HardwareNodes.Collection : master.Descendants()).First(n => n.NodeType == addType));
-			add.SelectedDevice = add.Devices.First(d => (string)d.GetType().GetProperty("Name").GetValue(d) == name);
-			add.NumberOfDevicesToAdd = count;
-			add.AddComponentCommand.Execute(null);
-			return add.AddedNodes;
-		}
+		private System.Collections.Generic.List<HardwareNode> Add(Constants.HardwareNodeType addType, string name, int count = 1) =>
+			HardwarePageTests.Add(doc.SystemData, (master == null ? doc.SystemData.HardwareNodes.Collection : master.Descendants()).First(n => n.NodeType == addType), name, count).AddedNodes;
 
 		private static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
 
@@ -126,10 +120,16 @@ namespace Tests.PCConfig
 			}
 			var panel = bus.Nodes.Cast<HardwareNode>().First(n => n.DataObject.IsVirtual);
 			ChangeParentAddressViewModel dialog = null;
+			// MvvmLight's messenger posts its clean-up to the context of the thread that made it, which
+			// under Mono's WinForms can be another test's window thread and hang: one made without a
+			// context cleans up at once.
+			var context = System.Threading.SynchronizationContext.Current;
+			System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+			Messenger.OverrideDefault(new Messenger());
+			System.Threading.SynchronizationContext.SetSynchronizationContext(context);
 			Messenger.Default.Register<ChangeParentAddressViewModel>(this, RelayPanelEditorViewModel.ShowChangeParentDialog, m => dialog = m);
 			new RelayPanelEditorViewModel(panel, doc).ShowChangeParentDialogCommand.Execute(null);
 			Messenger.Default.Unregister(this);
-			Application.DoEvents(); // runs the messenger's clean-up, posted to the window's context
 			Assert.Equal(0x100u, dialog.CurrentParent);
 			doc.Dirty = false;
 

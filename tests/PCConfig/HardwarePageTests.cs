@@ -36,7 +36,8 @@ namespace Tests.PCConfig
 			Assert.Equal(64, NormanModuleLibrary.GetNodeByModelId("LMP-DALI").Outputs.Single().Repeats + 1);
 		}
 
-		private static AddDeviceViewModel Add(SystemDataModel sd, HardwareNode addNode, string name, int count = 1)
+		/// <summary>The Add node's dialog with the library device of that name chosen and added.</summary>
+		internal static AddDeviceViewModel Add(SystemDataModel sd, HardwareNode addNode, string name, int count = 1)
 		{
 			var add = AddDeviceViewModel.ForAddNode(sd, addNode);
 			add.SelectedDevice = add.Devices.First(d => (string)d.GetType().GetProperty("Name").GetValue(d) == name);

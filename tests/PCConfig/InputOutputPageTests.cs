@@ -40,13 +40,8 @@ namespace Tests.PCConfig
 
 		public void Dispose() => form.Dispose();
 
-		private HardwareNode Add(Constants.HardwareNodeType addType, string name)
-		{
-			var add = AddDeviceViewModel.ForAddNode(sd, (master == null ? sd.HardwareNodes.Collection : master.Descendants()).First(n => n.NodeType == addType));
-			add.SelectedDevice = add.Devices.First(d => (string)d.GetType().GetProperty("Name").GetValue(d) == name);
-			add.AddComponentCommand.Execute(null);
-			return add.AddedNodes.Single();
-		}
+		private HardwareNode Add(Constants.HardwareNodeType addType, string name) =>
+			HardwarePageTests.Add(sd, (master == null ? sd.HardwareNodes.Collection : master.Descendants()).First(n => n.NodeType == addType), name).AddedNodes.Single();
 
 		private DataGridView ShowPage(MainForm.SelectedPage page)
 		{

@@ -52,13 +52,7 @@ namespace Tests.PCConfig
 
 		private string Drive => _folder + Path.DirectorySeparatorChar;
 
-		private static HardwareNode Add(SystemDataModel sd, HardwareNode addNode, string name)
-		{
-			var add = AddDeviceViewModel.ForAddNode(sd, addNode);
-			add.SelectedDevice = add.Devices.First(d => (string)d.GetType().GetProperty("Name").GetValue(d) == name);
-			add.AddComponentCommand.Execute(null);
-			return add.AddedNodes.Single();
-		}
+		private static HardwareNode Add(SystemDataModel sd, HardwareNode addNode, string name) => HardwarePageTests.Add(sd, addNode, name).AddedNodes.Single();
 
 		private static HardwareNode AddNode(SystemDataModel sd, Constants.HardwareNodeType type) =>
 			sd.HardwareNodes.Collection.Descendants().First(n => n.NodeType == type);

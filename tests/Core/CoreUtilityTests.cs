@@ -51,6 +51,7 @@ namespace Tests.Core
 		public void EnumDescriptionFallsBackToTheName()
 		{
 			Assert.Equal("Level 10", Level.Top.GetDescription());
+			Assert.Equal("Plain", Level.Plain.GetDescription());
 			Assert.Equal(Level.Middle, EnumUtils.EnumValueOf("level 2.5", typeof(Level)));
 		}
 

@@ -477,6 +477,23 @@ namespace FrescoService.Network
     }
 
     /// <summary>
+    /// Packed size is 4 + 1 + 1 + 4 + 1 + 2 + 4 + 1 = 18 bytes. Multi-byte fields are unaligned and
+    /// use the host byte order when marshaled.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct ZenrotroControllerInfoData
+    {
+        public uint Serial;
+        public byte ControllerType;
+        public byte ControllerId;
+        public uint Location;
+        public byte ProtocolVersion;
+        public ushort MaxPacketSize;
+        public uint NetworkAddress;
+        public byte Flags;
+    }
+
+    /// <summary>
     /// Packed size is 1 + 1 + 4 = 6 bytes. This struct is embedded at the start of the file info
     /// and file response layouts below, so changing it shifts every field that follows in those.
     /// </summary>

@@ -50,6 +50,8 @@ namespace PC_Config_Software.Frescos.Settings
                 comTimeZone.Items.Add(timeZoneList.GetName(i));
             }
 
+            combbGeolocation.ItemsSource = GeoLocationsViewModel.Locations;
+
             foreach (string item in Enum.GetNames(typeof(DSTActivationMode)))
             {
                 comboBoxDST.Items.Add(item);

@@ -82,6 +82,39 @@ namespace Tests.PCConfig
 			Assert.All(fixtures, n => Assert.Equal(2, n.DataObject.NetworkId));
 			Assert.True(sd.Outputs.GetOutputs(fixtures[0].DataObject).Single().OutputCapability.RGBSupported);
 		}
+
+		/// <summary>The Add dialog's zone box left at Create New Zone with one zone for all: the added dimmers' outputs go to one new zone.</summary>
+		[Fact]
+		public void CreateNewZoneForAllPutsTheAddedOutputsInOneNewZone()
+		{
+			var sd = new SystemDataModel();
+			sd.HardwareNodes.UpdateAddNodes();
+			var master = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddMaster), "Lighting Controller").AddedNodes.Single();
+			var add = AddDeviceViewModel.ForAddNode(sd, AddNode(sd, Constants.HardwareNodeType.AddDalriRio, master));
+			add.SelectedDevice = add.Devices.OfType<DalriRioLibraryNode>().First(d => d.Model == "400");
+			add.NumberOfDevicesToAdd = 2;
+			add.ZoneId = add.Zones.First(z => z.FormattedName == "Create New Zone").Id;
+			add.SingleZone = true;
+			add.AddComponentCommand.Execute(null);
+			var zone = sd.Zones.Collection.Single(z => z.Id != Constants.ZoneNotSet);
+			Assert.All(add.AddedNodes, n => Assert.Equal(zone.Id, sd.Outputs.GetOutputs(n.DataObject).Single().ZoneId));
+		}
+
+		/// <summary>The Add Relay Panel dialog's card serials are hex: two less than 10 apart refuse Save and raise the serial error.</summary>
+		[Fact]
+		public void RelayPanelCardSerialsInHexMustNotOverlap()
+		{
+			var sd = new SystemDataModel();
+			sd.HardwareNodes.UpdateAddNodes();
+			var master = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddMaster), "Lighting Controller").AddedNodes.Single();
+			var panel = new RelayPanelViewModel(AddNode(sd, Constants.HardwareNodeType.AddDalriRio, master).Parent, sd, DalriRioLibrary.ReadLibrary())
+				{ NumberOfCards = 2, Serial1 = "1A0", Serial2 = "1A9" };
+			Assert.False(panel.SaveCommand.CanExecute(null));
+			Assert.True(panel.SerialNumberError);
+			panel.Serial2 = "1AA";
+			Assert.True(panel.SaveCommand.CanExecute(null));
+			Assert.False(panel.SerialNumberError);
+		}
 	}
 
 	/// <summary>The controller page's Flash to Find against the controller stand-in (FsProtocol.FS_PORT is shared).</summary>

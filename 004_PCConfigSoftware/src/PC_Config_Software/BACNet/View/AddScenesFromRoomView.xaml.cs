@@ -45,6 +45,8 @@ namespace PC_Config_Software.BACNet.View
         public AddScenesFromRoomView(App.SystemDataModel systemDataModel) : this()
         {
             SystemData = systemDataModel;
+            // DataContext was set before SystemData, so the room list's binding is told it now has one.
+            OnPropertyChanged(new PropertyChangedEventArgs(nameof(SystemData)));
             // Preselects the first room in the first area whose Id is not 0, or null if there is
             // none. At least one area must exist.
             CurrentRoom = SystemData.Areas[0].RoomCollection.FirstOrDefault(x => x.Id != 0);

@@ -5,11 +5,13 @@ using PC_Config_Software.AddComponent.ViewModel;
 using PC_Config_Software.App;
 using PC_Config_Software.DalriRio;
 using PC_Config_Software.DMX;
+using PC_Config_Software.Frescos.ViewModel;
 using PC_Config_Software.HardwareModels;
 using PC_Config_Software.HardwareTree;
 using PC_Config_Software.Inputs.ViewModel;
 using PC_Config_Software.LibraryLoaders;
 using PC_Config_Software.RelayPanel.ViewModel;
+using PC_Config_Software.Shared.SelectRoom;
 using GalaSoft.MvvmLight.Messaging;
 using PC_Config_Software.Utility;
 using Xunit;
@@ -41,6 +43,18 @@ namespace Tests.PCConfig
 
 		private static T Find<T>(Control parent) where T : Control =>
 			parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
+
+		/// <summary>
+		/// MvvmLight's messenger posts its clean-up to the context of the thread that made it, which under Mono's WinForms can
+		/// be another test's window thread and hang: one made without a context cleans up at once.
+		/// </summary>
+		private static void NewMessenger()
+		{
+			var context = System.Threading.SynchronizationContext.Current;
+			System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+			Messenger.OverrideDefault(new Messenger());
+			System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+		}
 
 		[Fact]
 		public void DalriRioEditorWritesASettingAndAnInputToTheDevice()
@@ -120,13 +134,7 @@ namespace Tests.PCConfig
 			}
 			var panel = bus.Nodes.Cast<HardwareNode>().First(n => n.DataObject.IsVirtual);
 			ChangeParentAddressViewModel dialog = null;
-			// MvvmLight's messenger posts its clean-up to the context of the thread that made it, which
-			// under Mono's WinForms can be another test's window thread and hang: one made without a
-			// context cleans up at once.
-			var context = System.Threading.SynchronizationContext.Current;
-			System.Threading.SynchronizationContext.SetSynchronizationContext(null);
-			Messenger.OverrideDefault(new Messenger());
-			System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+			NewMessenger();
 			Messenger.Default.Register<ChangeParentAddressViewModel>(this, RelayPanelEditorViewModel.ShowChangeParentDialog, m => dialog = m);
 			new RelayPanelEditorViewModel(panel, doc).ShowChangeParentDialogCommand.Execute(null);
 			Messenger.Default.Unregister(this);
@@ -145,6 +153,21 @@ namespace Tests.PCConfig
 			Assert.All(panel.Descendants().Concat(new[] { panel }), n => Assert.Equal(0x300u, ((DalriRioDeviceModel)n.DataObject).ParentSerial));
 			Assert.Equal(0x300u, dialog.CurrentParent);
 			Assert.True(doc.Dirty);
+		}
+
+		/// <summary>
+		/// Two controller nodes opened one after the other, each making its editor's FrescoEditorViewModel: the room
+		/// chosen after the Virtual Inputs view's Add becomes one link, not one per editor opened in the run.
+		/// </summary>
+		[Fact]
+		public void ARoomLinkGoesToTheControllerBeingEditedOnly()
+		{
+			NewMessenger();
+			var links = doc.SystemData.Inputs.Collection.Count;
+			new FrescoEditorViewModel(doc);
+			new FrescoEditorViewModel(doc);
+			Messenger.Default.Send(new SelectRoomViewModel(FirmwareObjType.OBJ_TYPE_ROOM, 1), FrescoEditorViewModel.ShowSelectRoomForInputResult);
+			Assert.Equal(links + 1, doc.SystemData.Inputs.Collection.Count);
 		}
 	}
 }

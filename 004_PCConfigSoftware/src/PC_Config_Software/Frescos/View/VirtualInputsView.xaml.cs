@@ -17,13 +17,21 @@ namespace PC_Config_Software.Frescos.View
         {
             this.InitializeComponent();
 
-            // The view model's Add asks for the linked room; the chosen room goes back on its result token.
+            // The view model's Add asks for the linked room; the chosen room goes back on its result token. Its refusals are shown.
             Messenger.Default.Register<NotificationMessage>(this, message =>
             {
                 if (message.Notification == FrescoEditorViewModel.ShowSelectRoomForInputDialog && this.IsVisible)
                 {
                     var room = new SelectRoomView(new SelectRoomViewModel(FirmwareObjType.OBJ_TYPE_ROOM)).ShowDialog(v => v.Model, Window.GetWindow(this));
                     Messenger.Default.Send(room, FrescoEditorViewModel.ShowSelectRoomForInputResult);
+                }
+                else if (message.Notification == FrescoEditorViewModel.LinkAlreadyExists && this.IsVisible)
+                {
+                    MessageBox.Show("An input of this controller already links that room.", "Room Links");
+                }
+                else if (message.Notification == FrescoEditorViewModel.MaxNumberOfLinksExceeded && this.IsVisible)
+                {
+                    MessageBox.Show("This controller already has the most room links it can take (100).", "Room Links");
                 }
             });
         }

@@ -35,6 +35,8 @@ namespace PC_Config_Software.Frescos.ViewModel
         private FrescoModel frescomodel;
         private string controllerLibraryKey;
         private ICollectionView virtualInputCollection;
+        /// <summary>The editor of the controller being edited (the one opened last).</summary>
+        private static FrescoEditorViewModel editing;
 
         public bool IsTopLevel
         {
@@ -59,6 +61,10 @@ namespace PC_Config_Software.Frescos.ViewModel
 
             this.mainDocument.SystemData.Areas.PropertyChanged += this.Areas_PropertyChanged;
 
+            // The editor opened before stops listening, so a room goes to the controller being
+            // edited only.
+            Messenger.Default.Unregister(editing);
+            editing = this;
             // The room chosen in the select-room dialog arrives on this token. A null result adds
             // nothing.
             Messenger.Default.Register<SelectRoomViewModel>(this, ShowSelectRoomForInputResult, this.ReceiveRoomModelForInput);

@@ -307,6 +307,7 @@ namespace Tests.PCConfig
 			Assert.Equal(3, File.ReadAllBytes(Path.Combine(_folder, "Bin", "Local", "nOutputs.bin"))[0]);
 			Assert.Equal(2, File.ReadAllBytes(Path.Combine(_folder, "Bin", "System", "names.bin"))[0]);
 			AssertEqualProjects(sd, loaded);
+			Assert.Equal("Evening", loaded.ScriptVM.Scripts.Single().GetScript(1).Name);
 			Assert.Equal(0x1A2Bu, loaded.HardwareNodes.Collection.Descendants().First(n => n.DataObject is FrescoModel).DataObject.SerialAddress);
 		}
 	}

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Xml;
 using FrescoService.FirmwareInfo;
 using PC_Config_Software.App;
 using PC_Config_Software.BinaryConverters.ADR;
@@ -28,9 +29,9 @@ namespace PC_Config_Software.Import
     {
         /// <summary>
         /// Reads the cluster's settings into clusterControllerNode (added to the tree), then the
-        /// files of its devices, inputs, outputs, names, BACnet and ADR. The serial number of the
-        /// controller's INFO.TXT, if it has one, is the controller's serial address. False when the
-        /// settings file cannot be read.
+        /// files of its devices, inputs, outputs, names, BACnet, ADR and scripts. The serial number
+        /// given (a drive's INFO.TXT's, or the discovered controller's), if any, is the controller's
+        /// serial address. False when the settings file cannot be read.
         /// </summary>
         public static bool ReadFrescoCluster(ref HardwareNode clusterControllerNode, SystemDataModel systemData, InfoTxtModel infoTxt,
             string localPath, bool displayError, uint serialNumber)
@@ -53,6 +54,12 @@ namespace PC_Config_Software.Import
             NameBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData);
             BACNetBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData, infoTxt);
             ADRBinaryIO.ReadBinary(localPath, clusterControllerNode, systemData);
+            if (File.Exists(Path.Combine(localPath, "Scripts.xml")))
+            {
+                var scripts = new XmlDocument();
+                scripts.Load(Path.Combine(localPath, "Scripts.xml"));
+                systemData.ScriptVM.LoadFromXml(scripts.DocumentElement);
+            }
             return true;
         }
 

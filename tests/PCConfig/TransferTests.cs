@@ -282,6 +282,19 @@ namespace Tests.PCConfig
 			Assert.True(File.Exists(Path.Combine(_folder, "INFO.TXT")));
 		}
 
+		/// <summary>A controller renumbered after its scripts were written: they follow its ids and are sent.</summary>
+		[Fact]
+		public void ScriptsOfARenumberedControllerAreSent()
+		{
+			File.WriteAllText(Path.Combine(_folder, "INFO.TXT"), "FIRMWARE:FR10X200.30");
+			var (sd, master) = Project();
+			sd.ScriptVM.AddScript((FrescoModel)master.DataObject).Name = "Evening";
+			sd.HardwareNodes.UpdateAllNetworkIds(3, master);
+			sd.HardwareNodes.UpdateAllControllerIds(2, master);
+			SendAndImport(sd, master);
+			Assert.Contains("network=\"3\" controller=\"2\"", File.ReadAllText(Path.Combine(_folder, "Bin", "Local", "Scripts.xml")));
+		}
+
 		/// <summary>No INFO.TXT on the drive: every file is written and read in version 0.</summary>
 		[Fact]
 		public void ProjectSentToADriveWithoutInfoFileImportsBackEqual()

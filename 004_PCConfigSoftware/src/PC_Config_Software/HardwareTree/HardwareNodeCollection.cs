@@ -8,6 +8,7 @@ using PC_Config_Software.App;
 using PC_Config_Software.BACNet.ViewModel;
 using PC_Config_Software.HardwareModels;
 using PC_Config_Software.LibraryLoaders;
+using PC_Config_Software.Scripts.ViewModel;
 using PC_Config_Software.Utility;
 using PC_Config_Software.ViewModel;
 
@@ -274,15 +275,26 @@ namespace PC_Config_Software.HardwareTree
         public void UpdateAllNetworkIds(byte networkId, HardwareNode node)
         {
             foreach (var n in new[] { node }.Concat(HardwareModule.Descendants(node)))
+            {
+                foreach (var scripts in ScriptControllers(n)) scripts.NetworkId = networkId;
                 n.DataObject.NetworkId = networkId;
+            }
             OnPropertyChanged(Constants.EventHardwareControllerChanged);
         }
+
+        /// <summary>The script controllers of a controller node, by its ids.</summary>
+        private List<ScriptControllerViewModel> ScriptControllers(HardwareNode node) => IsController(node) && systemData != null
+            ? systemData.ScriptVM.Scripts.Where(s => s.NetworkId == node.DataObject.NetworkId && s.ControllerId == node.DataObject.ControllerId).ToList()
+            : new List<ScriptControllerViewModel>();
 
         /// <summary>Gives node and everything under it the controller id.</summary>
         public void UpdateAllControllerIds(byte controllerId, HardwareNode node)
         {
             foreach (var n in new[] { node }.Concat(HardwareModule.Descendants(node)))
+            {
+                foreach (var scripts in ScriptControllers(n)) scripts.ControllerId = controllerId;
                 n.DataObject.ControllerId = controllerId;
+            }
             OnPropertyChanged(Constants.EventHardwareControllerChanged);
         }
 

@@ -25,8 +25,9 @@ namespace PC_Config_Software.Scripts.ViewModel
 
         public ScriptsViewModel Owner => owner;
 
-        public byte NetworkId { get; }
-        public byte ControllerId { get; }
+        /// <summary>The controller's ids, which follow its renumbering (HardwareNodeCollection.UpdateAllNetworkIds, UpdateAllControllerIds).</summary>
+        public byte NetworkId { get; set; }
+        public byte ControllerId { get; set; }
 
         public string HotelNumber => $"{NetworkId}.{ControllerId}";
 

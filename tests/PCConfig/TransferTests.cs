@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using ControllerStandIn;
 using Core.Security;
+using Fresco.Utils.FileUtils;
+using Fresco.Utils.ViewModel;
 using FsProtocol = FrescoService.Network.FsProtocol;
 using FrescoService.Services;
 using System.IO;
@@ -98,7 +100,7 @@ namespace Tests.PCConfig
 			return doc;
 		}
 
-		private SystemDataModel SendAndImport(SystemDataModel sd, HardwareNode master)
+		private SystemDataModel SendAndImport(SystemDataModel sd, HardwareNode master, MainDocumentClass doc = null)
 		{
 			// The drive of a controller that already holds a program: its settings identify it.
 			var info = new InfoTxtModel();
@@ -107,7 +109,7 @@ namespace Tests.PCConfig
 			FrescoBinaryIO.WriteBinary(local, master, info, sd);
 
 			var worker = new BackgroundWorker { WorkerReportsProgress = true };
-			Assert.True(new USBExport(Document(sd), default).SaveBinaryToUSB(Drive, worker, new DoWorkEventArgs(null), ref info));
+			Assert.True(new USBExport(doc ?? Document(sd), default).SaveBinaryToUSB(Drive, worker, new DoWorkEventArgs(null), ref info));
 			var loaded = new SystemDataModel();
 			Assert.True(new USBLoad().LoadBinary(loaded, Drive));
 			return loaded;
@@ -293,6 +295,16 @@ namespace Tests.PCConfig
 			sd.HardwareNodes.UpdateAllControllerIds(2, master);
 			SendAndImport(sd, master);
 			Assert.Contains("network=\"3\" controller=\"2\"", File.ReadAllText(Path.Combine(_folder, "Bin", "Local", "Scripts.xml")));
+		}
+
+		/// <summary>After the Schedules page has saved (Scheduler.btnSave sets the staging folder), a send still carries the names.</summary>
+		[Fact]
+		public void NamesAreSentAfterTheSchedulesPageSaved()
+		{
+			var (sd, master) = Project();
+			var doc = Document(sd);
+			doc.StagingFolder = WriteSchedulerFiles.WriteDayScheduleFile(Path.Combine(_folder, "Schedule") + Path.DirectorySeparatorChar, new ScheduleViewModel(), out _, 2, doc, null);
+			AssertEqualProjects(sd, SendAndImport(sd, master, doc));
 		}
 
 		/// <summary>No INFO.TXT on the drive: every file is written and read in version 0.</summary>

@@ -22,7 +22,8 @@ namespace Fresco.Utils.FileUtils
     {
         /// <summary>
         /// Writes ASSIGN.BIN and SPDAY.BIN into the folder and gives the names of the day
-        /// schedules by event list id. Returns the staging folder the files were made under.
+        /// schedules by event list id. Returns the staging folder the files were made under, with
+        /// the names.bin that the send's names start from.
         /// </summary>
         public static string WriteDayScheduleFile(string filePath, ScheduleViewModel scheduleVM, out Dictionary<byte, string> schNames, int ver, MainDocumentClass mainDoc, InfoTxtModel infoTxt)
         {
@@ -65,6 +66,12 @@ namespace Fresco.Utils.FileUtils
             WriteRecords(Path.Combine(filePath, "ASSIGN.BIN"), records, ver);
             using (var stream = File.Create(Path.Combine(filePath, "SPDAY.BIN")))
                 new BinaryFormatter().Serialize(stream, specialDays);
+            // The send's global names are appended to this names.bin (NameBinaryVer0.SaveGlobalNamesToBinary
+            // copies it from the returned folder): its version byte (0) alone. Schedule name records are
+            // not written, because the import's names reader looks each up in SystemData.Schedules, which
+            // holds none of these schedules (their files stay here), and fails on one it lacks.
+            Directory.CreateDirectory(Constants.LocalScheduleFilePath);
+            File.WriteAllBytes(Path.Combine(Constants.LocalScheduleFilePath, "names.bin"), new byte[] { 0 });
             return Constants.LocalScheduleFilePath;
         }
 

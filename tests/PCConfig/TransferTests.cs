@@ -175,7 +175,9 @@ namespace Tests.PCConfig
 			{
 				Assert.True(SendOverNetwork(sd, PassphraseCache.Empty, found));
 				Assert.Equal(new[] { "execute 15.0", "reset" }, controller.Events);
-				AssertEqualProjects(sd, Imported(loaded => EthernetLoadVer2.LoadBinary(loaded, PassphraseCache.Empty, found)));
+				var imported = Imported(loaded => EthernetLoadVer2.LoadBinary(loaded, PassphraseCache.Empty, found));
+				AssertEqualProjects(sd, imported);
+				Assert.Equal(controller.Serial, imported.HardwareNodes.Collection.Descendants().First(n => n.DataObject is FrescoModel).DataObject.SerialAddress);
 			}
 		}
 

@@ -12,7 +12,7 @@ namespace PC_Config_Software.Import
     /// <summary>
     /// Import over the network from firmware that takes the project as one zipped file
     /// (EthernetExport.SendProjectVer2): the controller's INFO.TXT and that file are read back, and
-    /// the unzipped folder is read as a drive is.
+    /// the unzipped folder is read as a drive is, with the discovered controller's serial.
     /// </summary>
     public static class EthernetLoadVer2
     {
@@ -41,7 +41,7 @@ namespace PC_Config_Software.Import
                     using (var zip = ZipFile.Read(program))
                         zip.ExtractAll(folder, ExtractExistingFileAction.OverwriteSilently);
                 }
-                return new USBLoad().LoadBinary(systemData, folder + Path.DirectorySeparatorChar);
+                return new USBLoad().LoadBinary(systemData, folder + Path.DirectorySeparatorChar, controller.SerialNumber);
             }
             finally
             {

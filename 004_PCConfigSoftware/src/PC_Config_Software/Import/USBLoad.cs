@@ -33,7 +33,8 @@ namespace PC_Config_Software.Import
                 return true;
         }
 
-        public bool LoadBinary(PC_Config_Software.App.SystemDataModel systemData, string drive)
+        /// <summary>The controller's serial is serialNumber when given (the controller read over the network), else its INFO.TXT's.</summary>
+        public bool LoadBinary(PC_Config_Software.App.SystemDataModel systemData, string drive, uint serialNumber = uint.MaxValue)
         {
             SystemData = systemData;
 
@@ -50,7 +51,7 @@ namespace PC_Config_Software.Import
 
             // A failure here returns false before any other section is read, so nothing after this
             // point depends on a missing cluster node.
-            if (FrescoCluster.ReadFrescoCluster(ref this.clusterControllerNode, SystemData, infoTxt, drive + @"Bin\Local\", true, infoTxt.SerialID) == false)
+            if (FrescoCluster.ReadFrescoCluster(ref this.clusterControllerNode, SystemData, infoTxt, drive + @"Bin\Local\", true, serialNumber == uint.MaxValue ? infoTxt.SerialID : serialNumber) == false)
             {
                 return false;
             }

@@ -224,6 +224,7 @@ namespace PC_Config_Software.App
 
         public void NewDataImported()
         {
+            doc.SystemData.HardwareNodes.UpdateAddNodes();
             doc.ExpandNetworks();
             SetGUIForNewProject();
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Core;
 using FrescoService.Network;
@@ -26,9 +27,10 @@ namespace PC_Config_Software.FactoryReset
             InitializeComponent();
 
             // The items are description strings, not enum values, so the TransferType getter and
-            // setter must convert through the description.
+            // setter must convert through the description. The enum's aliases (Network, USB,
+            // Mark64) repeat Ethernet and Usb, so each value is listed once.
             comboBoxConnectionType.Items.Clear();
-            foreach (TransferType item in Enum.GetValues(typeof(TransferType)))
+            foreach (TransferType item in Enum.GetValues(typeof(TransferType)).Cast<TransferType>().Distinct())
             {
                 comboBoxConnectionType.Items.Add(item.GetDescription());
             }

@@ -42,7 +42,7 @@ namespace PC_Config_Software.ConflictManager
 
             Text = "Merge Conflicts";
             Font = WinFormFonts.ExtraSmallFont;
-            ClientSize = new System.Drawing.Size(660, 320);
+            ClientSize = new System.Drawing.Size(900, 320);
             var rows = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
             foreach (var conflict in Enumerable.Reverse(RoomConflicts)) rows.Controls.Add(conflict);
             var buttonMerge = new Button { Text = "Merge", DialogResult = DialogResult.OK };

@@ -329,6 +329,7 @@ namespace PC_Config_Software.ConflictManager
             // buttonReassign
             // 
             this.buttonReassign.Anchor = System.Windows.Forms.AnchorStyles.Left;
+            this.buttonReassign.AutoSize = true;
             this.buttonReassign.Enabled = false;
             this.buttonReassign.Location = new System.Drawing.Point(428, 3);
             this.buttonReassign.Name = "buttonReassign";

@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using ControllerStandIn;
 using Core.Security;
+using Fresco.Utils.FileUtils;
+using Fresco.Utils.ViewModel;
 using FsProtocol = FrescoService.Network.FsProtocol;
 using FrescoService.Services;
 using System.IO;
@@ -98,7 +100,7 @@ namespace Tests.PCConfig
 			return doc;
 		}
 
-		private SystemDataModel SendAndImport(SystemDataModel sd, HardwareNode master)
+		private SystemDataModel SendAndImport(SystemDataModel sd, HardwareNode master, MainDocumentClass doc = null)
 		{
 			// The drive of a controller that already holds a program: its settings identify it.
 			var info = new InfoTxtModel();
@@ -107,7 +109,7 @@ namespace Tests.PCConfig
 			FrescoBinaryIO.WriteBinary(local, master, info, sd);
 
 			var worker = new BackgroundWorker { WorkerReportsProgress = true };
-			Assert.True(new USBExport(Document(sd), default).SaveBinaryToUSB(Drive, worker, new DoWorkEventArgs(null), ref info));
+			Assert.True(new USBExport(doc ?? Document(sd), default).SaveBinaryToUSB(Drive, worker, new DoWorkEventArgs(null), ref info));
 			var loaded = new SystemDataModel();
 			Assert.True(new USBLoad().LoadBinary(loaded, Drive));
 			return loaded;
@@ -173,7 +175,9 @@ namespace Tests.PCConfig
 			{
 				Assert.True(SendOverNetwork(sd, PassphraseCache.Empty, found));
 				Assert.Equal(new[] { "execute 15.0", "reset" }, controller.Events);
-				AssertEqualProjects(sd, Imported(loaded => EthernetLoadVer2.LoadBinary(loaded, PassphraseCache.Empty, found)));
+				var imported = Imported(loaded => EthernetLoadVer2.LoadBinary(loaded, PassphraseCache.Empty, found));
+				AssertEqualProjects(sd, imported);
+				Assert.Equal(controller.Serial, imported.HardwareNodes.Collection.Descendants().First(n => n.DataObject is FrescoModel).DataObject.SerialAddress);
 			}
 		}
 
@@ -282,6 +286,29 @@ namespace Tests.PCConfig
 			Assert.True(File.Exists(Path.Combine(_folder, "INFO.TXT")));
 		}
 
+		/// <summary>A controller renumbered after its scripts were written: they follow its ids and are sent.</summary>
+		[Fact]
+		public void ScriptsOfARenumberedControllerAreSent()
+		{
+			File.WriteAllText(Path.Combine(_folder, "INFO.TXT"), "FIRMWARE:FR10X200.30");
+			var (sd, master) = Project();
+			sd.ScriptVM.AddScript((FrescoModel)master.DataObject).Name = "Evening";
+			sd.HardwareNodes.UpdateAllNetworkIds(3, master);
+			sd.HardwareNodes.UpdateAllControllerIds(2, master);
+			SendAndImport(sd, master);
+			Assert.Contains("network=\"3\" controller=\"2\"", File.ReadAllText(Path.Combine(_folder, "Bin", "Local", "Scripts.xml")));
+		}
+
+		/// <summary>After the Schedules page has saved (Scheduler.btnSave sets the staging folder), a send still carries the names.</summary>
+		[Fact]
+		public void NamesAreSentAfterTheSchedulesPageSaved()
+		{
+			var (sd, master) = Project();
+			var doc = Document(sd);
+			doc.StagingFolder = WriteSchedulerFiles.WriteDayScheduleFile(Path.Combine(_folder, "Schedule") + Path.DirectorySeparatorChar, new ScheduleViewModel(), out _, 2, doc, null);
+			AssertEqualProjects(sd, SendAndImport(sd, master, doc));
+		}
+
 		/// <summary>No INFO.TXT on the drive: every file is written and read in version 0.</summary>
 		[Fact]
 		public void ProjectSentToADriveWithoutInfoFileImportsBackEqual()
@@ -307,6 +334,7 @@ namespace Tests.PCConfig
 			Assert.Equal(3, File.ReadAllBytes(Path.Combine(_folder, "Bin", "Local", "nOutputs.bin"))[0]);
 			Assert.Equal(2, File.ReadAllBytes(Path.Combine(_folder, "Bin", "System", "names.bin"))[0]);
 			AssertEqualProjects(sd, loaded);
+			Assert.Equal("Evening", loaded.ScriptVM.Scripts.Single().GetScript(1).Name);
 			Assert.Equal(0x1A2Bu, loaded.HardwareNodes.Collection.Descendants().First(n => n.DataObject is FrescoModel).DataObject.SerialAddress);
 		}
 	}

@@ -73,26 +73,73 @@ namespace Tests.PCConfig
 			Assert.Equal(new[] { 40000, 70000 }, new[] { 0, 1 }.Select(c => loadedScene.GetChannel(c).Intensity));
 		}
 
-		/// <summary>A room with channels lists the scene's channels; one mass change sets the selected ones.</summary>
-		[Fact]
-		public void MassChangeSetsEverySelectedChannel()
+		/// <summary>Room 5 with channels 0 and 1 on zones 3 and 4, and its scene 1.</summary>
+		private static (MainDocumentClass, RoomModel, SceneModel) ProjectWithScene()
 		{
 			var (doc, room) = Project();
 			foreach (var zone in new uint[] { 3, 4 })
 				room.AddChannel(new ChannelAssignmentModel { ChannelNumber = (byte)(zone - 3), TargetType = Constants.ChannelTargetTypeEnum.Zone, TargetId = zone });
 			var scene = new SceneModel(1) { Valid = true };
 			room.Scenes.Add(scene, false);
+			return (doc, room, scene);
+		}
+
+		/// <summary>
+		/// A room with channels lists the scene's channels; one mass change sets the selected ones,
+		/// intensity and colour temperature (within the outputs' range).
+		/// </summary>
+		[Fact]
+		public void MassChangeSetsEverySelectedChannel()
+		{
+			var (doc, room, scene) = ProjectWithScene();
+			foreach (var output in doc.SystemData.Outputs.Collection)
+			{
+				output.OutputCapability.ColorTempSupported = true;
+				output.OutputCapability.ColorTempRange = new PC_Config_Software.LibraryLoaders.RangeClass { DisplayLow = 2700, DisplayHigh = 6500 };
+			}
 			using (var form = new AddSceneForm(doc, room, scene))
 			{
 				form.Show();
 				var grid = Find<DataGridView>(form, "dataGridViewChannels");
-				grid["Intensity", 0].Selected = grid["Intensity", 1].Selected = true;
+				grid["Intensity", 0].Selected = grid["Intensity", 1].Selected = grid["ColorTemp", 0].Selected = grid["ColorTemp", 1].Selected = true;
 				using (var massChange = new SceneChannelMassChangeForm(doc, grid))
-					Find<TableLayoutPanel>(massChange, "tableLayoutPanel1").Controls.OfType<NumericUpDown>().Single().Value = 25;
+				{
+					var boxes = Find<TableLayoutPanel>(massChange, "tableLayoutPanel1").Controls.OfType<NumericUpDown>().ToList();
+					boxes[0].Value = 25;
+					Assert.Equal(6500, boxes[1].Maximum);
+					boxes[1].Value = 5000;
+				}
 				Find<Button>(form, "buttonDone").PerformClick();
 			}
 
 			Assert.Equal(new[] { 25000, 25000 }, scene.ChannelAttributeCollection.Take(2).Select(c => c.Intensity));
+			Assert.Equal(new[] { 5000, 5000 }, scene.ChannelAttributeCollection.Take(2).Select(c => c.ColorTemp));
+		}
+
+		/// <summary>
+		/// Pan, tilt, zoom and focus are shown and typed at the grid's scale, as intensity is: the
+		/// model's value divided by its multiplier, and a typed value stored multiplied by it.
+		/// </summary>
+		[Fact]
+		public void PanTiltZoomAndFocusAreShownAndStoredAtTheGridsScale()
+		{
+			var (doc, room, scene) = ProjectWithScene();
+			var capability = doc.SystemData.Outputs.Collection.First().OutputCapability;
+			capability.PanSupported = capability.TiltSupported = capability.ZoomSupported = capability.FocusSupported = true;
+			using (var form = new AddSceneForm(doc, room, scene))
+			{
+				form.Show();
+				var grid = Find<DataGridView>(form, "dataGridViewChannels");
+				Assert.Equal(new object[] { 50, 50, 50, 50 }, new[] { "Pan", "Tilt", "Zoom", "Focus" }.Select(c => grid[c, 0].Value));
+				grid["Pan", 0].Value = 40;
+				grid["Tilt", 0].Value = 30;
+				grid["Zoom", 0].Value = 20;
+				grid["Focus", 0].Value = 10;
+				Find<Button>(form, "buttonDone").PerformClick();
+			}
+
+			var channel = scene.GetChannel(0);
+			Assert.Equal(new[] { 40 * 50, 30 * 100, 20 * 100, 10 * 100 }, new[] { channel.Pan, channel.Tilt, channel.Zoom, channel.Focus });
 		}
 
 		/// <summary>

@@ -1,10 +1,13 @@
+using System;
+using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace PC_Config_Software.CustomControls
 {
     /// <summary>
     /// Number cell with three states, painted and edited as the text box cell; it carries the
-    /// range and format that its column was given.
+    /// range and format that its column was given, and a number typed into it is kept within
+    /// that range, as a numeric up-down keeps it.
     /// </summary>
     public class DataGridViewDisableNumericUpDownCell : DataGridViewDisableTextBoxCell
     {
@@ -24,6 +27,16 @@ namespace PC_Config_Software.CustomControls
             cell.Maximum = Maximum;
             cell.ThousandsSeparator = ThousandsSeparator;
             return cell;
+        }
+
+        public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
+        {
+            decimal number;
+            if (decimal.TryParse(formattedValue as string, out number))
+            {
+                formattedValue = Math.Max(Minimum, Math.Min(Maximum, number)).ToString();
+            }
+            return base.ParseFormattedValue(formattedValue, cellStyle, formattedValueTypeConverter, valueTypeConverter);
         }
     }
 }

@@ -153,10 +153,10 @@ namespace PC_Config_Software.Scene
                 if (Changed(values, original, "ChannelName")) channel.Name = values["ChannelName"] as string;
                 if (Changed(values, original, "Color")) attribute.MyColor = (Color)values["Color"];
                 if (Changed(values, original, "Intensity")) attribute.Intensity = Convert.ToInt32(values["Intensity"]) * ChannelAttributeModel.IntensityMultiplier;
-                if (Changed(values, original, "Pan")) attribute.Pan = Convert.ToInt32(values["Pan"]);
-                if (Changed(values, original, "Tilt")) attribute.Tilt = Convert.ToInt32(values["Tilt"]);
-                if (Changed(values, original, "Zoom")) attribute.Zoom = Convert.ToInt32(values["Zoom"]);
-                if (Changed(values, original, "Focus")) attribute.Focus = Convert.ToInt32(values["Focus"]);
+                if (Changed(values, original, "Pan")) attribute.Pan = Convert.ToInt32(values["Pan"]) * ChannelAttributeModel.PanMultiplier;
+                if (Changed(values, original, "Tilt")) attribute.Tilt = Convert.ToInt32(values["Tilt"]) * ChannelAttributeModel.TiltMultiplier;
+                if (Changed(values, original, "Zoom")) attribute.Zoom = Convert.ToInt32(values["Zoom"]) * ChannelAttributeModel.ZoomMultiplier;
+                if (Changed(values, original, "Focus")) attribute.Focus = Convert.ToInt32(values["Focus"]) * ChannelAttributeModel.FocusMultiplier;
                 if (Changed(values, original, "ColorTemp")) attribute.ColorTemp = Convert.ToInt32(values["ColorTemp"]);
                 if (Changed(values, original, "DeltaUV")) attribute.DeltaUV = Convert.ToInt32(values["DeltaUV"]);
             }

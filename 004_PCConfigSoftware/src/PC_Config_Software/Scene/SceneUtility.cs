@@ -32,7 +32,7 @@ namespace PC_Config_Software.Scene
         static DataGridViewDisableNumericUpDownColumn tilt;
         static DataGridViewDisableNumericUpDownColumn zoom;
         static DataGridViewDisableNumericUpDownColumn focus;
-        static DataGridViewDisableTextBoxColumn colorTemp;
+        static DataGridViewDisableNumericUpDownColumn colorTemp;
         static DataGridViewDisableNumericUpDownColumn deltaUV;
         static DataGridViewCheckBoxColumn include;
 
@@ -178,7 +178,7 @@ namespace PC_Config_Software.Scene
 
             tilt = new DataGridViewDisableNumericUpDownColumn();
             tilt.HeaderText = "Tilt";
-            tilt.Name = tilt.DataPropertyName = "tilt";
+            tilt.Name = tilt.DataPropertyName = "Tilt";
             tilt.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
             tilt.Enabled = EnableEnum.Disabled;
             tilt.DecimalPlaces = 0;
@@ -212,7 +212,7 @@ namespace PC_Config_Software.Scene
             focus.ThousandsSeparator = false;
             focus.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
 
-            colorTemp = new DataGridViewDisableTextBoxColumn();
+            colorTemp = new DataGridViewDisableNumericUpDownColumn();
             colorTemp.HeaderText = "Color Temp";
             colorTemp.Name = colorTemp.DataPropertyName = "ColorTemp";
             colorTemp.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
@@ -286,8 +286,9 @@ namespace PC_Config_Software.Scene
                     if (channel != null && channel.TargetType != Constants.ChannelTargetTypeEnum.NA)
                     {
                         // The stored intensity is divided by 1000 for display, so 75000 is shown
-                        // as 75. The attribute itself is kept in the last column.
-                        dataTable.Rows.Add(new object[] { channel.TargetId, channel.Name, channelAtrribute.MyColor, channelAtrribute.Intensity / 1000, channelAtrribute.Pan, channelAtrribute.Tilt, channelAtrribute.Zoom, channelAtrribute.Focus, channelAtrribute.ColorTemp, channelAtrribute.DeltaUV, channelAtrribute.Include, channelAtrribute });
+                        // as 75, and pan, tilt, zoom and focus by their multipliers, so a pan of
+                        // 2500 is shown as 50. The attribute itself is kept in the last column.
+                        dataTable.Rows.Add(new object[] { channel.TargetId, channel.Name, channelAtrribute.MyColor, channelAtrribute.Intensity / 1000, channelAtrribute.Pan / ChannelAttributeModel.PanMultiplier, channelAtrribute.Tilt / ChannelAttributeModel.TiltMultiplier, channelAtrribute.Zoom / ChannelAttributeModel.ZoomMultiplier, channelAtrribute.Focus / ChannelAttributeModel.FocusMultiplier, channelAtrribute.ColorTemp, channelAtrribute.DeltaUV, channelAtrribute.Include, channelAtrribute });
 
                         AddDataGridRow(currentRow, channel.GetChannelCapability(mainDocument.SystemData), dataGridView1, dataTable);
 
@@ -401,6 +402,9 @@ namespace PC_Config_Software.Scene
 
                 ((DataGridViewDisableTextBoxCell)dataGridView1["ColorTemp", currentRow]).ReadOnly = false;
                 ((DataGridViewDisableTextBoxCell)dataGridView1["ColorTemp", currentRow]).Enabled = EnableEnum.Enabled;
+                // The range is the row's output's, as the advanced attributes' slider has it.
+                ((DataGridViewDisableNumericUpDownCell)dataGridView1["ColorTemp", currentRow]).Minimum = outputCapability.ColorTempRange.DisplayLow;
+                ((DataGridViewDisableNumericUpDownCell)dataGridView1["ColorTemp", currentRow]).Maximum = outputCapability.ColorTempRange.DisplayHigh;
                 ((DataGridViewDisableTextBoxCell)dataGridView1["ColorTemp", currentRow]).Value = dataTable.Rows[currentRow]["ColorTemp"];
             }
             if (outputCapability.DeltaUVSupported)

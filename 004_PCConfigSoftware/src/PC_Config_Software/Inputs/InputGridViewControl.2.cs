@@ -187,6 +187,8 @@ namespace PC_Config_Software.Inputs
                         {
                             if (input.ControlType == FrescoFileUtilities.FirmwareControlType2.Scene)
                             {
+                                // The row's Control ID list becomes the room's scenes first.
+                                SetActiveCellsInRow(Grid.Rows[e.RowIndex]);
                                 DataGridViewDisableComboBoxCell comboBox =
                                     (DataGridViewDisableComboBoxCell)Grid.Rows[e.RowIndex].Cells[
                                         controlIdComboBoxColumn.Name];
@@ -318,8 +320,10 @@ namespace PC_Config_Software.Inputs
                                 }
                             }
 
-                            // After a room change, a Scene input's Control ID resets to the first
-                            // scene in the list, which may differ from the previous one.
+                            // After a room change, the row's lists are the new room's, and a Scene
+                            // input's Control ID resets to the first scene in the list, which may
+                            // differ from the previous one.
+                            SetActiveCellsInRow(Grid.Rows[e.RowIndex]);
                             if (input.ControlType == FrescoFileUtilities.FirmwareControlType2.Scene)
                             {
                                 DataGridViewDisableComboBoxCell comboBox =

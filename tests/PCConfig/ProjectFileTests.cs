@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Security;
@@ -13,6 +15,7 @@ using PC_Config_Software.Frescos;
 using PC_Config_Software.Frescos.ViewModel;
 using PC_Config_Software.User.Model;
 using PC_Config_Software.User.ViewModel;
+using PC_Config_Software.Project;
 using PC_Config_Software.Project.ViewModel;
 using PC_Config_Software.Utility;
 using Xunit;
@@ -157,6 +160,40 @@ namespace Tests.PCConfig
 			recent.Add(files[2]);
 			Assert.Equal(new[] { files[0], files[1] }, recent.Collection);
 			recent.RemoveAll();
+		}
+
+		/// <summary>Start-up with a recent project whose file is gone: ProjectEditor's OnLoad drops it and lists the other once.</summary>
+		[Fact]
+		public void MissingRecentProjectLeavesTheListAtStartUp()
+		{
+			// The user settings (internal to PC_Config) as MRUFileViewModel reads them.
+			var settings = (ApplicationSettingsBase)typeof(MainForm).Assembly.GetType("PC_Config_Software.Properties.Settings").GetProperty("Default").GetValue(null);
+			var saved = settings["MRUFileList"];
+			var kept = Path.Combine(_folder, "kept.fcs");
+			File.WriteAllText(kept, "");
+			settings["MRUFileList"] = new StringCollection { Path.Combine(_folder, "gone.fcs"), kept };
+			// Under Mono a throw in the Load handler reaches Application.ThreadException.
+			Exception thrown = null;
+			System.Threading.ThreadExceptionEventHandler caught = (s, a) => thrown = a.Exception;
+			Application.ThreadException += caught;
+			try
+			{
+				using (var form = new MainForm())
+				using (var host = new Form())
+				{
+					var editor = new ProjectEditor { MainDocument = new MainDocumentClass(form) };
+					host.Controls.Add(editor);
+					host.Show();
+					Assert.Null(thrown);
+					Assert.Equal(new[] { kept }, editor.Controls.Find("flowLayoutPanelRecentProjects", true).Single().Controls.OfType<LinkLabel>().Select(l => l.Text));
+					Assert.Equal(new[] { kept }, editor.MainDocument.MRUFileList.Collection);
+				}
+			}
+			finally
+			{
+				settings["MRUFileList"] = saved;
+				Application.ThreadException -= caught;
+			}
 		}
 	}
 }

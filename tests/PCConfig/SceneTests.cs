@@ -86,17 +86,17 @@ namespace Tests.PCConfig
 
 		/// <summary>
 		/// A room with channels lists the scene's channels; one mass change sets the selected ones,
-		/// intensity and colour temperature (within the outputs' range).
+		/// intensity and colour temperature (within the output's range; a row without it keeps its own).
 		/// </summary>
 		[Fact]
 		public void MassChangeSetsEverySelectedChannel()
 		{
 			var (doc, room, scene) = ProjectWithScene();
-			foreach (var output in doc.SystemData.Outputs.Collection)
-			{
-				output.OutputCapability.ColorTempSupported = true;
-				output.OutputCapability.ColorTempRange = new PC_Config_Software.LibraryLoaders.RangeClass { DisplayLow = 2700, DisplayHigh = 6500 };
-			}
+			// The second output has no colour temperature: its grey cell is selected too.
+			var output = doc.SystemData.Outputs.Collection.First();
+			output.OutputCapability.ColorTempSupported = true;
+			output.OutputCapability.ColorTempRange = new PC_Config_Software.LibraryLoaders.RangeClass { DisplayLow = 2700, DisplayHigh = 6500 };
+			var untouched = scene.ChannelAttributeCollection.ElementAt(1).ColorTemp;
 			using (var form = new AddSceneForm(doc, room, scene))
 			{
 				form.Show();
@@ -113,7 +113,7 @@ namespace Tests.PCConfig
 			}
 
 			Assert.Equal(new[] { 25000, 25000 }, scene.ChannelAttributeCollection.Take(2).Select(c => c.Intensity));
-			Assert.Equal(new[] { 5000, 5000 }, scene.ChannelAttributeCollection.Take(2).Select(c => c.ColorTemp));
+			Assert.Equal(new[] { 5000, untouched }, scene.ChannelAttributeCollection.Take(2).Select(c => c.ColorTemp));
 		}
 
 		/// <summary>

@@ -252,8 +252,9 @@ namespace Tests.PCConfig
 		public void MergedProjectKeepsBothConflictingRoomsAsConflictManagerResolvesThem()
 		{
 			var (open, _) = Project();
-			var (imported, master) = Project();
+			var (sent, master) = Project();
 			master.DataObject.NetworkId = 2;
+			var imported = SendAndImport(sent, master);
 			imported.GetRoom(0, 3).Name = "Office";
 			imported.Zones.AddZone(new ZoneModel(9, "Porch"));
 			var openRoom = open.GetRoom(0, 3);
@@ -272,6 +273,9 @@ namespace Tests.PCConfig
 			Assert.Equal("Evening", open.GetRoom(0, 1).Scenes.GetScene(1).Name);
 			Assert.Equal(new byte[] { 1, 2 }, open.HardwareNodes.Collection.Where(n => n.NodeType == Constants.HardwareNodeType.ZENROTROController).Select(n => n.DataObject.NetworkId));
 			Assert.Equal("Porch", open.Zones.GetZone(9).Name);
+			// The merged controller has its "<Click To Add …>" nodes, as after an import.
+			Assert.Equal(2, open.HardwareNodes.Collection.Descendants().Count(n => n.DataObject is AddControllerTreeNode));
+			Assert.Equal(2, open.HardwareNodes.Collection.Descendants().Count(n => n.DataObject is AddDalriRioTreeNode));
 		}
 
 		/// <summary>File > Factory reset, drive branch: the controller's Bin tree goes, its INFO.TXT stays.</summary>

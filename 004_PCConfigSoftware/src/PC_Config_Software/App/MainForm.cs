@@ -373,7 +373,16 @@ namespace PC_Config_Software.App
             file.DropDownItems.Add(new ToolStripMenuItem("&Import from a device...", null, (o, e) => projectEditor.ButtonImport_Click(o, e)));
             file.DropDownItems.Add(mergeItem = new ToolStripMenuItem("&Merge from a device...", null, (o, e) => projectEditor.ButtonMerge_Click(o, e)));
             file.DropDownItems.Add(sendItem = new ToolStripMenuItem("Sen&d to a device...", null, (o, e) => doc.DoSendAction()));
-            file.DropDownItems.Add(new ToolStripMenuItem("Factory &reset...", null, (o, e) => { using (var reset = new FactoryReset.FactoryReset(doc)) reset.ShowDialog(this); }));
+            // FactoryReset hides itself when done; under Mono a hidden modal form leaves its owner
+            // disabled, so hiding it ends the dialog as closing it does.
+            file.DropDownItems.Add(new ToolStripMenuItem("Factory &reset...", null, (o, e) =>
+            {
+                using (var reset = new FactoryReset.FactoryReset(doc))
+                {
+                    reset.VisibleChanged += (s, a) => { if (!reset.Visible) reset.DialogResult = DialogResult.Cancel; };
+                    reset.ShowDialog(this);
+                }
+            }));
             file.DropDownItems.Add(new ToolStripSeparator());
             file.DropDownItems.Add(recentItem = new ToolStripMenuItem("&Recent projects"));
             recentItem.DropDownItems.Add("(none)");

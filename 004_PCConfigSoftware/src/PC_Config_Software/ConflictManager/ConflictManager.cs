@@ -72,7 +72,7 @@ namespace PC_Config_Software.ConflictManager
             {
                 var devices = new[] { node }.Descendants().Select(n => n.DataObject).ToList();
                 node.Remove();
-                project.HardwareNodes.AddHardwareNode(null, node);
+                project.HardwareNodes.MergeHardwareNode(null, node, false);
                 foreach (var output in imported.Outputs.Collection.Where(o => devices.Contains(o.ParentDevice)).ToList()) project.Outputs.Add(output, false);
                 foreach (var input in imported.Inputs.Collection.Where(i => devices.Contains(i.ParentDevice)).ToList()) project.Inputs.Add(input, false);
             }

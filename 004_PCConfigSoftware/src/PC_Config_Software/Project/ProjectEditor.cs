@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Security;
 using System.Windows.Forms;
@@ -175,18 +176,21 @@ namespace PC_Config_Software.Project
 
         private void FillList()
         {
+            // Paths whose file no longer exists are removed from the recent list instead of
+            // shown. Each removal raises the list's change event, which runs this again, so they
+            // are removed from a copy, before the panel is cleared and filled.
+            foreach (string item in this.MainDocument.MRUFileList.Collection.ToList())
+            {
+                if (!File.Exists(item))
+                {
+                    this.MainDocument.MRUFileList.Remove(item);
+                }
+            }
+
             this.flowLayoutPanelRecentProjects.SuspendLayout();
             this.flowLayoutPanelRecentProjects.Controls.Clear();
             foreach (string item in this.MainDocument.MRUFileList.Collection.ToSeq())
             {
-                // Paths whose file no longer exists are removed from the recent list instead of
-                // shown.
-                if (!File.Exists(item))
-                {
-                    this.MainDocument.MRUFileList.Remove(item);
-                    continue;
-                }
-
                 LinkLabel ll = new LinkLabel
                 {
                     AutoSize = true,

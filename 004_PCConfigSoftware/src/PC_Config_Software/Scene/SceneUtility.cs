@@ -301,6 +301,12 @@ namespace PC_Config_Software.Scene
             // created during filling.
             dataGridView1.Columns.Add(include);
 
+            // Cells cloned from a column's template keep its state without ReadOnly, as the
+            // template has no row; set again on the placed cells, Disabled makes them read-only.
+            foreach (DataGridViewRow row in dataGridView1.Rows)
+                foreach (var cell in row.Cells.OfType<DataGridViewDisableTextBoxCell>())
+                    cell.Enabled = cell.Enabled;
+
             dataGridView1.Refresh();
 
             #endregion

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using PC_Config_Software.App;
 using PC_Config_Software.Frescos;
 using PC_Config_Software.HardwareTree;
+using PC_Config_Software.LibraryLoaders;
 using PC_Config_Software.Outputs.ViewModel;
 using PC_Config_Software.Room;
 using PC_Config_Software.Scene;
@@ -124,8 +125,9 @@ namespace Tests.PCConfig
 		public void PanTiltZoomAndFocusAreShownAndStoredAtTheGridsScale()
 		{
 			var (doc, room, scene) = ProjectWithScene();
-			var capability = doc.SystemData.Outputs.Collection.First().OutputCapability;
-			capability.PanSupported = capability.TiltSupported = capability.ZoomSupported = capability.FocusSupported = true;
+			// Pan and tilt as the shipped library's moving head has them.
+			var capability = doc.SystemData.Outputs.Collection.First().OutputCapability = DeviceDMXLibrary.ReadLibrary().Nodes.Single(n => n.Name == "Moving Head").LibraryOutput.OutputCapability;
+			capability.ZoomSupported = capability.FocusSupported = true;
 			using (var form = new AddSceneForm(doc, room, scene))
 			{
 				form.Show();

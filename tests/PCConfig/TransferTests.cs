@@ -59,14 +59,16 @@ namespace Tests.PCConfig
 		private static HardwareNode AddNode(SystemDataModel sd, Constants.HardwareNodeType type) =>
 			sd.HardwareNodes.Collection.Descendants().First(n => n.NodeType == type);
 
-		/// <summary>A controller with a dalriRio dimmer and a DMX fixture, a user, zones, a group, a room with a scene, a schedule.</summary>
+		/// <summary>A controller with a dalriRio dimmer and a DMX RGB fixture (in zone 8), a user, zones, a group, a room with a scene (its second channel coloured), a schedule.</summary>
 		private static (SystemDataModel, HardwareNode) Project()
 		{
 			var sd = new SystemDataModel();
 			sd.HardwareNodes.UpdateAddNodes();
 			var master = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddMaster), "Lighting Controller");
 			Add(sd, AddNode(sd, Constants.HardwareNodeType.AddDalriRio), "Dimmer");
-			((DMXModel)Add(sd, AddNode(sd, Constants.HardwareNodeType.AddDMX), "RGB").DataObject).StartAddress = 9;
+			var rgb = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddDMX), "RGB").DataObject;
+			((DMXModel)rgb).StartAddress = 9;
+			sd.Outputs.GetOutputs(rgb).Single().ZoneId = 8;
 			((FrescoModel)master.DataObject).UserAccounts.Add(new UserModel { Name = "admin", Password = "4321", Access = FrescoFileUtilities.FirmwareUserAccess.Admin }, true);
 
 			var zone = new ZoneModel(7, "Corridor");
@@ -78,9 +80,11 @@ namespace Tests.PCConfig
 
 			var room = new RoomModel(3u) { Name = "Hall" };
 			room.AddChannel(new ChannelAssignmentModel { ChannelNumber = 0, TargetType = Constants.ChannelTargetTypeEnum.Zone, TargetId = 7, Name = "Lights" });
+			room.AddChannel(new ChannelAssignmentModel { ChannelNumber = 1, TargetType = Constants.ChannelTargetTypeEnum.Zone, TargetId = 8, Name = "Colour" });
 			var scene = new SceneModel(1) { Valid = true, Name = "Evening", FadeTime = 30, SceneType = FrescoFileUtilities.FirmwareSceneType.Static };
 			scene.NumberOfChannels = room.NumberOfChannels;
 			scene.GetChannel(0).Intensity = 40;
+			scene.GetChannel(1).MyColor = System.Drawing.Color.FromArgb(0, 128, 255);
 			room.Scenes.Add(scene, false);
 			sd.Areas.GetArea(0).AddRoom(room);
 
@@ -237,7 +241,7 @@ namespace Tests.PCConfig
 			Assert.Equal("Hall", room.Name);
 			Assert.Equal(Xml(sent.GetRoom(0, 3).GetChannelAssignment(0).SaveToXml), Xml(room.GetChannelAssignment(0).SaveToXml));
 			// A scene holds the room's channels; the attributes its zone's outputs lack are not sent.
-			string Scene(SceneModel s) => $"{s.Id} {s.Name} {s.FadeTime} {s.SceneType} {s.NumberOfChannels} {s.GetChannel(0).Include} {s.GetChannel(0).Intensity}";
+			string Scene(SceneModel s) => $"{s.Id} {s.Name} {s.FadeTime} {s.SceneType} {s.NumberOfChannels} {s.GetChannel(0).Include} {s.GetChannel(0).Intensity} {s.GetChannel(1).MyColor.ToArgb():X}";
 			Assert.Equal(Scene(sent.GetRoom(0, 3).Scenes.GetScene(1)), Scene(room.Scenes.GetScene(1)));
 			Assert.Equal(4, loaded.Schedules.Assignments.GetWeekDay(ScheduleAssignmentModel.DaysOfWeek.Friday).Schedule.ScheduleID);
 			Assert.Equal(1320, loaded.Schedules.ScheduleCollection.Single().Collection.Single().Time);

@@ -57,7 +57,7 @@ namespace EldaLia.NetworkOps.View
             {
                 Log.Warn("No Internet connection");
 
-                return;
+                throw new InvalidOperationException("No Internet connection");
             }
 
             if (this.Worker.CancellationPending)
@@ -79,6 +79,7 @@ namespace EldaLia.NetworkOps.View
             {
                 bytes = null;
                 Log.Warn(ex, $"Exception downloading updater");
+                throw;
             }
 
             if (this.Worker.CancellationPending)
@@ -95,6 +96,7 @@ namespace EldaLia.NetworkOps.View
             else
             {
                 Log.Warn("Error downloading updater");
+                throw new InvalidOperationException("Error downloading updater");
             }
         }
 
@@ -118,6 +120,7 @@ namespace EldaLia.NetworkOps.View
             else if (e.Error != null)
             {
                 File.Delete(Path.Combine(Common.DefaultUpdateDirectory, "EldaLia.exe"));
+                MessageBox.Show("Download failed: " + e.Error.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 Log.Warn("Download failed " + e.Error.Message);
             }
             else

@@ -171,7 +171,18 @@ namespace EldaLia.UpdateDevice.ViewModel
             LocalFirmware = localFirmware;
             // The passphrase dialog sends its result back under this token. The token names must
             // match the ones used by the sender.
-            Messenger.Default.Register<(SecureString Passphrase, DeviceViewModel Device)>(this, "TrySetPassphraseResultToken", s => SetPassphrase(s.Passphrase, s.Device));
+            Messenger.Default.Register<(SecureString Passphrase, DeviceViewModel Device)>(this, "TrySetPassphraseResultToken", async s =>
+            {
+                try
+                {
+                    await SetPassphrase(s.Passphrase, s.Device);
+                }
+                catch (Exception e)
+                {
+                    Log.Error(e, "Failed in SetPassphrase");
+                    MessageBox.Show("Error: " + e.Message);
+                }
+            });
 
             DeviceTypes = new ObservableCollection<DeviceTypeViewModel>();
             // Building the adapter list selects the first entry, which is the "all links" pseudo

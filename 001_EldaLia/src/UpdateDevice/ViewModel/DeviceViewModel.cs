@@ -86,7 +86,10 @@ namespace EldaLia.UpdateDevice.ViewModel
 
             // Either a live connection is given, or the raw data of a packet from a device that
             // needs a passphrase before it can be read.
-            encryptedData.Match(r => this.Connection = r, e => this.EncryptedData = e.Data);
+            if (!encryptedData.IsBottom)
+            {
+                encryptedData.Match(r => this.Connection = r, e => this.EncryptedData = e.Data);
+            }
         }
 
         protected override void LoadChildren()

@@ -44,7 +44,7 @@ namespace EldaLia.UpdateDevice.ViewModel
             // Drive setter reads UpdateChannel.Name.
             SetDefaults();
             Drives = DriveInfo.GetDrives();
-            Drive = Drives.FirstOrDefault();
+            Drive = Drive ?? Drives.FirstOrDefault();
         }
 
         public ICollectionView ProductFamilies
@@ -132,15 +132,16 @@ namespace EldaLia.UpdateDevice.ViewModel
                 return _drives;
             }
 
-            // When the drive list is refreshed, a selection that is no longer present is dropped.
-            // Otherwise a ready drive labelled FRESCO is preferred (the last one found), then the
-            // first drive.
+            // When the drive list is refreshed, the selected drive is kept (the new list's drive of
+            // the same name). Otherwise a ready drive labelled FRESCO is preferred (the last one
+            // found), then the first drive.
             set
             {
                 if (Equals(Drives, value)) return;
+                var selectedName = Drive?.Name;
                 _drives = value;
                 DriveInfo driveToEject = null;
-                bool selectedDriveExists = false;
+                DriveInfo selectedDrive = null;
                 foreach (var driveInfo in _drives)
                 {
                     // The IsReady check comes first because reading VolumeLabel on a drive that is
@@ -149,20 +150,13 @@ namespace EldaLia.UpdateDevice.ViewModel
                     {
                         driveToEject = driveInfo;
                     }
-                    if (this.Drive == driveInfo)
+                    if (string.Equals(selectedName, driveInfo.Name, StringComparison.OrdinalIgnoreCase))
                     {
-                        selectedDriveExists = true;
+                        selectedDrive = driveInfo;
                     }
                 }
 
-                if (!selectedDriveExists)
-                {
-                    Drive = null;
-                }
-                if (Drive == null)
-                {
-                    Drive = driveToEject ?? Drives.FirstOrDefault();
-                }
+                Drive = selectedDrive ?? driveToEject ?? Drives.FirstOrDefault();
                 RaisePropertyChanged(nameof(Drives));                
             }
         }
@@ -201,14 +195,14 @@ namespace EldaLia.UpdateDevice.ViewModel
                     DalriRioUpdateViewModel = new LibraryUpdateViewModel(null, LocalFirmware,
                     Try(() => drive != null ? LibraryModule.GetDalriRioLibraryVersionFromBinary(Path.Combine(drive.Name, LibraryModule.FrescoLibraryFolder, LibraryModule.FrescoDalriRioBin)) : ZeroVersion).IfFail(ZeroVersion),
                     ProductType.FrescoDalriRio)
-                    { UpdateChannel = this.UpdateChannel.Name };
+                    { UpdateChannel = this.UpdateChannel?.Name };
                 }                
                 if (this.LocalFirmware.Channels.Any(s => s.ProductManifests.ProductFamiliesFromXML.Any(x => x.ProductType == ProductType.FrescoDMX)))
                 {
                     DmxUpdateViewModel = new LibraryUpdateViewModel(null, LocalFirmware,
                     Try(() => drive != null ? LibraryModule.GetDMXTextLibraryVersion(new FileInfo(Path.Combine(drive.Name, LibraryModule.FrescoLibraryFolder, LibraryModule.FrescoDmxText))) : ZeroVersion).IfFail(ZeroVersion),
                     ProductType.FrescoDMX)
-                    { UpdateChannel = this.UpdateChannel.Name };
+                    { UpdateChannel = this.UpdateChannel?.Name };
                 }
                 
                 ProductFamilies?.Refresh();

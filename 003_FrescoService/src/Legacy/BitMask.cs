@@ -47,7 +47,7 @@ namespace FrescoService.Legacy {
       ///   Count of bits
       /// </summary>
       public int BitCount {
-         get { return ((_data.Length/8) + 1)*8; }
+         get { return _data.Length*8; }
       }
 
       /// <summary>

@@ -442,7 +442,11 @@ namespace FrescoService.Legacy
                 _port.Open();
             }
 
-            if (firmwarefile == null) return FSPanelStatus.Error;
+            if (firmwarefile == null)
+            {
+                _port.Close();
+                return FSPanelStatus.Error;
+            }
 
             // Handshake: the panel must echo exactly "D S <longaddress>", so the string must match
             // the panel's own formatting.
@@ -451,12 +455,14 @@ namespace FrescoService.Legacy
             if (r != FSPanelStatus.Okay)
             {
                 // Module Not Found
+                _port.Close();
                 return FSPanelStatus.Error;
             }
 
             string[] items = data.Split(' ');
             if (!ValidateResponse(items, new string[] { "D", "S", longaddress }))
             {
+                _port.Close();
                 return FSPanelStatus.Error;
             }
 
@@ -492,6 +498,7 @@ namespace FrescoService.Legacy
                         {
                             // Progress is reset to 0 before returning Error.
                             OnDownloadProgressEvent(new ProgressEventArgs(0u));
+                            _port.Close();
                             return FSPanelStatus.Error;
                         }
 
@@ -499,6 +506,7 @@ namespace FrescoService.Legacy
                         if (!ValidateResponse(items, new string[] { "D", "A", adr }))
                         {
                             OnDownloadProgressEvent(new ProgressEventArgs(0u));
+                            _port.Close();
                             return FSPanelStatus.Error;
                         }
 
@@ -514,6 +522,7 @@ namespace FrescoService.Legacy
 			catch (Exception e)
 			{
 				Log.Debug(string.Format("Exception:{0}", e.Message));
+				_port.Close();
 				return FSPanelStatus.Error;
 			}
 
@@ -543,6 +552,7 @@ namespace FrescoService.Legacy
 
 				if (r != FSPanelStatus.Okay)
 				{
+					_port.Close();
 					return r;
 				}
 
@@ -550,6 +560,7 @@ namespace FrescoService.Legacy
 				// LEVEL 80" gives data "80".
 				if (!response.StartsWith(header))
 				{
+					_port.Close();
 					return FSPanelStatus.Error;
 				}
 

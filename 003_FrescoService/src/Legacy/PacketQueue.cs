@@ -57,6 +57,7 @@ namespace FrescoService.Legacy
                             packet = _queue.Dequeue();
                             retval = true;
                         }
+                        this._event.Reset();
                     }
                 }
             }

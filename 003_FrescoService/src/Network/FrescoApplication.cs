@@ -1868,7 +1868,7 @@ namespace FrescoService.Network
             if (!success)
             {
                 Log.Warn(
-                    $"Failed to retrieve object with object id {((data[1] << 24) & (data[2] << 16) & (data[3] << 8) & data[4])} to channel {channelid} on controller {controlleraddress:X8}");
+                    $"Failed to retrieve control data of channel {channelid} on controller {controlleraddress:X8}");
                 return success;
             }
 
@@ -1968,7 +1968,7 @@ namespace FrescoService.Network
 
             if (success)
             {
-                presentvalue = Convert.ToUInt16(buffer[0]);
+                presentvalue = BitConverter.ToUInt16(buffer, 0);
                 Log.Trace(
                     $"Successfully retrieved the present value {presentvalue} of channel {channelid} from controller {controlleraddress:X8}");
                 return success;
@@ -3167,7 +3167,7 @@ namespace FrescoService.Network
 
             if (success)
             {
-                presentvalue = Convert.ToUInt16(buffer[0]);
+                presentvalue = BitConverter.ToUInt16(buffer, 0);
                 Log.Trace(
                     $"Successfully retrieved present value {presentvalue} of group id {groupid} from controller {controlleraddress:X8}");
                 return success;
@@ -3970,8 +3970,8 @@ namespace FrescoService.Network
         {
             var success = false;
 
-            // The count is taken before Clear. Success means the connection count after a round
-            // differs from this count.
+            // The count is taken before Clear and is kept for the log. Success means at least one
+            // controller answered in a round.
             var existingCount = Session.Connections.Length;
 
             Session.Clear();
@@ -3994,9 +3994,9 @@ namespace FrescoService.Network
                 // The 1 s pause lets replies come in before the connection count is compared.
                 Thread.Sleep(1000);
 
-                if (existingCount != Session.Connections.Length)
+                if (Session.Connections.Length > 0)
                 {
-                    // With a target address, the first round that changes the count ends the
+                    // With a target address, the first round that finds a controller ends the
                     // search, and the result depends only on whether that controller is among the
                     // replies.
                     if (controllerAddress != null)
@@ -4496,6 +4496,16 @@ namespace FrescoService.Network
                         return false;
                     }
                 }
+                else
+                {
+                    Log.Warn($"Controller {controllerAddress:X8} is not in the required mode after erase");
+                    return false;
+                }
+            }
+            else
+            {
+                Log.Warn($"Controller {controllerAddress:X8} is not in the required mode");
+                return false;
             }
 
             // Show that progress is now complete.
@@ -4617,7 +4627,7 @@ namespace FrescoService.Network
                 Log.Warn($"Failed to check device mode for controller {controllerAddress:X8}");
             }
 
-            return success;
+            return false;
         }
 
         #endregion

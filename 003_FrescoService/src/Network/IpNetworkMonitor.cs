@@ -108,9 +108,12 @@ namespace FrescoService.Network
 
         public IpPacketEventArgs[] GetHistory()
         {
-            // The history is copied without taking the lock, so a packet logged during the copy
-            // may or may not appear. Each entry is the same event object that was logged.
-            return (IpPacketEventArgs[])_history.ToArray().Clone();
+            // The history is copied under the same lock the writers take, so a packet logged
+            // after the copy does not appear. Each entry is the same event object that was logged.
+            lock (this)
+            {
+                return (IpPacketEventArgs[])_history.ToArray().Clone();
+            }
         }
 
         #region IpNetworkMonitorEvents

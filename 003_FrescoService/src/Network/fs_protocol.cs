@@ -297,7 +297,7 @@ namespace FrescoService.Network
 
         public bool IsCommand
         {
-            get { return !IsResponse; }
+            get { return FrameType == (byte)FsFrameType.FS_COMMAND_FRAME || !IsResponse; }
         }
 
         public byte Command

@@ -80,7 +80,7 @@ namespace FrescoService.Utility
         {
             var items = new List<int>();
             for (int i = 0; i < length; i++)
-                if ((bitmask & (1 << i)) > 0)
+                if ((bitmask & (1 << i)) != 0)
                     items.Add(i + 1);
             return items.ToArray();
         }

@@ -25,9 +25,8 @@ namespace FrescoService.Utility
         /// </value>
         public object Current
         {
-            // Current returns the boxed KeyValuePair, not a DictionaryEntry. Callers that need a
-            // DictionaryEntry should read Entry.
-            get { return _enumerator.Current; }
+            // Current returns the boxed DictionaryEntry, the same value as Entry.
+            get { return Entry; }
         }
 
         /// <summary>

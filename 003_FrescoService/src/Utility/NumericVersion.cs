@@ -90,7 +90,12 @@ namespace FrescoService.Utility
         ///<returns>A NumericVersion</returns>
         public static NumericVersion ParseAllowEmpty(string version)
         {
-            return new NumericVersion(Parse(version, true));
+            var parsed = Parse(version, true);
+#pragma warning disable 0618
+            if (parsed.Length == 0)
+                return new NumericVersion(version, true);
+#pragma warning restore 0618
+            return new NumericVersion(parsed);
         }
 
         ///<summary>

@@ -26,7 +26,8 @@ namespace Fresco.AssignDaily
         /// </summary>
         int i_currentDisRec;
         /// <summary>
-        /// Schedule that was shown in a day's drop-down when that day was clicked. SetItemSource
+        /// Schedule that was shown in a day's drop-down when that day was clicked or its selection
+        /// last changed. SetItemSource
         /// takes the day off this schedule before giving it to the newly picked one, so it must be
         /// captured before the selection changes.
         /// </summary>
@@ -65,7 +66,8 @@ namespace Fresco.AssignDaily
 
         /// <summary>
         /// Runs when a day's drop-down selection changes. First it takes this weekday away from the
-        /// schedule captured at the last click: it clears the bit, drops the day name and sets the
+        /// schedule captured at the last click or selection change: it clears the bit, drops the
+        /// day name and sets the
         /// type to NONE if no days remain. Then it gives the weekday to the newly selected
         /// schedule. A null selection only does the first part.
         /// </summary>
@@ -286,6 +288,8 @@ namespace Fresco.AssignDaily
                     // Added after all changes, so the table holds the updated mask and day names.
                     m.DailyAssignmentTable.Add(scheduleModelInstance);
                 }
+                // The new selection becomes the schedule to strip on the next change.
+                prevAssScheduleModelInstance = scheduleModelInstance;
                 // Raised on every selection change, including when the schedule is null, so the
                 // calendar reflects the new assignment.
                 RefreshSmCalendar();                        

@@ -357,13 +357,17 @@ namespace Fresco.AssignSpecial
 
         /// <summary>
         /// The index is kept only while an item is selected. When the selection is cleared, the
-        /// last index remains and Delete and Image7 still act on it.
+        /// index is reset to -1 so Delete and Image7 do nothing.
         /// </summary>
         private void specialDayList_SelectionChanged(object sender, SelectionChangedEventArgs e)  
         {
             if(specialDayList.SelectedItem!=null)
             {
                 _currentSelectedDayindex = specialDayList.SelectedIndex;
+            }
+            else
+            {
+                _currentSelectedDayindex = -1;
             }
         }
 
@@ -388,6 +392,7 @@ namespace Fresco.AssignSpecial
                     SpecialAssignItemModel spSelected = (SpecialAssignItemModel)combox.DataContext;
                     int index = specialTable.IndexOf(spSelected);
                     DaySheduleModel daySheduleSelected = (DaySheduleModel)combox.SelectedItem;
+                    _previousSpecialSchedule = e.RemovedItems.Count > 0 ? e.RemovedItems[0] as DaySheduleModel : null;
                     specialTable[index].SpecialDaySchedule = daySheduleSelected;
 
                     if (specialTable[index].SpecialDayRecurrence == schedule_type_t.SCHEDULE_TYPE_ONETIME)

@@ -217,13 +217,10 @@ namespace Fresco.ScheduleCreator
                         if (eventListView.SelectedItem != null)
                         {
                             EventListModel selEv = scheduleView.CreatorSelectedEvent;
-                            // The new id is written onto the selected event itself before its
-                            // fields are read into the copy, so the original event's id changes as
-                            // well as the copy's.
-                            selEv.Event_id_id = nextAvailableEventListId; //set next avialable id
+                            // The copy takes the new id; the selected event keeps its own id.
                             EventListModel ev = new EventListModel(
                                 selEv.Event_id_time_type,
-                                selEv.Event_id_id,
+                                nextAvailableEventListId, //set next avialable id
                                 selEv.Event_ActionType,
                                 selEv.Event_Obj_type,
                                 selEv.Event_Warn,
@@ -341,17 +338,16 @@ namespace Fresco.ScheduleCreator
                             
                         }
 
-                        // Only the first assignment that points at this event-list id is removed;
-                        // break is needed because removing from the collection while a foreach is
-                        // running over it would throw.
+                        // Every assignment that points at this event-list id is removed; the loop
+                        // runs over a snapshot because removing from the collection while a
+                        // foreach is running over it would throw.
                         if (scheduleView.DailyAssignmentTable.Count > 0 && scheduleView.DailyAssignmentTable.Where(ds => ds.Schedule_EventListID == scheduleIDtoRemove).FirstOrDefault() != null)
                         {
-                            foreach (DaySheduleModel dl in scheduleView.DailyAssignmentTable)
+                            foreach (DaySheduleModel dl in scheduleView.DailyAssignmentTable.ToList())
                             {
                                 if (dl.Schedule_EventListID == scheduleIDtoRemove)
                                 {
                                     scheduleView.DailyAssignmentTable.Remove(dl);
-                                    break;
                                 }
                             }
                             

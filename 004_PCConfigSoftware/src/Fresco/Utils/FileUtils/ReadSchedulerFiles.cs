@@ -122,6 +122,16 @@ namespace Fresco.Utils.FileUtils
                             ErrorHandler.ErrorMessage("Error opening schedule.", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, e, TraceEventType.Error);
                             return false;
                         }
+                        catch (SerializationException e)
+                        {
+                            ErrorHandler.ErrorMessage("Error opening schedule.", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, e, TraceEventType.Error);
+                            return false;
+                        }
+                        catch (InvalidCastException e)
+                        {
+                            ErrorHandler.ErrorMessage("Error opening schedule.", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, e, TraceEventType.Error);
+                            return false;
+                        }
                         try
                         {
                             // The names file is deleted right after a successful read, so it is

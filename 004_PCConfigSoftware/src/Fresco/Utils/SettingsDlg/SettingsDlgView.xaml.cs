@@ -75,7 +75,7 @@ namespace Fresco.Utils.SettingsDlg
                     break;
                 case MessageBoxButton.OKCancel:
                     btnOk.Visibility = Visibility.Visible;
-                    btnCancel.Visibility = Visibility.Collapsed;
+                    btnCancel.Visibility = Visibility.Visible;
                     break;
                 case MessageBoxButton.YesNo:
                     btnOk.Visibility = Visibility.Collapsed;
@@ -332,10 +332,11 @@ namespace Fresco.Utils.SettingsDlg
                     if (tmp1 == 0) // non-error
                     {
                         // trise and tset are hours, so multiplying by 60 gives minutes, and the
-                        // zone is scaled the same way. For example, trise 11.5 with zone -5 and no
+                        // zone (whole hours or signed hhmm digits) is converted to minutes too. For example, trise 11.5 with zone -5 and no
                         // daylight saving gives 690 - 300 = 390, which is 6:30 AM.
-                        res.sunrise = (ushort)((trise*60) + timeOffset + (tz*60));
-                        res.sunset = (ushort)((tset*60) + timeOffset + (tz * 60));
+                        int tzMinutes = (tz >= 100 || tz <= -100) ? ((tz / 100) * 60) + (tz % 100) : tz * 60;
+                        res.sunrise = (ushort)((trise*60) + timeOffset + tzMinutes);
+                        res.sunset = (ushort)((tset*60) + timeOffset + tzMinutes);
 
                         // Any result of 1440 (24 hours) or more is reset to 0 rather than wrapped
                         // around.

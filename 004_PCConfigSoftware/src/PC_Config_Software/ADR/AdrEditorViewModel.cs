@@ -105,7 +105,7 @@ namespace PC_Config_Software.ADR
             }
         }
 
-        public ICommand AddAdrServerCommand => new DelegateCommand(AddAdrServer);
+        public ICommand AddAdrServerCommand => new DelegateCommand(AddAdrServer, t => this.CurrentFresco != null);
 
         public ICommand DeleteAdrServerCommand => new DelegateCommand(s => this.DeleteAdr(this.CurrentServerViewModel), t => IsAdrEditable);
 

@@ -240,11 +240,11 @@ namespace PC_Config_Software.Area
             uint defaultValue = 1;
             for (uint index = 0; index < area.RoomCount; index++)
             {
-                if (defaultValue == area.GetRoom(index).Id)
+                if (defaultValue == area.GetRoomByIndex((int)index).Id)
                 {
                     defaultValue++;
                 }
-                else if (defaultValue < area.GetRoom(index).Id)
+                else if (defaultValue < area.GetRoomByIndex((int)index).Id)
                 {
                     break;
                 }
@@ -359,7 +359,7 @@ namespace PC_Config_Software.Area
                     {
                         if ((wk.RoomCollection.Count < 2) || (test.RoomCollection.Count > 1))
                         {
-                            this.Collection.Remove(wk);
+                            continue;
                         }
                         else
                         {

@@ -135,7 +135,7 @@ namespace PC_Config_Software.BACNet
         public FirmwareObjType ObjectType
         {
             get { return model.ObjectType; }
-            set { if (model.ObjectType != value) { model.ObjectType = value; NotifyPropertyChanged("ControlType"); } }
+            set { if (model.ObjectType != value) { model.ObjectType = value; NotifyPropertyChanged("ObjectType"); NotifyPropertyChanged("ObjectIdAsUint"); } }
         }
         /// <summary>BACnet object map type</summary>
         public FrescoFileUtilities.FirmwareMapType MapType

@@ -66,7 +66,11 @@ namespace PC_Config_Software.BinaryConverters.ADR
 						NetworkId = clusterControllerNode.DataObject.NetworkId,
 						UndefinedData = s.Item2
 					})
-					.First();
+					.FirstOrDefault();
+				if (config == null)
+				{
+					return false;
+				}
 
 				// Every object record is attached to the one configuration read above.
 				ReadStructs<AdrObjectStruct>(adrObjectsPath, ConverterVersion)
@@ -89,7 +93,7 @@ namespace PC_Config_Software.BinaryConverters.ADR
 
 				systemData.AdrEditorViewModel.AddAdr(config);
 			}
-			catch (IOException ex)
+			catch (System.Exception ex) when (ex is IOException || ex is System.InvalidOperationException)
 			{
 				ErrorHandler.ErrorMessage($"Error loading ADR files {adrConfigPath} or {adrObjectsPath}.",
 					ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, ex, System.Diagnostics.TraceEventType.Error);

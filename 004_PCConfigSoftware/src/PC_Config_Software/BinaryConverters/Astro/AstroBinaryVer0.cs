@@ -35,7 +35,7 @@ namespace PC_Config_Software.BinaryConverters.Astro
 
             try
             {
-                using var reader = new BinaryReader(File.Open(filePath, FileMode.Open));
+                using var reader = new BinaryReader(File.Open(filePath, FileMode.Open, FileAccess.Read));
 
                 // Version 0 files begin with only a version byte. A header byte of 2 or more also
                 // has a 16-bit record size after it, which must match this layout exactly.

@@ -37,7 +37,7 @@ namespace PC_Config_Software.BinaryConverters.BACNet
 
 			try
 			{
-				using (var binaryFile = new BinaryReader(File.Open(fileAndPath, FileMode.Open)))
+				using (var binaryFile = new BinaryReader(File.Open(fileAndPath, FileMode.Open, FileAccess.Read)))
 				{
 					if (binaryFile.BaseStream.Length < 1)
 					{

@@ -266,9 +266,9 @@ namespace PC_Config_Software.BinaryConverters.Channels
 									if (channel.ShadeBlackout)
 										sceneChannelAssignment.Attribute += 16;
 
-									// The name is null-padded to 32 characters; a longer name
-									// leaves a longer array, which does not fit the 32-char field.
-									sceneChannelAssignment.Name = channel.Name.PadRight(32, (char) 0x00).ToCharArray(); // pad with Nulls
+									// The name is null-padded and cut to 32 characters so it
+									// fits the 32-char field.
+									sceneChannelAssignment.Name = channel.Name.PadRight(32, (char) 0x00).Substring(0, 32).ToCharArray(); // pad with Nulls
 									sceneChannelAssignment.ControlId = channel.TargetId;
 
 									// 1 = Group

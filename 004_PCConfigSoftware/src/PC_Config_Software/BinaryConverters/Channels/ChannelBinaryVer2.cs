@@ -44,7 +44,7 @@ namespace PC_Config_Software.BinaryConverters.Channels
 				byte theAreaId = Convert.ToByte(theRoomIdString);
 				uint theRoomId = Convert.ToUInt32(theAreaIdString, 16);
 
-				using (var channelFile = new BinaryReader(File.Open(fileAndPath, FileMode.Open)))
+				using (var channelFile = new BinaryReader(File.Open(fileAndPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
 				{
 					FirmwareSceneChannelAssignmentStruct lClrRecord;
 					byte version = channelFile.ReadByte();

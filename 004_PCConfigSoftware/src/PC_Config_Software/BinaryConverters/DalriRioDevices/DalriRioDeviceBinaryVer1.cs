@@ -72,6 +72,10 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                         recordCounter++;
                         int structBytes = Marshal.SizeOf(typeof(FirmwareDalriRioDevicesStruct));
                         Byte[] bytes = r.ReadBytes(structBytes);
+                        if (bytes.Length < structBytes)
+                        {
+                            break;
+                        }
                         GCHandle gch = GCHandle.Alloc(bytes, GCHandleType.Pinned);
                         dalriRioFirmwareDev = (FirmwareDalriRioDevicesStruct)Marshal.PtrToStructure(gch.AddrOfPinnedObject(), typeof(FirmwareDalriRioDevicesStruct));
                         gch.Free();

@@ -327,8 +327,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                                     // only its low eight bits.
                                     firmwareDalriRioDevices.Id = (byte)hardwareDalriRioDevice.DeviceId;
                                     // LibraryKey must convert to a UInt32. A conversion failure
-                                    // here is not an IOException, so the catch below does not
-                                    // handle it.
+                                    // here is reported by the catch below.
                                     firmwareDalriRioDevices.ModelNumber = Convert.ToUInt32(hardwareDalriRioDevice.LibraryKey);
                                     firmwareDalriRioDevices.Serial = hardwareDalriRioDevice.SerialAddress;
 
@@ -391,7 +390,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                 if (totalRecords == 0)
                     File.Delete(filename);
             }
-            catch (IOException ex)
+            catch (Exception ex)
             {
                 ErrorHandler.ErrorMessage("Error writing binary device file (" + filename + ").", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, ex, TraceEventType.Error);
                 // -1 signals failure, while zero or more is the number of records written.

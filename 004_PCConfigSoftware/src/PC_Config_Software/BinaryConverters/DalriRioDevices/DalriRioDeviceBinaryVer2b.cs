@@ -177,14 +177,14 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                 // and the children won't be orphaned
                 var kvList = models.GroupBy(s => s.ParentSerial).SelectMany(models =>
                 {
-                    if (models.Any(s => s.IsDc2DcPanel || s.IsDc2DcSubDevice))
+                    if (models.Any(s => s.IsDc2DcPanel))
                     {
                         // In a DC2DC group the panel device itself becomes the parent node, and
                         // the remaining devices of the group become its children.
                         return Seq1(models.Partition(s=>s.IsDc2DcPanel).MapFirst(s=> new HardwareNode(s.First())));
                     }
 
-                    if (models.Any(s => s.IsPartOfPanel && s.ParentSerial != 0))
+                    if (models.Any(s => (s.IsArpPanel || s.IsArpRelay) && s.ParentSerial != 0))
                     {
                         // An ARP device already on the bus with this parent serial is reused as
                         // the container. A new virtual ARP is created only when none exists.

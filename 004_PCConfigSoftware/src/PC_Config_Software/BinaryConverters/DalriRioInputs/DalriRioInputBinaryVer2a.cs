@@ -179,7 +179,10 @@ namespace PC_Config_Software.BinaryConverters.DalriRioInputs
                         }
                         else
                         {
-                            inputId = inputIdentity.InputOutputId;
+                            if (controllerNode.NodeType == Constants.HardwareNodeType.AVIController)
+                                inputId = FrescoFileUtilities.DecodeObjectId(inputIdentity.InputOutputId);
+                            else
+                                inputId = inputIdentity.InputOutputId;
                             node = controllerNode;
                         }
 
@@ -279,7 +282,6 @@ namespace PC_Config_Software.BinaryConverters.DalriRioInputs
                                 inputIn.TimeoutInMinutes = inputIdentity.TimeoutInMinutes;
                                 break;
                             default:
-                                br.ReadBytes(2);
                                 ErrorHandler.ErrorMessage(
                                     "Unplanned input type found, index value is " + inputIdentity.InputType + ".",
                                     ErrorTypes.FileError,
@@ -418,6 +420,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioInputs
                         input.FirmwareDalriRioOccInputs.OccMode = FirmwareOccupancyModes.OCC_ACTION_MANUAL_ON;
                     else
                         input.FirmwareDalriRioOccInputs.OccMode = FirmwareOccupancyModes.OCC_ACTION_AUTO_ON;
+                    input.FirmwareDalriRioOccInputs.Sensitivity = (byte)inputIn.OccSensitivity;
                     input.OccTimeOut = inputIn.OccupancyTimeout;
                 }
                 else if (inputIn.SwitchType == FirmwareInputType.dalriRioDaylight)

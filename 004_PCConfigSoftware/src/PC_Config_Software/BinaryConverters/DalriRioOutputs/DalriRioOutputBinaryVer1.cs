@@ -113,7 +113,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
 	        //Open the file and read the output records
 	        try
 	        {
-		        using (BinaryReader br = new BinaryReader(File.Open(pathAndFileName, FileMode.Open)))
+		        using (BinaryReader br = new BinaryReader(File.Open(pathAndFileName, FileMode.Open, FileAccess.Read)))
 		        {
 			        // An empty file has no version byte, so it is rejected before the read.
 			        if (br.BaseStream.Length < 1) { return false; }
@@ -136,8 +136,13 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
 				        //Get the next binary record
 				        int theSizeOfStructure = Marshal.SizeOf(typeof(FirmwareDalriRioOutputStruct)); //Get the size of the binary data
 				        // If the file ends partway through a record, this buffer is shorter than
-				        // the struct, and marshalling reads past the end of it.
+				        // the struct, so the record is reported and reading stops.
 				        byte[] bytes = br.ReadBytes(theSizeOfStructure);
+				        if (bytes.Length < theSizeOfStructure)
+				        {
+					        ErrorHandler.ErrorMessage("Output file ends partway through record #" + recordNumber, ErrorTypes.CorruptedData, System.Reflection.MethodInfo.GetCurrentMethod().Name);
+					        break;
+				        }
 				        GCHandle pinStructure = GCHandle.Alloc(bytes, GCHandleType.Pinned);
 				        FirmwareDalriRioOutputStruct newRecord =
 					        (FirmwareDalriRioOutputStruct)Marshal.PtrToStructure(

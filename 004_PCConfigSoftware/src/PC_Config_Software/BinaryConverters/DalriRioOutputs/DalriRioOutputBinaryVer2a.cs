@@ -108,7 +108,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
 
             try
             {
-                BinaryReader br = new BinaryReader(File.Open(pathAndFileName, FileMode.Open));
+                BinaryReader br = new BinaryReader(File.Open(pathAndFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                 using (System.IO.BinaryReader reader = br)
                 {
                     if (br.BaseStream.Length < 1)

@@ -67,9 +67,9 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
                 // Load the library
                 DeviceDMXLibrary library = DeviceDMXLibrary.ReadLibrary();
 
-                // Opened read-only in intent, but with the default share mode another process
+                // Opened read-only, but with the default share mode another process
                 // holding the file causes an IOException, which the catch below reports.
-                using (BinaryReader reader = new BinaryReader(File.Open(fileFullPath, FileMode.Open)))
+                using (BinaryReader reader = new BinaryReader(File.Open(fileFullPath, FileMode.Open, FileAccess.Read)))
                 {
                     // See if there is any data
                     if (reader.BaseStream.Length < 1)

@@ -97,12 +97,12 @@ namespace PC_Config_Software.BinaryConverters.Fresco {
                     br.ReadByte(); //Ignore the version number
 
                     // A Ver0 settings file has no record-length header, so each read takes the
-                    // struct size plus 2 bytes.
+                    // struct size.
                     var recordSize = (short)(Marshal.SizeOf(typeof(FirmwareSettingsStruct)));
                     while (br.BaseStream.Position != br.BaseStream.Length) {
                         var sizeOfFwSettings = Marshal.SizeOf(typeof(FirmwareSettingsStruct));
-                        // The extra 2 bytes are part of each stride and are included in the CRC.
-                        var headerBuffer = br.ReadBytes(recordSize+2);
+                        // The whole record is one stride and is included in the CRC.
+                        var headerBuffer = br.ReadBytes(recordSize);
                         var handle = GCHandle.Alloc(headerBuffer, GCHandleType.Pinned);
                         firmwareSettings = (FirmwareSettingsStruct)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(FirmwareSettingsStruct));
                         handle.Free();
@@ -214,9 +214,9 @@ namespace PC_Config_Software.BinaryConverters.Fresco {
                     tempBinaryFlags &= ~BinaryAttribute.ImmediateOutputModules;
                     firmwareSettings.AttributeFlags = (ushort)tempBinaryFlags;
                     firmwareSettings.DMXSpeed = fresco.DMXSpeed;
-                    // Names are padded with NULs to 32 characters. A name longer than 32 gives an
-                    // array too long for the fixed-size field.
-                    firmwareSettings.Name = fresco.Name.PadRight(32, '\0').ToCharArray();
+                    // Names are padded with NULs to 32 characters. A name longer than 32 is cut
+                    // to fit the fixed-size field.
+                    firmwareSettings.Name = fresco.Name.PadRight(32, '\0').Substring(0, 32).ToCharArray();
                     firmwareSettings.ScheduleRoll = fresco.RolloverOffset;
 
                     firmwareSettings.IpType = fresco.IPType;
@@ -226,8 +226,8 @@ namespace PC_Config_Software.BinaryConverters.Fresco {
                     firmwareSettings.IPSubNet = fresco.IPSubnet.GetAddressBytes();
                     firmwareSettings.IPBroadcast = fresco.IPBroadcast.GetAddressBytes();
 
-                    // Only the struct is written here, without the 2 extra bytes the reader
-                    // expects after each record.
+                    // Only the struct is written here, matching the record size the reader
+                    // expects.
                     myByteArray = new byte[Marshal.SizeOf(firmwareSettings.GetType())];
                     handle = GCHandle.Alloc(myByteArray, GCHandleType.Pinned);
                     // Marshalled twice: first to compute the CRC while CRC16 is still zero, then

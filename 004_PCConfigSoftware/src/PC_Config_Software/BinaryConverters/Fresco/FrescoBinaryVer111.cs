@@ -90,7 +90,7 @@ namespace PC_Config_Software.BinaryConverters.Fresco
                 // The file starts with a one-byte converter version, then an Int16 record size
                 // that counts every record byte except the two CRC bytes. The version byte is read
                 // but not checked.
-                using (BinaryReader settingsInputFile = new BinaryReader(File.Open(path + "Settings.bin", FileMode.Open)))
+                using (BinaryReader settingsInputFile = new BinaryReader(File.Open(path + "Settings.bin", FileMode.Open, FileAccess.Read)))
                 {
                     if (settingsInputFile.BaseStream.Length < 1)
                     {

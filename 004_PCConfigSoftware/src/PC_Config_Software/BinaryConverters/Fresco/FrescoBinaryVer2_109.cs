@@ -51,7 +51,7 @@ namespace PC_Config_Software.BinaryConverters.Fresco
                     return null;
                 }
 
-                using (BinaryReader Writer = new BinaryReader(File.Open(binaryFile, FileMode.Open)))
+                using (BinaryReader Writer = new BinaryReader(File.Open(binaryFile, FileMode.Open, FileAccess.Read)))
                 {
                     if (Writer.BaseStream.Length < 1)
                     {

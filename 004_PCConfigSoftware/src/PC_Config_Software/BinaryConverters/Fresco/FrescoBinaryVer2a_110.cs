@@ -181,8 +181,7 @@ namespace PC_Config_Software.BinaryConverters.Fresco
                     return null;
                 }
 
-                // FileMode.Open with default sharing needs read/write access to the file.
-                using (BinaryReader rdr = new BinaryReader(File.Open(filePath, FileMode.Open)))
+                using (BinaryReader rdr = new BinaryReader(File.Open(filePath, FileMode.Open, FileAccess.Read)))
                 {
                     // Check for strange File size zero
                     if (rdr.BaseStream.Length < 1)

@@ -201,14 +201,14 @@ namespace PC_Config_Software.BinaryConverters.Names
                                             // 1-based in the output list. For example, objectId 75
                                             // gives slot 3, which is element 2.
                                             avOffindex = (int)objectId - 72;
-                                            if (avOffindex >= outputsInObject.Count) continue;
+                                            if (avOffindex > outputsInObject.Count) continue;
                                             outputsInObject[avOffindex - 1].AVOffString = (string)(FixedLengthString)firmwareIndividualNames.Name;
                                             continue;
                                         }
                                         // Indexes 37 to 72 are AV-on slots. For example, objectId
                                         // 40 gives slot 4, which is element 3.
                                         int avOnindex = (int)objectId - 36;
-                                        if (avOnindex >= outputsInObject.Count) continue;
+                                        if (avOnindex > outputsInObject.Count) continue;
                                         outputsInObject[avOnindex - 1].AVOnString = (string)(FixedLengthString)firmwareIndividualNames.Name;
                                         continue;
                                     }
@@ -415,7 +415,8 @@ namespace PC_Config_Software.BinaryConverters.Names
                 // When a staging folder exists, its names file is copied in first and the global
                 // records are appended after it. That way the names already staged are kept ahead
                 // of the global ones.
-                if (mainDocument.StagingFolder != null)
+                if (mainDocument.StagingFolder != null &&
+                    System.IO.File.Exists(System.IO.Path.Combine(mainDocument.StagingFolder, "names.bin")))
                 {
                     System.IO.File.Copy(System.IO.Path.Combine(mainDocument.StagingFolder, "names.bin"),
                                         System.IO.Path.Combine(path, "names.bin"), true);

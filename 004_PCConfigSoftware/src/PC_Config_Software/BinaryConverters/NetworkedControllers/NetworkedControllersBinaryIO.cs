@@ -43,11 +43,12 @@ namespace PC_Config_Software.BinaryConverters.NetworkedControllers
             // the start of the settings file.
             HardwareNode newNode;
 
-            // Versions 0 and 2 are the only readable layouts. Anything else, including 1, is
+            // Versions 0, 1 and 2 are the only readable layouts. Anything else is
             // reported and no node is returned.
             switch (version)
             {
                 case 0:
+                case 1:
                     newNode = NetworkedControllersBinaryVer0.ReadBinary(path, clusterControllerNode, systemData);
                     break;
 

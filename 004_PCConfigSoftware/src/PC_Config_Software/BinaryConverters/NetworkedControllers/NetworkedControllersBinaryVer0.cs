@@ -130,9 +130,9 @@ namespace PC_Config_Software.BinaryConverters.NetworkedControllers
                     }
 
                     // The version byte is checked again so this reader also works when called
-                    // directly.
+                    // directly. Version 1 has the same records.
                     int fileVersion = binReader.ReadByte();
-                    if (fileVersion != ConverterVersion)
+                    if (fileVersion != ConverterVersion && fileVersion != 1)
                     {
                         string msg = "The networked controller file version is " + fileVersion
                                 + ", expecting " + ConverterVersion + ".";

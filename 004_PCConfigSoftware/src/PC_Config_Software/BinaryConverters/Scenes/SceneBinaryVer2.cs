@@ -67,7 +67,7 @@ namespace PC_Config_Software.BinaryConverters.Scenes
         Convert.ToByte(sceneRecord); //Ensure scene record is valid, otherwise will throw an exception.
         Convert.ToUInt32(roomRecord, 16);
 
-        using (BinaryReader binaryReader = new BinaryReader(File.Open(fileAndPath, FileMode.Open)))
+        using (BinaryReader binaryReader = new BinaryReader(File.Open(fileAndPath, FileMode.Open, FileAccess.Read)))
         {
           if (binaryReader.BaseStream.Length > 0)
           {
@@ -128,11 +128,8 @@ namespace PC_Config_Software.BinaryConverters.Scenes
 
                 if (firmwareSceneStruct.SceneType == FrescoFileUtilities.FirmwareSceneType.Deleted)
                 {
-                  for (byte sceneChannelIndex = 0; sceneChannelIndex < 72; sceneChannelIndex++)
-                  {
-                    int structSize = Marshal.SizeOf(typeof(FrescoFileUtilities.FirmwareSceneChannelAttributeStruct));
-                    data = binaryReader.ReadBytes(structSize);
-                  }
+                  // The channel slots are part of the record already read, so nothing more is
+                  // taken from the stream.
                 }
                 else if (firmwareSceneStruct.SceneType == FrescoFileUtilities.FirmwareSceneType.Static)
                 {
@@ -230,8 +227,8 @@ namespace PC_Config_Software.BinaryConverters.Scenes
       int sceneCount = 0;
 
       Directory.CreateDirectory(path);
-      // One struct is reused for every scene, so each scene's record is built by overwriting the
-      // fields set below.
+      // One struct is reused for every scene, so each scene's record is built by clearing it and
+      // setting the fields below.
       FirmwareSceneStruct sceneStruct = new FirmwareSceneStruct();
       sceneStruct.FirmwareSceneChannelAttributes = new FrescoFileUtilities.FirmwareSceneChannelAttributeStruct[72];
 
@@ -276,6 +273,8 @@ namespace PC_Config_Software.BinaryConverters.Scenes
                       short sizeOfData = (short)(Marshal.SizeOf(typeof(FirmwareSceneStruct)) - 2);
                       binaryWriter.Write((short)(sizeOfData + extraDataSize)); // CRC doesn't count in the size.
 
+                      sceneStruct = new FirmwareSceneStruct();
+                      sceneStruct.FirmwareSceneChannelAttributes = new FrescoFileUtilities.FirmwareSceneChannelAttributeStruct[72];
                       sceneStruct.SceneType = scene.SceneType;
                       // Padding with NULs fills the fixed 32-char name field.
                       sceneStruct.Name = scene.Name.PadRight(32, '\0').ToCharArray();

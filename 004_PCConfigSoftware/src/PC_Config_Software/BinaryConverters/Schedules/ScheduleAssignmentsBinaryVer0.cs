@@ -158,10 +158,12 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                                 {
                                     case ScheduleAssignmentModel.AssignmentTypes.Annual:
                                         // An annual record keeps no year, so the current year is
-                                        // supplied. A stored 29 February therefore throws in a
-                                        // non-leap year, which aborts the whole load through the
-                                        // catch below.
-                                        newAssignment.Date = new System.DateTime(System.DateTime.Now.Year, assignment.OneTime.Month, assignment.OneTime.Day);
+                                        // supplied. A stored 29 February takes the next leap year
+                                        // instead, since that day does not exist in a non-leap year.
+                                        int annualYear = System.DateTime.Now.Year;
+                                        while (assignment.OneTime.Month == 2 && assignment.OneTime.Day == 29 && !System.DateTime.IsLeapYear(annualYear))
+                                            annualYear++;
+                                        newAssignment.Date = new System.DateTime(annualYear, assignment.OneTime.Month, assignment.OneTime.Day);
                                         break;
 
                                     case ScheduleAssignmentModel.AssignmentTypes.OneTime:

@@ -155,6 +155,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
 
                         foreach (var assignment in systemData.Schedules.Assignments.ExceptionAssignmentCollection)
                         {
+                            if (assignment.Schedule == null) continue;
                             pkt.ScheduleTypeAndID.ID = assignment.AssignmentID;
                             pkt.ScheduleTypeAndID.ScheduleType = assignment.AssignmentType;
                             pkt.EventListID = assignment.Schedule.ScheduleID;

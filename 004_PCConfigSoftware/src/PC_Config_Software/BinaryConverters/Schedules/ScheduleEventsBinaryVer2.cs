@@ -98,8 +98,8 @@ namespace PC_Config_Software.BinaryConverters.Schedules
 
                     dataBlockSize = reader.ReadInt16();
                     // This is the size of the older layout, which includes the name. A file
-                    // written with the shorter layout gives a smaller dataBlockSize, so the struct
-                    // is then marshaled from a buffer shorter than the struct.
+                    // written with the shorter layout gives a smaller dataBlockSize, so the record
+                    // is then padded to the struct size before it is marshaled.
                     int size = Marshal.SizeOf(typeof(FirmwareScheduleEventStruct));
 
                     while (reader.BaseStream.Position != reader.BaseStream.Length)
@@ -107,7 +107,9 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                         // Records are read at the size stated in the header, not at the struct
                         // size, which lets the extra bytes per event pass through.
                         byte[] temp = reader.ReadBytes(dataBlockSize + 2);            // 2 = CRC16
-                        GCHandle handle = GCHandle.Alloc(temp, GCHandleType.Pinned);
+                        byte[] record = new byte[Math.Max(temp.Length, size)];
+                        Buffer.BlockCopy(temp, 0, record, 0, temp.Length);
+                        GCHandle handle = GCHandle.Alloc(record, GCHandleType.Pinned);
                         schedEvent = (FirmwareScheduleEventStruct)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(FirmwareScheduleEventStruct));
                         handle.Free();
 

@@ -57,6 +57,11 @@ namespace PC_Config_Software.CustomControls
                     this.rangeType = "%";
                     break;
                 case Constants.ChannelAttribute.Intensity:
+                    if (channelAttribute.Intensity < outputCapability.IntensityRange.DisplayLow || channelAttribute.Intensity > outputCapability.IntensityRange.DisplayHigh)
+                    {
+                        channelAttribute.Intensity = (outputCapability.IntensityRange.DisplayHigh + outputCapability.IntensityRange.DisplayLow) / 2;
+                    }
+
                     trackBarIntensity.Minimum = outputCapability.IntensityRange.DisplayLow;
                     trackBarIntensity.Maximum = outputCapability.IntensityRange.DisplayHigh;
                     trackBarIntensity.Value = channelAttribute.Intensity;

@@ -53,9 +53,9 @@ namespace PC_Config_Software.CustomControls
         }
         private void CheckBoxInclude_Checked(object sender, RoutedEventArgs e)
         {
-            buttonOtherConfig.IsEnabled = true;
-            labelShade.IsReadOnly = false;
-            textBoxChannelName.IsReadOnly = false;
+            buttonOtherConfig.IsEnabled = !displayOnly;
+            labelShade.IsReadOnly = displayOnly;
+            textBoxChannelName.IsReadOnly = displayOnly;
             ChannelAttribute.Include = true;
         }
 

@@ -28,6 +28,10 @@ namespace PC_Config_Software.CustomControls {
 
         private readonly bool displayOnly;
 
+        private bool updatingFromModel;
+
+        private bool updatingFromLabel;
+
         /// <summary>
         /// When display is true the control shows values but leaves the slider, label, name and
         /// other-config button disabled or read-only.
@@ -47,11 +51,13 @@ namespace PC_Config_Software.CustomControls {
         private void DisplaySlider() {
             // Intensity is stored in thousandths of a percent, so integer division drops the
             // fraction: 45678 shows as 45 on the slider and "45%".
+            updatingFromModel = true;
             trackBarIntensity.Value = ChannelAttribute.Intensity / 1000;
             labelIntensity.Text = ChannelAttribute.Intensity / 1000 + @"%";
+            updatingFromModel = false;
 
-            // Editability follows displayOnly only here, so non-dimming and shade channels keep
-            // their XAML defaults.
+            // Editability follows displayOnly here for dimming channels; non-dimming and shade
+            // channels keep their XAML defaults until the include box sets them.
             trackBarIntensity.IsEnabled = !displayOnly;
             labelIntensity.IsReadOnly = displayOnly;
             textBoxChannelName.IsEnabled = !displayOnly;
@@ -67,11 +73,17 @@ namespace PC_Config_Software.CustomControls {
         private void Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) {
             // Rounding to a whole percent means any fractional part stored in Intensity is lost
             // once the slider moves, e.g. 45.6 becomes 46000.
-            ChannelAttribute.Intensity = (int) Math.Round(trackBarIntensity.Value) * 1000;
-            labelIntensity.Text = Math.Round(trackBarIntensity.Value) + @"%";
+            if (updatingFromModel) {
+                return;
+            }
 
-            // Setting Value from code (DisplaySlider, LabelIntensity_TextChanged) also raises
-            // ValueChanged, so loading the control marks the document dirty too.
+            ChannelAttribute.Intensity = (int) Math.Round(trackBarIntensity.Value) * 1000;
+            if (!updatingFromLabel) {
+                labelIntensity.Text = Math.Round(trackBarIntensity.Value) + @"%";
+            }
+
+            // Values set by DisplaySlider while loading are ignored above, so loading the control
+            // does not mark the document dirty.
             mainDocument.Dirty = true;
         }
 
@@ -88,10 +100,10 @@ namespace PC_Config_Software.CustomControls {
         }
 
         private void CheckBoxInclude_Checked(object sender, RoutedEventArgs e) {
-            buttonOtherConfig.IsEnabled = true;
-            trackBarIntensity.IsEnabled = true;
-            labelIntensity.IsReadOnly = false;
-            textBoxChannelName.IsReadOnly = false;
+            buttonOtherConfig.IsEnabled = !displayOnly;
+            trackBarIntensity.IsEnabled = !displayOnly;
+            labelIntensity.IsReadOnly = displayOnly;
+            textBoxChannelName.IsReadOnly = displayOnly;
             ChannelAttribute.Include = true;
         }
 
@@ -109,8 +121,8 @@ namespace PC_Config_Software.CustomControls {
                     }
                 }
 
-                // Setting IsChecked raises Checked or Unchecked, which re-enables or disables the
-                // controls and writes Include back, overriding what DisplaySlider set.
+                // Setting IsChecked raises Checked or Unchecked, which enables (unless display-only)
+                // or disables the controls and writes Include back, overriding what DisplaySlider set.
                 checkBoxInclude.IsChecked = ChannelAttribute.Include;
                 checkBoxInclude.IsEnabled = !displayOnly;
 
@@ -268,9 +280,10 @@ namespace PC_Config_Software.CustomControls {
                 double convertTo_Double = Convert.ToDouble(check);
 
                 if (convertTo_Double >=0 && convertTo_Double <= 100) {
-                    // Setting Value triggers Slider_ValueChanged, which rewrites this text as a
-                    // rounded whole percent.
+                    // Setting Value triggers Slider_ValueChanged, which leaves this text as typed.
+                    updatingFromLabel = true;
                     trackBarIntensity.Value = convertTo_Double;
+                    updatingFromLabel = false;
                 } 
             }
         }

@@ -84,10 +84,10 @@ namespace PC_Config_Software.CustomControls {
         }
 
         private void CheckBoxInclude_Checked(object sender, RoutedEventArgs e) {
-            buttonOtherConfig.IsEnabled = true;
-            channelRaiseLower.IsEnabled = true;
-            labelIntensity.IsReadOnly = false;
-            textBoxChannelName.IsReadOnly = false;
+            buttonOtherConfig.IsEnabled = !displayOnly;
+            channelRaiseLower.IsEnabled = !displayOnly;
+            labelIntensity.IsReadOnly = displayOnly;
+            textBoxChannelName.IsReadOnly = displayOnly;
             ChannelAttribute.Include = true;
         }
 

@@ -443,12 +443,17 @@ namespace PC_Config_Software.DMX
 
             int column = (xmouse - deltaX) / cellWidth;
             // A point on the right border divides to 32. It is pulled back to the last column so
-            // it does not spill into slot 1 of the next row. Rows get no such clamp.
+            // it does not spill into slot 1 of the next row. Points on or below the bottom border
+            // are pulled back to the last row in the same way.
             if (column == 32)   // When clicked on right border
             {
                 column--;
             }
             int row = (ymouse - deltaY) / cellHeight;
+            if (row >= 16)   // When clicked on bottom border
+            {
+                row = 15;
+            }
 
             return row * 32 + column + 1; 
         }
@@ -637,7 +642,10 @@ namespace PC_Config_Software.DMX
         private void OnContextMenuStrip1ItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
             ToolStripItem item = e.ClickedItem;
-            this.EditDMXDevice(((DMXCellNode)item.Tag).Node);
+            if (item.Tag != null)
+            {
+                this.EditDMXDevice(((DMXCellNode)item.Tag).Node);
+            }
         }
 
         private void OnContextMenuStrip1MouseLeave(object sender, EventArgs e)

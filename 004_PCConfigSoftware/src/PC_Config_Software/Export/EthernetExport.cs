@@ -429,6 +429,16 @@ namespace PC_Config_Software.Export
                     ret = connection.ZenrotroExecute(selectedController.SerialNumber, (byte)15, 0);
                 } while (++tryCount < 3 && !ret);
 
+                if (!ret)
+                {
+                    worker.ReportProgress(90, "Error applying the project data on the controller.");
+                    ErrorHandler.ErrorMessage("Error applying the project data on the controller.", ErrorTypes.FileError,
+                        MethodBase.GetCurrentMethod().Name, null);
+
+                    Directory.Delete(destinationPath, true);
+                    return false;
+                }
+
                 worker.ReportProgress(100, "Done! Cleaning up...");
                 try
                 {

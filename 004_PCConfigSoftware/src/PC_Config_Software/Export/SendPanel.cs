@@ -37,11 +37,19 @@ namespace PC_Config_Software.Export
                 // A Mark64 transfer goes to the selected drive. Every other type goes to the
                 // discovered controller.
                 if (TransferType == TransferType.Mark64) {
-                    if (SelectedDrive == null) return;
+                    if (SelectedDrive == null) {
+                        ErrorHandler.SumarizeMessages = false;
+                        EnableButtons(true);
+                        return;
+                    }
                     sendForm = new SendBinaryForm(MainDocument, SelectedDrive);
                 }
                 else {
-                    if (DiscoveredController == null) return;
+                    if (DiscoveredController == null) {
+                        ErrorHandler.SumarizeMessages = false;
+                        EnableButtons(true);
+                        return;
+                    }
                     sendForm = new SendBinaryForm(MainDocument, DiscoveredController);
                 }
                 // Messages raised while the form was being built are collected first, then shown

@@ -978,7 +978,7 @@ namespace PC_Config_Software.Frescos
 
             // compute back to percent value
             float percentValue = ((this.master.ProximityThreshold - 15) / 85f) * 100;
-            numericUpDownProximity.NumValue = 100 - ((int)percentValue);
+            numericUpDownProximity.NumValue = 100 - ((int)Math.Round(percentValue));
 
             this.checkBxLightsButton.IsChecked = this.master.DisplayLightButton;
             this.checkBxShowAV.IsChecked = this.master.AV;

@@ -53,8 +53,13 @@ namespace PC_Config_Software.Group
 
             this.flowLayoutPanel1.Suspend();
             {
-                // Clear removes the old panels without disposing them.
+                // Clear removes the old panels without disposing them, so they are disposed after.
+                List<Control> oldPanels = new List<Control>();
+                foreach (Control oldPanel in this.flowLayoutPanel1.Controls)
+                    oldPanels.Add(oldPanel);
                 this.flowLayoutPanel1.Controls.Clear();
+                foreach (Control oldPanel in oldPanels)
+                    oldPanel.Dispose();
                 foreach (GroupModel group in MainDocument.SystemData.Groups.Collection)
                 {
                     try

@@ -43,8 +43,15 @@ namespace PC_Config_Software.Group.View
                         {
                             // Handling the press on an already selected row stops the DataGrid
                             // from collapsing the multi-selection to this one row before a drag
-                            // can begin.
-                            e.Handled = true;
+                            // can begin. A Ctrl press is left to the grid so it can toggle the row off.
+                            if (Keyboard.Modifiers.HasFlag(ModifierKeys.Control))
+                            {
+                                Selected.Remove(dataGridRow.DataContext as Zone.ZoneModel);
+                            }
+                            else
+                            {
+                                e.Handled = true;
+                            }
                         }
                         else
                         {

@@ -271,6 +271,7 @@ namespace PC_Config_Software.HardwareTree
 
         public HardwareNode(string name, Constants.HardwareNodeType type) : this()
         {
+            DataObject = new ComponentViewModel();
             Text = name;
             NodeType = type;
         }

@@ -161,6 +161,12 @@ namespace PC_Config_Software.HardwareTree
 
             HardwareNode hoverNode = (HardwareNode)GetNodeAt(PointToClient(new Point(e.X, e.Y)));
 
+            if (dragNode == null)
+            {
+                e.Effect = DragDropEffects.None;
+                return;
+            }
+
 	        // dalriRio Devices that sit under another dalriRio Device cannot be moved
 	        if (dragNode.NodeType == Constants.HardwareNodeType.DalriRioDevice) {
                 // These early returns, like the one for ZENROTRO controllers below, also skip the

@@ -268,9 +268,12 @@ namespace PC_Config_Software.Import
             }
             catch(Exception ex)
             {
-                // Any exception is logged, and the import still goes on to read whatever reached
-                // the temp folder and returns true.
+                // Any exception is logged, and the import stops without reading what reached the
+                // temp folder.
                 ErrorHandler.ErrorMessage("Error retrieving local files from the controller", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, ex);
+                connection.Close();
+                connection = null;
+                return false;
             }
         
             //Read Non Controller Specific Items here

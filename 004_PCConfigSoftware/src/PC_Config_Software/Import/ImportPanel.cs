@@ -105,6 +105,8 @@ namespace PC_Config_Software.Import
                             usbTransfer.PrintDriveInfo();
                         }
                     }
+                    ErrorHandler.SumarizeMessages = false;
+                    ErrorHandler.DisplaySummarizedMessages();
                 }
                 else if (TransferType == FrescoService.Network.TransferType.Ethernet)
                 {

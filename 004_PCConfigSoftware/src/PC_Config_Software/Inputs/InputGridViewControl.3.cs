@@ -36,6 +36,7 @@ namespace PC_Config_Software.Inputs
             }
             else if (input.ParentDevice.HardwareType == Constants.HardwareNodeType.BACnetBusDevice)
             {
+                comboBox.Enabled = EnableEnum.Enabled;
                 arrayList.Add(key_value(FirmwareButtonType2.On, Constants.HardwareNodeType.BACnetBusDevice, FrescoFileUtilities.FirmwareControlType2.None));
                 arrayList.Add(key_value(FirmwareButtonType2.Off, Constants.HardwareNodeType.BACnetBusDevice, FrescoFileUtilities.FirmwareControlType2.None));
                 arrayList.Add(key_value(FirmwareButtonType2.Toggle, Constants.HardwareNodeType.BACnetBusDevice, FrescoFileUtilities.FirmwareControlType2.None));

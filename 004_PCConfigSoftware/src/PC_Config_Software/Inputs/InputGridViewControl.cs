@@ -85,8 +85,8 @@ namespace PC_Config_Software.Inputs
         {
             if (Grid.IsCurrentCellInEditMode)
             {
-                // CancelEdit discards the uncommitted value in the cell rather than committing it.
-                Grid.CancelEdit();
+                // EndEdit commits the value in the cell rather than discarding it.
+                Grid.EndEdit();
             }
         }
 
@@ -322,6 +322,8 @@ namespace PC_Config_Software.Inputs
 
             if (input == null)
             {
+                Grid.ResumeLayout();
+                suppressUpdating = false;
                 return;
             }
 
@@ -389,6 +391,8 @@ namespace PC_Config_Software.Inputs
             // now -1 skips the BACnet settings and the repaints below.
             if (row.Index == -1)
             {
+                Grid.ResumeLayout();
+                suppressUpdating = false;
                 return;
             }
 

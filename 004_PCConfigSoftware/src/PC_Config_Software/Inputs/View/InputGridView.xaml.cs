@@ -84,6 +84,7 @@ namespace PC_Config_Software.Inputs.View
                 {
                     // Registered with the view model's ShowMassChangeDialog as the token, so only
                     // SystemDataModel messages sent with that token open the dialog.
+                    Messenger.Default.Unregister<SystemDataModel>(this);
                     Messenger.Default.Register<SystemDataModel>(this, input.ShowMassChangeDialog, ShowMassChange);
                     // Seeds the remembered control type and object id of every daylight sensor
                     // already linked to a zone or group, so the first combo change can be compared

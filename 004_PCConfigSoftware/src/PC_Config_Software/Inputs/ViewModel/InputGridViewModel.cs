@@ -161,10 +161,9 @@ namespace PC_Config_Software.Inputs.ViewModel
                     // room that GetRoom returns for RoomId 0.
                     Input.RoomId = 0;
                     room = SystemDataModule.GetRoom(SystemData, Input);
-                    if (room != null)
+                    if (room != null && room.ChannelAssignmentCollection.Any())
                     {
-                        // Defaults to the first channel assignment, so the room needs at least
-                        // one.
+                        // Defaults to the first channel assignment when the room has one.
                         Input.ObjectId = room.ChannelAssignmentCollection[0].ChannelNumberAsUInt;
                     }
                     else
@@ -193,10 +192,9 @@ namespace PC_Config_Software.Inputs.ViewModel
                 case FrescoFileUtilities.FirmwareControlType2.Scene:
                     Input.RoomId = 0;
                     room = SystemDataModule.GetRoom(SystemData, Input);
-                    if (room != null)
+                    if (room != null && room.Scenes.Collection.Count > 1)
                     {
-                        // Defaults to the second scene in the collection, so the room needs at
-                        // least two scenes.
+                        // Defaults to the second scene in the collection when the room has one.
                         Input.ObjectId = room.Scenes.Collection[1].IdAsUint;
                     }
                     else

@@ -201,6 +201,7 @@ namespace PC_Config_Software.LibraryLoaders.ViewModel
             AddressSupported = false;
             ThresholdSupported = false;
             HighLowSupported = false;
+            DigitalHighLowSupported = false;
             PhotocellFollowModeSupported = false;
             PhotocellDualZoneOffsetSupported = false;
             ColorSupported = false;

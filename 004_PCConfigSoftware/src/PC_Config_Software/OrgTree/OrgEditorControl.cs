@@ -204,7 +204,8 @@ namespace PC_Config_Software.OrgTree
 		{
 			ClearEditors(orgEditor);
 
-			orgEditor.Visible = true;
+			if (orgEditor != null)
+				orgEditor.Visible = true;
 		}
 
 		/// <summary>

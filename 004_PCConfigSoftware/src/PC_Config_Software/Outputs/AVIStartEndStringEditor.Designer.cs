@@ -63,7 +63,6 @@ namespace PC_Config_Software.Outputs
             this.tableLayoutPanel1.Controls.Add(this.textTypeComboBox, 1, 0);
             this.tableLayoutPanel1.Controls.Add(this.onTextBox, 1, 1);
             this.tableLayoutPanel1.Controls.Add(this.closeButton, 0, 3);
-            this.tableLayoutPanel1.DataBindings.Add(new System.Windows.Forms.Binding("ColumnCount", this.bindingSourceOutput, "AVStartStringType", true));
             this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanel1.GrowStyle = System.Windows.Forms.TableLayoutPanelGrowStyle.AddColumns;
             this.tableLayoutPanel1.Location = new System.Drawing.Point(0, 0);

@@ -355,6 +355,7 @@ namespace PC_Config_Software.Outputs
                 ComboBox zone = new ComboBox()
                 {
                     Dock = DockStyle.Fill,
+                    BindingContext = new BindingContext(),
                     DataSource = new BindingList<ZoneModel>(mainDocument.SystemData.Zones.Collection),
                     ValueMember = "Id",
                     DisplayMember = "FormattedName",
@@ -498,8 +499,8 @@ namespace PC_Config_Software.Outputs
 
         /// <summary>
         /// Stores the list Key in tenths of a volt, not the label. It writes every editable
-        /// selected Low Set cell, whatever the row's OutputType. LowSetHV_ValueChanged does the
-        /// same with the high-voltage keys.
+        /// selected Low Set cell on a low-voltage row. LowSetHV_ValueChanged does the
+        /// same with the high-voltage keys on the other rows.
         /// </summary>
         private void LowSetLV_ValueChanged(object sender, EventArgs e)
         {
@@ -512,7 +513,7 @@ namespace PC_Config_Software.Outputs
 
                 int colIndex = this.dataGridView.SelectedCells[i].ColumnIndex;
 
-                if (this.dataGridView.Columns[colIndex].HeaderText == "Low Set")
+                if (this.dataGridView.Columns[colIndex].HeaderText == "Low Set" && this.IsLowVoltageRow(this.dataGridView.SelectedCells[i].RowIndex))
                 {
                     this.dataGridView.SelectedCells[i].Value = ((ComboBox) sender).SelectedValue;
                 }
@@ -534,11 +535,17 @@ namespace PC_Config_Software.Outputs
 
                 int colIndex = this.dataGridView.SelectedCells[i].ColumnIndex;
 
-                if (this.dataGridView.Columns[colIndex].HeaderText == "High Set")
+                if (this.dataGridView.Columns[colIndex].HeaderText == "High Set" && this.IsLowVoltageRow(this.dataGridView.SelectedCells[i].RowIndex))
                 {
                     this.dataGridView.SelectedCells[i].Value = ((ComboBox) sender).SelectedValue;
                 }
             }
+        }
+
+        private bool IsLowVoltageRow(int rowIndex)
+        {
+            OutputTypeEnum value = (OutputTypeEnum)this.dataGridView.Rows[rowIndex].Cells["OutputType"].Value;
+            return value == OutputTypeEnum.DalriRioLowVoltageDimmer || value == OutputTypeEnum.DalriRioRelay;
         }
 
         private void LowSetHV_ValueChanged(object sender, EventArgs e)
@@ -552,7 +559,7 @@ namespace PC_Config_Software.Outputs
 
                 int colIndex = this.dataGridView.SelectedCells[i].ColumnIndex;
 
-                if (this.dataGridView.Columns[colIndex].HeaderText == "Low Set")
+                if (this.dataGridView.Columns[colIndex].HeaderText == "Low Set" && !this.IsLowVoltageRow(this.dataGridView.SelectedCells[i].RowIndex))
                 {
                     this.dataGridView.SelectedCells[i].Value = ((ComboBox) sender).SelectedValue;
                 }
@@ -570,7 +577,7 @@ namespace PC_Config_Software.Outputs
 
                 int colIndex = this.dataGridView.SelectedCells[i].ColumnIndex;
 
-                if (this.dataGridView.Columns[colIndex].HeaderText == "High Set")
+                if (this.dataGridView.Columns[colIndex].HeaderText == "High Set" && !this.IsLowVoltageRow(this.dataGridView.SelectedCells[i].RowIndex))
                 {
                     this.dataGridView.SelectedCells[i].Value = ((ComboBox) sender).SelectedValue;
                 }

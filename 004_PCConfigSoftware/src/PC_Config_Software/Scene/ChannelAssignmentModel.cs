@@ -323,8 +323,8 @@ namespace PC_Config_Software.Scene
             }
             if (xmlNode.Attributes["TargetId"] != null)
             {
-                // This is parsed as UInt16, so a stored id above 65535 throws OverflowException.
-                this.TargetId = Convert.ToUInt16(xmlNode.Attributes["TargetId"].Value);
+                // This is parsed as UInt32, matching the stored id's type.
+                this.TargetId = Convert.ToUInt32(xmlNode.Attributes["TargetId"].Value);
             }
             if (xmlNode.Attributes["TargetType"] != null)
             {

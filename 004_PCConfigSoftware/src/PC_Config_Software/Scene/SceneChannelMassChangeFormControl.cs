@@ -321,6 +321,7 @@ namespace PC_Config_Software.Scene
             if (((NumericUpDown)sender).Value == (System.Decimal)(-1))
             {
                 ((NumericUpDown)sender).Value = (System.Decimal)0;
+                ((NumericUpDown)sender).Minimum = (System.Decimal)0;
             }
 
             ((NumericUpDown)sender).ForeColor = System.Windows.Forms.Control.DefaultForeColor;
@@ -336,8 +337,8 @@ namespace PC_Config_Software.Scene
 
                     if (dataGridView.Columns[column].HeaderText == "Intensity")
                     {
-                        // Intensity gets no clamping here. The control's own Minimum of -1 is left
-                        // only on focus, so the hidden value is never written.
+                        // Intensity gets no clamping here. The control's own Minimum of -1 is raised
+                        // to 0 on focus, so the hidden value is never written.
                         dataGridView.SelectedCells[i].Value = ((NumericUpDown)sender).Value;
                     }
                 }

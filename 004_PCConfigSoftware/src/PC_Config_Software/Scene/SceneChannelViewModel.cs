@@ -585,6 +585,9 @@ namespace PC_Config_Software.Scene
                 // logged as a warning, and since it is thrown before the assignment, the stored
                 // colour stays as it was.
                 channelAttribute.MyColor = Color.FromArgb(Convert.ToInt32(mainDocument.ColorSelector.returnColor().red), Convert.ToInt32(mainDocument.ColorSelector.returnColor().green), Convert.ToInt32(mainDocument.ColorSelector.returnColor().blue));
+                mainDocument.Dirty = true;
+                RaisePropertyChanged(nameof(MyColor));
+                RaisePropertyChanged(nameof(WinFormColor));
                 RaisePropertyChanged(nameof(ColorAsString));
                 RaisePropertyChanged(nameof(ContrastColor));
             }

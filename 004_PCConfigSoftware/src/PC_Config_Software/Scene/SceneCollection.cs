@@ -312,8 +312,8 @@ namespace PC_Config_Software.Scene
         /// <returns>indication of sucess.</returns>
         public bool LoadFromXml(XmlNode xmlNode)
         {
-            // RoomNumber is read from the node passed in, but scenes are read from its
-            // scene_collection children. Each child with content replaces the list, so the last
+            // RoomNumber is read from the node passed in and then from each scene_collection
+            // child, where the scenes are read too. Each child with content replaces the list, so the last
             // one wins. A scene_collection with no children leaves the current scenes in place.
             XmlNodeList collectionNodes = xmlNode.SelectNodes(XmlNodeName);
 
@@ -324,6 +324,11 @@ namespace PC_Config_Software.Scene
 
             foreach (XmlNode collectionNode in collectionNodes)
             {
+                if (collectionNode.Attributes?["RoomNumber"] != null)
+                {
+                    RoomNumber = Convert.ToUInt32(collectionNode.Attributes["RoomNumber"].Value);
+                }
+
                 if (collectionNode.HasChildNodes)
                 {
                     Collection.Clear();

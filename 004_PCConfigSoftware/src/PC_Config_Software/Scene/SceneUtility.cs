@@ -461,7 +461,7 @@ namespace PC_Config_Software.Scene
                         // table so that it can be read back from the data.
                         dataGridView["ColorSample", e.RowIndex].Style.BackColor = currentColor;
 
-                        ((DataTable)dataGridView.DataSource).Rows[e.RowIndex]["Color"] = currentColor;
+                        ((DataRowView)dataGridView.Rows[e.RowIndex].DataBoundItem).Row["Color"] = currentColor;
                         dataGridView[e.ColumnIndex, e.RowIndex].Value = currentColor;
                     }
                 }

@@ -80,10 +80,11 @@ namespace PC_Config_Software.Scene.ViewModel
 				DataGridCellInfo currCell = this.selectedCells[i];
 
 				// The column header text is the key here and in ExecuteSave, so renaming a grid
-				// column breaks both. "Shade Level" sets no flag here, but ExecuteSave still
+				// column breaks both. "Shade Level" shows the intensity editor, since ExecuteSave
 				// writes Intensity to those cells.
 				switch (currCell.Column.Header.ToString())
 				{
+					case "Shade Level":
 					case "Intensity":
 						HasIntensity = true;
 						break;

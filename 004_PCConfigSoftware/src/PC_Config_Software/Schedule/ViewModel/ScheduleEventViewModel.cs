@@ -47,14 +47,15 @@ namespace PC_Config_Software.Schedule.ViewModel
             // Uses a fresh model so the copy shares no state with the source. UndefinedData is
             // cloned below for the same reason.
             ScheduleEvent = new ScheduleEventModel();
+            this.EventID = existingEvent.EventID;
             this.ActionType = existingEvent.ActionType;
             // Parameter is read through its getter, so copying a Start or Stop event stores 100 or
             // 0.
             this.Parameter = existingEvent.Parameter;
-            this.ObjectId = existingEvent.ObjectId;
             this.ObjectType = existingEvent.ObjectType;
-            this.Time = existingEvent.Time;
+            this.ObjectId = existingEvent.ObjectId;
             this.TimeType = existingEvent.TimeType;
+            this.Time = existingEvent.Time;
             this.WarnTime = existingEvent.WarnTime;
 
             if (existingEvent.UndefinedData != null)
@@ -1047,6 +1048,16 @@ namespace PC_Config_Software.Schedule.ViewModel
                 if (node.Attributes["Time"] != null)
                 {
                     scheduleEvent.Time = Convert.ToUInt16(node.Attributes["Time"].Value);
+                }
+
+                if (node.Attributes["Name"] != null)
+                {
+                    scheduleEvent.ScheduleEvent.Name = node.Attributes["Name"].Value;
+                }
+
+                if (node.Attributes["UndefinedData"] != null)
+                {
+                    scheduleEvent.UndefinedData = Convert.FromBase64String(node.Attributes["UndefinedData"].Value);
                 }
 
                 return scheduleEvent;

@@ -55,8 +55,8 @@ namespace PC_Config_Software.Sequence.ViewModel
 
         /// <summary>
         /// Builds the tree label from the settings whose Has* flag is set, each followed by a
-        /// space, so the result ends with a trailing space. Property, test, value and trigger are
-        /// left out while Property is NotSet. For example, an Input on ID 3 yields the action,
+        /// space, so the result ends with a trailing space. Property is left out while NotSet, and
+        /// so are test, value and trigger when HasProperty is set. For example, an Input on ID 3 yields the action,
         /// "Input 3 " and, if set, the test, value and trigger.
         /// </summary>
         public string Description
@@ -81,15 +81,15 @@ namespace PC_Config_Software.Sequence.ViewModel
                 {
                     description += Core.EnumUtils.GetDescription(this.Property) + " ";
                 }
-                if (DataModel.HasTest == true && this.Property != SubTaskModel.PropertyType.NotSet)
+                if (DataModel.HasTest == true && (DataModel.HasProperty == false || this.Property != SubTaskModel.PropertyType.NotSet))
                 {
                     description += Core.EnumUtils.GetDescription(this.Test) + " ";
                 }
-                if (DataModel.HasValue == true && this.Property != SubTaskModel.PropertyType.NotSet)
+                if (DataModel.HasValue == true && (DataModel.HasProperty == false || this.Property != SubTaskModel.PropertyType.NotSet))
                 {
                     description += this.Value + " ";
                 }
-                if (DataModel.HasTrigger == true && this.Property != SubTaskModel.PropertyType.NotSet)
+                if (DataModel.HasTrigger == true && (DataModel.HasProperty == false || this.Property != SubTaskModel.PropertyType.NotSet))
                 {
                     description += "(Trigger: " + Core.EnumUtils.GetDescription(this.Trigger) + ") ";
                 }

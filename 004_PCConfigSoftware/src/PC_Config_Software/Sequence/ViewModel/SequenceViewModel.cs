@@ -617,16 +617,17 @@ namespace PC_Config_Software.Sequence.ViewModel
                     return false;
                 }
 
-                // The selected node and all siblings after it leave the loop or condition. Each
-                // one is inserted right after the container, in turn. The loop counter does not
-                // advance, because RemoveAt(i) brings the next child into slot i.
+                // The selected node and all siblings after it leave the loop or condition. They
+                // are inserted after the container in their original order. The loop counter does
+                // not advance, because RemoveAt(i) brings the next child into slot i.
+                int moved = 0;
                 for (int i = indexOfItem; i < parentItem.Children.Count; )
                 {
                     int index = parentItem.Parent.Children.IndexOf(parentItem);
                     parentItem.Children[i].Parent = parentItem.Parent;
-                    // Each insert uses index + 1, so later nodes are placed before earlier ones.
-                    // Siblings A, B, C in that order come out as C, B, A after the container.
-                    parentItem.Parent.Children.Insert(index + 1, parentItem.Children[i]);
+                    // Each insert goes after the nodes already moved, so siblings A, B, C in that
+                    // order come out as A, B, C after the container.
+                    parentItem.Parent.Children.Insert(index + 1 + moved++, parentItem.Children[i]);
                     parentItem.Children.RemoveAt(i);
                 }
 
@@ -1105,6 +1106,7 @@ namespace PC_Config_Software.Sequence.ViewModel
             //Merge in the children of oldItem with newItem
             foreach (TreeViewItemViewModel node in oldNode.Children)
             {
+                node.Parent = newNode;
                 newNode.Children.Add(node);
             }
 

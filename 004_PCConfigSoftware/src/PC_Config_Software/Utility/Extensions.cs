@@ -71,7 +71,7 @@ namespace PC_Config_Software.Utility
 			if (selectedIndex >= 0)
 			{
 				var row = dataGrid.GetContainerFromIndex<DataGridRow>(selectedIndex);
-				if (row.IsEditing)
+				if (row != null && row.IsEditing)
 				{
 					return row;
 				}
@@ -85,7 +85,7 @@ namespace PC_Config_Software.Utility
 				}
 
 				var row = dataGrid.GetContainerFromIndex<DataGridRow>(i);
-				if (row.IsEditing)
+				if (row != null && row.IsEditing)
 				{
 					return row;
 				}

@@ -59,7 +59,7 @@ namespace PC_Config_Software.Utility
                     }
                 }
                 //equal upto shortest length
-                return 0;
+                return Segments.Length.CompareTo(other.Segments.Length);
             }
 
             throw new ArgumentException("Object is not a HotelNumber");

@@ -32,11 +32,21 @@ namespace PC_Config_Software.Utility
 		public SortedTrulyObservableCollection(List<T> list) : base(list)
 		{
 			SetCollectionEvents();
+			foreach (var item in Items)
+			{
+				item.PropertyChanged -= ItemPropertyChanged;
+				item.PropertyChanged += ItemPropertyChanged;
+			}
 		}
 
 		public SortedTrulyObservableCollection(IEnumerable<T> collection) : base(collection)
 		{
 			SetCollectionEvents();
+			foreach (var item in Items)
+			{
+				item.PropertyChanged -= ItemPropertyChanged;
+				item.PropertyChanged += ItemPropertyChanged;
+			}
 		}
 
 		public bool MaintainSort
@@ -89,8 +99,8 @@ namespace PC_Config_Software.Utility
 			BubbleSort();
 			doingBubbleSort = false;
 
-			// Raises one Move notification after the whole sort instead of one per swap.
-			var args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, (IList) null, 0, 0);
+			// Raises one Reset notification after the whole sort instead of one per swap.
+			var args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
 			OnCollectionChanged(args);
 		}
 
@@ -117,8 +127,18 @@ namespace PC_Config_Software.Utility
 			}
 		}
 
+		protected override void ClearItems()
+		{
+			foreach (var item in this)
+			{
+				item.PropertyChanged -= ItemPropertyChanged;
+			}
+			base.ClearItems();
+		}
+
 		protected override void SetItem(int index, T item)
 		{
+			RemoveItem(index);
 			InsertItem(index, item);
 		}
 

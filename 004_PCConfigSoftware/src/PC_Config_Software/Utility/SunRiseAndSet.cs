@@ -191,7 +191,7 @@ namespace PC_Config_Software.Utility
             }
             else
             {
-                if ((Month > m_master.GetDSTMonth(0) + 1) || (Month < m_master.GetDSTMonth(1) + 1))
+                if ((Month < m_master.GetDSTMonth(0) + 1) && (Month > m_master.GetDSTMonth(1) + 1))
                     return false;
             }
 

@@ -59,6 +59,15 @@ namespace PC_Config_Software.Utility
             }
         }
 
+        protected override void ClearItems()
+        {
+            foreach (var item in this)
+            {
+                item.PropertyChanged -= ItemPropertyChanged;
+            }
+            base.ClearItems();
+        }
+
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);

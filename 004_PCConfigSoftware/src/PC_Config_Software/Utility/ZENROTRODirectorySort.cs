@@ -35,9 +35,9 @@ namespace PC_Config_Software.Utility {
                 int returnvalue;
 
                 if (char.IsDigit(bufx[0]) && char.IsDigit(bufy[0])) {
-                    int diffx = int.Parse(resultx);
-                    int diffy = int.Parse(resulty);
-                    returnvalue = diffx.CompareTo(diffy);
+                    string diffx = new string(bufx, 0, rx).TrimStart('0');
+                    string diffy = new string(bufy, 0, ry).TrimStart('0');
+                    returnvalue = diffx.Length != diffy.Length ? diffx.Length.CompareTo(diffy.Length) : string.CompareOrdinal(diffx, diffy);
                 }
                 else {
                     returnvalue = resultx.CompareTo(resulty);

@@ -110,12 +110,12 @@ namespace PC_Config_Software.Validation
         {
             var userList = userCollection.Collection;
             // Names are compared ignoring case with invariant culture, so "Admin" and "admin"
-            // collide; every user in a colliding group is reported, and each fix deletes only that
-            // one user.
+            // collide; every user of a colliding group but one (an admin if the group has one,
+            // else the first) is reported, and each fix deletes only that one user.
             return userList
                 .GroupBy(user => user.Name, System.StringComparer.InvariantCultureIgnoreCase)
                 .Where(group => group.Count() > 1)
-                .SelectMany(userGroup => userGroup
+                .SelectMany(userGroup => userGroup.OrderByDescending(u => u.Access == FrescoFileUtilities.FirmwareUserAccess.Admin).Skip(1)
                     .Select(u =>
                         new ValidateErrorViewModel(ValidationErrorType.UserModelName,
                             ValidationErrorSeverity.Critical, u.Name,

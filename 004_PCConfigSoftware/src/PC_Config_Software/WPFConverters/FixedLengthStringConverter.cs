@@ -15,7 +15,7 @@ namespace PC_Config_Software.WPFConverters
         public override bool CanConvertFrom(ITypeDescriptorContext context,
             Type sourceType)
         {
-            return (sourceType == typeof(FixedLengthString));
+            return (sourceType == typeof(string));
         }
 
         public override object ConvertFrom(ITypeDescriptorContext context,

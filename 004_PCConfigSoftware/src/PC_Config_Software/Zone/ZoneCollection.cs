@@ -78,16 +78,11 @@ namespace PC_Config_Software.Zone
             // A zone id starts at 1
             UInt32 newUniqueId = 1;
 
-            // Stops at the first gap in the sorted ids, so ids 1, 2 and 4 give 3, and an empty run
-            // from 1 gives 1. The Unassigned zone has the largest id and sorts last, so it never
+            // Stops at the first id no zone uses, so ids 1, 2 and 4 give 3, and an empty run
+            // from 1 gives 1. The Unassigned zone has the largest id, so it never
             // fills a gap.
-            for (int i = 0; i < Collection.Count; i++)
-            {
-                if (Collection[i].Id == newUniqueId)
-                    newUniqueId++;
-                else
-                    break;
-            }
+            while (Collection.Any(z => z.Id == newUniqueId))
+                newUniqueId++;
             return newUniqueId;
         }
 

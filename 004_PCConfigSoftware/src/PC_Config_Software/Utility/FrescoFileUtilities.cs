@@ -506,7 +506,7 @@ namespace PC_Config_Software.Utility
             // find trailing bytes that T does not describe.
             var recSizeStruct = Marshal.SizeOf(typeof(T));
 
-            using (var fs = File.Open(fullPath, FileMode.Open))
+            using (var fs = File.Open(fullPath, FileMode.Open, FileAccess.Read))
             using (BinaryReader br = new BinaryReader(fs))
             {
                 // A zero-length file has no version byte. Uri.TryCreate leaves uri null when the
@@ -612,7 +612,7 @@ namespace PC_Config_Software.Utility
             if (!File.Exists(fullPath)) return -100;
             try
             {
-                using (var fs = File.Open(fullPath, FileMode.Open))
+                using (var fs = File.Open(fullPath, FileMode.Open, FileAccess.Read))
                 using (BinaryReader br = new BinaryReader(fs))
                 {
                     if (br.BaseStream.Length < 1)

@@ -36,7 +36,7 @@ namespace PC_Config_Software.BinaryConverters.Astro
 
             try
             {
-                using var reader = new BinaryReader(File.Open(filePath, FileMode.Open));
+                using var reader = new BinaryReader(File.Open(filePath, FileMode.Open, FileAccess.Read));
 
                 // An empty file is rejected before the header is read.
                 if (reader.BaseStream.Length < 1)

@@ -48,7 +48,7 @@ namespace PC_Config_Software.BinaryConverters.BACnetDeviceInputs
 
 			try
 			{
-				using (var theFile = new BinaryReader(File.Open(pathAndFile, FileMode.Open)))
+				using (var theFile = new BinaryReader(File.Open(pathAndFile, FileMode.Open, FileAccess.Read)))
 				{
 					// An empty file has no version byte, so nothing can be read.
 					if (theFile.BaseStream.Length < 1)

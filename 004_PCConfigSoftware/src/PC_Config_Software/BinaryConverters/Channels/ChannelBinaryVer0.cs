@@ -48,7 +48,7 @@ namespace PC_Config_Software.BinaryConverters.Channels
 				byte theAreaId = Convert.ToByte(theRoomIdString);
 				uint theRoomId = Convert.ToUInt32(theAreaIdString, 16);
 
-				using (var channelFile = new BinaryReader(File.Open(fileAndPath, FileMode.Open)))
+				using (var channelFile = new BinaryReader(File.Open(fileAndPath, FileMode.Open, FileAccess.Read)))
 				{
 					// The leading byte is skipped without being checked, so any value there is
 					// accepted.

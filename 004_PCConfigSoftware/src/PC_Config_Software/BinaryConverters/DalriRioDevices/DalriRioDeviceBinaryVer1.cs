@@ -52,7 +52,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                 // The library is loaded inside the try so a failure there is reported as a file
                 // load error.
                 var dalriRioLibrary = LibraryLoaders.DalriRioLibrary.ReadLibrary();
-                using (BinaryReader r = new BinaryReader(File.Open(pathContName, FileMode.Open)))
+                using (BinaryReader r = new BinaryReader(File.Open(pathContName, FileMode.Open, FileAccess.Read)))
                 {
                     if (r.BaseStream.Length < 1)
                     {

@@ -119,7 +119,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
 
                 // try to read the device file
                 //
-                using (BinaryReader deviceFile = new BinaryReader(File.Open(fileName, FileMode.Open)))
+                using (BinaryReader deviceFile = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read)))
                 {
                     // is the file is empty?
                     //

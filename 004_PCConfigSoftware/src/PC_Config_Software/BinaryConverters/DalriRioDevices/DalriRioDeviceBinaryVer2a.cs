@@ -101,7 +101,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                 DalriRioLibrary dalriRioLibrary = DalriRioLibrary.ReadLibrary();
                 // FileMode.Open throws if the file vanishes after the Exists check. That case is
                 // caught by the general handler below.
-                using (var reader = new BinaryReader(File.Open(filename, FileMode.Open)))
+                using (var reader = new BinaryReader(File.Open(filename, FileMode.Open, FileAccess.Read)))
                 {
                     // An empty file is treated as a failed read, but no error is reported.
                     if (reader.BaseStream.Length < 1)

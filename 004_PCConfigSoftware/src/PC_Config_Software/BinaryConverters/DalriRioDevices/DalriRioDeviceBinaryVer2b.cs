@@ -55,7 +55,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
 
                 // The reader owns the file handle only inside this block, and the handle is
                 // released before the tree is built.
-                using (var deviceFile = new BinaryReader(File.Open(deviceFilePath, FileMode.Open)))
+                using (var deviceFile = new BinaryReader(File.Open(deviceFilePath, FileMode.Open, FileAccess.Read)))
                 {
                     if (deviceFile.BaseStream.Length < 1)
                     {

@@ -110,7 +110,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioInputs
 
             try
             {
-                using (BinaryReader br = new BinaryReader(File.Open(pathAndFile, FileMode.Open)))
+                using (BinaryReader br = new BinaryReader(File.Open(pathAndFile, FileMode.Open, FileAccess.Read)))
                 {
                     if ((br.BaseStream.Length < 1))
                         return false;

@@ -40,7 +40,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
 
             try
             {
-                using (BinaryReader r = new BinaryReader(File.Open(pathAndFileName, FileMode.Open)))
+                using (BinaryReader r = new BinaryReader(File.Open(pathAndFileName, FileMode.Open, FileAccess.Read)))
                 {
                     if (r.BaseStream.Length < 1)
                     {

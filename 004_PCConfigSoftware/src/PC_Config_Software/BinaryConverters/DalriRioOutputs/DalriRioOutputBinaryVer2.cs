@@ -115,7 +115,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
 
             try
             {
-                using (BinaryReader br = new BinaryReader(File.Open(pathAndFileName, FileMode.Open)))
+                using (BinaryReader br = new BinaryReader(File.Open(pathAndFileName, FileMode.Open, FileAccess.Read)))
                 {
                     if (br.BaseStream.Length < 1)
                     {

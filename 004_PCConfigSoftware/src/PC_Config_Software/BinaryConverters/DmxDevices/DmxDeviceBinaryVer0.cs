@@ -55,7 +55,7 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
             try
             {
                 DeviceDMXLibrary library = DeviceDMXLibrary.ReadLibrary();
-                using (BinaryReader Reader = new BinaryReader(File.Open(binaryFile, FileMode.Open)))
+                using (BinaryReader Reader = new BinaryReader(File.Open(binaryFile, FileMode.Open, FileAccess.Read)))
                 {
                     if (Reader.BaseStream.Length < 1)
                         return false;

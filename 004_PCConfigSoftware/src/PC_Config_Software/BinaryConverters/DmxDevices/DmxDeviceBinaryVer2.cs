@@ -65,7 +65,7 @@ namespace PC_Config_Software.BinaryConverters.DmxDevices
                 // Load the library
                 DeviceDMXLibrary library = DeviceDMXLibrary.ReadLibrary();
 
-                using (BinaryReader reader = new BinaryReader(File.Open(fileFullPath, FileMode.Open)))
+                using (BinaryReader reader = new BinaryReader(File.Open(fileFullPath, FileMode.Open, FileAccess.Read)))
                 {
                     // See if there is any data
                     if (reader.BaseStream.Length < 1)

@@ -89,7 +89,7 @@ namespace PC_Config_Software.BinaryConverters.Fresco {
                     ErrorHandler.ErrorMessage("Can locate setting file. (" + fileName + ")", ErrorTypes.FileError, MethodBase.GetCurrentMethod().Name, null, errorEvent);
                     return null;
                 }
-                using (var br = new BinaryReader(File.Open(fileName, FileMode.Open)))
+                using (var br = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read)))
                 //Do the following till the end of the file
                 {
                     if (br.BaseStream.Length < 1)

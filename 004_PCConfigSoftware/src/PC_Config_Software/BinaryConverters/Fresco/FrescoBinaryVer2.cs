@@ -183,7 +183,7 @@ namespace PC_Config_Software.BinaryConverters.Fresco
                 }
 
 
-                var file = new BinaryReader(File.Open(path + "Settings.bin", FileMode.Open));
+                var file = new BinaryReader(File.Open(path + "Settings.bin", FileMode.Open, FileAccess.Read));
 
                 using (file)
                 {

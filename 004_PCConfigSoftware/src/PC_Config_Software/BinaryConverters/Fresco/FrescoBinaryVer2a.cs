@@ -202,7 +202,7 @@ namespace PC_Config_Software.BinaryConverters.Fresco
 
                 // The reader wraps the stream, so disposing it in the using block also closes the
                 // file handle.
-                var file = new BinaryReader(File.Open(path + "Settings.bin", FileMode.Open));
+                var file = new BinaryReader(File.Open(path + "Settings.bin", FileMode.Open, FileAccess.Read));
 
                 using (file)
                 {

@@ -208,7 +208,7 @@ namespace PC_Config_Software.BinaryConverters.Fresco
 
                 // FileMode.Open with default sharing opens the file for read/write. The file must
                 // be writable and not locked by another writer.
-                using (BinaryReader rdr = new BinaryReader(File.Open(filePath, FileMode.Open)))
+                using (BinaryReader rdr = new BinaryReader(File.Open(filePath, FileMode.Open, FileAccess.Read)))
                 {
                     // Check for strange File size zero
                     if (rdr.BaseStream.Length < 1)

@@ -41,7 +41,7 @@ namespace PC_Config_Software.BinaryConverters.Group {
                 return false;
             uint groupNum = 0;
             try {
-                using (var br = new BinaryReader(File.Open(fileName, FileMode.Open)))
+                using (var br = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read)))
             //Do the following till the end of the file
             {
                 if (br.BaseStream.Length < 1)

@@ -60,7 +60,7 @@ namespace PC_Config_Software.BinaryConverters.Names
             }
             try
             {
-                using (var br = new System.IO.BinaryReader(System.IO.File.Open(binarypath, System.IO.FileMode.Open)))
+                using (var br = new System.IO.BinaryReader(System.IO.File.Open(binarypath, System.IO.FileMode.Open, System.IO.FileAccess.Read)))
                 {
                     // A zero-length file has no version byte, so there is nothing to read.
                     if (br.BaseStream.Length < 1)

@@ -120,7 +120,7 @@ namespace PC_Config_Software.BinaryConverters.NetworkedControllers
 
             try
             {
-                using (BinaryReader binReader = new BinaryReader(File.Open(fileName, FileMode.Open)))
+                using (BinaryReader binReader = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read)))
                 {
                     // If the file byte length is 0 or 1, it isn't a valid file because it
                     // is just the version of the file.

@@ -146,7 +146,7 @@ namespace PC_Config_Software.BinaryConverters.NetworkedControllers
             {
                 // FileMode.Open throws if the file vanished after the existence check; that
                 // IOException is caught below.
-                using (BinaryReader binReader = new BinaryReader(File.Open(fileName, FileMode.Open)))
+                using (BinaryReader binReader = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read)))
                 {
                     // If the file byte length is 0 or 1, it isn't a valid file because it
                     // is just the version of the file.

@@ -59,7 +59,7 @@ namespace PC_Config_Software.BinaryConverters.Scenes
                 Byte areaId = Convert.ToByte(folderNames[folderNames.Length - 5]);
                 UInt32 roomId = Convert.ToUInt32(folderNames[folderNames.Length - 3], 16);
 
-                using (BinaryReader reader = new BinaryReader(File.Open(fileAndPath, FileMode.Open)))
+                using (BinaryReader reader = new BinaryReader(File.Open(fileAndPath, FileMode.Open, FileAccess.Read)))
                 {
                     if (reader.BaseStream.Length > 0)
                     {

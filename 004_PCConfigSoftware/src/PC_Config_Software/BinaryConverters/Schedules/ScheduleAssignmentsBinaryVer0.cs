@@ -109,7 +109,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
 
             try
             {
-                using (var reader = new BinaryReader(File.Open(fileAndPath, FileMode.Open)))
+                using (var reader = new BinaryReader(File.Open(fileAndPath, FileMode.Open, FileAccess.Read)))
                 {
                     if (reader.BaseStream.Length < 1)           // leave if the file is empty
                         return false;

@@ -58,7 +58,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
 
             try
             {
-                using (var reader = new BinaryReader(File.Open(fileAndPath, FileMode.Open)))
+                using (var reader = new BinaryReader(File.Open(fileAndPath, FileMode.Open, FileAccess.Read)))
                 {
                     // Set before the file is validated, so even an empty or rejected file marks
                     // the project as not new.

@@ -77,7 +77,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
 
             try
             {
-                using (var reader = new BinaryReader(File.Open(fileAndPath, FileMode.Open)))
+                using (var reader = new BinaryReader(File.Open(fileAndPath, FileMode.Open, FileAccess.Read)))
                 {
                     systemData.Schedules.NewProject = false;
 

@@ -22,7 +22,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
             }
             try
             {
-                using (var fs = File.Open(fileName, FileMode.Open))
+                using (var fs = File.Open(fileName, FileMode.Open, FileAccess.Read))
                 {
                     var formatter = new BinaryFormatter { Binder = new SpecialDayBinder() };
                     var special = (List<SpecialDAY>)formatter.Deserialize(fs);

@@ -87,7 +87,11 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                                 switch (assignment.AssignmentType)
                                 {
                                     case ScheduleAssignmentModel.AssignmentTypes.Annual:
-                                        assignment.Date = new DateTime(DateTime.Now.Year, assginmentStruct.OneTime.Month,
+                                        // A stored 29 February takes the next leap year.
+                                        int annualYear = DateTime.Now.Year;
+                                        while (assginmentStruct.OneTime.Month == 2 && assginmentStruct.OneTime.Day == 29 && !DateTime.IsLeapYear(annualYear))
+                                            annualYear++;
+                                        assignment.Date = new DateTime(annualYear, assginmentStruct.OneTime.Month,
                                             assginmentStruct.OneTime.Day);
                                         break;
                                     case ScheduleAssignmentModel.AssignmentTypes.OneTime:

@@ -218,6 +218,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                         int size = Marshal.SizeOf(typeof(FirmwareScheduleAssignmentStruct));
                         foreach (var assignment in systemData.Schedules.Assignments.ExceptionAssignmentCollection)
                         {
+                            if (assignment.Schedule == null) continue;
                             assignmentStruct.ScheduleTypeAndID.ID = assignment.AssignmentID;
                             assignmentStruct.ScheduleTypeAndID.ScheduleType = assignment.AssignmentType;
                             assignmentStruct.EventListID = assignment.Schedule.ScheduleID;

@@ -220,9 +220,8 @@ namespace PC_Config_Software.BinaryConverters.Scenes
         {
             int count = 0;
             Directory.CreateDirectory(path);
-            // One struct is reused for every scene written. Any field not assigned for a given
-            // scene type keeps its value from the previously written scene, including the channel
-            // array and CRC16 for script scenes.
+            // Each scene written starts from a cleared struct, so no field keeps the previously
+            // written scene's value.
             FirmwareSceneStruct sceneData = new FirmwareSceneStruct() { FirmwareSceneChannelAttributes = new FrescoFileUtilities.FirmwareSceneChannelAttributeStruct[72] };
 
             for (int areaCount = 0; areaCount < systemData.Areas.Count; areaCount++)
@@ -257,6 +256,7 @@ namespace PC_Config_Software.BinaryConverters.Scenes
                                             {
                                                 writer.Write(ConverterVersion);                             // Version of binary converter
 
+                                                sceneData = new FirmwareSceneStruct() { FirmwareSceneChannelAttributes = new FrescoFileUtilities.FirmwareSceneChannelAttributeStruct[72] };
                                                 sceneData.SceneType = scene.SceneType;
                                                 // The name is padded to the 32-char marshalled size.
                                                 // A longer name yields a larger array, which

@@ -74,11 +74,11 @@ namespace PC_Config_Software.CustomControls
         }
         private void CheckBoxInclude_Checked(object sender, RoutedEventArgs e)
         {
-            buttonOtherConfig.IsEnabled = true;
+            buttonOtherConfig.IsEnabled = !displayOnly;
             // The intensity text stays read-only whether or not the channel is included, because
             // the switch is the only way to change a non-dimming channel.
             labelIntensity.IsReadOnly = true;
-            textBoxChannelName.IsReadOnly = false;
+            textBoxChannelName.IsReadOnly = displayOnly;
             ChannelAttribute.Include = true;
         }
 

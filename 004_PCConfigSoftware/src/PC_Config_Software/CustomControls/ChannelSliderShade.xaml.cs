@@ -66,9 +66,9 @@ namespace PC_Config_Software.CustomControls
 
         private void CheckBoxInclude_Checked(object sender, RoutedEventArgs e)
         {
-            buttonOtherConfig.IsEnabled = true;
-            labelIntensity.IsReadOnly = false;
-            textBoxChannelName.IsReadOnly = false;
+            buttonOtherConfig.IsEnabled = !displayOnly;
+            labelIntensity.IsReadOnly = displayOnly;
+            textBoxChannelName.IsReadOnly = displayOnly;
             ChannelAttribute.Include= true;
         }
 

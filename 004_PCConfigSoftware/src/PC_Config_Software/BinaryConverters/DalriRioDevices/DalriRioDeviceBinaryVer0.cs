@@ -290,7 +290,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                 }
 
             }
-            catch (IOException e)
+            catch (Exception e)
             {
                 ErrorHandler.ErrorMessage("Error writing binary device file (" + fileName + ").", ErrorTypes.FileError,
                     MethodBase.GetCurrentMethod().Name, e, System.Diagnostics.TraceEventType.Error);

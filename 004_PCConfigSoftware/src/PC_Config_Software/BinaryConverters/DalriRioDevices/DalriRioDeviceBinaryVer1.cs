@@ -189,8 +189,8 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
 
                                     // Device ids above 255 are truncated to a byte here.
                                     dalriRioFirmDev.Id = (byte)dalriRio.DeviceId;
-                                    // Convert.ToUInt32 throws on a non-numeric LibraryKey; that is
-                                    // not an IOException, so it is not caught here.
+                                    // Convert.ToUInt32 throws on a non-numeric LibraryKey, which
+                                    // the catch below reports.
                                     dalriRioFirmDev.ModelNumber = Convert.ToUInt32(dalriRio.LibraryKey);
                                     dalriRioFirmDev.Serial = dalriRio.SerialAddress;
                                     dalriRioFirmDev.SunlightDiscountFactor = dalriRio.SunlightDiscountFactor;
@@ -223,7 +223,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                     File.Delete(pathContName);
                 }
             }
-            catch (IOException e)
+            catch (Exception e)
             {
                 ErrorHandler.ErrorMessage("Error writing binary device file (" + pathContName + ").", ErrorTypes.FileError, System.Reflection.MethodBase.GetCurrentMethod().Name, e,
                     System.Diagnostics.TraceEventType.Error);

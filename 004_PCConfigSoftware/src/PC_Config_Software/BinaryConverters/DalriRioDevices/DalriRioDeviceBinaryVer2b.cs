@@ -337,7 +337,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                     File.Delete(deviceFilePath);
                 }
             }
-            catch (IOException ex)
+            catch (Exception ex)
             {
                 ErrorMessage($"Error writing binary device file ({deviceFilePath}).", ErrorTypes.FileError, $"{MethodBase.GetCurrentMethod().Name}", ex, TraceEventType.Error);
                 return -1;

@@ -81,6 +81,12 @@ namespace Tests.PCConfig
 			Assert.Same(device, input.ParentDevice);
 			Assert.Equal(FirmwareControlType2.Zone, input.ControlType);
 			Assert.True(doc.Dirty);
+
+			// The WPF editor's row over the same input: in a room without channels or scenes, Channel and Scene leave no target.
+			var wpfRow = new InputGridViewModel(input, doc.SystemData) { ControlType = FirmwareControlType2.Channel };
+			Assert.Equal(uint.MaxValue, input.ObjectId);
+			wpfRow.ControlType = FirmwareControlType2.Scene;
+			Assert.Equal(uint.MaxValue, input.ObjectId);
 		}
 
 		/// <summary>

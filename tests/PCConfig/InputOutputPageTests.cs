@@ -202,6 +202,38 @@ namespace Tests.PCConfig
 			Assert.All(sd.Inputs.Collection, i => Assert.Equal(FirmwareControlType2.Channel, i.ControlType));
 		}
 
+		/// <summary>
+		/// OutputMassChangeForm over the Zone ID and High Set cells of a high-voltage dimmer and a
+		/// low-voltage relay: opening it changes no zone, and a low-voltage high set goes into the
+		/// relay's row only.
+		/// </summary>
+		[Fact]
+		public void MassChangeWritesOnlyWhatIsChosenIntoRowsOfItsKind()
+		{
+			sd.Zones.AddZone(new ZoneModel(5, string.Empty), false);
+			var outputs = sd.Outputs.Collection.ToList();
+			var relay = outputs.Single(o => o.OutputType == Constants.OutputTypeEnum.DalriRioRelay);
+			var dimmer = outputs.Single(o => o.OutputType == Constants.OutputTypeEnum.DalriRioDimmer);
+			relay.OutputCapability.HighLowSupported = true;
+			var zones = outputs.Select(o => o.ZoneId).ToList();
+			var dimmerHighSet = dimmer.HighSet;
+			var key = VoltageSetting.LowVoltageSettings.First(k => k.Key != relay.HighSet && k.Key != dimmerHighSet).Key;
+			var grid = ShowPage(MainForm.SelectedPage.OutputTab);
+			grid.ClearSelection();
+			foreach (DataGridViewRow row in grid.Rows) row.Cells["ZoneId"].Selected = row.Cells["HighSet"].Selected = true;
+			using (var change = new OutputMassChangeForm(doc, grid))
+			{
+				change.Show();
+				Assert.Equal(zones, outputs.Select(o => o.ZoneId));
+				var table = (TableLayoutPanel)change.Controls.Find("tableLayoutPanel1", true).Single();
+				var label = table.Controls.OfType<Label>().Single(l => l.Text == "Low Voltage High Set:");
+				var lowVoltageHighSet = (ComboBox)table.GetControlFromPosition(1, table.GetPositionFromControl(label).Row);
+				lowVoltageHighSet.SelectedValue = key;
+			}
+			Assert.Equal(key, relay.HighSet);
+			Assert.Equal(dimmerHighSet, dimmer.HighSet);
+		}
+
 		/// <summary>The mapping rows are the controller and the dalriRio devices; two devices at one address are flagged with each other's number.</summary>
 		[Fact]
 		public void MappingCollectionFlagsDevicesSharingAnAddress()

@@ -122,6 +122,11 @@ namespace Tests.PCConfig
 				var back = (FrescoModel)loaded.HardwareNodes[0].DataObject;
 				Assert.Equal(new UserModel { Name = "Night guard", Password = "4321", Access = FrescoFileUtilities.FirmwareUserAccess.Configure }, back.UserAccounts.Collection.Single());
 				Assert.Equal((3091, -8, 0), ((int)back.Latitude, (int)back.Longitude, (int)back.TimeZone));
+
+				// Users sharing a name, as the project's validation finds them on opening: all but the admin are reported, and the fix leaves the admin.
+				back.UserAccounts.Add(new UserModel { Name = "NIGHT GUARD", Password = "1234", Access = FrescoFileUtilities.FirmwareUserAccess.Admin }, true);
+				PC_Config_Software.Validation.ValidateUsers.ValidateUserNamesAreUnique(back.UserAccounts).Single().ApplyFix.Execute(null);
+				Assert.Equal(FrescoFileUtilities.FirmwareUserAccess.Admin, back.UserAccounts.Collection.Single().Access);
 			}
 		}
 

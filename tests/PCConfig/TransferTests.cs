@@ -59,13 +59,14 @@ namespace Tests.PCConfig
 		private static HardwareNode AddNode(SystemDataModel sd, Constants.HardwareNodeType type) =>
 			sd.HardwareNodes.Collection.Descendants().First(n => n.NodeType == type);
 
-		/// <summary>A controller with a dalriRio dimmer and a DMX RGB fixture (in zone 8), a user, zones, a group, a room with a scene (its second channel coloured), a schedule.</summary>
+		/// <summary>A controller with a dalriRio dimmer, an occupancy sensor (sensitivity 3) and a DMX RGB fixture (in zone 8), a user, zones, a group, a room with a scene (its second channel coloured), a schedule.</summary>
 		private static (SystemDataModel, HardwareNode) Project()
 		{
 			var sd = new SystemDataModel();
 			sd.HardwareNodes.UpdateAddNodes();
 			var master = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddMaster), "Lighting Controller");
 			Add(sd, AddNode(sd, Constants.HardwareNodeType.AddDalriRio), "Dimmer");
+			sd.Inputs.GetInputs((DalriRioDeviceModel)Add(sd, AddNode(sd, Constants.HardwareNodeType.AddDalriRio), "Occupancy Sensor").DataObject).Single().OccSensitivity = 3;
 			var rgb = Add(sd, AddNode(sd, Constants.HardwareNodeType.AddDMX), "RGB").DataObject;
 			((DMXModel)rgb).StartAddress = 9;
 			sd.Outputs.GetOutputs(rgb).Single().ZoneId = 8;
@@ -342,6 +343,8 @@ namespace Tests.PCConfig
 			Assert.Equal(3, File.ReadAllBytes(Path.Combine(_folder, "Bin", "Local", "nOutputs.bin"))[0]);
 			Assert.Equal(2, File.ReadAllBytes(Path.Combine(_folder, "Bin", "System", "names.bin"))[0]);
 			AssertEqualProjects(sd, loaded);
+			// The inputs file (INPUTS:2) keeps the occupancy sensor's sensitivity.
+			Assert.Equal(3, loaded.Inputs.Collection.Single(i => i.SwitchType == FrescoFileUtilities.FirmwareInputType.dalriRioOccupancySensor).OccSensitivity);
 			Assert.Equal("Evening", loaded.ScriptVM.Scripts.Single().GetScript(1).Name);
 			Assert.Equal(0x1A2Bu, loaded.HardwareNodes.Collection.Descendants().First(n => n.DataObject is FrescoModel).DataObject.SerialAddress);
 		}

@@ -160,6 +160,12 @@ namespace Tests.Service
 				Assert.Equal(new[] { "Updating Launcher 0", "Updating Launcher 100", "Updating Launcher 100", "Updating Application 0", "Updating Application 100", "Updating Application 100" }, progress);
 				Assert.Equal((byte)0, controller.LoaderMode);
 				Assert.Contains("reset", controller.Events);
+
+				// A controller left running its loader takes no loader write, and the update reports failure.
+				File.Delete(Path.Combine(controller.Root, "1.0"));
+				controller.LoaderMode = 1;
+				Assert.False(app.ZenrotroUpdate(controller.Serial, s19, null));
+				Assert.False(File.Exists(Path.Combine(controller.Root, "1.0")));
 			}
 		}
 

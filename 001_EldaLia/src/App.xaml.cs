@@ -106,7 +106,7 @@ namespace EldaLia
                 SplashModule.ShowSplashScreen(SplashModule.ToBitmapImage(EldaLia.Properties.Resources.FrescoUpdater), SplashModule.ToBitmapImage(EldaLia.Properties.Resources.RenbeBexLogo1), Assembly.GetExecutingAssembly().GetName().Version);
                 var main = new MainWindow();
                 await Task.Delay(1500);
-                SplashModule.ExitspScreen();
+                SplashModule.CloseSplashScreen();
                 main.Show();
             }
             catch (SingleGlobalInstance.SingleGlobalInstanceException)

@@ -127,7 +127,7 @@ namespace Core
 
 			if (sort == EnumSortType.ByDescription)
 			{
-				list.Sort(new Compare1());
+				list.Sort(new DescriptionComparer());
 			}
 			else if (sort == EnumSortType.ByDescriptionAsNumeric)
 			{
@@ -137,7 +137,7 @@ namespace Core
 			return list;
 		}
 
-		public class Compare1 : IComparer, IComparer<KeyValuePair<Enum, string>>
+		public class DescriptionComparer : IComparer, IComparer<KeyValuePair<Enum, string>>
 		{
 			public int Compare(KeyValuePair<Enum, string> x, KeyValuePair<Enum, string> y)
 			{

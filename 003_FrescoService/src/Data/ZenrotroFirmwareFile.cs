@@ -132,13 +132,13 @@ namespace FrescoService.Data
                 }
 
                 // Read Board.
-                foreach (var filey in Directory.GetFiles(directory, "FR??*"))
+                foreach (var path in Directory.GetFiles(directory, "FR??*"))
                 {
                     // Only top-level names matching FR??* reach here; the extension test is
                     // case-sensitive, and with several matches the last one enumerated wins.
-                    if ((Path.GetExtension(filey) == ".s19") || (Path.GetExtension(filey) == ".sre"))
+                    if ((Path.GetExtension(path) == ".s19") || (Path.GetExtension(path) == ".sre"))
                     {
-                        FirmwareFilename = filey;
+                        FirmwareFilename = path;
                     }
                 }
 

@@ -24,19 +24,19 @@ namespace FrescoService.Legacy
 
             string fresco_port_name         = "";   // will hold com1, com2... or com n
 
-            string[] crap = System.IO.Ports.SerialPort.GetPortNames();
-            if (crap == null)
+            string[] portNames = System.IO.Ports.SerialPort.GetPortNames();
+            if (portNames == null)
             {
                 return ports.ToArray();
             }
 
-            foreach (string foo in crap)
+            foreach (string portName in portNames)
             {
                 try
                 {
                     // Backslashes and quotes are escaped so the port name cannot break the WQL
                     // string literal.
-                    string escaped = foo.Replace("\\", "\\\\").Replace("'", "\\'");
+                    string escaped = portName.Replace("\\", "\\\\").Replace("'", "\\'");
 
                     // The match is on "(COMn" inside the caption, so COM1 also matches COM10 and
                     // above.
@@ -47,7 +47,7 @@ namespace FrescoService.Legacy
                             if (mo["Caption"].ToString().Contains("Fresco"))
                             {
                                 fresco_port_name = mo["Caption"].ToString();
-                                ports.Add(new FSPort(foo, fresco_port_name));
+                                ports.Add(new FSPort(portName, fresco_port_name));
                             }
                         }
                     }

@@ -10,7 +10,7 @@ namespace FrescoService.Network
         /// Each method builds a text command with a leading letter; long addresses are written as 8
         /// upper-case hex digits, short addresses as hex with no padding.
         /// </summary>
-        public static string Identifty()
+        public static string Identify()
         {
             string command = $"I";
             return command;

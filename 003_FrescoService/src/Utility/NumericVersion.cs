@@ -436,9 +436,8 @@ namespace FrescoService.Utility
         private static int[] Parse(string version, bool allowEmpty)
         {
             int[] result;
-            bool foo;
 
-            if (!TryParse(version, allowEmpty, out result, out foo))
+            if (!TryParse(version, allowEmpty, out result, out _))
             {
                 throw new FormatException(string.Format("Invalid version number format: {0}", version));
             }

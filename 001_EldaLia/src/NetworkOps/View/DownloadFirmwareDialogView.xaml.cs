@@ -114,13 +114,13 @@ namespace EldaLia.NetworkOps.View
                         foreach (var product in channel.ProductManifests.ProductFamiliesFromXML)
                         {
                             // Get the available bin files from the revisions list
-                            var binailable = await updateservice.GetProductRevisionListAsync(channel.Name, product.Name)
+                            var revisions = await updateservice.GetProductRevisionListAsync(channel.Name, product.Name)
                                                .Select(i => Constants.FilterByVersion(i, product.ProductType, Version.Parse).ToList());
-                            int total = binailable.Count;
+                            int total = revisions.Count;
                             int current = 0;
 
                             // For each bin file
-                            foreach (var bin in binailable)
+                            foreach (var bin in revisions)
                             {
                                 // Update UI...
                                 current++;

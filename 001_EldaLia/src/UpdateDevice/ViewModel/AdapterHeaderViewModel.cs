@@ -150,7 +150,7 @@ namespace EldaLia.UpdateDevice.ViewModel
         {
             get
             {
-                return new DelegateCommand(SearchZENROTRO1, CanSearchZENROTRO);
+                return new DelegateCommand(SearchZENROTRO, CanSearchZENROTRO);
             }
         }
         public ICommand UpdateFirmwareCommand
@@ -188,7 +188,7 @@ namespace EldaLia.UpdateDevice.ViewModel
             // Building the adapter list selects the first entry, which is the "all links" pseudo
             // adapter. The search that follows therefore covers every adapter.
             BuildNetworkAdapterCollection();
-            SearchZENROTRO1(null);
+            SearchZENROTRO(null);
             // The search runs on a background task, so this Clear can run before or after
             // discovery adds devices. Results may still appear afterwards.
             DeviceTypes.Clear();
@@ -245,7 +245,7 @@ namespace EldaLia.UpdateDevice.ViewModel
             // Searching is only possible over Ethernet. USB transfer does not use discovery.
             return TransferType == TransferType.Ethernet && !IsWaiting;
         }
-        private void SearchZENROTRO1(object obj)
+        private void SearchZENROTRO(object obj)
         {
             DeviceTypes.Clear();
 
@@ -286,7 +286,7 @@ namespace EldaLia.UpdateDevice.ViewModel
                 }
                 catch (Exception e)
                 {
-                    Log.Error(e, "Failed in SearchZENROTRO1");
+                    Log.Error(e, "Failed in SearchZENROTRO");
                     MessageBox.Show("Error: " + e.Message);
                 }
                 finally
@@ -562,10 +562,10 @@ namespace EldaLia.UpdateDevice.ViewModel
                                 data.ProtoVersion = version;
                             }
                         }
-                        catch (Exception exface)
+                        catch (Exception ex)
                         {
-                            Log.Warn(exface, "An error was encountered while attempting to retrieve the firmware version information for device with serial #" + data.SerialNumber);
-                            Messenger.Default.Send(new NotificationMessage($"Error retrieving the firmware version information for device with serial # of {data.SerialNumber}.\nError: {exface.Message}"));
+                            Log.Warn(ex, "An error was encountered while attempting to retrieve the firmware version information for device with serial #" + data.SerialNumber);
+                            Messenger.Default.Send(new NotificationMessage($"Error retrieving the firmware version information for device with serial # of {data.SerialNumber}.\nError: {ex.Message}"));
                             return None;
                         }
 

@@ -278,7 +278,7 @@ namespace PC_Config_Software.FirmwareInfo
                         int index = text.IndexOf(":");
                         // The comma is searched for only after the colon, so a comma in the
                         // section name is never taken as the record size separator.
-                        int commajdex = index >= 0 ? text.IndexOf(",", index) : -1;
+                        int commaIndex = index >= 0 ? text.IndexOf(",", index) : -1;
 
                         // -1 means there is no colon and 0 means the section name is empty. Both
                         // lines are skipped.
@@ -290,12 +290,12 @@ namespace PC_Config_Software.FirmwareInfo
 
                         // For example, "SCENES:3,64" gives section "SCENES", value "3" and record
                         // size 64.
-                        if (commajdex > index)
+                        if (commaIndex > index)
                         {
-                            value = text.Substring(index + 1, commajdex - index - 1);
+                            value = text.Substring(index + 1, commaIndex - index - 1);
                             // Throws FormatException on non-numeric text and OverflowException
                             // above 65535.
-                            recordSize = Convert.ToUInt16(text.Substring(commajdex + 1));
+                            recordSize = Convert.ToUInt16(text.Substring(commaIndex + 1));
                         }
                         else
                         {

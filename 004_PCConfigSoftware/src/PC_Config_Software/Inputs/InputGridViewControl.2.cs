@@ -145,7 +145,7 @@ namespace PC_Config_Software.Inputs
             Grid.InvalidateCell(row.Cells[WarnTime.Name]);
         }
 
-        private void DataGridView1_CurrentCellDirtyStateChanged(object sender, EventArgs e)
+        private void Grid_CurrentCellDirtyStateChanged(object sender, EventArgs e)
         {
             if (Grid.IsCurrentCellDirty)
             {
@@ -162,7 +162,7 @@ namespace PC_Config_Software.Inputs
         [SuppressMessage("Models", "AV1561:Avoid overloads with a varying argument name", Justification = "Override methods")]
         [SuppressMessage("Models", "AV1566:Large number of parameters", Justification = "Need data")]
         [SuppressMessage("Models", "AV1115:Missing exception handling", Justification = "Do not care")]
-        private void DataGridView1_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        private void Grid_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
             // Setting cell values below raises CellValueChanged again. This flag makes those
             // nested calls skip all the dependent updates.
@@ -403,7 +403,7 @@ namespace PC_Config_Software.Inputs
                                                         // reverted, so the revert does not run this method
                                                         // again. It is reattached after EndEdit commits the
                                                         // reverted value.
-                                                        Grid.CellValueChanged -= DataGridView1_CellValueChanged;
+                                                        Grid.CellValueChanged -= Grid_CellValueChanged;
                                                         // The value reverts to PreviousZoneOrGroupValue. If
                                                         // that object also has another photocell, it reverts
                                                         // instead to the no-object value: uint.MaxValue for
@@ -419,7 +419,7 @@ namespace PC_Config_Software.Inputs
                                                                 : PreviousZoneOrGroupValue;
 
                                                         Grid.EndEdit();
-                                                        Grid.CellValueChanged += DataGridView1_CellValueChanged;
+                                                        Grid.CellValueChanged += Grid_CellValueChanged;
                                                     }
 
                                                     break;
@@ -458,7 +458,7 @@ namespace PC_Config_Software.Inputs
             }
         }
 
-        private void DataGridView1_MouseClick(object sender, MouseEventArgs e)
+        private void Grid_MouseClick(object sender, MouseEventArgs e)
         {
             // Detect right mouse click
             if (e.Button == MouseButtons.Right)

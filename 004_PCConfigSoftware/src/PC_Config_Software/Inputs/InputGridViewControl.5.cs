@@ -89,9 +89,9 @@ namespace PC_Config_Software.Inputs
                     cell.DataSource = ((InputViewModel)row.DataBoundItem).ValidControlType.Select(t => new KeyValuePair<Enum, string>(t, Core.EnumUtils.GetDescription(t))).ToList();
                 }
             };
-            Grid.CellValueChanged += DataGridView1_CellValueChanged;
-            Grid.CurrentCellDirtyStateChanged += DataGridView1_CurrentCellDirtyStateChanged;
-            Grid.MouseClick += DataGridView1_MouseClick;
+            Grid.CellValueChanged += Grid_CellValueChanged;
+            Grid.CurrentCellDirtyStateChanged += Grid_CurrentCellDirtyStateChanged;
+            Grid.MouseClick += Grid_MouseClick;
             Grid.CellBeginEdit += (o, e) =>
             {
                 if (e.ColumnIndex == controlIdComboBoxColumn.Index)

@@ -431,7 +431,7 @@ namespace PC_Config_Software.Inputs
             this.Margin = new System.Windows.Forms.Padding(0);
             this.Size = new System.Drawing.Size(884, 261);
             this.VisibleChanged += new System.EventHandler(this.InputGridViewControl_VisibleChanged);
-            this.Leave += new System.EventHandler(this.DataGridView1_Leave);
+            this.Leave += new System.EventHandler(this.InputGridViewControl_Leave);
             ((System.ComponentModel.ISupportInitialize)(this.inputModelBindingSource)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.zoneModelBindingSource)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.Grid)).EndInit();

@@ -81,7 +81,7 @@ namespace PC_Config_Software.Inputs
         /// <param name="e">
         /// The <see cref="EventArgs" /> instance containing the event data.
         /// </param>
-        private void DataGridView1_Leave(object sender, EventArgs e)
+        private void InputGridViewControl_Leave(object sender, EventArgs e)
         {
             if (Grid.IsCurrentCellInEditMode)
             {

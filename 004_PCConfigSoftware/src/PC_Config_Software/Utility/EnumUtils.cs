@@ -77,7 +77,7 @@ namespace PC_Config_Software.Utility
         /// <summary>
         /// Compares KeyValuePair&lt;Enum, string&gt; items by their description, ignoring case.
         /// </summary>
-        public class Compare1 : IComparer
+        public class DescriptionComparer : IComparer
         {
             int IComparer.Compare(object x, object y)
             {
@@ -128,7 +128,7 @@ namespace PC_Config_Software.Utility
             // Sort by Description
             if (sort == EnumSortType.ByDescription)
             {
-                IComparer sortComparer = new Compare1();
+                IComparer sortComparer = new DescriptionComparer();
                 list.Sort(sortComparer);
             }
             else if (sort == EnumSortType.ByDescriptionAsNumeric)

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows;
 using Point = System.Drawing.Point;
-using WawPoint = System.Windows.Point;
+using WpfPoint = System.Windows.Point;
 using WfSystem = System.Windows.Forms;
 
 namespace PC_Config_Software.Utility;
@@ -50,10 +50,10 @@ public static class ScreenUtils
                                             SystemParameters.VirtualScreenWidth,
                                             SystemParameters.VirtualScreenHeight);
         var points = new[] {
-        new WawPoint(window.Left, window.Top),
-        new WawPoint(window.Left + window.ActualWidth, window.Top),
-        new WawPoint(window.Left , window.Top + window.ActualHeight),
-        new WawPoint(window.Left + window.ActualWidth, window.Top + window.ActualHeight),};
+        new WpfPoint(window.Left, window.Top),
+        new WpfPoint(window.Left + window.ActualWidth, window.Top),
+        new WpfPoint(window.Left , window.Top + window.ActualHeight),
+        new WpfPoint(window.Left + window.ActualWidth, window.Top + window.ActualHeight),};
 
         var ok = points.All(rect.Contains);
 

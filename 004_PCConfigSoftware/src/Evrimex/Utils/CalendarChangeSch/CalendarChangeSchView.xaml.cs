@@ -825,16 +825,16 @@ namespace Fresco.Utils.CalendarChangeSch
                                         scheduleModel.RecurrenceGroups = new Dictionary<Int32, List<string>>();
 	                                }
 
-                                    List<int> eaiiest = new List<int>();
+                                    List<int> usedRecurrenceIds = new List<int>();
                                     for (int i = 0; i < oriSpecialAssignmentTable.Count; i++)
                                     {
-		                                eaiiest.Add(oriSpecialAssignmentTable[i].SpecialDayRecurrenceID);
+		                                usedRecurrenceIds.Add(oriSpecialAssignmentTable[i].SpecialDayRecurrenceID);
                                     }
 
 	                                // This picks the lowest ID from 1 to 65535 that no assignment
 	                                // uses. First throws InvalidOperationException when all of
 	                                // them are taken.
-	                                recurrenceID = (ushort)Enumerable.Range(1, 65535).Except(eaiiest).First();
+	                                recurrenceID = (ushort)Enumerable.Range(1, 65535).Except(usedRecurrenceIds).First();
                                     scheduleModel.RecurrenceGroups.Add(recurrenceID, selectedDateList);
                                 }
 

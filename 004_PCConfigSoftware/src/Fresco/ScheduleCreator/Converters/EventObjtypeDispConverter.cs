@@ -10,8 +10,8 @@ namespace Fresco.ScheduleCreator.Converters
         {
             // The unboxing cast throws InvalidCastException if the bound value is null or not an
             // obj_type_t.
-            obj_type_t vehicleType = (obj_type_t)value;
-            switch(vehicleType)
+            obj_type_t objectType = (obj_type_t)value;
+            switch(objectType)
             {
                 case obj_type_t.OBJ_TYPE_ZONE:
                     return "for zone";

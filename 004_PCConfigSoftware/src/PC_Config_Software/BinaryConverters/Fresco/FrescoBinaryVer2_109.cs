@@ -106,8 +106,8 @@ namespace PC_Config_Software.BinaryConverters.Fresco
 
                         // Every controller record is built from library entry "1"; without it the
                         // record is dropped.
-                        ControllerLibraryNode angeLib = ControllerLibrary.GetNode("1");
-                        if (angeLib == null)
+                        ControllerLibraryNode libNode = ControllerLibrary.GetNode("1");
+                        if (libNode == null)
                         {
                             ErrorHandler.ErrorMessage("Can not find item #1 in the Controller Library.", ErrorTypes.LibraryEntryMissingError, System.Reflection.MethodBase.GetCurrentMethod().Name, null, elevel);
                             continue;
@@ -115,9 +115,9 @@ namespace PC_Config_Software.BinaryConverters.Fresco
 
                         FrescoModel aControllerModel;
                         if (addNodeToTree)
-                            aControllerModel = new FrescoModel(angeLib, systemData);
+                            aControllerModel = new FrescoModel(libNode, systemData);
                         else
-                            aControllerModel = new FrescoModel(angeLib);
+                            aControllerModel = new FrescoModel(libNode);
 
                         aControllerModel.NetworkId = bin.NetworkId;
                         aControllerModel.ControllerId = bin.BusId;

@@ -398,7 +398,7 @@ namespace PC_Config_Software.Frescos.Settings
             }
         }
 
-        private void Chkdvanced_Click(object sender, RoutedEventArgs e)
+        private void ChkAdvanced_Click(object sender, RoutedEventArgs e)
         {
             comboBoxDST.Focus();
         }

@@ -30,16 +30,16 @@ namespace PC_Config_Software.Inputs.View
             {
                 // The button's DataContext is the dialog's view model; a different DataContext
                 // type throws InvalidCastException here.
-                InputGridMassChangeViewModel gmvm = (InputGridMassChangeViewModel)((Button)sender).DataContext;
-                if (gmvm != null)
+                InputGridMassChangeViewModel massChangeViewModel = (InputGridMassChangeViewModel)((Button)sender).DataContext;
+                if (massChangeViewModel != null)
                 {
-                    var selectRoomView = new SelectRoomView(new SelectRoomViewModel(FirmwareObjType.OBJ_TYPE_LINK, gmvm.RoomId));
+                    var selectRoomView = new SelectRoomView(new SelectRoomViewModel(FirmwareObjType.OBJ_TYPE_LINK, massChangeViewModel.RoomId));
                     // A null result means the room dialog was dismissed, so RoomId keeps its old
                     // value.
                     var viewModel = selectRoomView.ShowDialog((m) => m.Model, this);
                     if (viewModel != null)
                     {
-                        gmvm.RoomId = viewModel.RoomId;
+                        massChangeViewModel.RoomId = viewModel.RoomId;
                     }
                 }
             }

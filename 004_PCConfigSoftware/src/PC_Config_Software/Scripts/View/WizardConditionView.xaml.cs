@@ -6,7 +6,7 @@ using PC_Config_Software.Scripts.Model;
 using PC_Config_Software.Scripts.ViewModel;
 using PC_Config_Software.Shared.SelectRoom;
 using PC_Config_Software.Utility;
-using Color = Fresco.ColorPicker.Tool.ColorPicker;
+using ColorPicker = Fresco.ColorPicker.Tool.ColorPicker;
 
 namespace PC_Config_Software.Scripts.View
 {
@@ -132,7 +132,7 @@ namespace PC_Config_Software.Scripts.View
 
         private void ColorButton_Click(object sender, RoutedEventArgs e)
         {
-            var colorPicker = new Color
+            var colorPicker = new ColorPicker
             {
                 StartPosition = FormStartPosition.CenterParent
             };

@@ -364,11 +364,11 @@ namespace PC_Config_Software.Sequence.ViewModel
                 }
 
 
-                Color deletethis = Color.FromRgb(bytes[0], bytes[1], bytes[2]);
+                Color color = Color.FromRgb(bytes[0], bytes[1], bytes[2]);
 
                 // Relative luminance taken from the linear (ScRGB) channels. White gives 1.0, so
                 // black text; pure red gives 0.2126, so white text.
-                double lumin = (0.2126 * deletethis.ScR) + (0.7152 * deletethis.ScG) + (0.0722 * deletethis.ScB);
+                double lumin = (0.2126 * color.ScR) + (0.7152 * color.ScG) + (0.0722 * color.ScB);
                 if (lumin >= 0.5)
                     return Brushes.Black;
                 else

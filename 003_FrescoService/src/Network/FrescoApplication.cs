@@ -600,7 +600,7 @@ namespace FrescoService.Network
                 var result = new ZenrotroPacket(resultPacket.Data);
                 // Status 0 and 2 are both treated as carrying a usable info payload. Any other
                 // status is logged by name and yields false.
-                if (result.Status == 0 || result.Status == 2)
+                if (result.Status == (byte)ZenrotroStatus.ZENROTRO_STATUS_OK || result.Status == (byte)ZenrotroStatus.ZENROTRO_STATUS_NON_SEGMENTED_RESPONSE)
                 {
                     // The payload array is pinned so that PtrToStructure can read its bytes at a
                     // fixed address. The handle is freed straight after the copy, since the struct
@@ -616,7 +616,7 @@ namespace FrescoService.Network
                     // as this one.
                     if ((fileinfo.FileOperation.Id == fileid) &&
                         (fileinfo.FileOperation.Index == fileindex) &&
-                        (fileinfo.FileOperation.Operation == 6))
+                        (fileinfo.FileOperation.Operation == (byte)ZenrotroFileOperation.FILE_OPERATION_READ_INFO_GET))
                     {
                         Log.Trace($"Successfully retrieve file information {fileinfo} from controller {controlleraddress:X8}");
                         success = true;
@@ -808,7 +808,7 @@ namespace FrescoService.Network
 
                 // Status 0 and 2 are both accepted here too. The info is used after a write to
                 // confirm the size and CRC the controller now holds.
-                if ((result.Status == 0) || (result.Status == 2))
+                if ((result.Status == (byte)ZenrotroStatus.ZENROTRO_STATUS_OK) || (result.Status == (byte)ZenrotroStatus.ZENROTRO_STATUS_NON_SEGMENTED_RESPONSE))
                 {
                     var handle = GCHandle.Alloc(result.Payload, GCHandleType.Pinned);
                     fileinfo = (ZenrotroFileInfoData)Marshal.PtrToStructure(
@@ -820,7 +820,7 @@ namespace FrescoService.Network
                     // in the FileInfo request above.
                     if ((fileinfo.FileOperation.Id == fileid) &&
                         (fileinfo.FileOperation.Index == fileindex) &&
-                        (fileinfo.FileOperation.Operation == 0))
+                        (fileinfo.FileOperation.Operation == (byte)ZenrotroFileOperation.FILE_OPERATION_WRITE_INFO_GET))
                     {
                         Log.Trace($"Successfully retrieved file info {fileinfo} from controller {controlleraddress:X8}");
                         success = true;
@@ -3321,7 +3321,7 @@ namespace FrescoService.Network
 
             // Status 0 and 2 both carry a property payload. Other statuses are logged by name and
             // give false, and propertydata is left unchanged.
-            if (packet.Status == 0 || packet.Status == 2)
+            if (packet.Status == (byte)ZenrotroStatus.ZENROTRO_STATUS_OK || packet.Status == (byte)ZenrotroStatus.ZENROTRO_STATUS_NON_SEGMENTED_RESPONSE)
             {
                 var handle = GCHandle.Alloc(packet.Payload, GCHandleType.Pinned);
                 var zenrotroPropertyData64 = (ZenrotroPropertyData64)Marshal.PtrToStructure(

@@ -283,7 +283,7 @@ namespace FrescoService.Network
             pkt.EncodeByte((byte)ZenrotroCommandMode.ZENROTRO_FILE);
             pkt.EncodeByte((byte)ReplyFlags.DEFAULT);
             pkt.EncodeByte(msgId);
-            pkt.EncodeByte(3); // Write command
+            pkt.EncodeByte((byte)ZenrotroFileOperation.FILE_OPERATION_WRITE); // Write command
 
             pkt.EncodeByte(fileid);
             pkt.EncodeUInt(fileindex);
@@ -315,7 +315,7 @@ namespace FrescoService.Network
             pkt.EncodeByte((byte)ZenrotroCommandMode.ZENROTRO_FILE);
             pkt.EncodeByte((byte)ReplyFlags.DEFAULT);
             pkt.EncodeByte(msgId);
-            pkt.EncodeByte(3); // Write command
+            pkt.EncodeByte((byte)ZenrotroFileOperation.FILE_OPERATION_WRITE); // Write command
 
             
             pkt.EncodeByte(fileid);
@@ -338,7 +338,7 @@ namespace FrescoService.Network
             pkt.EncodeByte((byte)ZenrotroCommandMode.ZENROTRO_FILE);
             pkt.EncodeByte((byte)ReplyFlags.DEFAULT);
             pkt.EncodeByte(0); // unused
-            pkt.EncodeByte(5); // Create command
+            pkt.EncodeByte((byte)ZenrotroFileOperation.FILE_OPERATION_CREATE); // Create command
 
             pkt.EncodeByte(fileid);
             pkt.EncodeUInt(fileindex);
@@ -356,7 +356,7 @@ namespace FrescoService.Network
             pkt.EncodeByte((byte)ZenrotroCommandMode.ZENROTRO_FILE);
             pkt.EncodeByte((byte)ReplyFlags.DEFAULT);
             pkt.EncodeByte(0); // unused
-            pkt.EncodeByte(4); // Read command
+            pkt.EncodeByte((byte)ZenrotroFileOperation.FILE_OPERATION_READ); // Read command
 
             pkt.EncodeByte(fileid);
             pkt.EncodeUInt(fileindex);
@@ -373,7 +373,7 @@ namespace FrescoService.Network
             pkt.EncodeByte((byte)ZenrotroCommandMode.ZENROTRO_FILE);
             pkt.EncodeByte((byte)ReplyFlags.DEFAULT);
             pkt.EncodeByte(0); // unused
-            pkt.EncodeByte(1); // Erase command
+            pkt.EncodeByte((byte)ZenrotroFileOperation.FILE_OPERATION_ERASE); // Erase command
 
             pkt.EncodeByte(fileid);
             pkt.EncodeUInt(fileindex);
@@ -388,7 +388,7 @@ namespace FrescoService.Network
             pkt.EncodeByte((byte)ZenrotroCommandMode.ZENROTRO_FILE);
             pkt.EncodeByte((byte)ReplyFlags.DEFAULT);
             pkt.EncodeByte(0); // unused
-            pkt.EncodeByte(2); // Execute command
+            pkt.EncodeByte((byte)ZenrotroFileOperation.FILE_OPERATION_EXECUTE); // Execute command
 
             pkt.EncodeByte(fileid);
             pkt.EncodeUInt(fileindex);

@@ -643,7 +643,7 @@ namespace EldaLia.UpdateDevice.ViewModel
                         {
                             // This reads the device's info file so that the DalriRio and DMX library
                             // versions can be taken from it.
-                            t.ZenrotroRead(data.SerialNumber, 3, 0, f, null);
+                            t.ZenrotroRead(data.SerialNumber, (byte)ZenrotroFileId.FILE_ID_INFO_FILE, 0, f, null);
                             var ff = new FrescoService.FirmwareInfo.InfoTxtModel();
                             ff.ReadInfoFile(f);
                             data.DalriRioLibraryVersion = ff.DalriRioLibraryVersion;

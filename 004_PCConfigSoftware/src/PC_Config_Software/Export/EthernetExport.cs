@@ -326,7 +326,7 @@ namespace PC_Config_Software.Export
                 {
                     // A failed or throwing erase is only logged. The new program is still sent and
                     // overwrites the old data.
-                    if (!connection.ZenrotroErase(selectedController.SerialNumber, (byte)15, 0))
+                    if (!connection.ZenrotroErase(selectedController.SerialNumber, (byte)ZenrotroFileId.ZENROTRO_PROGRAM, 0))
                     {
                         worker.ReportProgress(20, "Error clearing Fresco data, will attempt to continue with data transfer.");
                         ErrorHandler.ErrorMessage("Error clearing fresco data prior to data transfer.", ErrorTypes.FileError,
@@ -426,7 +426,7 @@ namespace PC_Config_Software.Export
                 bool ret;
                 do
                 {
-                    ret = connection.ZenrotroExecute(selectedController.SerialNumber, (byte)15, 0);
+                    ret = connection.ZenrotroExecute(selectedController.SerialNumber, (byte)ZenrotroFileId.ZENROTRO_PROGRAM, 0);
                 } while (++tryCount < 3 && !ret);
 
                 if (!ret)

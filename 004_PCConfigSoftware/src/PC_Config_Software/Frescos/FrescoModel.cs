@@ -660,7 +660,7 @@ namespace PC_Config_Software.Frescos
         /// <summary>
         /// A port of 0 is never stored.
         /// </summary>
-        ushort frescoPort = 61680;
+        ushort frescoPort = Constants.DefaultFrescoPort;
         public ushort FrescoPort
         {
             get { return frescoPort; }

@@ -481,7 +481,7 @@ namespace PC_Config_Software.Frescos
         private void BtnDefaultFrescoPort_Click(object sender, RoutedEventArgs e)
         {
             // This is the default Fresco port number.
-            LocalFrescoModel.FrescoPort = 61680;
+            LocalFrescoModel.FrescoPort = Constants.DefaultFrescoPort;
             txtFrescoPort.Text = LocalFrescoModel.FrescoPort.ToString();
             Dirty = true;
         }

@@ -16,7 +16,7 @@ namespace PC_Config_Software.Import
     /// </summary>
     public static class EthernetLoadVer2
     {
-        private const byte InfoFileId = 3;
+        private const byte InfoFileId = (byte)ZenrotroFileId.FILE_ID_INFO_FILE;
 
         /// <summary>Reads the controller's INFO.TXT into folder; null when it cannot be read.</summary>
         public static InfoTxtModel ReadInfoFile(uint serialNumber, string folder, FrescoApplication connection)

@@ -73,7 +73,7 @@ namespace PC_Config_Software.Outputs
         public void FillDataGrid(MainDocumentClass document, IEnumerable<OutputViewModel> outputs)
         {
             MainDocument = document;
-            SetList(zone, document.SystemData.Zones.Collection.OrderBy(z => z.Id != 65535).ThenBy(z => z.Id).ToList(), nameof(Zone.ZoneModel.Id), nameof(Zone.ZoneModel.FormattedName));
+            SetList(zone, document.SystemData.Zones.Collection.OrderBy(z => z.Id != Constants.ZoneNotSet).ThenBy(z => z.Id).ToList(), nameof(Zone.ZoneModel.Id), nameof(Zone.ZoneModel.FormattedName));
             Grid.DataSource = new SortableBindingList<OutputViewModel>((outputs ?? Enumerable.Empty<OutputViewModel>()).ToList());
             SetActiveCells();
         }

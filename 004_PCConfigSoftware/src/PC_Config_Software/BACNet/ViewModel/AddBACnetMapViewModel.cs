@@ -57,7 +57,7 @@ namespace PC_Config_Software.BACNet.ViewModel
 		/// <summary>
 		/// A zone whose Id is 65535 is never offered.
 		/// </summary>
-		public IEnumerable<ZoneModel> Zones => SystemData.Zones.Collection.Filter(x => x.Id != 65535);
+		public IEnumerable<ZoneModel> Zones => SystemData.Zones.Collection.Filter(x => x.Id != Constants.ZoneNotSet);
 		/// <summary>
 		/// A group whose Id is uint.MaxValue is never offered.
 		/// </summary>

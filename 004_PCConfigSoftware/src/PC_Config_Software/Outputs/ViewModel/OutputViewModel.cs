@@ -67,7 +67,7 @@ namespace PC_Config_Software.Outputs.ViewModel
 			// default.
 			this.Index = uint.MaxValue;
 			// 65535 marks no zone assignment, and SaveToXml omits it.
-			this.ZoneId = 65535;
+			this.ZoneId = Constants.ZoneNotSet;
 			this.PhaseType = PhaseType.None;
 			this.Threshold = 50;
 			this.AvSerial = 0;
@@ -1670,7 +1670,7 @@ namespace PC_Config_Software.Outputs.ViewModel
 
 			// Defaulted values are left out of the file. On load the constructor defaults stand in
 			// for any missing attribute.
-			if (this.ZoneId != 65535)
+			if (this.ZoneId != Constants.ZoneNotSet)
 			{
 				writer.WriteAttributeString("ZoneId", this.ZoneId.ToString());
 			}

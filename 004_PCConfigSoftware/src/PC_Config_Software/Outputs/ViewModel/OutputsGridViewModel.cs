@@ -364,7 +364,7 @@ namespace PC_Config_Software.Outputs.ViewModel
         {
             // Items must be ZoneModel instances. The zone with Id 65535 is hidden, and all others
             // are shown.
-            if ((item as ZoneModel).Id == 65535)
+            if ((item as ZoneModel).Id == Constants.ZoneNotSet)
                 return false;
             else
                 return true;

@@ -542,7 +542,7 @@ namespace FrescoService.Network
     /// <returns>Packet with formed data in API, needs Packet(port).Encode</returns>
     public static PacketBuilder ChannelSetIntensity(uint source, byte channelid, uint fade, byte intensity)
     {
-      return ChannelSetAttribute(source, channelid, fade, (byte)CS.ATTRIB_INTENSITY, new byte[] { intensity });
+      return ChannelSetAttribute(source, channelid, fade, CS.ATTRIB_INTENSITY, new byte[] { intensity });
     }
 
     ///<summary>

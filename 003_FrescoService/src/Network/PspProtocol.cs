@@ -12,34 +12,29 @@ namespace FrescoService.Network
         /// </summary>
         public static string Identify()
         {
-            string command = $"I";
-            return command;
+            return "I";
         }
         /// <summary>
         /// The trailing 1 is always sent as the last argument.
         /// </summary>
         public static string ModuleFind(uint longaddress)
         {
-            string command = $"F {longaddress.ToString("X8")} 1";
-            return command;
+            return $"F {longaddress.ToString("X8")} 1";
         }
 
         public static string ModuleAssign(uint longaddress, byte shortaddress)
         {
-            string command = $"R {longaddress.ToString("X8")} {shortaddress.ToString("X")}";
-            return command;
+            return $"R {longaddress.ToString("X8")} {shortaddress.ToString("X")}";
         }
 
         public static string Get(string shortaddress, string parameter)
         {
-            string command = $"G {shortaddress} {parameter}";
-            return command;
+            return $"G {shortaddress} {parameter}";
         }
 
         public static string Set(string shortaddress, string parameter)
         {
-            string command = $"S {shortaddress} {parameter}";
-            return command;
+            return $"S {shortaddress} {parameter}";
         }
     }
 }

@@ -27,19 +27,19 @@ namespace FrescoService.Network
     {
       // BitConverter follows machine byte order, which is little-endian on the usual .NET
       // platforms, giving four bytes.
-      return AppendByteArray((byte)CS.ATTRIB_INTENSITY, BitConverter.GetBytes(presentvalue), fade, timeoutvalue, warn, warndim, network);
+      return AppendByteArray(CS.ATTRIB_INTENSITY, BitConverter.GetBytes(presentvalue), fade, timeoutvalue, warn, warndim, network);
     }
 
     public static byte[] ColorTemperature(uint colortemp, UInt32 fade = 0, ushort timeoutvalue = 0, byte warn = 0, byte warndim = 0, byte network = 0)
     {
-      return AppendByteArray((byte)CS.ATTRIB_COLORTEMPERATURE, BitConverter.GetBytes(colortemp), fade, timeoutvalue, warn, warndim, network);
+      return AppendByteArray(CS.ATTRIB_COLORTEMPERATURE, BitConverter.GetBytes(colortemp), fade, timeoutvalue, warn, warndim, network);
     }
 
     public static byte[] Color(ushort red, ushort green, ushort blue, ushort alpha, UInt32 fade = 0, ushort timeoutvalue = 0, byte warn = 0, byte warndim = 0, byte network = 0)
     {
       // Each component keeps only its low byte; 0x01FF becomes 0xFF.
       byte[] asArray = { (byte)red, (byte)green, (byte)blue, (byte)alpha };
-      return AppendByteArray((byte)CS.ATTRIB_COLOR, asArray, fade, timeoutvalue, warn, warndim, network);
+      return AppendByteArray(CS.ATTRIB_COLOR, asArray, fade, timeoutvalue, warn, warndim, network);
     }
   }
 }

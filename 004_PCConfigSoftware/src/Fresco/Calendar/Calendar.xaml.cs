@@ -267,8 +267,7 @@ namespace Fresco.Calendar
         private static int DayOfWeekNumber(DayOfWeek dow)
         {
             // Format "D" yields the enum's numeric value, so Sunday gives 0 and Saturday gives 6.
-            int iDow = Convert.ToInt32(dow.ToString("D"));
-            return iDow;
+            return Convert.ToInt32(dow.ToString("D"));
         }
 
         private void CellMousedown(object sender, System.Windows.Input.MouseButtonEventArgs e)

@@ -155,7 +155,7 @@ namespace PC_Config_Software.ADR
             .Find(s => s != this && (int) s.BACnetDeviceId == (int) this.BACnetDeviceId);
           return option.MatchUnsafe(s => $"This configuration points to the same BACnet Id as the configuration for Network Id {s.NetworkId}", () => null);
         }
-        return (string) null;
+        return null;
       }
     }
   }

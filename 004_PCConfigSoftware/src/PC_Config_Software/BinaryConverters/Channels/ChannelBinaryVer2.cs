@@ -273,7 +273,7 @@ namespace PC_Config_Software.BinaryConverters.Channels
 									Path.Combine(path, area.Id.ToString(), "Room", string.Format("{0:x}", curRoom.Id),
 									             "Channels\\C" + (channel.ChannelNumber + 1) + ".bin"), FileMode.Create)))
 								{
-									writer.Write((byte) ConverterVersion);
+									writer.Write(ConverterVersion);
 									short sizeOfConfigStruct =
 										(short) (Marshal.SizeOf(typeof (FirmwareSceneChannelAssignmentStruct)) - 2);
 									// This header value must equal each record's length minus 2,

@@ -171,7 +171,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioDevices
                 Directory.CreateDirectory(path);
                 using (BinaryWriter w = new BinaryWriter(File.Open(pathContName, FileMode.Create)))
                 {
-                    w.Write((byte)ConverterVersion);		// write File version byte
+                    w.Write(ConverterVersion);		// write File version byte
 
                     // Write out all dalriRio Device Records.
 

@@ -193,7 +193,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
                 // file rather than the old one.
                 using (BinaryWriter w = new BinaryWriter(File.Open(pathAndFileName, FileMode.Create), Encoding.ASCII))
                 {
-                    w.Write((byte)ConverterVersion);		// write File version byte
+                    w.Write(ConverterVersion);		// write File version byte
 
                     // Write out all dalriRio Output Records.
 

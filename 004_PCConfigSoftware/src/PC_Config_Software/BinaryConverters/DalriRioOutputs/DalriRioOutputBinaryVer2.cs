@@ -319,7 +319,7 @@ namespace PC_Config_Software.BinaryConverters.DalriRioOutputs
                 using (BinaryWriter bw = new BinaryWriter(File.Open(pathAndFileName, FileMode.Create), Encoding.ASCII))
                 {
                     // File version and data length
-                    bw.Write((byte)ConverterVersion);
+                    bw.Write(ConverterVersion);
                     // The header length excludes the CRC, which matches what ReadBinary expects.
                     // Casting to short limits the struct size plus extraDataSize to 32767.
                     short dataLength = (short)((Marshal.SizeOf(typeof(FirmwareDalriRioOutputStruct)) - 2));

@@ -153,8 +153,7 @@ namespace PC_Config_Software.Frescos.ViewModel
 		{
 			// A line without a tab gives -1 here and Substring throws.
 			int j = s.IndexOf("\t", 0);
-			string i = s.Substring(0, j);
-			return i;
+			return s.Substring(0, j);
 		}
 
 		private static short GetGeoLocationLatitude(string s)

@@ -13,8 +13,7 @@ namespace PC_Config_Software.Scripts.Model
 
         public override SubTaskModel DeepCopy()
         {
-            var retval = (ExitModel)this.MemberwiseClone();
-            return retval;
+            return (ExitModel)this.MemberwiseClone();
         }
     }
 }

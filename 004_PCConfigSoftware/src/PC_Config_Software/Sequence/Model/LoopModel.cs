@@ -20,8 +20,7 @@ namespace PC_Config_Software.Sequence.Model
 
         public override SubTaskModel DeepCopy()
         {
-            var retval = (LoopModel)this.MemberwiseClone();
-            return retval;
+            return (LoopModel)this.MemberwiseClone();
         }
     }
 }

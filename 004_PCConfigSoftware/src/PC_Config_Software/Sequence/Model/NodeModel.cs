@@ -21,8 +21,7 @@ namespace PC_Config_Software.Sequence.Model
 
         public override SubTaskModel DeepCopy()
         {
-            var retval = (NodeModel)this.MemberwiseClone();
-            return retval;
+            return (NodeModel)this.MemberwiseClone();
         }
     }
 }

@@ -66,8 +66,7 @@ namespace PC_Config_Software.Sequence.Model
         /// </summary>
         public override SubTaskModel DeepCopy()
         {
-            var retval = (SignalModel)this.MemberwiseClone();
-            return retval;
+            return (SignalModel)this.MemberwiseClone();
         }
 
     }

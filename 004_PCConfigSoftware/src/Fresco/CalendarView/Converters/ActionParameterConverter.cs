@@ -32,9 +32,10 @@ namespace Fresco.CalendarView.Converters
             }
             else if (valueTwo.ToString().Contains("ACTION_SET_COLOR") && !valueTwo.ToString().Contains("TEMP"))
             {
-                // The colour is packed in a uint with red in bits 16-23, green in 8-15 and blue in
-                // 0-7. After the reverse, RGB[3], RGB[2] and RGB[1] hold those bytes on a
-                // little-endian machine. For example, 0x00FF8000 shows "RGB(255,128,0)".
+                // The colour is packed in a uint with red in bits 0-7, green in 8-15 and blue in
+                // 16-23, as ScheduleCreator writes it. After the reverse, RGB[3], RGB[2] and RGB[1]
+                // hold those bytes on a little-endian machine. For example, 0x00FF8000 shows
+                // "RGB(0,128,255)".
                 var RGB = BitConverter.GetBytes((uint)valueOne);
                 Array.Reverse(RGB, 0, RGB.Length);
                 ParameterDisp = "RGB(" + RGB[3].ToString() + "," + RGB[2].ToString() + "," + RGB[1].ToString() + ")";

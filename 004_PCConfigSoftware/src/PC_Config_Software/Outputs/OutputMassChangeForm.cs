@@ -92,8 +92,7 @@ namespace PC_Config_Software.Outputs
                             // value throws. dalriRio low-voltage dimmer and dalriRio relay rows count
                             // toward the low-voltage editor, and all other rows toward the
                             // high-voltage one.
-                            OutputTypeEnum value = (OutputTypeEnum)dataGridView.Rows[rowIn].Cells["OutputType"].Value;
-                            if (value == OutputTypeEnum.DalriRioLowVoltageDimmer || value == OutputTypeEnum.DalriRioRelay)
+                            if (this.IsLowVoltageRow(rowIn))
                             {
                                 lvdimmercount++;
                             }
@@ -108,8 +107,7 @@ namespace PC_Config_Software.Outputs
                         {
                             // Same split as Low Set, counted separately so each High Set editor
                             // appears only when its kind of row is selected.
-                            OutputTypeEnum value = (OutputTypeEnum)dataGridView.Rows[rowIn].Cells["OutputType"].Value;
-                            if (value == OutputTypeEnum.DalriRioLowVoltageDimmer || value == OutputTypeEnum.DalriRioRelay)
+                            if (this.IsLowVoltageRow(rowIn))
                             {
                                 lvrelaycount++;
                             }

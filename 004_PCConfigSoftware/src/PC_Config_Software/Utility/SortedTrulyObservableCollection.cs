@@ -32,16 +32,18 @@ namespace PC_Config_Software.Utility
 		public SortedTrulyObservableCollection(List<T> list) : base(list)
 		{
 			SetCollectionEvents();
-			foreach (var item in Items)
-			{
-				item.PropertyChanged -= ItemPropertyChanged;
-				item.PropertyChanged += ItemPropertyChanged;
-			}
+			SubscribeItems();
 		}
 
 		public SortedTrulyObservableCollection(IEnumerable<T> collection) : base(collection)
 		{
 			SetCollectionEvents();
+			SubscribeItems();
+		}
+
+		/// <summary>Items given to a constructor are watched as added ones are.</summary>
+		private void SubscribeItems()
+		{
 			foreach (var item in Items)
 			{
 				item.PropertyChanged -= ItemPropertyChanged;

@@ -98,6 +98,18 @@ namespace PC_Config_Software.BinaryConverters.Schedules
         /// when reading throws. Records that fail the CRC check are reported but still allow a true
         /// result.
         /// </summary>
+        /// <summary>
+        /// An annual record keeps no year, so the current year is supplied. A stored 29 February
+        /// takes the next leap year instead, since that day does not exist in a non-leap year.
+        /// </summary>
+        internal static System.DateTime AnnualDate(byte month, byte day)
+        {
+            int year = System.DateTime.Now.Year;
+            while (month == 2 && day == 29 && !System.DateTime.IsLeapYear(year))
+                year++;
+            return new System.DateTime(year, month, day);
+        }
+
         internal static bool ReadBinary(string path, SystemDataModel systemData)
         {
             string                          fileAndPath = Path.Combine(path, "ASSIGN.BIN");
@@ -157,13 +169,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                                 switch (newAssignment.AssignmentType)
                                 {
                                     case ScheduleAssignmentModel.AssignmentTypes.Annual:
-                                        // An annual record keeps no year, so the current year is
-                                        // supplied. A stored 29 February takes the next leap year
-                                        // instead, since that day does not exist in a non-leap year.
-                                        int annualYear = System.DateTime.Now.Year;
-                                        while (assignment.OneTime.Month == 2 && assignment.OneTime.Day == 29 && !System.DateTime.IsLeapYear(annualYear))
-                                            annualYear++;
-                                        newAssignment.Date = new System.DateTime(annualYear, assignment.OneTime.Month, assignment.OneTime.Day);
+                                        newAssignment.Date = AnnualDate(assignment.OneTime.Month, assignment.OneTime.Day);
                                         break;
 
                                     case ScheduleAssignmentModel.AssignmentTypes.OneTime:

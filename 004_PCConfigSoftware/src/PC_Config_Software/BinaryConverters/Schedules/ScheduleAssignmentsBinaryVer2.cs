@@ -87,12 +87,7 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                                 switch (assignment.AssignmentType)
                                 {
                                     case ScheduleAssignmentModel.AssignmentTypes.Annual:
-                                        // A stored 29 February takes the next leap year.
-                                        int annualYear = DateTime.Now.Year;
-                                        while (assginmentStruct.OneTime.Month == 2 && assginmentStruct.OneTime.Day == 29 && !DateTime.IsLeapYear(annualYear))
-                                            annualYear++;
-                                        assignment.Date = new DateTime(annualYear, assginmentStruct.OneTime.Month,
-                                            assginmentStruct.OneTime.Day);
+                                        assignment.Date = ScheduleAssignmentsBinaryVer0.AnnualDate(assginmentStruct.OneTime.Month, assginmentStruct.OneTime.Day);
                                         break;
                                     case ScheduleAssignmentModel.AssignmentTypes.OneTime:
                                         assignment.Date = new DateTime(assginmentStruct.OneTime.Year, assginmentStruct.OneTime.Month,

@@ -64,6 +64,7 @@ namespace Tests.FrescoService
 			Assert.True(new NumericVersion("200.100") > new NumericVersion("200.31"));
 			Assert.True(new NumericVersion("9.0") < "10.0");
 			Assert.Equal(0, new NumericVersion("1.2.0").CompareTo((object)new NumericVersion("1.2.0")));
+			Assert.Contains(new NumericVersion("4.2.1"), new System.Collections.Generic.HashSet<NumericVersion> { new NumericVersion("4.2") });
 		}
 
 		private static ZenrotroPacket Reply(ZenrotroPacket request, uint serial, byte status, byte[] payload, FrescoFrameType type = FrescoFrameType.ZENROTRO_FRAME_ANY)
@@ -185,6 +186,30 @@ namespace Tests.FrescoService
 				await answer;
 				Assert.Equal(("200.31", 2), (version, received));
 				Assert.False(app.Session.ZenrotroSend(serial + 1, ZenrotroProtocol.Discover(), out _, 50, 1));
+			}
+		}
+
+		/// <summary>
+		/// Bound to all interfaces (the "all adapters" link), its own datagram is dropped, and a
+		/// Receive handler that throws does not stop the next datagram.
+		/// </summary>
+		[Fact]
+		public void NetworkOnAllInterfacesDropsItsOwnDatagramsAndOutlivesAFailingHandler()
+		{
+			int port;
+			using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+				port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+			var target = new IPEndPoint(IPAddress.Loopback, port);
+			using (var network = new UdpNetwork(null, (ushort)port))
+			using (var controller = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 0)))
+			{
+				var received = new System.Collections.Concurrent.BlockingCollection<byte>();
+				network.Receive += (s, e) => received.Add(e.Packet.Data[0] == 1 ? throw new InvalidOperationException("handler") : e.Packet.Data[0]);
+				controller.Send(new byte[] { 1 }, 1, target);
+				network.Send(new IpPacket(target, new byte[] { 2 }));
+				controller.Send(new byte[] { 3 }, 1, target);
+				Assert.True(received.TryTake(out var first, 5000));
+				Assert.Equal(3, first);
 			}
 		}
 	}

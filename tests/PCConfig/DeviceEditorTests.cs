@@ -174,6 +174,13 @@ namespace Tests.PCConfig
 			new FrescoEditorViewModel(doc);
 			Messenger.Default.Send(new SelectRoomViewModel(FirmwareObjType.OBJ_TYPE_ROOM, 1), FrescoEditorViewModel.ShowSelectRoomForInputResult);
 			Assert.Equal(links + 1, doc.SystemData.Inputs.Collection.Count);
+
+			// The room picker under a typed name: ticking a room refreshes its confirmation and tip.
+			var picker = new SelectRoomViewModel(FirmwareObjType.OBJ_TYPE_ROOM) { IsManualName = true, RoomName = "Lobby" };
+			var changed = new System.Collections.Generic.List<string>();
+			picker.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+			picker.RoomArray[2] = true;
+			Assert.Equal(new[] { "DoneCommand", "OkToolTip" }, changed);
 		}
 	}
 }

@@ -249,6 +249,12 @@ namespace Tests.PCConfig
 			Assert.Equal("Serial duplicates " + devices[2].HotelNumber, devices[0].ErrorMessage);
 			Assert.Equal("Serial duplicates " + devices[0].HotelNumber, devices[2].ErrorMessage);
 			Assert.Empty(devices[1].ErrorMessage);
+
+			// A relay card ("526") at 130 takes 130 to 138, so 135, two rows on, clashes with it too.
+			devices[0].Hardware.DataObject.LibraryKey = "526";
+			(devices[0].SerialAddress, devices[1].SerialAddress, devices[2].SerialAddress, devices[3].SerialAddress) = (130, 131, 135, 200);
+			mapping.ValidateCollection();
+			Assert.Contains(devices[0].HotelNumber, devices[2].ErrorMessage);
 		}
 	}
 }

@@ -116,6 +116,18 @@ namespace Tests.PCConfig
 				controller.Latitude = (short)GeoLocationsViewModel.ConvertDegreesToMinutes(GeoLocationsViewModel.GetGeoLocationLatitudeDegrees(london));
 				controller.Longitude = (short)GeoLocationsViewModel.ConvertDegreesToMinutes(GeoLocationsViewModel.GetGeoLocationLongitudeDegrees(london));
 				controller.TimeZone = london.TimeZone;
+				// The start of day's hour 12 is midnight in the morning and noon in the afternoon.
+				controller.StartOfDayHour = 1;
+				controller.StartOfDayHour = 12;
+				Assert.Equal(0, controller.RolloverOffset);
+				controller.StartOfDayAMPM = "PM";
+				controller.StartOfDayHour = 1;
+				controller.StartOfDayHour = 12;
+				Assert.Equal(720, controller.RolloverOffset);
+				// Flags read from a controller's file clear Bluetooth when its bit is clear, and leave DST alone.
+				controller.Bluetooth = controller.DST = true;
+				controller.ParseBinaryAttributeFlags(0);
+				Assert.Equal((false, true), (controller.Bluetooth, controller.DST));
 
 				var (read, loaded) = Open(Save(doc.SystemData, () => throw new InvalidOperationException("plain project")), None);
 				Assert.True(read);
@@ -125,6 +137,7 @@ namespace Tests.PCConfig
 
 				// Users sharing a name, as the project's validation finds them on opening: all but the admin are reported, and the fix leaves the admin.
 				back.UserAccounts.Add(new UserModel { Name = "NIGHT GUARD", Password = "1234", Access = FrescoFileUtilities.FirmwareUserAccess.Admin }, true);
+				Assert.False(controller.IsEqual(back) || back.IsEqual(controller));
 				PC_Config_Software.Validation.ValidateUsers.ValidateUserNamesAreUnique(back.UserAccounts).Single().ApplyFix.Execute(null);
 				Assert.Equal(FrescoFileUtilities.FirmwareUserAccess.Admin, back.UserAccounts.Collection.Single().Access);
 			}

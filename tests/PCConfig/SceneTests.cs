@@ -65,6 +65,7 @@ namespace Tests.PCConfig
 			}
 
 			Assert.Same(scene, room.Scenes.GetScene(1));
+			scene.GetChannel(1).DeltaUV = -100;
 			var loaded = new SystemDataModel();
 			Assert.True(loaded.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(SystemDataModelTests.Save(doc.SystemData))), out _, System.Guid.NewGuid()));
 			var loadedRoom = loaded.GetRoom(0, 5);
@@ -72,6 +73,7 @@ namespace Tests.PCConfig
 			var loadedScene = loadedRoom.Scenes.GetScene(1);
 			Assert.Equal("Dinner", loadedScene.Name);
 			Assert.Equal(new[] { 40000, 70000 }, new[] { 0, 1 }.Select(c => loadedScene.GetChannel(c).Intensity));
+			Assert.Equal(-100, loadedScene.GetChannel(1).DeltaUV);
 		}
 
 		/// <summary>Room 5 with channels 0 and 1 on zones 3 and 4, and its scene 1.</summary>

@@ -121,7 +121,9 @@ namespace Tests.PCConfig
 			var loaded = new SystemDataModel();
 			Assert.True(loaded.LoadFromStream(new MemoryStream(saved.ToArray()), out _, Guid.NewGuid()));
 
-			File.WriteAllText(Path.Combine(_folder, "INFO.TXT"), "FIRMWARE:FR12S200.31\nSCHEDULES:2\n");
+			// A record size 4 bytes over the older layout's (49): each event carries 4 bytes of its own.
+			File.WriteAllText(Path.Combine(_folder, "INFO.TXT"), "FIRMWARE:FR12S200.31\nSCHEDULES:2,53\n");
+			loaded.Schedules.ScheduleCollection.Single().Collection.Single(e => e.EventID == 1).UndefinedData = new byte[] { 1, 2, 3, 4 };
 			Assert.True(SchedulesBinaryIO.WriteBinary(Path.Combine(_folder, "Area"), loaded, InfoTxtModel.ReadFile(Path.Combine(_folder, "INFO.TXT"))) > 0);
 			var exported = new SystemDataModel();
 			exported.Areas.Add(new AreaModel { Id = 0, Name = "Site" });
@@ -131,6 +133,7 @@ namespace Tests.PCConfig
 			Assert.Equal((byte)4, friday.ScheduleID);
 			// Read back in order of the time of day: the sunrise event first.
 			Assert.Equal(new[] { (ScheduleEventModel.EventTimeType.Sunrise, (ushort)30), (ScheduleEventModel.EventTimeType.TimeClock, (ushort)1320) }, friday.Collection.Select(e => (e.TimeType, e.Time)));
+			Assert.Equal(new byte[] { 1, 2, 3, 4 }, friday.Collection.Single(e => e.EventID == 1).UndefinedData);
 			var exception = exported.Schedules.Assignments.ExceptionAssignmentCollection.Single();
 			Assert.Equal(day, exception.Date);
 			Assert.Equal("Opening", exception.AssignmentName);

@@ -73,7 +73,7 @@ namespace Tests.PCConfig
 			condition.ConfigureParameters();
 			condition.Value = "10";
 			AddStep(vm, condition.Children.OfType<TrueViewModel>().Single(), TaskItemType.Exit);
-			AddStep(vm, condition.Children.OfType<FalseViewModel>().Single(), TaskItemType.Wait);
+			((WaitViewModel)AddStep(vm, condition.Children.OfType<FalseViewModel>().Single(), TaskItemType.Wait)).Wait = 0;
 			vm.Select(script.Children.OfType<AddViewModel>().Single());
 			Assert.IsType<NewStepViewModel>(vm.CurrentScriptController.SelectedItem);
 

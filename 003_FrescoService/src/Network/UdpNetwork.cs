@@ -1,10 +1,12 @@
 namespace FrescoService.Network
 {
     using System;
+    using System.Linq;
     using System.Net;
     using System.Net.Sockets;
     using System.Threading;
     using System.Threading.Tasks;
+    using FrescoService.Services;
     using NLog;
 
     /// <summary>
@@ -150,14 +152,30 @@ namespace FrescoService.Network
             if (_cancel.IsCancellationRequested)
                 return;
 
-            byte[] data = u.EndReceive(ar, ref anyep);
-
-            IPEndPoint remoteep = (IPEndPoint)u.Client.LocalEndPoint;
-
-            // Traffic originating from this system not handled.
-            if (!anyep.Address.Equals(remoteep.Address))
+            try
             {
-                OnReceive(new IpPacketEventArgs(new IpPacket(anyep, data), true));
+                byte[] data = u.EndReceive(ar, ref anyep);
+
+                IPEndPoint remoteep = (IPEndPoint)u.Client.LocalEndPoint;
+
+                // Traffic originating from this system not handled. Bound to all interfaces, the
+                // socket's own address is the any-address, so every local address counts as its own.
+                var sender = anyep.Address;
+                if (remoteep.Address.Equals(IPAddress.Any)
+                    ? !new IpConnectivityService().Enumerate().Any(link => link.Address.Equals(sender))
+                    : !sender.Equals(remoteep.Address))
+                {
+                    OnReceive(new IpPacketEventArgs(new IpPacket(anyep, data), true));
+                }
+            }
+            catch (Exception ex)
+            {
+                // A closed socket ends the pending receive once Dispose has cancelled; the chain
+                // stops then. Any other socket error or a failing Receive handler is logged, and
+                // the next datagram is still received.
+                if (_cancel.IsCancellationRequested)
+                    return;
+                Log.Error(ex, "Error receiving a UDP datagram");
             }
 
             u.BeginReceive(ReceiveCallback, ar.AsyncState);

@@ -167,15 +167,19 @@ namespace FrescoService.Utility
             return CompareVersions(x, y) == 0;
         }
 
+        /// <summary>
+        /// Equal versions share their leading fields only, so "4.2" and "4.2.1" are equal; the
+        /// hash is therefore taken from the first field alone.
+        /// </summary>
         public override int GetHashCode()
         {
-            return ObjectHelper.CombinedHashCodes(Version);
+            return ObjectHelper.CombinedHashCodes(Version.Take(1));
         }
 
         public int GetHashCode(string obj)
         {
             // Null, empty or malformed strings throw FormatException.
-            return ObjectHelper.CombinedHashCodes(Parse(obj, false));
+            return ObjectHelper.CombinedHashCodes(Parse(obj, false).Take(1));
         }
 
         public override string ToString()

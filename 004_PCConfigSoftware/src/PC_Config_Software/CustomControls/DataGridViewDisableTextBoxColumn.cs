@@ -17,12 +17,12 @@ namespace PC_Config_Software.CustomControls
             set
             {
                 ((DataGridViewDisableTextBoxCell)CellTemplate).Enabled = value;
-                // Disable clears ReadOnly, and any other value sets it.
-                if (value == EnableEnum.Disabled && ReadOnly)
+                // Enabled clears ReadOnly; Disabled and ReadOnly both set it.
+                if (value == EnableEnum.Enabled && ReadOnly)
                 {
                     ReadOnly = false;
                 }
-                else if (value != EnableEnum.Disabled && !ReadOnly)
+                else if (value != EnableEnum.Enabled && !ReadOnly)
                 {
                     ReadOnly = true;
                 }

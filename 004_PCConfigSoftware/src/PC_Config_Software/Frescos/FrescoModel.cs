@@ -751,11 +751,11 @@ namespace PC_Config_Software.Frescos
                     return;
                 if (StartOfDayAMPM == "PM")
                 {
-                    RolloverOffset = (short)(StartOfDayMinute + ((value + 12) * 60));
+                    RolloverOffset = (short)(StartOfDayMinute + ((value % 12 + 12) * 60));
                 }
                 else
                 {
-                    RolloverOffset = (short)(StartOfDayMinute + (value * 60));
+                    RolloverOffset = (short)(StartOfDayMinute + (value % 12 * 60));
                 }                
                 var newValue = StartOfDayHour;
                 NotifyPropertyChanged(nameof(StartOfDayHour), oldValue, newValue);
@@ -1298,6 +1298,8 @@ namespace PC_Config_Software.Frescos
             }
             var comparison = (FrescoModel)value;
 
+            if (this.UserAccounts.Count != comparison.UserAccounts.Count)
+                return false;
             for (int i = 0; i < this.UserAccounts.Count; i++)
             {
                 if (!this.UserAccounts.Collection[i].Equals(comparison.UserAccounts.Collection[i]))
@@ -1854,7 +1856,7 @@ namespace PC_Config_Software.Frescos
             DisplayLightButton = false;
             Shades = false;
             AV = false;
-            DST = false;
+            Bluetooth = false;
         }
         #endregion
     }

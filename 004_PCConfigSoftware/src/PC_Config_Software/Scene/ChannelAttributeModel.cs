@@ -302,9 +302,9 @@ namespace PC_Config_Software.Scene
             
             if(! MyColor.Equals(Color.Empty))
                 writer.WriteAttributeString("Color", $"{System.Drawing.ColorTranslator.ToHtml(MyColor)}");
-            // -1 (or -100 for DeltaUV) leaves the attribute out of the file. On load, a missing
-            // attribute keeps the field default, so a saved -1 intensity comes back as 100000 and
-            // a -100 DeltaUV as 50. An empty colour comes back as White.
+            // -1 leaves the attribute out of the file. On load, a missing attribute keeps the field
+            // default, so a saved -1 intensity comes back as 100000. DeltaUV is always written,
+            // because its whole range -100 to 100 is valid. An empty colour comes back as White.
             if (Intensity != -1)
                 writer.WriteAttributeString("Intensity", Intensity.ToString());
             if (Shade != -1)
@@ -319,8 +319,7 @@ namespace PC_Config_Software.Scene
                 writer.WriteAttributeString("Focus", Focus.ToString());
             if (ColorTemp != -1)
                 writer.WriteAttributeString("ColorTemp", ColorTemp.ToString());
-            if (DeltaUV != -100)
-                writer.WriteAttributeString("DeltaUV", DeltaUV.ToString());
+            writer.WriteAttributeString("DeltaUV", DeltaUV.ToString());
             // Written as "True" or "False"; Convert.ToBoolean reads these back case-insensitively.
             writer.WriteAttributeString("Include", Include.ToString());
             writer.WriteAttributeString("ChannelNumber", ChannelNumber.ToString());

@@ -1111,8 +1111,8 @@ namespace Fresco.Utils.FileUtils
                                     // that CalculateSunRiseSet checks as Flags == 1.
                                     UInt16 flags = (UInt16)(_astro.flags & 1);
                                     // timeZone is stored in minutes and converted to whole hours
-                                    // by truncation, so +330 becomes 5 and half-hour zones lose
-                                    // their half hour.
+                                    // by truncation for the settings, so +330 becomes 5 there; the
+                                    // sun times below take the stored minutes.
                                     Int16 timeZone = (Int16)(_astro.timeZone / 60);
 
                                     AstronomicSettingsModel _tempAstroModel = new AstronomicSettingsModel(flags,
@@ -1140,7 +1140,7 @@ namespace Fresco.Utils.FileUtils
                                     // also holds the formatted times.
                                     _scheduleViewModelInstance.AstronomicSettings = _tempAstroModel;
 
-                                    CalSunRiseSet calculateSunRise = CalculateSunRiseSet(_scheduleViewModelInstance, _astro.latitude, _astro.longitude, (short)(timeZone));
+                                    CalSunRiseSet calculateSunRise = CalculateSunRiseSet(_scheduleViewModelInstance, _astro.latitude, _astro.longitude, _astro.timeZone);
 
                                     string formattedSunrise = Utilities.MinutesToHrConverter(calculateSunRise.sunrise) + ReadSchedulerFilesConstants.COLON +
                                                               Utilities.MinutesToMinConverter(calculateSunRise.sunrise) + ReadSchedulerFilesConstants.SPACE +
@@ -1228,10 +1228,10 @@ namespace Fresco.Utils.FileUtils
                     if (_sunRiseSet.rc == 0)
                     {
                         // The hour result of SunRiseSet is converted to minutes, then shifted by
-                        // DST and by time zone hours. For example, 11.5 h, +60 and tz -5 give 690
-                        // + 60 - 300 = 450, which is 7:30.
-                        _cal.sunrise = (ushort)((rise_hour * 60d) + _minuteAdd + (tz * 60));
-                        _cal.sunset = (ushort)((set_hour * 60d) + _minuteAdd + (tz * 60));
+                        // DST and by the time zone in minutes. For example, 11.5 h, +60 and tz
+                        // -300 give 690 + 60 - 300 = 450, which is 7:30.
+                        _cal.sunrise = (ushort)((rise_hour * 60d) + _minuteAdd + tz);
+                        _cal.sunset = (ushort)((set_hour * 60d) + _minuteAdd + tz);
 
                         // A result past midnight is shown as 0, not wrapped. A negative sum
                         // becomes a large value in the ushort cast and so also ends up as 0.

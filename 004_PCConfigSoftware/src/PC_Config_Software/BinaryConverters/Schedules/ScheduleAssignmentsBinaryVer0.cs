@@ -247,9 +247,8 @@ namespace PC_Config_Software.BinaryConverters.Schedules
 
                         foreach (var assignment in systemData.Schedules.Assignments.WeeklyAssignmentCollection)
                         {
-                            // Weekly assignments without a schedule are skipped, because
-                            // EventListID would need Schedule.ScheduleID. Exception assignments
-                            // have no such check.
+                            // Weekly assignments without a schedule are skipped, as exception
+                            // assignments are, because EventListID would need Schedule.ScheduleID.
                             if (assignment.Schedule != null)
                             {
                                 assignmentStruct.ScheduleTypeAndID.ID = assignment.AssignmentID;

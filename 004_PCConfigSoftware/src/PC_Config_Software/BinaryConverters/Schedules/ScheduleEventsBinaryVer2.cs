@@ -101,6 +101,9 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                     // written with the shorter layout gives a smaller dataBlockSize, so the record
                     // is then padded to the struct size before it is marshaled.
                     int size = Marshal.SizeOf(typeof(FirmwareScheduleEventStruct));
+                    // A header smaller than the older layout's data size comes from the shorter
+                    // layout (firmware 107.3 or later), whose extra bytes follow its shorter record.
+                    int knownSize = dataBlockSize < size - 2 ? Marshal.SizeOf(typeof(FirmwareScheduleEventNewStruct)) : size;
 
                     while (reader.BaseStream.Position != reader.BaseStream.Length)
                     {
@@ -134,14 +137,14 @@ namespace PC_Config_Software.BinaryConverters.Schedules
                                 };
 
                                 // Check if there is undefined data for this event.
-                                if (dataBlockSize > size - 2)                   // if size is greater, then there is undefined data to save
+                                if (dataBlockSize > knownSize - 2)                   // if size is greater, then there is undefined data to save
                                 {
                                     // This is the number of bytes past the known fields. For
                                     // example, with a header size of 60 and a struct size of 56,
                                     // the 4 bytes at offset 56 are kept.
-                                    int undefSize = dataBlockSize - (size - 2);
+                                    int undefSize = dataBlockSize - (knownSize - 2);
                                     newEvent.UndefinedData = new byte[undefSize];
-                                    Buffer.BlockCopy(temp, size, newEvent.UndefinedData, 0, undefSize);
+                                    Buffer.BlockCopy(temp, knownSize, newEvent.UndefinedData, 0, undefSize);
                                 }
                                 else if (PC_Config_Software.Utility.Constants.CreatePhatFiles)      // development only.....  premium events prior to 107.3 have no extra data
                                     newEvent.UndefinedData = new byte[] { 0x50, 0x68, 0x61, 0x74, 0x20, 0x46, 0x69, 0x6c, 0x65 };    // Phat File!!

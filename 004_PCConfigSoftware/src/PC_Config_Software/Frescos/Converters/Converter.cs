@@ -15,8 +15,9 @@ namespace PC_Config_Software.Frescos.Converters
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			// Hands back the text unchanged, leaving any conversion to byte to the binding engine.
-			return (string)value;
+			// The binding engine does not convert what a converter hands back, so the text is
+			// parsed to the byte the source holds here.
+			return byte.Parse((string)value, culture);
 		}
 	}
 }

@@ -161,6 +161,10 @@ namespace PC_Config_Software.Frescos.Settings
 
             latitudeText.Text = Convert.ToString(GeoLocationsViewModel.ConvertMinutesToDegrees(Master.FrescoModel.Latitude));
             longitudeText.Text = Convert.ToString(GeoLocationsViewModel.ConvertMinutesToDegrees(Master.FrescoModel.Longitude));
+            // The handlers skip these while initializing, so the loaded text is recorded here as
+            // the one an invalid first edit returns to.
+            preLatitude = latitudeText.Text;
+            preLongitude = longitudeText.Text;
 
             int pos = timeZoneList.GetTimeZoneIndex(Master.FrescoModel.TimeZone);
             comTimeZone.SelectedIndex = pos;
@@ -213,9 +217,9 @@ namespace PC_Config_Software.Frescos.Settings
             Master.FrescoModel.SetDSTWeekOfMonth(1, (byte)comboBoxDST2Week.SelectedIndex);
             Master.FrescoModel.SetDSTDayOfWeek(0, (byte)comboBoxDST1Day.SelectedIndex);
             Master.FrescoModel.SetDSTDayOfWeek(1, (byte)comboBoxDST2Day.SelectedIndex);
-            // Value.Value throws if the up-down box is empty.
-            Master.FrescoModel.SetDSTTimeOffset(0, (ushort)numericUpDownDST1Offset1.Value.Value);
-            Master.FrescoModel.SetDSTTimeOffset(1, (ushort)numericUpDownDST1Offset1.Value.Value);
+            // An empty up-down box stores 0, as an empty coordinate does.
+            Master.FrescoModel.SetDSTTimeOffset(0, (ushort)numericUpDownDST1Offset1.Value.GetValueOrDefault());
+            Master.FrescoModel.SetDSTTimeOffset(1, (ushort)numericUpDownDST1Offset1.Value.GetValueOrDefault());
 
           Master.FrescoModel.EndUpdateAndFireEvent();
         }
@@ -410,9 +414,9 @@ namespace PC_Config_Software.Frescos.Settings
 
         private void LatLongText_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // Lets the decimal point and minus sign through; every other character must parse as
-            // an integer.
-            if ((e.Text == ".") || (e.Text == "-"))
+            // Lets the current culture's decimal separator, which the handlers parse with, and the
+            // minus sign through; every other character must parse as an integer.
+            if ((e.Text == CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) || (e.Text == "-"))
             {
                 return;
             }
@@ -503,8 +507,8 @@ namespace PC_Config_Software.Frescos.Settings
             {
                 if (Master != null)
                 {
-                    Master.FrescoModel.SetDSTTimeOffset(0, (ushort)numericUpDownDST1Offset1.Value.Value);
-                    Master.FrescoModel.SetDSTTimeOffset(1, (ushort)numericUpDownDST1Offset1.Value.Value);
+                    Master.FrescoModel.SetDSTTimeOffset(0, (ushort)numericUpDownDST1Offset1.Value.GetValueOrDefault());
+                    Master.FrescoModel.SetDSTTimeOffset(1, (ushort)numericUpDownDST1Offset1.Value.GetValueOrDefault());
                 }
                 Dirty = true;
             }

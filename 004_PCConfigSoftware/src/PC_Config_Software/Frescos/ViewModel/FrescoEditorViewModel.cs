@@ -182,7 +182,7 @@ namespace PC_Config_Software.Frescos.ViewModel
             this.IsTopLevel = isTopLevel;
             this.NotifyPropertyChanged("IsTopLevel");
             this.NotifyPropertyChanged("FrescoModel");
-            this.ControllerLibraryKey = this.FrescoModel.LibraryKey;
+            this.ControllerLibraryKey = model?.LibraryKey;
             this.NotifyPropertyChanged("RoomNumber");
             this.NotifyPropertyChanged("VirtualInputFilteredCollection");
             // Asks WPF to re-query CanExecute so the add and delete buttons reflect the newly

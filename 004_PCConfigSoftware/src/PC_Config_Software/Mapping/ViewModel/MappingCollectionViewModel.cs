@@ -66,22 +66,16 @@ namespace PC_Config_Software.Mapping.ViewModel
                 // Sort so we can compare adjacent items for duplicates
                 duplicateBinding.Sort(nameof(MappingViewModel.SerialAddress), ListSortDirection.Ascending);
 
-                // Each adjacent pair is checked; on a hit the scan walks back from i-2 so a run of
-                // clashing addresses links every member, not just neighbours.
+                // Each adjacent pair is checked, then the scan walks back from i-2 over every row
+                // whose "526" range (its address and the next eight) could still reach row i, so
+                // 130 ("526"), 131, 135 marks 135 against 130 too, and 130, 131, 131 marks all
+                // three against each other.
                 for (var i = 1; i < duplicateBinding.Count; i++)
                 {
-                    if (CheckForDalriRioDup(duplicateBinding[i - 1], duplicateBinding[i]))
+                    CheckForDalriRioDup(duplicateBinding[i - 1], duplicateBinding[i]);
+                    for (int j = i - 2; j >= 0 && duplicateBinding[j].SerialAddress + 8 >= duplicateBinding[i].SerialAddress; j--)
                     {
-                        // If the last checking added a dupliacte at i, check for a dup at i-2
-                        // if we find one, then i-1, etc. go backwards until there are no more dup
-                        for (int j = i - 2; j >= 0; j--)
-                        {
-                            // The walk stops at the first non-clash, which assumes a clash with
-                            // j+1 means nothing older clashes. For example 130, 131, 131 marks all
-                            // three against each other.
-                            if (!CheckForDalriRioDup(duplicateBinding[j], duplicateBinding[i]))
-                                break;
-                        }
+                        CheckForDalriRioDup(duplicateBinding[j], duplicateBinding[i]);
                     }
                 }
             }

@@ -283,18 +283,15 @@ namespace PC_Config_Software.Scripts.ViewModel
         {
             writer.WriteStartElement(XmlNodeName);
 
-            // A Wait of zero writes no value attribute in either mode. Loading such an element
-            // leaves the one-second default.
-            if (Wait != 0)
+            // The value is written in both modes, a Wait of zero included; only an element without
+            // one loads the one-second default.
+            if (WaitTimeIsVariable)
             {
-                if (WaitTimeIsVariable)
-                {
-                    writer.WriteAttributeString("value", "variable" + ValueVariableId);
-                }
-                else
-                {
-                    writer.WriteAttributeString("value", Wait.ToString());
-                }
+                writer.WriteAttributeString("value", "variable" + ValueVariableId);
+            }
+            else
+            {
+                writer.WriteAttributeString("value", Wait.ToString());
             }
         }
     }

@@ -53,6 +53,10 @@ namespace PC_Config_Software.Shared.SelectRoom
                 // A mask of 5 (binary 101) checks rooms A and C.
                 RoomArray[i] = Convert.ToBoolean(initialRoomMask & ((uint)1 << i));
             }
+
+            // A typed name stays when rooms are toggled, so the selection itself refreshes the
+            // command and the tip that depend on it.
+            RoomArray.CollectionChanged += (sender, e) => { RaisePropertyChanged("DoneCommand"); RaisePropertyChanged("OkToolTip"); };
         }
 
         private HashSet<uint> RoomIds { get; }

@@ -200,7 +200,7 @@ namespace Tests.FrescoService
 			using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
 				port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
 			var target = new IPEndPoint(IPAddress.Loopback, port);
-			using (var network = new UdpNetwork(null, (ushort)port))
+			using (var network = new UdpNetwork(IpLink.AllLinks.Address, (ushort)port))
 			using (var controller = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 0)))
 			{
 				var received = new System.Collections.Concurrent.BlockingCollection<byte>();

@@ -25,6 +25,12 @@ namespace FrescoService.Network
         private readonly IPEndPoint _interfaceep;
 
         /// <summary>
+        /// The local interface addresses, read once when bound to all interfaces (else null): a
+        /// datagram from one of them is this system's own.
+        /// </summary>
+        private readonly IPAddress[] _localAddresses;
+
+        /// <summary>
         /// A null interfaceip binds to all local interfaces on interfaceport. ReuseAddress must be
         /// set before Bind so other sockets can share the port. Setup errors are logged and
         /// rethrown.
@@ -42,6 +48,12 @@ namespace FrescoService.Network
                 else
                 {
                     _interfaceep = new IPEndPoint(interfaceip, interfaceport);
+                }
+
+                // The "all adapters" link binds 0.0.0.0, the same as a null interfaceip.
+                if (_interfaceep.Address.Equals(IPAddress.Any))
+                {
+                    _localAddresses = new IpConnectivityService().Enumerate().Select(link => link.Address).ToArray();
                 }
 
                 _udpclient = new UdpClient { EnableBroadcast = true };
@@ -160,10 +172,7 @@ namespace FrescoService.Network
 
                 // Traffic originating from this system not handled. Bound to all interfaces, the
                 // socket's own address is the any-address, so every local address counts as its own.
-                var sender = anyep.Address;
-                if (remoteep.Address.Equals(IPAddress.Any)
-                    ? !new IpConnectivityService().Enumerate().Any(link => link.Address.Equals(sender))
-                    : !sender.Equals(remoteep.Address))
+                if (_localAddresses != null ? !_localAddresses.Contains(anyep.Address) : !anyep.Address.Equals(remoteep.Address))
                 {
                     OnReceive(new IpPacketEventArgs(new IpPacket(anyep, data), true));
                 }
